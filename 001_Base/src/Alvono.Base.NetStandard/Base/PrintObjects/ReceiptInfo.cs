@@ -1,0 +1,481 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Alvono.Base.Base.Enums;
+using Alvono.Base.PosTicket;
+using Alvono.Base.PosTicket.Base;
+using Alvono.Base.PrintObjects;
+
+namespace Alvono.Base.Base.PrintObjects
+{
+    public class ReceiptInfo
+    {
+        public const int DEFAULT_FONT_SIZE = 22;
+
+        //inner object to give information to printer
+        private ReceiptInfo()
+        {
+
+        }
+
+        public ReceiptInfo(Alvono.Base.PosTicket.Base.PosTicket posTicket, long locationNumber, string locationName, int printWidthInChars, string currencyShortName, string countryISOCode,
+            string barcodeText,
+            bool askCustomerInfo, string companyName, int shiftId, bool useVat, 
+            EnforceEnterAmountEnum enforceEnterAmount, CashcountEntryEnum cashcountEntry, CashcountModeEnum cashcountMode,
+            bool printRemarkArea,
+            byte[] logoContent,
+            List<PrintLineBase> header, List<PrintLineBase> footer,
+            ReceiptBarcodeEnum receiptBarcodeMode,
+            OrderNumberPrintingEnum orderNumberPrinting,
+            string languageCode)
+        {
+            PosTicket = posTicket;
+            LocationNumber = locationNumber;
+            LocationName = locationName;
+            PrintWidthInChars = printWidthInChars == 0 ? 32 : printWidthInChars;
+            CurrencyShortName = currencyShortName;
+            CountryISOCode = countryISOCode;
+            BarcodeText = barcodeText;
+            AskCustomerInfo = askCustomerInfo;
+            CompanyName = companyName;
+            ShiftId = shiftId;
+            UseVat = useVat;
+            EnforceEnterAmount = enforceEnterAmount;
+            CashcountEntry = cashcountEntry;
+            CashcountMode = cashcountMode;
+            PrintKitchenRemarkArea = printRemarkArea;
+            LogoContent = logoContent;
+            Header = header ?? new List<PrintLineBase>();
+            Footer = footer ?? new List<PrintLineBase>();
+            ReceiptBarcodeMode = receiptBarcodeMode;
+            OrderNumberPrinting = orderNumberPrinting;
+            if (languageCode != null)
+            {
+                Lang = new CultureInfo(languageCode).TwoLetterISOLanguageName.ToLower();
+            }
+            else
+            {
+                Lang = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLower();
+            }
+
+            var type = "*** " + Translate("Sale") + " ***";
+            if (IsRefund)
+            {
+                type = "*** " + Translate("Refund") + " ***";
+            }
+            else if (IsBalanceDeposit || IsBalanceReport)
+            {
+                type = "";
+            }
+
+            ReplaceHeaderPlaceHolders(type);
+            ReplaceFooterPlaceHolders(type);
+        }
+
+        public Alvono.Base.PosTicket.Base.PosTicket PosTicket { get; private set; }
+        public long LocationNumber { get; private set; }
+        public string LocationName { get; }
+        public int PrintWidthInChars { get; }
+        public string CurrencyShortName { get; }
+        public string CountryISOCode { get; }
+        public string BarcodeText { get; }
+        public bool AskCustomerInfo { get; }
+        public string CompanyName { get; }
+        public int ShiftId { get; }
+        public bool UseVat { get; }
+        public EnforceEnterAmountEnum EnforceEnterAmount { get; }
+        public CashcountEntryEnum CashcountEntry { get; }
+        public CashcountModeEnum CashcountMode { get; }
+        public bool PrintKitchenRemarkArea { get; private set; }
+        public byte[] LogoContent { get; }
+        public List<PrintLineBase> Header { get; }
+        public List<PrintLineBase> Footer { get; }
+        public ReceiptBarcodeEnum ReceiptBarcodeMode { get; }
+        public OrderNumberPrintingEnum OrderNumberPrinting { get; private set; }
+        public string LanguageCode { get; }
+        public string Lang { get; private set; }
+
+        public bool IsCopy => PosTicket.GetFirstOfType<PosTicketPrintCopy>() != null;
+        public bool IsBalanceReport => PosTicket.GetFirstOfType<PosTicketBalanceReport>() != null;
+        public bool IsRefund => PosTicket.GetFirstOfType<PosTicketRefundInfo>() != null;
+        public bool IsBalanceDeposit => (PosTicket.GetObjectsOfType<PosTicketBalanceDeposit>()?.Any()).GetValueOrDefault()
+                                            || (PosTicket.GetObjectsOfType<PosTicketBalanceEftDeposit>()?.Any()).GetValueOrDefault();
+
+        /// <summary>
+        /// Translate localtexts, uses en as backup.
+        /// </summary>
+        /// <param name="key"></param>
+        /// <returns></returns>
+        public string Translate(string key)
+        {
+            if (LocalTexts.ContainsKey(Lang) && LocalTexts[Lang].ContainsKey(key))
+            {
+                return LocalTexts[Lang][key];
+            }
+
+            string output;
+            if (LocalTexts["en"].TryGetValue(key, out output))
+            {
+                return output;
+            }
+            return key;
+        }
+
+        static Dictionary<string, Dictionary<string, string>> LocalTexts = new Dictionary<string, Dictionary<string, string>>()
+        {
+            {
+                "en", new Dictionary<string, string>() {
+                    {"Term", "Term"},
+                    {"Date", "Date"},
+                    { "Ticket" , "Ticket"},
+                    { "Sale" , "Sale" },
+                    { "Refund" , "Refund" },
+                    { "NotATicketHeader" , "THIS IS NOT A TICKET"},
+                    { "COPY" , "COPY" },
+                    { "PrintSaleInfo" , "Proforma" },
+                    { "StoppedTransaction" , "STOPPED TRANSACTION" },
+                    { "RefundTicket" , "Refund ticket" },
+                    { "Total" , "Total" },
+                    { "Item_LowerCase" , "item" },
+                    { "Discount" , "Discount" },
+                    { "OriginalPrice" , "Original price:" },
+                    { "Refunded" , "refunded" },
+                    { "EFT" , "EFT" },
+                    { "FailedEft" , "FAILED" },
+                    { "FoodTickets" , "Food tickets" },
+                    { "Prepayment" , "Prepayment" },
+                    { "OnAccount" , "On account" },
+                    { "Rate" , "Rate" },
+                    { "Exclusive" , "Exclusive" },
+                    { "VAT" , "VAT" },
+                    { "User" , "User" },
+                    { "Location" , "Location" },
+                    { "Device" , "Device" },
+                    { "Shift" , "Shift" },
+                    { "Entered" , "Entered" },
+                    { "Difference" , "Difference" },
+                    { "Totals" , "Totals" },
+                    { "Turnover" , "Turnover" },
+                    { "TransactionCount" , "Transaction count" },
+                    { "TurnoverRefund" , "Total refunds" },
+                    { "TurnoverReturn" , "Total returns" },
+                    { "Customers" , "Customers" },
+                    { "Discounts" , "Discounts" },
+                    { "Deposits" , "Deposits" },
+                    { "TicketNumbers" , "Ticket numbers" },
+                    { "Payments" , "PAYMENTS" },
+                    { "CashPayments" , "Cash payments" },
+                    { "CreditCards" , "Credit cards" },
+                    { "PrePayments" , "Pre payments" },
+                    { "FullyPaidVouchers" , "Fully paid vouchers" },
+                    { "Cashcount" , "Cashcount" },
+                    { "StartingBalance" , "Starting balance" },
+                    { "EndBalance" , "End balance" },
+                    { "NewBalance" , "New balance" },
+                    { "TotalCounted" , "Total counted" },
+                    { "CashSpecification" , "Cash specification" },
+                    { "Customer" , "Customer" },
+                    { "OfflineTransaction" , "Offline sale" },
+                    { "Deposit" , "Deposit" },
+                    { "Withdrawal" , "Withdrawal" },
+                    { "Valuta" , "Currency" },
+                    { "Sealbag" , "Sealbag" },
+                    { "Table" , "Table" },
+                    { "Items_LowerCase" , "items" },
+                    { "ETickets" , "E-Tickets" },
+                    { "Change" , "Change" },
+                    { "ItemsCount" , "Total items" },
+                    { "YourOrderNumber" , "Your order number is" },
+                    { "OtherPayments" , "Other payments" },
+                    { "Signature" , "Signature" },
+                    { "Debtor" , "Debtor" },
+					{ "Reference" , "Reference" },
+					{ "Amount" , "Amount" },
+                    { "BurnedPoints", "Burned points" },
+                    { "LoyaltyCard", "Loyalty card" },
+                    { "VatNumber", "VAT number" },
+                }
+            },
+            {
+                "nl", new Dictionary<string, string>()
+                {
+                    { "Term" , "Term"},
+                    { "Date" , "Datum"},
+                    { "Ticket" , "Ticket" },
+                    { "Sale" , "Verkoop" },
+                    { "Refund" , "Verkoop retourneren" },
+                    { "NotATicketHeader" , "DIT IS GEEN TICKET"},
+                    { "COPY" , "KOPIEBON" },
+                    { "PrintSaleInfo" , "Proforma" },
+                    { "StoppedTransaction" , "TRANSACTIE GESTOPT" },
+                    { "RefundTicket" , "Ticket terugbetalen" },
+                    { "Total" , "Totaal" },
+                    { "Item_LowerCase" , "Artikel"},
+                    { "Discount" , "Korting" },
+                    { "OriginalPrice" , "Originele prijs:" },
+                    { "Refunded", "terugbetaald" },
+                    { "EFT" , "EFT" },
+                    { "FailedEft" , "MISLUKT" },
+                    { "FoodTickets" , "Voedselbonnen" },
+                    { "Prepayment" , "Vooruitbetaling" },
+                    { "OnAccount" , "Op rekening" },
+                    { "Rate" , "Tarief" },
+                    { "Exclusive" , "Exclusief" },
+                    { "VAT" , "BTW" },
+                    { "User" , "Gebruiker" },
+                    { "Location" , "Locatie" },
+                    { "Device" , "Apparaat" },
+                    { "Shift" , "Shift" },
+                    { "Entered" , "Entered" },
+                    { "Difference" , "Verschil" },
+                    { "Totals" , "Totaalen" },
+                    { "Turnover" , "Omzet" },
+                    { "TransactionCount" , "Aantal transacties" },
+                    { "TurnoverRefund" , "Totaal retouren" },
+                    { "TurnoverReturn" , "Total returns" },
+                    { "Customers" , "Klanten" },
+                    { "Discounts" , "Kortingen" },
+                    { "Deposits" , "Stortingen" },
+                    { "TicketNumbers" , "Ticket numbers" },
+                    { "Payments" , "BETALINGEN" },
+                    { "CashPayments" , "Contante betalingen" },
+                    { "CreditCards" , "Kredietkaarten" },
+                    { "PrePayments" , "Vooruitbetalingen" },
+                    { "FullyPaidVouchers" , "Volledig betaalde vouchers" },
+                    { "Cashcount" , "Kasopmaak" },
+                    { "StartingBalance" , "Starting balance" },
+                    { "EndBalance" , "End balance" },
+                    { "NewBalance" , "Nieuw saldo" },
+                    { "TotalCounted" , "Totaal geteld" },
+                    { "CashSpecification" , "Cash specificatie" },
+                    { "Customer" , "Klant" },
+                    { "OfflineTransaction" , "Offline verkoop" },
+                    { "Deposit" , "Storting" },
+                    { "Withdrawal" , "Opname" },
+                    { "Valuta" , "Valuta" },
+                    { "Sealbag" , "Sealbag" },
+                    { "Table" , "Tafel" },
+                    { "Items_LowerCase" , "artikelen" },
+                    { "ETickets" , "E-Kaartjes" },
+                    { "Change" , "Change" },
+                    { "ItemsCount" , "Totaal artikelen" },
+                    { "YourOrderNumber" , "Uw bestelnummer is" },
+                    { "OtherPayments" , "Andere betalingen" },
+                    { "Signature" , "Handtekening" },
+                    { "Debtor" , "Debiteur" },
+					{ "Reference" , "Referentie" },
+					{ "Amount" , "Bedrag" },
+                    { "BurnedPoints", "Verbrande punten" },
+                    { "LoyaltyCard", "Loyaliteitskaart" },
+                    { "VatNumber", "BTW nummer" },
+                }
+            },
+            {
+                "sk", new Dictionary<string, string>() {
+                    { "Term" , "Term"},
+                    { "Date" , "Dátum"},
+                    { "Ticket" , "Doklad" },
+                    { "Sale" , "Predaj" },
+                    { "Refund" , "Vrátiť predaj" },
+                    { "NotATicketHeader" , "TOTO NIE JE LÍSTOK"},
+                    { "COPY" , "KÓPIA" },
+                    { "PrintSaleInfo" , "Proforma" },
+                    { "StoppedTransaction" , "PREDAJ ZRUŠENÝ" },
+                    { "RefundTicket" , "Vrátiť predaj" },
+                    { "Total" , "Celkom" },
+                    { "Item_LowerCase" , "položka"},
+                    { "Discount" , "Zľava" },
+                    { "OriginalPrice" , "Pôvodná cena:" },
+                    { "Refunded" , "vrátené" },
+                    { "EFT" , "EFT" },
+                    { "FailedEft" , "ZLYHALO" },
+                    { "FoodTickets" , "Stravné lístky" },
+                    { "Prepayment" , "Platba dopredu" },
+                    { "OnAccount" , "Na účet" },
+                    { "Rate" , "Sadzba" },
+                    { "Exclusive" , "bez DPH" },
+                    { "VAT" , "DPH" },
+                    { "User" , "Užívateľ" },
+                    { "Location" , "Lokácia" },
+                    { "Device" , "Zariadenie" },
+                    { "Shift" , "Smena" },
+                    { "Entered" , "Zadané" },
+                    { "Difference" , "Rozdiel" },
+                    { "Totals" , "Súčty" },
+                    { "Turnover" , "Obrat" },
+                    { "TransactionCount" , "Počet transakcií" },
+                    { "TurnoverRefund" , "Celkové vratky" },
+                    { "TurnoverReturn" , "Celkové vrátenia" },
+                    { "Customers" , "Zákazníci" },
+                    { "Discounts" , "Zľavy" },
+                    { "Deposits" , "Vklady" },
+                    { "TicketNumbers" , "Čísla lístkov" },
+                    { "Payments" , "PLATBY" },
+                    { "CashPayments" , "Platby v hotovosti" },
+                    { "CreditCards" , "Kreditne karty" },
+                    { "PrePayments" , "Platby dopredu" },
+                    { "FullyPaidVouchers" , "Predplatene vouchery" },
+                    { "Cashcount" , "Uzávierka" },
+                    { "StartingBalance" , "Počiatočný zostatok" },
+                    { "EndBalance" , "Konečný zostatok" },
+                    { "NewBalance" , "Nový zostatok" },
+                    { "TotalCounted" , "Celkom narátané" },
+                    { "CashSpecification" , "Špecifikácia hotovosti" },
+                    { "Customer" , "Zákazník" },
+                    { "OfflineTransaction" , "Paragón" },
+                    { "Deposit" , "Vklad" },
+                    { "Withdrawal" , "Výber" },
+                    { "Valuta" , "Valuty" },
+                    { "Sealbag" , "Peňažné vrecko" },
+                    { "Table" , "Stôl" },
+                    { "Items_LowerCase" , "položiek" },
+                    { "ETickets" , "E-listky" },
+                    { "Change" , "Change" },
+                    { "ItemsCount" , "Položiek celkom" },
+                    { "YourOrderNumber" , "Číslo vašej objednávky je" },
+                    { "OtherPayments" , "Ostatné platby" },
+                    { "Signature" , "Podpis" },
+                    { "Debtor" , "Dlžník" },
+					{ "Reference" , "Referencia" },
+					{ "Amount" , "Suma" },
+                    { "BurnedPoints", "Použité body" },
+                    { "LoyaltyCard", "Vernostná karta" },
+                    { "VatNumber", "Vat number" },
+                }
+            },
+            {
+                "fr", new Dictionary<string, string>() {
+                    { "Term", "Terme" },
+                    { "Date", "Date" },
+                    { "Ticket", "Billet" },
+                    { "Sale", "Vente" },
+                    { "Refund", "Remboursement vente" },
+                    { "NotATicketHeader", "CECI N'EST PAS UN BILLET" },
+                    { "COPY", "COPIE" },
+                    { "PrintSaleInfo", "Pro forma" },
+                    { "StoppedTransaction", "TRANSACTION ARRÊTÉE" },
+                    { "RefundTicket", "Billet de remboursement" },
+                    { "Total", "Total" },
+                    { "Item_LowerCase", "Objet" },
+                    { "Discount", "Rabais" },
+                    { "OriginalPrice", "Prix d'origine:" },
+                    { "Refunded", "Remboursé" },
+                    { "EFT", "EFT" },
+                    { "FailedEft", "PAIEMENT ÉCHOUÉ" },
+                    { "FoodTickets", "Tickets restauration" },
+                    { "Prepayment", "Prépaiement" },
+                    { "OnAccount", "Sur compte" },
+                    { "Rate", "Taux" },
+                    { "Exclusive", "Exclusif" },
+                    { "VAT", "T.V.A." },
+                    { "User", "Utilisateur" },
+                    { "Location", "Lieu" },
+                    { "Device", "Appareil" },
+                    { "Shift", "Changement" },
+                    { "Entered", "Entré" },
+                    { "Difference", "Différence" },
+                    { "Totals", "Totaux" },
+                    { "Turnover", "Chiffre d'affaires" },
+                    { "TransactionCount", "Nombre de transactions" },
+                    { "TurnoverRefund", "Remboursements totaux" },
+                    { "TurnoverReturn", "Rendements totaux" },
+                    { "Customers", "Les clients" },
+                    { "Discounts", "Réductions" },
+                    { "Deposits", "Dépôts" },
+                    { "TicketNumbers", "Numéros de billets" },
+                    { "Payments", "PAIEMENTS" },
+                    { "CashPayments", "Paiement en éspèces" },
+                    { "CreditCards", "Cartes de crédit" },
+                    { "PrePayments", "Prépaiements" },
+                    { "FullyPaidVouchers", "Bons entièrement payés" },
+                    { "Cashcount", "Compte de caisse" },
+                    { "StartingBalance", "Solde de départ" },
+                    { "EndBalance", "Solde final" },
+                    { "NewBalance", "Nouvel équilibre" },
+                    { "TotalCounted", "Total compté" },
+                    { "CashSpecification", "Spécification de trésorerie" },
+                    { "Customer", "Client" },
+                    { "OfflineTransaction", "Vente hors ligne" },
+                    { "Deposit", "Verser" },
+                    { "Withdrawal", "Retrait" },
+                    { "Valuta", "Monnaie" },
+                    { "Sealbag", "Sealbag" },
+                    { "Table", "Table" },
+                    { "Items_LowerCase", "éléments" },
+                    { "ETickets", "Billets électroniques" },
+                    { "Change", "Changement" },
+                    { "ItemsCount", "Articles au total" },
+                    { "YourOrderNumber", "Votre numéro de commande est" },
+                    { "OtherPayments", "Autres paiements" },
+                    { "Signature", "Signature" },
+                    { "Debtor", "Debiteur" },
+					{ "Reference", "Référence" },
+					{ "Amount", "Montant" },
+                    { "BurnedPoints", "Points brûlés" },
+                    { "LoyaltyCard", "Carte de fidélité" },
+                    { "VatNumber", "Numéro de T.V.A" },
+                }
+            }
+        };
+
+        /// <summary>
+        /// Create objects for kitchen print, like location and language.
+        /// </summary>
+        /// <param name="posTicket"></param>
+        /// <param name="locationNumber"></param>
+        /// <returns></returns>
+        public static ReceiptInfo ForKitchenPrint(Alvono.Base.PosTicket.Base.PosTicket posTicket, long locationNumber, bool printKitchenArea, OrderNumberPrintingEnum orderNumberPrinting, string languageCode)
+        {
+            return new ReceiptInfo()
+            {
+                PosTicket = posTicket,
+                LocationNumber = locationNumber,
+                PrintKitchenRemarkArea = printKitchenArea,
+                OrderNumberPrinting = orderNumberPrinting,
+                Lang = languageCode != null ? new CultureInfo(languageCode).TwoLetterISOLanguageName.ToLower() : CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLower()
+            };
+        }
+
+        void ReplaceHeaderPlaceHolders(string type)
+        {
+            ReplaceReceiptPlaceholders(Header, type);
+        }
+
+        void ReplaceFooterPlaceHolders(string type)
+        {
+            ReplaceReceiptPlaceholders(Footer, type);
+        }
+
+        void ReplaceReceiptPlaceholders(List<PrintLineBase> lines, string type)
+        {
+            lines.ForEach(l =>
+            {
+                if (l.GetType() == typeof(PrintLineText))
+                {
+                    var line = l as PrintLineText;
+                    if (line?.Center?.Text != null)
+                        line.Center.Text = ReplaceValues(line.Center.Text, type, LocationName);
+                    if (line?.Left?.Text != null)
+                        line.Left.Text = ReplaceValues(line.Left.Text, type, LocationName);
+                    if (line?.Right?.Text != null)
+                        line.Right.Text = ReplaceValues(line.Right.Text, type, LocationName);
+                }
+            });
+        }
+
+        string ReplaceValues(string text, string type = "", string locationName = "")
+        {
+            text = text.Replace("#LOCATION_ID", PosTicket.LocationId.ToString());
+            text = text.Replace("#LOCATION_NUMBER", PosTicket.LocationNumber.ToString());
+            text = text.Replace("#LOCATION_NAME", locationName);
+            text = text.Replace("#TRANSACTION_DATE", PosTicket.TransactionDate.ToString());
+            text = text.Replace("#TICKET_NUMBER", PosTicket.TicketNumber.ToString());
+            text = text.Replace("#CURRENT_DATE", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"));
+            text = text.Replace("#USER_ID", PosTicket.UserId.ToString() ?? "");
+            text = text.Replace("#USER_NAME", PosTicket.UserName ?? "");
+            text = text.Replace("#TYPE", type);
+            return text;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Alvono.Base.Common.Enums
+{
+    public enum PosTicketReservationEnum
+    {
+        Success = 0,
+        Reserved = 1,
+        NotFound = 2,
+        Failed = 3,
+        PendingChanges = 4
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvono.Base.Common.Enums
+{
+    public enum PurchaseListState
+    {
+        Created = 0
+    }
+}

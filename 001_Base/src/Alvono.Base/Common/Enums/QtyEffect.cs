@@ -1,0 +1,10 @@
+namespace Alvono.Base.Common.Enums
+{
+    public enum QtyEffect
+    {
+        Zero = 0,
+        Negative = 1,
+        Relative = 2,
+        Absolute = 3
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alvono.Base.Common.Enums
+{
+    public enum ReceiptPrintingMode
+    {
+        Always = 0,
+        Ask = 1,
+        Button = 2
+    }
+}

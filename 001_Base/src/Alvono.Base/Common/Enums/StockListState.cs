@@ -1,0 +1,10 @@
+namespace Alvono.Base.Common.Enums
+{
+    public enum StockListState
+    {
+        Created = 0,
+        Modified = 1,
+        Confirmed = 2,
+        Processed = 3
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvono.Base.PrintObjects
+{
+    public class PrintColumn : PrintObject
+    {
+        public decimal Width { get; set; }
+    }
+}

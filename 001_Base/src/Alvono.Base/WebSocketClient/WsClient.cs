@@ -1,0 +1,47 @@
+using System;
+using WebSocketSharp;
+
+namespace Alvono.Base.WebSocketCommunication
+{
+    public class WsClient : IDisposable
+    {
+        private readonly WebSocket _ws;
+
+        public event EventHandler<string> MessageReceived;
+        public event EventHandler<WebSocketMessageAction> ActionReceived;
+        public event EventHandler Connected;
+        public event EventHandler Disconnected;
+
+        public bool IsAlive => _ws?.IsAlive ?? false;
+
+        public WsClient(string uri)
+        {
+            _ws = new WebSocket(uri);
+            _ws.OnOpen += (s, e) => Connected?.Invoke(this, EventArgs.Empty);
+            _ws.OnError += (s, e) => Disconnected?.Invoke(this, EventArgs.Empty);
+            _ws.OnMessage += (sender, e) =>
+            {
+                if (Enum.TryParse(e.Data, out WebSocketMessageAction action))
+                {
+                    ActionReceived?.Invoke(this, action);
+                }
+                else
+                {
+                    MessageReceived?.Invoke(this, e.Data);
+                }
+            };
+            _ws.OnClose += (s, e) => Disconnected?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void ConnectAsync()
+        {
+            _ws.WaitTime = TimeSpan.FromSeconds(5);
+            _ws.ConnectAsync();
+        }
+
+        public void Dispose()
+        {
+            _ws.Close();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace Alvono.SaleModel.DiscountEngine
+{
+    using System.Collections.Generic;
+    using Alvono.SaleModel.Base;
+
+    public class DiscountEngineSaleItem
+    {
+        public long ItemId { get; set; }
+
+        public string Name { get; set; }
+
+        public bool AllowDiscount { get; set; }
+
+        public int? ItemBrandId { get; set; }
+
+        public int ItemSubGroupId { get; set; }
+
+        public int ItemGroupId { get; set; }
+
+        public decimal Price { get; set; }
+
+        public List<SaleItemTag> ItemTags { get; set; } = new List<SaleItemTag>();
+    }
+}

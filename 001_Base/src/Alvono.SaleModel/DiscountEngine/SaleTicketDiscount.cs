@@ -1,0 +1,7 @@
+namespace Alvono.SaleModel.DiscountEngine
+{
+    public class SaleTicketDiscount : SalePromotion
+    {
+
+    }
+}

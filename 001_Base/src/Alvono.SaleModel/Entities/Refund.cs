@@ -1,0 +1,7 @@
+namespace Alvono.SaleModel
+{
+	public class Refund : TransactionInfo
+	{
+		public bool Offline { get; set; }
+	}
+}

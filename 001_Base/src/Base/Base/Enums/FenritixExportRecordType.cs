@@ -1,0 +1,12 @@
+namespace Alvono.Base.Base.Enums
+{
+    public enum FenritixExportRecordType
+    {
+        User = 1, Item, ItemGroup, ItemSubGroup, ItemBrand, ItemTag, ItemTagMap, ItemPrice, ItemImage, Location, DeviceSettingOverview, 
+        Promotion, Floor, DeviceMenuConfiguration, ReceiptConfiguration, ItemAddon, ItemTicketInfo, 
+        ItemVariants, ItemComponents, PromotionSetting, VatGroup, Device, ItemFormSchema, Currency, VmrGroup, VmrRate, Customer, PriceLine, 
+        Airport, Flight, Order, SaleChannel, LocationGroup, PackageDeposit, LoyaltyCardSchema, AgeGroup, PaymentType,
+        BocaTemplate, PromotionClass
+    }
+
+}

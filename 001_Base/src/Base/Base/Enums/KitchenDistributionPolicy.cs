@@ -1,0 +1,7 @@
+namespace Alvono.Base.Base.Enums;
+
+public enum KitchenDistributionPolicy
+{
+    POS = 0,
+    BOS = 1
+}

@@ -1,0 +1,6 @@
+namespace Alvono.Base.Base.Enums;
+
+public enum OrderSendMethod
+{
+   Manual = 0, Email = 1, Integration = 2
+}

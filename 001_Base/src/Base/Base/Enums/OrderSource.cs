@@ -1,0 +1,6 @@
+namespace Alvono.Base.Base.Enums;
+
+public enum OrderSource
+{
+   Lantetec = 1, Butlaroo = 2, Cocosoft = 3, WebCompany = 4
+}

@@ -1,0 +1,7 @@
+namespace Alvono.Base.Base.Enums
+{
+    public enum OrderState
+    {
+        New = 1, OnHold = 2, Paid = 3, Closed = 4, Refunded = 5, Stopped = 6
+    }
+}

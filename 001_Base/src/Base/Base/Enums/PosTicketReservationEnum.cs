@@ -1,0 +1,10 @@
+namespace Alvono.Base.Base.Enums;
+
+public enum PosTicketReservationEnum
+{
+    Success = 0,
+    Reserved = 1,
+    NotFound = 2,
+    Failed = 3,
+    PendingChanges = 4
+}

@@ -1,0 +1,7 @@
+namespace Alvono.Base.Base.Enums
+{
+    public enum PurchaseListLineSource
+    {
+        Manual = 0, Advice = 1, Terminal = 2
+    }
+}

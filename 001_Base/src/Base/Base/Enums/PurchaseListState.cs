@@ -1,0 +1,7 @@
+namespace Alvono.Base.Base.Enums
+{
+    public enum PurchaseListState
+    {
+        Created = 0,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Alvono.Base.Base.Enums;
+
+public enum SystemStoredFileEnum
+{
+   ItemImage = 1,
+   Invoice = 2,
+   ImportFromFile = 3,
+   SecondScreenImage = 4,
+   BocaTemplate = 5,
+   DataExport = 6,
+   Receipts = 7
+}

@@ -1,0 +1,42 @@
+namespace Alvono.Base.Enum
+{
+    public enum FenritixExportRecordType
+    {
+        User = 1,
+        Item = 2,
+        ItemGroup = 3,
+        ItemSubGroup = 4,
+        ItemBrand = 5,
+        ItemTag = 6,
+        ItemTagMap = 7,
+        ItemPrice = 8,
+        ItemImage = 9,
+        Location = 10,
+        DeviceSettingOverview = 11,
+        Promotion = 12,
+        Floor = 13,
+        DeviceMenuConfiguration = 14,
+        ReceiptConfiguration = 15,
+        ItemAddon = 16,
+        ItemTicketInfo = 17,
+        ItemVariants = 18,
+        ItemComponents = 19,
+        PromotionSetting = 20,
+        VatGroup = 21,
+        Device = 22,
+        ItemFormSchema = 23,
+        Currency = 24,
+        VmrGroup = 25,
+        VmrRate = 26,
+        Customer = 27,
+        PriceLine = 28,
+        Airport = 29,
+        Flight = 30,
+        Order = 31,
+        SaleChannel = 32,
+        LocationGroup = 33,
+        PackageDeposit = 34,
+        LoyaltyCardSchema = 35,
+        AgeGroup = 36
+    }
+}

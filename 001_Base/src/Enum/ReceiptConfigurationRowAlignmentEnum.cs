@@ -1,0 +1,9 @@
+namespace Alvono.Base.Enum
+{
+    public enum ReceiptConfigurationRowAlignmentEnum
+    {
+        Left = 1,
+        Center = 2,
+        Right = 3
+    }
+}

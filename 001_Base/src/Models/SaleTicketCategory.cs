@@ -1,0 +1,11 @@
+namespace Alvono.Base.SaleModel
+{
+    public class SaleTicketCategory
+    {
+        public int TicketCategoryId { get; set; }
+
+        public string DefaultDescription { get; set; }
+
+        public int OrderPriority { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Alvono.Base.SaleModel.DiscountEngine
+{
+    public class SaleTicketDiscount : SalePromotion
+    {
+    }
+}

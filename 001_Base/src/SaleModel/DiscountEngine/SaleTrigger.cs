@@ -1,0 +1,15 @@
+using Alvono.SaleModel.DiscountEngine;
+
+namespace Alvono.Base.SaleModel.DiscountEngine
+{
+    public class SaleTrigger
+    {
+        public string Barcode { get; set; }
+
+        public string Input { get; set; }
+
+        public TriggerTypes TriggerType { get; set; }
+
+        public bool Used { get; set; }
+    }
+}

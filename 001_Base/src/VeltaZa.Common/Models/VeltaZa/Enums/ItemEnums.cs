@@ -1,0 +1,33 @@
+namespace VeltaZa.Common.Models.VeltaZa.Enums
+{
+    public enum ItemType
+    {
+        Retail = 1,  // Goods 
+        Tourism = 2, // Tourism trough a agency
+        Service = 3,
+        Food = 4
+    }
+
+    public enum UnitType
+    {
+        PCS = 0,
+        KG = 1,
+        Gram = 2,
+        Liter = 3,
+        Day = 4,
+        Hour = 5,
+        Minute = 6,
+        Mililiter = 7,
+        Centiliter = 8,
+        Deciliter = 9
+    }
+
+
+    public enum ItemStatus
+    {
+        OutOfAssortment = 1,    //  Found by barcode but is not in assortment (would be nice to have localization for the info to call HO or something (we need assortment per location))
+        InAssortment = 2,       //  Item exists in assortment, but we don't actually have it in stock at our location
+        ForSale = 3,            //  We have it in stock in quantity - so we can sell it (if the price is different from 0 OR we enter price manually)
+        Searchable = 4          //  SearchBox item presenter. This item can be seen from SearchBox, and can give information about the item.
+    }
+}

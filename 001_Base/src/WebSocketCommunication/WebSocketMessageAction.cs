@@ -1,0 +1,8 @@
+namespace Alvono.Base.WebSocketCommunication
+{
+    public enum WebSocketMessageAction
+    {
+        PosTicketOrderCreated,
+        UpdatePosTicketOrderState
+    }
+}

@@ -1,0 +1,13 @@
+using Alvono.Base.Base.Enums;
+using System;
+using System.Threading.Tasks;
+
+namespace Alvono.Forms.ActionHandlers
+{
+    public interface IActionHandlerManager
+    {
+        Task<ActionHandleAggregatedResult> Handle(ActionHandlerEnum action, object data);
+        void Register(ActionHandlerEnum action, Func<object, Task<ActionHandleResult>> handler, Func<object, Task<ActionHandleResult>> undo = null);
+        void Register(IActionHandler handler);
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Alvono.Forms.Dialogs.Controls
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DialogPageBottomCancelPanel : ContentView
+    {
+        public DialogPageBottomCancelPanel()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvono.Forms.Interfaces
+{
+  public interface IStartupService
+  {
+    void RequestAddToStartup();
+  }
+}

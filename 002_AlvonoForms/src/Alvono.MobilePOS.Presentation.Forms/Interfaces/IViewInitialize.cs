@@ -1,0 +1,7 @@
+namespace Alvono.Forms.Interfaces
+{
+    public interface IViewInitialize
+    {
+        void Navigated();
+    }
+}

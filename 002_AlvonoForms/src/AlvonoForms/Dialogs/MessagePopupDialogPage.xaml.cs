@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Alvono.Forms.Dialogs.Controls;
+
+namespace Alvono.Forms.Dialogs
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MessagePopupDialogPage : ContentPage
+    {
+        public MessagePopupDialogPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

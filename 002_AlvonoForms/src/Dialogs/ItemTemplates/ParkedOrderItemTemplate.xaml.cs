@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Alvono.Forms.Dialogs.ItemTemplates
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ParkedOrderItemTemplate : ViewCell
+    {
+        public ParkedOrderItemTemplate()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Alvono.Forms.Interfaces
+{
+    public interface IAppInfo
+    {
+        string GetVersion();
+        int GetBuild();
+        string GetDeviceId();
+        string PackageName { get; }
+    }
+}

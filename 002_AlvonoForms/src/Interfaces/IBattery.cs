@@ -1,0 +1,9 @@
+namespace Alvono.Forms.Interfaces
+{
+    public interface IBattery
+    {
+        double ChargeLevel { get; }
+        bool IsCharging { get; }
+        double BatteryCapacity { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvono.Forms.Interfaces
+{
+    public interface IBroadcastBarcodeScanner
+    {
+        void BroadcastBarcodeScanReceived(string text);
+    }
+}

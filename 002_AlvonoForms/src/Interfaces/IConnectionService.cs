@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace Alvono.Forms.Interfaces
+{
+    public interface IConnectionService
+    {
+        Task<bool> CheckIsOnline();
+        bool CheckWifiConnection();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Alvono.Forms.Interfaces
+{
+    public interface IHardwareKeyboardViewModel
+    {
+        Action<int> SendKeyDown { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Alvono.Forms.Interfaces
+{
+    public interface IKeyboardService
+    {
+        void Close();
+        void Show();
+    }
+}

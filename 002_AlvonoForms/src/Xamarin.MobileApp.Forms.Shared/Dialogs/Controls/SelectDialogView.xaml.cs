@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Alvono.Forms.Dialogs.Base;
+
+namespace Alvono.Forms.Dialogs.Controls
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SelectDialogView : ContentView
+    {
+        public SelectDialogView()
+        {
+            InitializeComponent();
+        }
+    }
+}

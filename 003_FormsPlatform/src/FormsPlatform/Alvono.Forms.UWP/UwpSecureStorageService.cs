@@ -1,0 +1,8 @@
+using Alvono.Forms.Services;
+
+namespace Alvono.Forms.UWP
+{
+    public class UwpSecureStorageService : SecureStorageService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CaltaVo {
+    public interface IMessageSender
+    {
+        void Send(string message);
+    }
+}

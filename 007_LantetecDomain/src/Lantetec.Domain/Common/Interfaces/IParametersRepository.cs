@@ -1,0 +1,10 @@
+using Alvono.Forms.Interfaces;
+using Lantetec.Domain.Data;
+
+namespace Lantetec.Domain.Interfaces
+{
+    public interface IParametersRepository : IRepository<Parameters>
+    {
+        Parameters GetParameters();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lantetec.Domain.Interfaces
+{
+    public interface IPosTicketRecordsDatabaseService :IDatabaseService
+    {
+        void InitializeSqlite(string password);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Lantetec.Domain.Interfaces
+{
+    public interface ITransactionCleanupService
+    {
+		Task CleanupAsync();
+    }
+}

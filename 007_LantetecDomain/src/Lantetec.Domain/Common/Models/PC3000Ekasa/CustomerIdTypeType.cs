@@ -1,0 +1,10 @@
+namespace Lantetec.Domain.Models.PC3000Ekasa
+{
+    public enum CustomerIdTypeType
+    {
+        ICO,
+        DIC,
+        IC_DPH,
+        INE,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lantetec.Domain.Models.PC3000Ekasa
+{
+    public enum SellerIdTypeType
+    {
+        DIC,
+        IC_DPH,
+    }
+}

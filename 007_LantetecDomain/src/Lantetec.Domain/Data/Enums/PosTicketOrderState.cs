@@ -1,0 +1,9 @@
+namespace Lantetec.Domain.Data.Enums {
+    public enum PosTicketOrderState {
+        OnHold,
+        Paid,
+        Closed,
+        Refunded,
+        Stopped
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lantetec.Domain.Data
+{
+    public class Parameters
+    {
+        public int CompanyId { get; set; }
+        public string Environment { get; set; }
+    }
+
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using Lantetec.Domain.Data.Common;
+using SQLite;
+
+namespace Lantetec.Domain.Data.Partial
+{
+    public class ItemGroup : BaseEntity
+    {
+        [PrimaryKey]
+        public long ItemGroupId { get; set; }
+
+        public long Number { get; set; }
+
+        public string Name { get; set; }
+
+        public int CompanyId { get; set; }
+
+        public bool IsActive { get; set; }
+
+        public int MenuOrder { get; set; }
+
+        [Ignore]
+        public virtual List<ItemSubGroup> ItemSubGroups { get; set; }
+
+        [Ignore]
+        public virtual List<PromotionDetail> PromotionDetails { get; set; }
+
+        #region CommonProperties implementation
+
+        public override string GetIdAsString()
+        {
+            return this.ItemGroupId.ToString();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lantetec.Domain.Enums {
+    public enum AppEvent {
+        SendKeyDown,
+        BarcodeScanned,
+        ResetHome,
+        Reload,
+        Notification
+    }
+}

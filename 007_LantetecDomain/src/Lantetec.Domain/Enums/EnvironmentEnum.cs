@@ -1,0 +1,7 @@
+namespace Lantetec.Domain.Enums {
+    public enum EnvironmentEnum {
+        Unknown,
+        VeltaZa,
+        FenritixOffice
+    }
+}

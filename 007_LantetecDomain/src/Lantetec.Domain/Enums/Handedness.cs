@@ -1,0 +1,6 @@
+namespace Lantetec.Domain.Enums {
+    public enum Handedness {
+        Right,
+        Left
+    }
+}

@@ -1,0 +1,5 @@
+namespace Lantetec.Domain.Enums.Obsolete {
+    public enum MaterialDesignIconsEnum {
+        Home = 59530,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lantetec.Domain.Enums {
+    public enum TableStatusEnum {
+        Unused = 1,
+        Used = 2,
+        Active = 3
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lantetec.Domain.Interfaces
+{
+    public interface ICachedRepository
+    {
+        void LoadCache();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lantetec.Domain.Interfaces
+{
+    public interface IExternalPrinterManagerService
+    {
+        (string PrinterIpAdress, int PrinterPort) GetPrinterConfiguration();
+    }        
+}

@@ -1,0 +1,9 @@
+using Lantetec.Domain.Data;
+
+namespace Lantetec.Domain.Repositories
+{
+    public interface IAirportRepository
+    {
+        Airport GetAirport(int id);
+    }
+}

@@ -1,0 +1,9 @@
+using Lantetec.Domain.Data;
+
+namespace Lantetec.Domain.Repositories
+{
+    public interface IPriceLineRepository
+    {
+        PriceLine GetPriceLine(int id);
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+using Alvono.SaleModel;
+
+namespace Lantetec.Domain.Services
+{
+    public interface IInvoicePrinterService
+    {
+        Task<bool> PrintInvoice(Sale sale);    
+    }
+}

@@ -1,0 +1,9 @@
+using Alvono.Base.PosTicket.Base;
+
+namespace Lantetec.Domain.Sync
+{
+    public interface IExportRequest
+    {
+        PosTicket PosTicket { get; set; }
+    }
+}

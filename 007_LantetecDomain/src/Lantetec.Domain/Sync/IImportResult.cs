@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Lantetec.Domain.Sync
+{
+    public interface IImportResult : ISyncResult
+    {
+        int LastExportRecId { get; set; }
+
+        IList<IImportResultItem> Items { get; set; }
+    }
+}

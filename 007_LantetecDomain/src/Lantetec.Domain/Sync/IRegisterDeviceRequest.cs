@@ -1,0 +1,9 @@
+namespace Lantetec.Domain.Sync
+{
+    public interface IRegisterDeviceRequest
+    {
+        string Code { get; set; }
+
+        string DeviceId { get; set; }
+    }
+}

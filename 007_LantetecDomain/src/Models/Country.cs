@@ -1,0 +1,13 @@
+namespace Lantetec.Domain.Models
+{
+    public class Country
+    {
+        public string Name { get; set; }
+        public string Code { get; set; }
+
+        public override string ToString()
+        {
+            return Name + " (" + Code + ")";
+        }
+    }
+}

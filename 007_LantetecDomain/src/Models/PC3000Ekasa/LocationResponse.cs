@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace Lantetec.Domain.Models.PC3000Ekasa
+{
+    public class LocationResponse
+    {
+        public LocResponse location { get; set; }
+        public string warning { get; set; }
+        public string errorMessage { get; set; }
+    }
+}

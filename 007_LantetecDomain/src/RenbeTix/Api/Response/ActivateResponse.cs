@@ -1,0 +1,10 @@
+namespace RenbeTix.Api.Response {
+    using System;
+
+    public class ActivateResponse : BaseResponse
+    {
+        public Boolean Authenticated { get; set; }
+
+        public String CashRegisterId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace RenbeTix.Api.Response
+{
+    public class CloseSessionResponse : BaseResponse
+    {
+        public Boolean SuccessfullyClosed { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lantetec.Domain.Ticketing
+{
+    public enum ProductStatus
+    {
+        Active = 0,
+        Cancelled = 9,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lantetec.Domain.Ticketing;
+
+public enum RebookingResultStatus
+{
+    Success,
+
+    BookingNotFound,
+
+    NotRebookable
+}

@@ -1,0 +1,10 @@
+namespace Lantetec.Domain.Ticketing;
+
+public enum SaleOrderLineInvoiceStatus
+{
+    Initial,
+
+    OnInvoice,
+
+    Paid
+}

@@ -1,0 +1,10 @@
+namespace Lantetec.Domain.Ticketing;
+
+public enum SaleOrderLineLineStatus
+{
+    Initial,
+
+    Modified = 1,
+
+    Cancelled = 9
+}

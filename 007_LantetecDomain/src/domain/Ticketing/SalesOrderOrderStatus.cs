@@ -1,0 +1,12 @@
+namespace Lantetec.Domain.Ticketing;
+
+public enum SalesOrderOrderStatus
+{
+    Initial,
+
+    Open,
+
+    Closed,
+
+    Cancelled = 9
+}

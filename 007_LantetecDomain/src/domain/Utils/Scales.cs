@@ -1,0 +1,10 @@
+#region
+
+using ESCPOS_NET;
+
+#endregion
+
+namespace Lantetec.Domain.Utils
+{
+    public delegate void ScaleWeightChangedEventHandler(object sender, long Weight, bool Stable);
+}

@@ -1,0 +1,9 @@
+#region
+
+
+#endregion
+
+namespace Lantetec.Domain.Utils
+{
+    public delegate void ScannedEventHandler(object sender, string Data);
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using Alvono.Base.Base.Enums;
+using Alvono.Base.Base.Extensions;
+using Alvono.Base.Base.PosTicket;
+using Alvono.Base.Base.Utils.ReceiptObjects.AuditTrail;
+using Alvono.Base.PosTicket;
+using Alvono.Base.PosTicket.Enums;
+using Alvono.Base.PrintObjects;
+using Alvono.Base.Base.PrintObjects;
+using Alvono.Base.Extensions;
+using Alvono.Base.Language;
+
+namespace Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport
+{
+  public class CashcountSpecificationPrint  : ReceiptObject
+  {
+    private readonly string _primaryIsoCode;
+    private List<CurrencySpecification> _totals;
+    private readonly List<PrimarySpecification> _primarySpecifications;
+
+    public CashcountSpecificationPrint(string primaryIsoCode, List<CurrencySpecification> totals, List<PrimarySpecification> primarySpecifications)
+    {
+      _primaryIsoCode = primaryIsoCode;
+      _totals = totals;
+      _primarySpecifications = primarySpecifications;
+    }
+
+    public override List<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+    {
+      List<PrintLineBase> lines = new List<PrintLineBase>();
+      if (_primarySpecifications.Any())
+      {
+        var specQtyMaxLength = _primarySpecifications.Max(s => Math.Abs(s.Qty)).ToString().Length;
+        var specUnitMaxLength = _primarySpecifications.Max(s => Math.Abs(s.Unit)).ToString("n2").Length;
+        var specAmountMaxLength = _primarySpecifications.Max(s => Math.Abs(s.Qty * s.Unit)).ToString("n2").Length;
+
+        _primarySpecifications.Where(ps => ps.Qty != 0).ForEach(ps =>
+        {
+          lines.Add(PrintLineText.CreateLeft(
+            Math.Abs(ps.Qty).ToString().PadLeft(specQtyMaxLength + 1)
+            + " x "
+            + Math.Abs(ps.Unit).ToString("n2").PadLeft(specUnitMaxLength)
+            + " = "
+            + Math.Abs(ps.Qty * ps.Unit).ToString("n2").PadLeft(specAmountMaxLength)
+            ));
+        });
+      }
+
+      var displayMaxLength = Math.Abs(_totals.OrderByDescending(t => Math.Abs(t.Amount)).FirstOrDefault()?.Amount ?? 0).ToString("n2").Length;
+      _totals = _totals.OrderByDescending(t => t.IsoCode == _primaryIsoCode).ThenBy(t => t.IsoCode).ToList();
+
+      foreach (var total in _totals)
+      {
+        if (total.Amount > 0)
+        {
+          if (total.IsoCode == _primaryIsoCode)
+          {
+            lines.Add(PrintLineText.FormatTwoColumns(total.IsoCode, Math.Abs(total.Amount).ToString("n2").PadLeft(displayMaxLength), FontType.Normal));
+          }
+          else
+          {
+            lines.Add(PrintLineText.FormatTwoColumns(total.IsoCode, $"{Math.Abs(total.CurrencyAmount):n2} = {Math.Abs(total.Amount).ToString("n2").PadLeft(displayMaxLength)}", FontType.Normal));
+          }
+        }
+      }
+      lines.Add(PrintLineText.FormatTwoColumns(receiptInfo.Translate("Total"), _totals.Sum(t => Math.Abs(t.Amount)).ToString("n2"), FontType.Normal));
+
+      return lines;
+    }
+  }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Lantetec.Ticketstorage.Exceptions
+{
+    public class TicketStorageException : Exception
+    {
+        public TicketStorageException(string message) : base(message)
+        {
+        }
+    }
+}

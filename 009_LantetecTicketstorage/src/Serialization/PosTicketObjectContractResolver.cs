@@ -1,0 +1,19 @@
+using Alvono.Base.PosTicket.Base;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using System;
+using System.Reflection;
+using Lantetec.Ticketstorage.Serialization;
+
+namespace Lantetec.Ticketstorage.Serialization
+{
+    internal class PosTicketObjectContractResolver : DefaultContractResolver
+    {
+        protected override JsonProperty CreateProperty(MemberInfo member, Newtonsoft.Json.MemberSerialization memberSerialization)
+        {
+            var prop = base.CreateProperty(member, memberSerialization);
+            prop.Converter = new PosTicketObjectsConverter();
+            return prop;
+        }
+    }
+}

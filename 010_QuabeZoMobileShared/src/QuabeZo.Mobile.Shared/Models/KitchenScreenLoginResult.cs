@@ -1,0 +1,7 @@
+namespace QuabeZo.Shared.Models
+{
+    public class KitchenScreenLoginDto
+    {
+        public string UserPin { get; set; }
+    }
+}

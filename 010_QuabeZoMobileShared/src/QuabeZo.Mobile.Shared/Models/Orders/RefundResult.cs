@@ -1,0 +1,10 @@
+using Alvono.Base.Base.Enums;
+
+namespace QuabeZo.Shared.Models.Orders
+{
+    public class RefundResult
+    {
+        public RefundResultCode Code { get; set; }
+        public string Sale { get; set; }
+    }
+}

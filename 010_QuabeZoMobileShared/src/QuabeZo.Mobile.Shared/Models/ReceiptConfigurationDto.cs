@@ -1,0 +1,20 @@
+namespace QuabeZo.Shared.Models
+{
+    public class ReceiptConfigurationDto
+    {
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string HeaderHtml { get; set; }
+
+        public string FooterHtml { get; set; }
+
+        public int CompanyId { get; set; }
+
+        public int? LogoFileAttachmentId { get; set; }
+
+        public virtual FileAttachment LogoFileAttachment { get; set; }
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace VeltaZa.Api.ModelDto.Response
+{
+    public enum CompanyType
+    {
+        SystemAdmin,
+        Reseller,
+        Merchant
+    }
+}

@@ -1,0 +1,23 @@
+using Alvono.Base.Base.Common.Enums;
+using System;
+
+namespace QuabeZo.Shared.Models.Orders
+{
+    public class PosOrder
+    {
+        public long Id { get; set; }
+        public decimal TotalAmount { get; set; }
+        public decimal OpenAmount { get; set; }
+        public decimal PaidAmount { get; set; }
+        public string CustomerName { get; set; }
+        public OrderState State { get; set; }
+        public DateTime CreatedUtc { get; set; }
+        public Guid Guid { get; set; }
+        public string RefundReference { get; set; }
+        public Guid LastSaleGuid { get; set; }
+        public string OrderNumber { get; set; }
+        public string Remark { get; set; }
+        public string Room { get; set; }
+        public string Table { get; set; }
+    }
+}
