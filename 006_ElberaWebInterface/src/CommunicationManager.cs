@@ -40,6 +40,7 @@ namespace CaltaVo
             _messageHandlers.Add("vcs-pos:beFinalBalanceResponse", new BEFinalBalanceResponseHandler(_eventNotification));
             _messageHandlers.Add("vcs-pos:siConfigResponse", new SIConfigResponseHandler(_eventNotification));
             _messageHandlers.Add("vcs-pos:siInitResponse", new SIInitResponseHandler(_eventNotification));
+            _messageHandlers.Add("vcs-pos:reversalResponse", new ReversalResponseHandler(_eventNotification));
         }
 
         public void Connect()

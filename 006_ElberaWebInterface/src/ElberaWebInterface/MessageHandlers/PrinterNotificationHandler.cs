@@ -19,7 +19,7 @@ namespace CaltaVo.MessageHandlers {
             {
                 print = new List<string>(prinNotfication?.cardholderReceipt.Split(System.Environment.NewLine.ToCharArray()));
             }
-            if (prinNotfication?.merchantReceipt.Value != null)
+            if (prinNotfication?.merchantReceipt?.Value != null)
             {
                 print = new List<string>(prinNotfication?.merchantReceipt.Value.Split(System.Environment.NewLine.ToCharArray()));
             }
