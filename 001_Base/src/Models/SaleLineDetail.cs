@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Alvono.Base.SaleModel
+namespace Alvono.SaleModel
 {
     public class SaleLineDetail
     {

@@ -1,8 +1,10 @@
+using Alvono.Base;
 using Alvono.Base.Base.Enums;
+using Alvono.Base.Common.Enums;
 using Alvono.SaleModel;
 using System;
 
-namespace Alvono.Base.SaleModel
+namespace Alvono.SaleModel
 {
     public class SaleTicketCategorySelection : Bindable
     {

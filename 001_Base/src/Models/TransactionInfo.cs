@@ -1,6 +1,6 @@
 using System;
 
-namespace Alvono.Base.SaleModel
+namespace Alvono.SaleModel
 {
     public class TransactionInfo
     {

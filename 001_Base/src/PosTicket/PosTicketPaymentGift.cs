@@ -1,7 +1,7 @@
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.Base.PrintObjects;
-using Alvono.Base.Base.PrintObjects;
+using Alvono.Base.Base.Utils.ReceiptObjects;
 using System.Collections.Generic;
 
 namespace Alvono.Base.Base.PosTicket

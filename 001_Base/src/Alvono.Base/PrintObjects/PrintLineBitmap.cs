@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Alvono.Base.Base.Common.Enums;
+using Alvono.Base.Base.Enums;
 using Newtonsoft.Json;
 using SkiaSharp;
 

@@ -62,6 +62,8 @@ namespace Alvono.Base.PrintObjects
 
         public static PrintLineText CreateRight(string text) => new PrintLineText { Right = new PrintObject { Text = text } };
 
+        public static PrintLineText CreateLeftRight(string left, string right) => new PrintLineText { Left = new PrintObject { Text = left }, Right = new PrintObject { Text = right } };
+
         public override Task<float> Print(SKCanvas canvas, SKPaint paint, float y, float lineWidth, int defaultFontSize)
         {
             if (IsEmpty)

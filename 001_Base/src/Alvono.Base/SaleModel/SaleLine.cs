@@ -1,11 +1,15 @@
+using Alvono.Base;
 using Alvono.Base.Base.Enums;
+using Alvono.Base.Common.Enums;
 using Alvono.Base.PosTicket;
+using Alvono.Base.SaleModel;
+using VeltaZa.Common.Models.VeltaZa.Enums;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Alvono.Base.SaleModel
+namespace Alvono.SaleModel
 {
     public class SaleLine : Bindable
     {
@@ -394,6 +398,7 @@ namespace Alvono.Base.SaleModel
                     if (AskWeight)
                     {
                         SaleLineDetails = new List<SaleLineDetail>();
+                        _qty = value;
                     }else
                     {
                         if (value > MaxQty) value = MaxQty;

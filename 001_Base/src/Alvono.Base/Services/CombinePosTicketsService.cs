@@ -1,4 +1,3 @@
-using Alvono.Base.Discounts;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
@@ -51,7 +50,7 @@ namespace Alvono.SaleEngine.Services
                         if (!refundTicketSaleLine.IsWeight)
                             refundedSaleLine.SaleLineDetails = refundedSaleLine.SaleLineDetails.Skip(Math.Abs((int)refundTicketSaleLine.Qty)).Take((int)refundedSaleLine.Qty - Math.Abs((int)refundTicketSaleLine.Qty)).ToList();
                         else
-                            refundedSaleLine.SaleLineDetails = new System.Collections.Generic.List<Alvono.Base.Discounts.SaleLineDetail>();
+                            refundedSaleLine.SaleLineDetails = new System.Collections.Generic.List<SaleLineDetail>();
 
                         refundedSaleLine.Qty += refundTicketSaleLine.Qty;
 

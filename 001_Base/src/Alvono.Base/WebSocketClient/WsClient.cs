@@ -21,7 +21,7 @@ namespace Alvono.Base.WebSocketCommunication
             _ws.OnError += (s, e) => Disconnected?.Invoke(this, EventArgs.Empty);
             _ws.OnMessage += (sender, e) =>
             {
-                if (Enum.TryParse(e.Data, out WebSocketMessageAction action))
+                if (System.Enum.TryParse(e.Data, out WebSocketMessageAction action))
                 {
                     ActionReceived?.Invoke(this, action);
                 }

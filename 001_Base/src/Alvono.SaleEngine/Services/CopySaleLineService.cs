@@ -3,7 +3,6 @@ namespace Alvono.SaleEngine.Services
     using System;
     using Alvono.Base.Extensions;
     using Alvono.SaleModel;
-    using Alvono.SaleModel.Base;
 
     public static class CopySaleLineService
     {

@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alvono.Base.Base.PosTicket;
-using Alvono.Base.Discounts;
-using Alvono.Base.Domain;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
+using Alvono.Base.Base.Enums;
 using Alvono.SaleModel;
 using Alvono.SaleModel.DiscountEngine;
-using SaleItemComponent = Alvono.Base.Domain.SaleItemComponent;
-using SaleLineDetail = Alvono.Base.Discounts.SaleLineDetail;
-using SaleLineDiscount = Alvono.Base.Discounts.SaleLineDiscount;
 
 namespace Alvono.SaleEngine.Services
 {
@@ -290,7 +286,7 @@ namespace Alvono.SaleEngine.Services
                 var saleLineDetail = new SaleLineDetail
                 {
                     SaleLineDiscounts = s.SaleLineDiscounts.Select(
-                        d => new SaleLineDiscount(d.UnitDiscount, d.PromotionType, (int)d.BenefitType, d.PromotionId)).ToList()
+                        d => new SaleLineDiscount(d.UnitDiscount, d.PromotionType, d.BenefitType, d.PromotionId)).ToList()
                 };
 
                 result.Add(saleLineDetail);

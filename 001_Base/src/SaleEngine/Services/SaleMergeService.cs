@@ -1,3 +1,4 @@
+using Alvono.Base.Base.Enums;
 using Alvono.SaleModel;
 using Alvono.SaleModel.DiscountEngine;
 using System;
@@ -17,7 +18,7 @@ namespace Alvono.SaleEngine.Services
                 mainSale.AddSaleLine(line);
             }
 
-            foreach (var manualDiscount in addition.ManualDiscounts.Collection.Where(d => d.PromotionType == PromotionTypes.LineDiscount))
+            foreach (var manualDiscount in addition.ManualDiscounts.Collection.Where(d => d.PromotionType == (int)PromotionTypes.LineDiscount))
             {
                 if (manualDiscount is SaleManualDiscount lineDiscount && lineMapping.ContainsKey(lineDiscount.SaleLineIndex))
                 {

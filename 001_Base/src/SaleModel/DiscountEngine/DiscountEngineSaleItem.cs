@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Alvono.Base.SaleModel.DiscountEngine
+namespace Alvono.SaleModel.DiscountEngine
 {
     public class DiscountEngineSaleItem
     {

@@ -1,7 +1,7 @@
 using Alvono.Base.Base.Enums;
 using System;
 
-namespace Alvono.Base.SaleModel.DiscountEngine
+namespace Alvono.SaleModel.DiscountEngine
 {
     public class SaleDiscountEngineCard
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Alvono.Base.SaleModel.DiscountEngine
+namespace Alvono.SaleModel.DiscountEngine
 {
     public class SalePromotion
     {

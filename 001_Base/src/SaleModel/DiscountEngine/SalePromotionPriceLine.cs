@@ -1,4 +1,4 @@
-namespace Alvono.Base.SaleModel.DiscountEngine
+namespace Alvono.SaleModel.DiscountEngine
 {
     public class SalePromotionPriceLine
     {

@@ -1,6 +1,6 @@
 using Alvono.SaleModel.DiscountEngine;
 
-namespace Alvono.Base.SaleModel.DiscountEngine
+namespace Alvono.SaleModel.DiscountEngine
 {
     public class SalePromotionTrigger
     {

@@ -1,5 +1,4 @@
 using Alvono.Base.PosTicket.Enums;
-using Alvono.Base.SaleModel.DiscountEngine;
 
 namespace Alvono.SaleModel
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Alvono.Base.Base.Enums;
-using Alvono.Base.Base.PrintObjects;
+using Alvono.Base.Base.Utils.ReceiptObjects;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.Base.PrintObjects;
@@ -41,7 +41,7 @@ namespace Alvono.Base.Base.PosTicket
 
         public EftAdminTypes EftAdminType { get; set; }
 
-        public override IEnumerable<PrintLineBase> GetPrintLines(Base.PrintObjects.ReceiptInfo receiptInfo)
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
         {
             var result = new List<PrintLineBase>();
 

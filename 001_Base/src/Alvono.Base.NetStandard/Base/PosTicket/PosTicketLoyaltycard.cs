@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Alvono.Base.Base.PrintObjects;
+using Alvono.Base.Base.Utils.ReceiptObjects;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.Base.PrintObjects;

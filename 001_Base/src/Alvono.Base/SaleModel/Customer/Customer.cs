@@ -1,6 +1,8 @@
 using System;
+using Alvono.Base.BosBase;
+using Alvono.Base.SaleModel;
 
-namespace Alvono.Base.SaleModel
+namespace Alvono.SaleModel
 {
     public class Customer : BindableBase
     {

@@ -1,9 +1,10 @@
+using Alvono.Base;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.Base.PrintObjects;
 using System;
 using System.Collections.Generic;
 
-namespace Alvono.Base.SaleModel
+namespace Alvono.SaleModel
 {
     public class Payment : Bindable
     {

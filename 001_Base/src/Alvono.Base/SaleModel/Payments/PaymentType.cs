@@ -1,8 +1,10 @@
 using Alvono.Base.Base.Enums;
+using Alvono.Base.Common.Enums;
 using Alvono.Base.PosTicket.Enums;
 using System;
+using System.Collections.Generic;
 
-namespace Alvono.Base.SaleModel
+namespace Alvono.SaleModel
 {
     public class PaymentType
     {
@@ -20,7 +22,7 @@ namespace Alvono.Base.SaleModel
             TicketTypeEnum bookAs = TicketTypeEnum.Sale,
             bool canRefund = true,
             string symbol = "",
-            EftProviderType eftProviderType = EftProviderType.None,
+            EftProviderType eftProviderType = Base.Common.Enums.EftProviderType.None,
             string eftConfiguration = null)
             : this()
         {
@@ -135,6 +137,71 @@ namespace Alvono.Base.SaleModel
         public override string ToString()
         {
             return DisplayName;
+        }
+
+        public const int CashId = 1;
+        public const int PinPadId = 2;
+        public const int FoodTicketsId = 3;
+        public const int InvoiceId = 5;
+        public const int OnAccountId = 6;
+        public const int LoyaltyCardId = 7;
+
+        public static PaymentType Cash(Func<string, string> toLocalize = null)
+        {
+            return new PaymentType(
+                id: PaymentType.CashId,
+                name: "Cash",
+                paymentTypeCategory: PaymentTypeCategory.Cash,
+                toLocalize: toLocalize,
+                icon: FontIconEnum.Attach_money,
+                symbol: "€");
+        }
+
+        public static PaymentType PinPad(Func<string, string> toLocalize = null)
+        {
+            return new PaymentType(
+                id: PaymentType.PinPadId,
+                name: "PinPad",
+                paymentTypeCategory: PaymentTypeCategory.Eft,
+                toLocalize: toLocalize,
+                icon: FontIconEnum.CreditCard);
+        }
+
+        public static PaymentType Voucher(Func<string, string> toLocalize = null)
+        {
+            return new PaymentType(PaymentType.FoodTicketsId, "FoodTickets", PaymentTypeCategory.Voucher, toLocalize: toLocalize, icon: FontIconEnum.Filter_none, canRefund: false);
+        }
+
+        public static PaymentType Invoice(Func<string, string> toLocalize = null)
+        {
+            return new PaymentType(PaymentType.InvoiceId, "Invoice", PaymentTypeCategory.Other, toLocalize: toLocalize, icon: FontIconEnum.Check, canCombine: false);
+        }
+
+        public static PaymentType OnAccount(Func<string, string> toLocalize = null)
+        {
+            return new PaymentType(PaymentType.OnAccountId, "OnAccount", PaymentTypeCategory.Other, toLocalize: toLocalize, icon: FontIconEnum.Check, canCombine: false)
+            {
+                CustomerMode = CustomerModeEnum.CustomerNeeded
+            };
+        }
+
+        public static PaymentType LoyaltyCard(Func<string, string> toLocalize = null)
+        {
+            return new PaymentType(PaymentType.LoyaltyCardId, "BurnPoints", PaymentTypeCategory.Loyalty, toLocalize: toLocalize, icon: FontIconEnum.Loyalty);
+        }
+
+        public static IList<PaymentType> GetPaymentTypes(Func<string, string> toLocalize = null)
+        {
+            IList<PaymentType> paymentTypes = new List<PaymentType>() {
+                PaymentType.Cash(toLocalize),
+                PaymentType.PinPad(toLocalize),
+                PaymentType.Voucher(toLocalize),
+                PaymentType.Invoice(toLocalize),
+                PaymentType.OnAccount(toLocalize),
+                PaymentType.LoyaltyCard(toLocalize)
+            };
+
+            return paymentTypes;
         }
     }
 }

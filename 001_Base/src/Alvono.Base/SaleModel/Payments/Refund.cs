@@ -1,4 +1,4 @@
-namespace Alvono.Base.SaleModel
+namespace Alvono.SaleModel
 {
     public class Refund : TransactionInfo
     {

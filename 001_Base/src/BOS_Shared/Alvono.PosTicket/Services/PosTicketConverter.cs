@@ -7,9 +7,8 @@ using Alvono.SaleModel.DiscountEngine;
 using Alvono.Base.Base.PosTicket;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
-using Alvono.Base.Discounts;
-using Alvono.Base.Domain;
 using Alvono.Base.PosTicket.Enums;
+using Alvono.Base.Base.Enums;
 
 namespace Alvono.SaleEngine.Services
 {
@@ -127,7 +126,7 @@ namespace Alvono.SaleEngine.Services
         private static TriggerTypes ConvertTriggerType(PosTicketPromotionTrigger.PromotionTriggerTypes triggerType)
         { return (TriggerTypes) triggerType; }
 
-        static SaleModel.SaleItemComponent ConvertComponent(Alvono.Base.Domain.SaleItemComponent component)
+        static SaleModel.SaleItemComponent ConvertComponent(SaleModel.SaleItemComponent component)
         {
             return new SaleModel.SaleItemComponent
             {

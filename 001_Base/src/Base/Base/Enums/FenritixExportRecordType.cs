@@ -1,4 +1,4 @@
-namespace Alvono.Base.Base.Enums
+namespace Alvono.Base.Enum
 {
     public enum FenritixExportRecordType
     {

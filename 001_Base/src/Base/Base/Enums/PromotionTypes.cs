@@ -8,4 +8,5 @@ public enum PromotionTypes
     DiscountVoucher = 4,    // Ingenomen elektronisch geschenk
     TicketDiscount = 5,     // Discount op het totaal
     ManualDiscount = 6,     // Methode van korting toepassen
+    LineDiscount = ManualDiscount, // manual discount on one sale line
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Alvono.Base.Base.Common.Enums;
+using Alvono.Base.Base.Enums;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PrintObjects;
@@ -15,7 +15,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
         public const int DEFAULT_FONT_SIZE = 22;
         private ReceiptInfo() { }
 
-        public ReceiptInfo(PosTicket.Base.PosTicket posTicket, long locationNumber, string locationName, int printWidthInChars, string currencyShortName, string countryISOCode, string barcodeText, bool askCustomerInfo, string companyName, int shiftId, bool useVat, EnforceEnterAmountEnum enforceEnterAmount, CashcountEntryEnum cashcountEntry, CashcountModeEnum cashcountMode, bool printRemarkArea, byte[] logoContent, List<PrintLineBase> header, List<PrintLineBase> footer, ReceiptBarcodeEnum receiptBarcodeMode, OrderNumberPrintingEnum orderNumberPrinting)
+        public ReceiptInfo(Alvono.Base.PosTicket.Base.PosTicket posTicket, long locationNumber, string locationName, int printWidthInChars, string currencyShortName, string countryISOCode, string barcodeText, bool askCustomerInfo, string companyName, int shiftId, bool useVat, EnforceEnterAmountEnum enforceEnterAmount, CashcountEntryEnum cashcountEntry, CashcountModeEnum cashcountMode, bool printRemarkArea, byte[] logoContent, List<PrintLineBase> header, List<PrintLineBase> footer, ReceiptBarcodeEnum receiptBarcodeMode, OrderNumberPrintingEnum orderNumberPrinting)
         {
             PosTicket = posTicket;
             LocationNumber = locationNumber;
@@ -46,7 +46,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
             ReplaceFooterPlaceHolders(ss);
         }
 
-        public PosTicket.Base.PosTicket PosTicket { get; private set; }
+        public Alvono.Base.PosTicket.Base.PosTicket PosTicket { get; private set; }
         public long LocationNumber { get; private set; }
         public string LocationName { get; }
         public int PrintWidthInChars { get; }
@@ -277,7 +277,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
 
         #region PlaceHolders
 
-        public static ReceiptInfo ForKitchenPrint(PosTicket.Base.PosTicket posTicket, long locationNumber, bool printKitchenArea, OrderNumberPrintingEnum orderNumberPrinting)
+        public static ReceiptInfo ForKitchenPrint(Alvono.Base.PosTicket.Base.PosTicket posTicket, long locationNumber, bool printKitchenArea, OrderNumberPrintingEnum orderNumberPrinting)
         {
             return new ReceiptInfo()
             {

@@ -19,7 +19,8 @@ namespace VeltaZa.Common.Models.VeltaZa.Enums
         Minute = 6,
         Mililiter = 7,
         Centiliter = 8,
-        Deciliter = 9
+        Deciliter = 9,
+        Quantity = PCS  // counted per piece
     }
 
 

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using Alvono.Base.PosTicket.Base;
+using Alvono.Base.PosTicket.Enums;
+using Alvono.Base.PrintObjects;
+
+namespace Alvono.Base.PosTicket
+{
+    /// <summary>
+    /// A payment on the ticket: amount in the main currency, and the amount and ISO code of the currency paid in.
+    /// </summary>
+    public class PosTicketPayment : PosTicketObject
+    {
+        public PosTicketPayment(TicketObjectTypes objectType, string objectName) : base(objectType, objectName)
+        {
+        }
+
+        public decimal Amount { get; set; }
+        public string Currency { get; set; }
+        public decimal CurrencyAmount { get; set; }
+        public string Remark { get; set; }
+    }
+
+    public class PosTicketEftPayment : PosTicketPayment
+    {
+        public PosTicketEftPayment() : base(TicketObjectTypes.EftPayment, "EftPayment")
+        {
+        }
+
+        public bool Successful { get; set; }
+        public string CardName { get; set; }
+        public string FullCardName { get; set; }
+        public bool SignatureRequired { get; set; }
+        public string EftTransactionIdentifier { get; set; }
+        public string EftResultData { get; set; }
+        public int ProviderType { get; set; }
+        public string TerminalId { get; set; }
+        public List<PrintLineBase> TicketPrintLines { get; set; }
+    }
+
+    public class PosTicketFoodTicketPayment : PosTicketPayment
+    {
+        public PosTicketFoodTicketPayment() : base(TicketObjectTypes.FoodTicketPayment, "FoodTicketPayment")
+        {
+        }
+    }
+
+    public class PosTicketInvoicePayment : PosTicketPayment
+    {
+        public PosTicketInvoicePayment() : base(TicketObjectTypes.InvoicePayment, "InvoicePayment")
+        {
+        }
+
+        public string InvoiceNumber { get; set; }
+    }
+
+    public class PosLoyaltyCardPayment : PosTicketPayment
+    {
+        public PosLoyaltyCardPayment() : base(TicketObjectTypes.LoyaltyCard, "LoyaltyCardPayment")
+        {
+        }
+
+        public decimal BurnedPoints { get; set; }
+        public string Barcode { get; set; }
+        public int CustomerId { get; set; }
+        public long SchemaId { get; set; }
+    }
+}

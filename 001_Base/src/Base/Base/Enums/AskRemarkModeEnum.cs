@@ -1,0 +1,6 @@
+namespace Alvono.Base.Base.Enums;
+
+public enum AskRemarkModeEnum
+{
+    No = 0
+}

@@ -1,0 +1,8 @@
+namespace Alvono.SaleModel
+{
+    public class SaleItemTag
+    {
+        public long TagId { get; set; }
+        public string Name { get; set; }
+    }
+}
