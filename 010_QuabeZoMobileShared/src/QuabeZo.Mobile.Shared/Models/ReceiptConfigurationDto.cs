@@ -1,6 +1,6 @@
 namespace QuabeZo.Shared.Models
 {
-    public class ReceiptConfigurationDto
+    public class ReceiptConfiguration
     {
         public int Id { get; set; }
 

@@ -1,4 +1,4 @@
-using Alvono.Base.Base.Common.Enums;
+using Alvono.Base.Base.Enums;
 using System;
 
 namespace QuabeZo.Shared.Models.Orders
