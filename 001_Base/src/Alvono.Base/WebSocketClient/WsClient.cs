@@ -36,7 +36,8 @@ namespace Alvono.Base.WebSocketCommunication
         public void ConnectAsync()
         {
             _ws.WaitTime = TimeSpan.FromSeconds(5);
-            _ws.ConnectAsync();
+            // WebSocketSharp's ConnectAsync starts Connect through Delegate.BeginInvoke, which .NET does not support
+            System.Threading.Tasks.Task.Run(_ws.Connect);
         }
 
         public void Dispose()

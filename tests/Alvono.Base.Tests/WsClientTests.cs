@@ -1,0 +1,54 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Alvono.Base.WebSocketCommunication;
+using WebSocketSharp;
+using WebSocketSharp.Server;
+
+namespace Alvono.Base.Tests
+{
+    public class WsClientTests
+    {
+        private class OrdersBehavior : WebSocketBehavior
+        {
+            protected override void OnOpen()
+            {
+                Send("PosTicketOrderCreated");
+                Send("{\"order\":1}");
+            }
+        }
+
+        [Fact]
+        public async Task WsClient_ReceivesTheActionsAServerSends()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var server = new WebSocketServer(IPAddress.Loopback, port, false);
+            server.AddWebSocketService<OrdersBehavior>("/orders");
+            server.Start();
+            try
+            {
+                var action = new TaskCompletionSource<WebSocketMessageAction>();
+                var message = new TaskCompletionSource<string>();
+                using (var client = new WsClient($"ws://127.0.0.1:{port}/orders"))
+                {
+                    client.ActionReceived += (s, a) => action.TrySetResult(a);
+                    client.MessageReceived += (s, m) => message.TrySetResult(m);
+                    client.ConnectAsync();
+
+                    Assert.Same(action.Task, await Task.WhenAny(action.Task, Task.Delay(10000)));
+                    Assert.Equal(WebSocketMessageAction.PosTicketOrderCreated, action.Task.Result);
+                    Assert.Equal("{\"order\":1}", await message.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    }
+}
