@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Alvono.Base;
+using Alvono.Base.Base.PosTicket;
 using Alvono.Base.Common.Enums;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
@@ -96,6 +97,7 @@ namespace Alvono.SaleModel
         public PosTicketFlightInfo PosTicketFlightInfo { get; set; }
         public Customer Customer { get; set; }
         public SaleDiscountEngineCard Card { get; set; }
+        public PosTicketLoyaltyCard PosLoyaltyCard { get; set; }
         public ManualDiscountCollection ManualDiscounts { get; set; } = new ManualDiscountCollection();
         public ObservableCollection<SaleTrigger> Triggers { get; set; } = new ObservableCollection<SaleTrigger>();
         public List<TransactionInfo> MergedTransactions { get; set; } = new List<TransactionInfo>();
@@ -148,9 +150,11 @@ namespace Alvono.SaleModel
 
         public bool HasCustomer => Customer != null;
         public bool HasLoyaltyCard => Card != null;
+        public bool HasPosLoyaltyCard => PosLoyaltyCard != null;
         public bool HasAnyInfo => Customer != null || Card != null || Payments.Any() || Triggers.Any() || !string.IsNullOrEmpty(Remark) || FloorObjectId.HasValue || PosTicketFlightInfo != null;
         public bool HasUnfinishedWork => !IsFinished && (SaleLines.Any() || HasAnyInfo);
         public string OrderNumber => $"{DeviceNumber}-{DeviceOrderNumber}";
+        public (string key, string value) LogContext => ("Sale", Guid.ToString());
 
         public decimal TotalAmount => SaleLines.Sum(l => l.Amount);
         public decimal TotalQty => SaleLines.Sum(l => l.Qty);

@@ -56,6 +56,8 @@ namespace Alvono.Base.PosTicket.Base
         public List<PosTicketManualDiscount> ManualDiscounts { get; set; } = new List<PosTicketManualDiscount>();
         public List<PosTicketObject> Objects { get; set; } = new List<PosTicketObject>();
 
+        public (string key, string value) LogContext => ("PosTicket", Guid.ToString());
+
         public static PosTicket NewSale(int ticketNumber, int userId, string userName, int shiftId, int companyId, int locationId, int deviceId, DateTime created, DateTime createdUtc, Guid guid, long locationNumber, long userNumber)
         {
             return new PosTicket(TicketTypeEnum.Sale, ticketNumber, shiftId, userId, userName, companyId, locationId, deviceId, locationNumber, userNumber)
