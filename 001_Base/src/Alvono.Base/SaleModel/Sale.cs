@@ -199,6 +199,14 @@ namespace Alvono.SaleModel
 
         public List<SaleLine> ToRestorationPoint() => SaleLines.Select(l => l.Copy()).ToList();
 
+        /// <summary>Points the loyalty card earns on this sale: the amount of the lines that earn points times the ratio.</summary>
+        public void CalculateEarnedLoyaltyPoints(decimal earnRatio)
+        {
+            if (Card == null)
+                return;
+            Card.EarnedPoints = SaleLines.Where(l => l.EarnLoyaltyPoints).Sum(l => l.Amount) * earnRatio;
+        }
+
         public string GetPrintableOrderNumber(OrderNumberPrintingEnum orderNumberPrinting)
         {
             if (DeviceOrderNumber <= 0)
