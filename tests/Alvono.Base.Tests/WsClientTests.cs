@@ -12,11 +12,6 @@ namespace Alvono.Base.Tests
     {
         private class OrdersBehavior : WebSocketBehavior
         {
-            protected override void OnOpen()
-            {
-                Send("PosTicketOrderCreated");
-                Send("{\"order\":1}");
-            }
         }
 
         [Fact]
@@ -32,16 +27,23 @@ namespace Alvono.Base.Tests
             server.Start();
             try
             {
+                var connected = new TaskCompletionSource<bool>();
                 var action = new TaskCompletionSource<WebSocketMessageAction>();
                 var message = new TaskCompletionSource<string>();
                 using (var client = new WsClient($"ws://127.0.0.1:{port}/orders"))
                 {
                     client.ActionReceived += (s, a) => action.TrySetResult(a);
                     client.MessageReceived += (s, m) => message.TrySetResult(m);
+                    client.Connected += (s, e) => connected.TrySetResult(true);
                     client.ConnectAsync();
+                    await connected.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                    Assert.True(client.IsAlive);
 
-                    Assert.Same(action.Task, await Task.WhenAny(action.Task, Task.Delay(10000)));
-                    Assert.Equal(WebSocketMessageAction.PosTicketOrderCreated, action.Task.Result);
+                    var sessions = server.WebSocketServices["/orders"].Sessions;
+                    sessions.Broadcast("PosTicketOrderCreated");
+                    sessions.Broadcast("{\"order\":1}");
+
+                    Assert.Equal(WebSocketMessageAction.PosTicketOrderCreated, await action.Task.WaitAsync(TimeSpan.FromSeconds(10)));
                     Assert.Equal("{\"order\":1}", await message.Task.WaitAsync(TimeSpan.FromSeconds(10)));
                 }
             }

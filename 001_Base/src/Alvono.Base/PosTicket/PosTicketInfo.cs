@@ -1,22 +1,9 @@
 using System.Collections.Generic;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
-using Alvono.SaleModel;
 
 namespace Alvono.Base.PosTicket
 {
-    /// <summary>
-    /// The open sale the ticket was made from, kept so that the sale can be restored as it was.
-    /// </summary>
-    public class PosTicketSale : PosTicketObject
-    {
-        public PosTicketSale() : base(TicketObjectTypes.Sale, "Sale")
-        {
-        }
-
-        public Sale Sale { get; set; }
-    }
-
     /// <summary>
     /// A manual (line or ticket) discount given on the sale; SaleLineId is empty for a ticket discount.
     /// </summary>
