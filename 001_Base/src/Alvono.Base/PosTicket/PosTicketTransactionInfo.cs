@@ -46,7 +46,7 @@ namespace Alvono.Base.PosTicket
         {
         }
 
-        public Guid Id { get; set; }
+        public int Id { get; set; }
         public DateTime Created { get; set; }
     }
 }

@@ -11,10 +11,4 @@ namespace Alvono.SaleModel
         public const UnitType Normal = UnitType.PCS;
         public const UnitType Unit = UnitType.PCS;
     }
-
-    public class OfflineTransactionData
-    {
-        public System.Guid Id { get; set; }
-        public System.DateTime Created { get; set; }
-    }
 }
