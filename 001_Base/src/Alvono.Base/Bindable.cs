@@ -1,5 +1,3 @@
-using Alvono.Base.BosBase;
-
 namespace Alvono.Base
 {
     public class Bindable : BindableBase

@@ -1,5 +1,3 @@
-using Alvono.Base.BosBase;
-
 namespace Alvono.Base.SaleModel
 {
     public class SaleAgeGroup

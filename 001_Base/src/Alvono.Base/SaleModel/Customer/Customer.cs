@@ -1,5 +1,5 @@
 using System;
-using Alvono.Base.BosBase;
+using Alvono.Base;
 using Alvono.Base.SaleModel;
 
 namespace Alvono.SaleModel

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace Alvono.Base.BosBase
+namespace Alvono.Base
 {
     /// <summary>
     /// Base of the bindable model classes (Bindable, Customer): raises PropertyChanged for the views.
