@@ -1,3 +1,5 @@
+using Alvono.Base.PosTicket.Enums;
+using Newtonsoft.Json;
 using System.Collections.Generic;
 using Alvono.Base.SaleModel;
 using VeltaZa.Common.Models.VeltaZa.Enums;
