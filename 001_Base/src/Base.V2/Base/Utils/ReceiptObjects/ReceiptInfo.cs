@@ -15,7 +15,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
         public const int DEFAULT_FONT_SIZE = 22;
         private ReceiptInfo() { }
 
-        public ReceiptInfo(PosTicket.Base.PosTicket posTicket, long locationNumber, string locationName, int printWidthInChars, string currencyShortName, string countryISOCode, string barcodeText, bool askCustomerInfo, string companyName, int shiftId, bool useVat, EnforceEnterAmountEnum enforceEnterAmount, CashcountEntryEnum cashcountEntry, CashcountModeEnum cashcountMode, bool printRemarkArea, byte[] logoContent, List<PrintLineBase> header, List<PrintLineBase> footer, ReceiptBarcodeEnum receiptBarcodeMode, OrderNumberPrintingEnum orderNumberPrinting)
+        public ReceiptInfo(PosTicket.Base.PosTicket posTicket, long locationNumber, string locationName, int printWidthInChars, string currencyShortName, string countryISOCode, string barcodeText, bool askCustomerInfo, string companyName, int shiftId, bool useVat, EnforceEnterAmountEnum enforceEnterAmount, CashcountEntryEnum cashcountEntry, CashcountModeEnum cashcountMode, bool printRemarkArea, byte[] logoContent, List<PrintLineBase> header, List<PrintLineBase> footer, ReceiptBarcodeEnum receiptBarcodeMode, OrderNumberPrintingEnum orderNumberPrinting, string languageCode = null)
         {
             PosTicket = posTicket;
             LocationNumber = locationNumber;
@@ -37,6 +37,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
             Footer = footer ?? new List<PrintLineBase>();
             ReceiptBarcodeMode = receiptBarcodeMode;
             OrderNumberPrinting = orderNumberPrinting;
+            LanguageCode = languageCode;
 
             string ss = "*** " + Translate("Sale") + " ***";
             if (IsRefund) ss = "*** " + Translate("Refund") + " ***";
@@ -67,10 +68,11 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
         public List<PrintLineBase> Footer { get; }
         public ReceiptBarcodeEnum ReceiptBarcodeMode { get; }
         public OrderNumberPrintingEnum OrderNumberPrinting { get; private set; }
+        public string LanguageCode { get; private set; }
 
         #region Conditionals
 
-        public string Lang => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLower();
+        public string Lang => (LanguageCode != null ? new CultureInfo(LanguageCode) : CultureInfo.CurrentUICulture).TwoLetterISOLanguageName.ToLower();
         public bool IsCopy => PosTicket.GetFirstOfType<PosTicketPrintCopy>() != null;
         public bool IsBalanceReport => PosTicket.GetFirstOfType<PosTicketBalanceReport>() != null;
         public bool IsRefund => PosTicket.GetFirstOfType<PosTicketRefundInfo>() != null;
@@ -80,7 +82,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
         public string Translate(string key)
         {
             if (LocalTexts.ContainsKey(Lang) && LocalTexts[Lang].ContainsKey(key)) return LocalTexts[Lang][key];
-            return "**" + key;
+            return LocalTexts["en"].TryGetValue(key, out var output) ? output : key;
         }
         private static Dictionary<string, Dictionary<string, string>> LocalTexts = new Dictionary<string, Dictionary<string, string>>()
         {
@@ -145,6 +147,16 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
                 {"ETickets", "E-Tickets"},
                 {"Change", "Change"},
                 {"ItemsCount", "Total items"},
+                {"NewBalance", "New balance"},
+                {"YourOrderNumber", "Your order number is"},
+                {"OtherPayments", "Other payments"},
+                {"Signature", "Signature"},
+                {"Debtor", "Debtor"},
+                {"Reference", "Reference"},
+                {"Amount", "Amount"},
+                {"BurnedPoints", "Burned points"},
+                {"LoyaltyCard", "Loyalty card"},
+                {"VatNumber", "VAT number"},
             }
             },
             {"nl", new Dictionary<string, string>()
@@ -208,6 +220,16 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
                 {"ETickets", "E-Kaartjes"},
                 {"Change", "Change"},
                 {"ItemsCount", "Totaal artikelen"},
+                {"NewBalance", "Nieuw saldo"},
+                {"YourOrderNumber", "Uw bestelnummer is"},
+                {"OtherPayments", "Andere betalingen"},
+                {"Signature", "Handtekening"},
+                {"Debtor", "Debiteur"},
+                {"Reference", "Referentie"},
+                {"Amount", "Bedrag"},
+                {"BurnedPoints", "Verbrande punten"},
+                {"LoyaltyCard", "Loyaliteitskaart"},
+                {"VatNumber", "BTW nummer"},
             }
             },
             {"sk", new Dictionary<string, string>()
@@ -271,20 +293,31 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
                 {"ETickets", "E-listky"},
                 {"Change", "Change"},
                 {"ItemsCount", "Položiek celkom"},
+                {"NewBalance", "Nový zostatok"},
+                {"YourOrderNumber", "Číslo vašej objednávky je"},
+                {"OtherPayments", "Ostatné platby"},
+                {"Signature", "Podpis"},
+                {"Debtor", "Dlžník"},
+                {"Reference", "Referencia"},
+                {"Amount", "Suma"},
+                {"BurnedPoints", "Použité body"},
+                {"LoyaltyCard", "Vernostná karta"},
+                {"VatNumber", "Vat number"},
             }
             },
         };
 
         #region PlaceHolders
 
-        public static ReceiptInfo ForKitchenPrint(PosTicket.Base.PosTicket posTicket, long locationNumber, bool printKitchenArea, OrderNumberPrintingEnum orderNumberPrinting)
+        public static ReceiptInfo ForKitchenPrint(PosTicket.Base.PosTicket posTicket, long locationNumber, bool printKitchenArea, OrderNumberPrintingEnum orderNumberPrinting, string languageCode = null)
         {
             return new ReceiptInfo()
             {
                 PosTicket = posTicket,
                 LocationNumber = locationNumber,
                 PrintKitchenRemarkArea = printKitchenArea,
-                OrderNumberPrinting = orderNumberPrinting
+                OrderNumberPrinting = orderNumberPrinting,
+                LanguageCode = languageCode
             };
         }
 

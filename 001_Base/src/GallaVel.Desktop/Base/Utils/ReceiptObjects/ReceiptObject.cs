@@ -1,6 +1,6 @@
 using Alvono.Base.Base.Enums;
 using Alvono.Base.Base.PosTicket;
-using Alvono.Base.Base.PrintObjects;
+using Alvono.Base.Common.Enums;
 using Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
@@ -254,8 +254,8 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects
             List<PrintLineBase> list = new List<PrintLineBase>();
             list.Add(PrintLineText.CreateLeft((totals.Sum((CurrencySpecification t) => t.CurrencyAmount) >= 0m) ? receiptInfo.Translate("Deposit") : receiptInfo.Translate("Withdrawal")));
             list.Add(new PrintLineEmpty(1));
-            list.Add(PrintLineBase.FormatTwoColumns(receiptInfo.Translate("Total") + " " + primaryIsoCode + ":", Math.Abs(totals.FirstOrDefault((CurrencySpecification t) => t.IsoCode == primaryIsoCode)?.Amount ?? 0m).ToString("n2"), FontType.A));
-            list.Add(PrintLineBase.FormatTwoColumns(receiptInfo.Translate("Total") + " " + receiptInfo.Translate("Valuta").ToLower() + ":", totals.Where((CurrencySpecification t) => t.IsoCode != primaryIsoCode).Sum((CurrencySpecification t) => Math.Abs(t.Amount)).ToString("n2"), FontType.A));
+            list.Add(PrintLineBase.FormatTwoColumns(receiptInfo.Translate("Total") + " " + primaryIsoCode + ":", Math.Abs(totals.FirstOrDefault((CurrencySpecification t) => t.IsoCode == primaryIsoCode)?.Amount ?? 0m).ToString("n2"), FontType.Normal));
+            list.Add(PrintLineBase.FormatTwoColumns(receiptInfo.Translate("Total") + " " + receiptInfo.Translate("Valuta").ToLower() + ":", totals.Where((CurrencySpecification t) => t.IsoCode != primaryIsoCode).Sum((CurrencySpecification t) => Math.Abs(t.Amount)).ToString("n2"), FontType.Normal));
             list.Add(new PrintLineEmpty(1));
             list.Add(PrintLineText.CreateLeft(receiptInfo.Translate("Sealbag") + ": " + sealbag));
             list.Add(new PrintLineEmpty(1));

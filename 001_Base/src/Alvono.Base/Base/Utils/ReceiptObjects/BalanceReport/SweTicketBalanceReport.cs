@@ -1,14 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Alvono.Base.Base.Enums.Localization;
 using Alvono.Base.Base.Extensions;
 using Alvono.Base.Base.PosTicket;
-using Alvono.Base.Base.Printer.PrintObjects;
-using Alvono.Base.Base.PrintObjects;
-using Alvono.Base.Base.Providers;
-using Alvono.Base.Base.Providers.Interfaces;
-using Alvono.Base.Base.Terminal;
-using Alvono.Base.Localization.Resources;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PrintObjects;
 
@@ -47,8 +40,8 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport
             {
                 foreach (var vatAmount in swedishBalanceReport.VatAmounts)
                 {
-                    printLines.Add(PrintLineBase.FormatTwoColumns($"Vat {vatAmount.VatRate:###.00}% Net", $"{vatAmount.VatAmount:0.00} SEK", FontType.Thin));
-                    printLines.Add(PrintLineBase.FormatTwoColumns($"Vat {vatAmount.VatRate:###.00}%", $"{vatAmount.VatBase:0.00} SEK", FontType.Thin));
+                    printLines.Add(PrintLineBase.FormatTwoColumns($"Vat {vatAmount.VatRate:###.00}% Net", $"{vatAmount.VatAmount:0.00} SEK", FontType.Normal));
+                    printLines.Add(PrintLineBase.FormatTwoColumns($"Vat {vatAmount.VatRate:###.00}%", $"{vatAmount.VatBase:0.00} SEK", FontType.Normal));
                 }
             }
             printLines.Add(PrintLineDashed.Create());

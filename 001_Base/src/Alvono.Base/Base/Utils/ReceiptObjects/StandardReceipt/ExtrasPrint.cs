@@ -22,7 +22,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.StandardReceipt
           {
             Left = new PrintObject()
             {
-              Text = string.Format("Your order number is {0}",
+              Text = string.Format("{0} {1}", receiptInfo.Translate("YourOrderNumber"),
                      (object) firstOfType.Sale.DeviceOrderNumber)
             }
           });

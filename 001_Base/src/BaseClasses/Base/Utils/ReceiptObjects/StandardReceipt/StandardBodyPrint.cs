@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Alvono.Base.Base.PosTicket;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
@@ -29,6 +30,11 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.StandardReceipt
             var saleLines = posTicket.GetObjectsOfType<PosTicketItemSale>().ToList();
             
             printLines.AddRange(saleLines.SelectMany(saleLine => FormatObject(saleLine, null, receiptInfo)));
+            var eftAdmin = receiptInfo.PosTicket.GetFirstOfType<PosTicketEftAdmin>();
+            if (eftAdmin != null)
+            {
+                printLines.AddRange(eftAdmin.GetPrintLines(receiptInfo));
+            }
             var totalContent = FormatTotalContent(saleLines, receiptInfo);
             if (totalContent != null)
             {

@@ -1,7 +1,6 @@
-using Alvono.Base.Base.Extensions;
+using Alvono.Base.Extensions;
 using Alvono.Base.Base.Utils.ReceiptObjects;
 using Alvono.Base.PosTicket;
-using Alvono.Base.Base.PrintObjects;
 using Alvono.Base.PrintObjects;
 using System;
 using System.Collections.Generic;
@@ -38,14 +37,14 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.StandardReceipt
                         Left = new PrintObject
                         {
                             Text = "",
-                            FontType = FontType.A,
+                            FontType = FontType.Normal,
                             TextAlign = TextAlign.Left,
                             FontSize = 20
                         },
                         Right = new PrintObject
                         {
                             Text = "",
-                            FontType = FontType.A,
+                            FontType = FontType.Normal,
                             TextAlign = TextAlign.Right,
                             FontSize = 20
                         }

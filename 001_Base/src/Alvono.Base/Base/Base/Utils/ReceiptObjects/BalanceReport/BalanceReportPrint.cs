@@ -1,5 +1,6 @@
 using Alvono.Base.Common.Enums;
 using Alvono.Base.PosTicket;
+using Alvono.Base.PosTicket.Enums;
 using Alvono.Base.PrintObjects;
 using System.Collections.Generic;
 using System.Linq;

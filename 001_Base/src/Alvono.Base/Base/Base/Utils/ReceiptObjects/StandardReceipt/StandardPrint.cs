@@ -1,3 +1,4 @@
+using Alvono.Base.Base.Enums;
 using Alvono.Base.Base.PosTicket;
 using Alvono.Base.Common.Enums;
 using Alvono.Base.Extensions;
@@ -127,7 +128,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.StandardReceipt
             receipt.AddRange(PrintLineBase.FormatEmptyLines(1));
             receipt.AddRange(new IdentifierPrint().GetPrintLines(receiptInfo));
 
-            if (!receiptInfo.IsBalanceDeposit && receiptInfo.ReceiptBarcodeMode != BarcodeTypeEnum.None)
+            if (!receiptInfo.IsBalanceDeposit && receiptInfo.ReceiptBarcodeMode != ReceiptBarcodeEnum.None)
             {
                 receipt.AddRange(PrintLineBase.FormatEmptyLines(1));
                 receipt.AddRange(FormatBarcode(receiptInfo));

@@ -14,7 +14,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport
 		public override List<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
 		{
 			PosTicketBalanceReport positicket = receiptInfo.PosTicket.GetFirstOfType<PosTicketBalanceReport>();
-			decimal turnover = positicket.TotalCashPayments + positicket.TotalEftPayments + (positicket.TicketingBalanceReport?.TotalPrePayments ?? 0) + (positicket.TicketingBalanceReport?.TotalOnAccountVouchers ?? 0);
+			decimal turnover = positicket.TotalCashPayments + positicket.TotalEftPayments + positicket.TotalOtherPayments + (positicket.TicketingBalanceReport?.TotalPrePayments ?? 0) + (positicket.TicketingBalanceReport?.TotalOnAccountVouchers ?? 0) + (positicket.TicketingBalanceReport?.TotalOnAccountETickets ?? 0);
 			
 			var printLines = new List<PrintLineBase>();
 
@@ -157,6 +157,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport
 			printLines.Add(bottomHalfColumns);
 			
 			printLines.Add(FormatBalanceReportField(receiptInfo.Translate("Deposits"), positicket.TotalDeposits));
+			printLines.Add(FormatBalanceReportField(receiptInfo.Translate("Withdrawal"), positicket.TotalWithdrawals));
 			printLines.Add(FormatBalanceReportField(receiptInfo.Translate("ItemsCount"), positicket.ItemsCount.ToString("0.##")));
 
 			if (positicket.TicketingBalanceReport == null)
@@ -182,7 +183,8 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport
 					Text = receiptInfo.Translate("CreditCards"),
 					TextAlign = TextAlign.Left,
 					Width = 45
-				}
+				},
+				new PrintColumn { Text = receiptInfo.Translate("OtherPayments"), TextAlign = TextAlign.Left, Width = 45 }
 			};
 
 			var paymentMiddleRow = new List<PrintColumn>
@@ -198,7 +200,8 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport
 					Text = $"{positicket.EftPaymentCount} x",
 					TextAlign = TextAlign.Left,
 					Width = 18
-				}
+				},
+				new PrintColumn { Text = $"{positicket.OtherPaymentCount} x", TextAlign = TextAlign.Left, Width = 18 }
 			};
 				
 			var paymentBottomRow = new List<PrintColumn>
@@ -214,7 +217,8 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport
 					Text = positicket.EftBalance.ToString("0.00"),
 					TextAlign = TextAlign.Right,
 					Width = 35
-				}
+				},
+				new PrintColumn { Text = positicket.TotalOtherPayments.ToString("0.00"), TextAlign = TextAlign.Right, Width = 35 }
 			};
 
 			if (positicket.EftPayments.Count > 0)
