@@ -86,6 +86,8 @@ namespace Alvono.Base.PosTicket
 
         public int CashPaymentCount { get; set; }
 
+        public int OtherPaymentCount { get; set; }
+
         // Calculated
         public Decimal CashBalance => InitialCash + TotalCashPayments + TotalDeposits + TotalWithdrawals;
 

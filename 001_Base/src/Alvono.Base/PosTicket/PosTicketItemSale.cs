@@ -4,6 +4,8 @@ using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.SaleModel;
 using VeltaZa.Common.Models.VeltaZa.Enums;
+using Alvono.Base.Base.Utils.ReceiptObjects;
+using Alvono.Base.PrintObjects;
 
 namespace Alvono.Base.PosTicket
 {
@@ -62,6 +64,23 @@ namespace Alvono.Base.PosTicket
         public List<PosTicketFormData> FormData { get; set; } = new List<PosTicketFormData>();
         public List<List<PosTicketFormData>> FormDataPerUnit { get; set; } = new List<List<PosTicketFormData>>();
         public PosTicketTicketDetails TicketDetails { get; set; }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            var description = ItemDescription ?? Description;
+            var lines = new List<PrintLineBase>
+            {
+                PrintLineText.CreateLeftRight(string.IsNullOrEmpty(VariantDescription) ? description : $"{description} {VariantDescription}", (Qty * Price).ToString("0.00")),
+                PrintLineText.CreateLeft($"  {Qty:0.###} x {Price:0.00}")
+            };
+            if (Discount != 0)
+                lines.Add(PrintLineText.CreateLeftRight($"  {receiptInfo.Translate("Discount")}", (-Discount).ToString("0.00")));
+            if (Refunded)
+                lines.Add(PrintLineText.CreateLeft($"  {receiptInfo.Translate("Refunded")}"));
+            if (!string.IsNullOrEmpty(Remark))
+                lines.Add(PrintLineText.CreateLeft($"  {Remark}"));
+            return lines;
+        }
     }
 
     /// <summary>

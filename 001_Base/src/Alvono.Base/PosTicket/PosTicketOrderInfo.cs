@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
+using Alvono.Base.Base.Utils.ReceiptObjects;
+using Alvono.Base.PrintObjects;
 
 namespace Alvono.Base.PosTicket
 {
@@ -59,5 +61,10 @@ namespace Alvono.Base.PosTicket
         public bool Scanned { get; set; }
         public bool Entered { get; set; }
         public bool Cancelled { get; set; }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            return new List<PrintLineBase> { PrintLineText.CreateLeftRight($"{FlightPrefix}{FlightNumber}", $"{DepartureCode}-{DestinationCode} {DepartureDate:dd/MM/yyyy}") };
+        }
     }
 }

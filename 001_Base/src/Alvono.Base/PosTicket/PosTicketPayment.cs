@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.Base.PrintObjects;
+using Alvono.Base.Base.Utils.ReceiptObjects;
 
 namespace Alvono.Base.PosTicket
 {
@@ -35,12 +36,28 @@ namespace Alvono.Base.PosTicket
         public int ProviderType { get; set; }
         public string TerminalId { get; set; }
         public List<PrintLineBase> TicketPrintLines { get; set; }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            var lines = new List<PrintLineBase> { PrintLineText.CreateLeftRight(string.IsNullOrEmpty(CardName) ? receiptInfo.Translate("EFT") : CardName, Amount.ToString("0.00")) };
+            if (SignatureRequired)
+            {
+                lines.Add(new PrintLineEmpty(2));
+                lines.Add(PrintLineText.CreateLeft($"{receiptInfo.Translate("Signature")}: ____________________"));
+            }
+            return lines;
+        }
     }
 
     public class PosTicketFoodTicketPayment : PosTicketPayment
     {
         public PosTicketFoodTicketPayment() : base(TicketObjectTypes.FoodTicketPayment, "FoodTicketPayment")
         {
+        }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            return new List<PrintLineBase> { PrintLineText.CreateLeftRight(receiptInfo.Translate("FoodTickets"), Amount.ToString("0.00")) };
         }
     }
 
@@ -51,6 +68,11 @@ namespace Alvono.Base.PosTicket
         }
 
         public string InvoiceNumber { get; set; }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            return new List<PrintLineBase> { PrintLineText.CreateLeftRight($"{receiptInfo.Translate("OnAccount")} {InvoiceNumber}", Amount.ToString("0.00")) };
+        }
     }
 
     public class PosLoyaltyCardPayment : PosTicketPayment
@@ -63,5 +85,14 @@ namespace Alvono.Base.PosTicket
         public string Barcode { get; set; }
         public int CustomerId { get; set; }
         public long SchemaId { get; set; }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            return new List<PrintLineBase>
+            {
+                PrintLineText.CreateLeftRight(receiptInfo.Translate("LoyaltyCard"), Amount.ToString("0.00")),
+                PrintLineText.CreateLeftRight($"  {receiptInfo.Translate("BurnedPoints")}", BurnedPoints.ToString("0.##"))
+            };
+        }
     }
 }

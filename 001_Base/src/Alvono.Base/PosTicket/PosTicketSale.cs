@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.SaleModel;
+using Alvono.Base.Base.Utils.ReceiptObjects;
+using Alvono.Base.PrintObjects;
 
 namespace Alvono.Base.PosTicket
 {
@@ -95,5 +97,11 @@ namespace Alvono.Base.PosTicket
         public string RoomName { get; set; }
         public int TableId { get; set; }
         public string TableName { get; set; }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            var table = string.IsNullOrEmpty(RoomName) ? TableName : string.IsNullOrEmpty(TableName) ? RoomName : $"{RoomName} - {TableName}";
+            return new List<PrintLineBase> { PrintLineText.CreateLeftRight(receiptInfo.Translate("Table"), table) };
+        }
     }
 }

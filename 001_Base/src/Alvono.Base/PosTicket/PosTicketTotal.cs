@@ -1,5 +1,8 @@
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
+using System.Collections.Generic;
+using Alvono.Base.Base.Utils.ReceiptObjects;
+using Alvono.Base.PrintObjects;
 
 namespace Alvono.Base.PosTicket
 {
@@ -19,6 +22,15 @@ namespace Alvono.Base.PosTicket
         public decimal ReturnAmount { get; set; }
         public int ReturnCount { get; set; }
         public bool UseVat { get; set; }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            var items = receiptInfo.Translate(TotalQty == 1 ? "Item_LowerCase" : "Items_LowerCase");
+            return new List<PrintLineBase>
+            {
+                PrintLineBase.FormatTwoColumns($"{receiptInfo.Translate("Total")} {TotalQty:0.###} {items}", $"{receiptInfo.CurrencyShortName} {TotalAmount:0.00}", FontType.Bold)
+            };
+        }
     }
 
     /// <summary>
@@ -35,5 +47,13 @@ namespace Alvono.Base.PosTicket
         public decimal TaxAmount { get; set; }
         public decimal InclusiveAmount { get; set; }
         public decimal ExclusiveAmount { get; set; }
+
+        public IEnumerable<PrintLineBase> GetPrintLines(string format)
+        {
+            return new List<PrintLineBase>
+            {
+                new PrintLineText { Center = new PrintObject { Text = string.Format(format, $"{TaxRate:0.00}%", ExclusiveAmount.ToString("0.00"), TaxAmount.ToString("0.00")) } }
+            };
+        }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
+using System.Collections.Generic;
+using Alvono.Base.Base.Utils.ReceiptObjects;
+using Alvono.Base.PrintObjects;
 
 namespace Alvono.Base.PosTicket
 {
@@ -31,6 +34,16 @@ namespace Alvono.Base.PosTicket
         }
 
         public bool Offline { get; set; }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            return new List<PrintLineBase>
+            {
+                PrintLineText.CreateLeftRight(receiptInfo.Translate("RefundTicket"), $"{LocationNumber}/{DeviceNumber:D3} {TicketNumber:D6}"),
+                PrintLineText.CreateLeftRight(receiptInfo.Translate("Date"), $"{TransactionDate:dd/MM/yyyy HH:mm}"),
+                new PrintLineEmpty(1)
+            };
+        }
     }
 
     public class PosTicketMergeInfo : PosTicketTransactionInfo
@@ -48,5 +61,10 @@ namespace Alvono.Base.PosTicket
 
         public Guid Id { get; set; }
         public DateTime Created { get; set; }
+
+        public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
+        {
+            return new List<PrintLineBase> { PrintLineText.CreateLeftRight(receiptInfo.Translate("OfflineTransaction"), $"{Created:dd/MM/yyyy HH:mm}") };
+        }
     }
 }

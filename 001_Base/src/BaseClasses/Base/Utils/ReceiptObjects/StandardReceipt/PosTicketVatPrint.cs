@@ -9,9 +9,9 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.StandardReceipt
 {
     public class PosTicketVatPrint : ReceiptObject
     {
-        private readonly PosTicket.Base.PosTicket _posTicket;
+        private readonly Alvono.Base.PosTicket.Base.PosTicket _posTicket;
 
-        public PosTicketVatPrint(PosTicket.Base.PosTicket posTicket)
+        public PosTicketVatPrint(Alvono.Base.PosTicket.Base.PosTicket posTicket)
         {
             _posTicket = posTicket;
         }

@@ -12,11 +12,11 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.Kitchen
         public override List<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
         {
             var posTicket = receiptInfo.PosTicket;
-            SaleModel.Sale tableOrder = null;
+            Alvono.SaleModel.Sale tableOrder = null;
             if (posTicket.TicketTypeEnum == TicketTypeEnum.KitchenPrint)
             {
                 posTicket = receiptInfo.PosTicket.GetFirstOfType<PosTicketPrintCopy>().OriginalPosTicket;
-                tableOrder = posTicket.GetFirstOfType<Base.PosTicket.PosTicketSale>()?.Sale;
+                tableOrder = posTicket.GetFirstOfType<PosTicketSale>()?.Sale;
             }
 
             var posTicketTableInfo = posTicket.GetFirstOfType<Alvono.Base.PosTicket.PosTicketTableInfo>();

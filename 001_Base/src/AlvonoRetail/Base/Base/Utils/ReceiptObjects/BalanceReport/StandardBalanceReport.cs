@@ -214,7 +214,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport
 				},
 				new PrintColumn
 				{
-					Text = positicket.EftBalance.ToString("0.00"),
+					Text = positicket.TotalEftPayments.ToString("0.00"),
 					TextAlign = TextAlign.Right,
 					Width = 35
 				},
