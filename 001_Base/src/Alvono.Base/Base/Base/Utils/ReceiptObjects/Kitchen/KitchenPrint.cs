@@ -12,7 +12,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.Kitchen
         public override List<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)
         {
             var posTicket = receiptInfo.PosTicket;
-            SaleModel.Sale tableOrder = null;
+            Alvono.SaleModel.Sale tableOrder = null;
             if (posTicket.TicketTypeEnum == TicketTypeEnum.KitchenPrint)
             {
                 posTicket = receiptInfo.PosTicket.GetFirstOfType<PosTicketPrintCopy>().OriginalPosTicket;
