@@ -5,9 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using DiscountEngine.Core.Utils;
+using Alvono.Base.Utils;
 using Alvono.Base.Extensions;
-using Alvono.Base.SaleModel.DiscountEngine;
 
 namespace DiscountEngine.Core
 {
@@ -315,7 +314,7 @@ namespace DiscountEngine.Core
 
         private static List<PromotionApplication> ApplyBenefits(List<PromotionMatchCombination> combinedCandidates, Dictionary<long, SalePromotion> promotionMap, List<SaleLine> saleLines, List<SaleTrigger> triggers, SaleDiscountSettings settings, SaleDiscountEngineCard card)
         {
-            var ticketAmountPromotions = promotionMap.Values.Where(p => p.ItemCount == 0 && p.BenefitType == BenefitTypes.FIXED_DISCOUNT).ToList();
+            var ticketAmountPromotions = promotionMap.Values.Where(p => p.ItemCount == 0 && p.BenefitType == BenefitTypes.Amount).ToList();
 
             var resultApplications = new List<PromotionApplication>(combinedCandidates.Count);
 
@@ -338,8 +337,8 @@ namespace DiscountEngine.Core
 
                 Func<BenefitTypes, int> orderingFunc = (type) =>
                 {
-                    if (type == BenefitTypes.PERCENTAGE) return 1;
-                    if (type == BenefitTypes.FIXED_PRICE) return 2;
+                    if (type == BenefitTypes.Perc) return 1;
+                    if (type == BenefitTypes.ForAmount) return 2;
                     return 3;
                 };
 
@@ -374,7 +373,7 @@ namespace DiscountEngine.Core
                 promotion = promotion.Copy().With(p =>
                 {
                     //The split discounts are intented as cheapest item discounts by now.
-                    p.BenefitType = BenefitTypes.FIXED_DISCOUNT;
+                    p.BenefitType = BenefitTypes.Amount;
                     p.BenefitAmount = application.TotalDiscount;
                     p.BenefitItemCount = p.ItemCount;
                 });
@@ -616,7 +615,7 @@ namespace DiscountEngine.Core
                         ItemTagIds = string.Join(",", saleLine.ItemTagIds.OrderBy(i => i).Select(i => i.ToString()).ToArray())
                     })
                     .Select((grp, index) => new SaleLine(grp.Key.ItemId, grp.Key.ItemGroupId, grp.Key.ItemSubGroupId, grp.Key.BrandId, grp.Sum(l => l.Qty), grp.Key.Price, maxId + index + 1, grp.Key.AllowDiscount,
-                    !string.IsNullOrEmpty(grp.Key.ItemTagIds) ? grp.Key.ItemTagIds.Split(',').Select(s => Convert.ToInt64(s)).OrderBy(s => s).ToList() : new List<long>()))
+                    !string.IsNullOrEmpty(grp.Key.ItemTagIds) ? grp.Key.ItemTagIds.Split(',').Select(s => Convert.ToInt64(s)).OrderBy(s => s).ToList() : new List<long>(), 0m, 0, false))
                     .Union(manualDiscountSaleLinesCopy);
 
             return result.ToList();
@@ -648,7 +647,7 @@ namespace DiscountEngine.Core
         {
             return new
             {
-                PromotionId = promotion.ItemCount == 0 && promotion.BenefitType == BenefitTypes.FIXED_DISCOUNT ? promotion.PromotionId : 0L,
+                PromotionId = promotion.ItemCount == 0 && promotion.BenefitType == BenefitTypes.Amount ? promotion.PromotionId : 0L,
                 promotion.BenefitItemCount,
                 promotion.BenefitType,
                 promotion.ItemCount,

@@ -14,9 +14,9 @@ namespace DiscountEngine.Core
             Sale sale)
         {
             var itemIds = sale.SaleLines.Select(s => s.ItemId);
-            var itemGroupIds = sale.SaleLines.Select(s => s.ItemGroupId);
-            var itemSubGroupIds = sale.SaleLines.Select(s => s.ItemSubGroupId);
-            var brandIds = sale.SaleLines.Where(s => s.ItemBrandId != null).Select(s => s.ItemBrandId.Value);
+            var itemGroupIds = sale.SaleLines.Select(s => (long)s.ItemGroupId);
+            var itemSubGroupIds = sale.SaleLines.Select(s => (long)s.ItemSubGroupId);
+            var brandIds = sale.SaleLines.Where(s => s.ItemBrandId != null).Select(s => (long)s.ItemBrandId.Value);
             var tagIds = sale.SaleLines.Select(s => s.ItemTagIds);
 
             var applicablePromotions = promotions.Where(p =>
@@ -102,11 +102,11 @@ namespace DiscountEngine.Core
 
             switch (promotionTrigger.TriggerType)
             {
-                case TriggerTypes.FullBarcode:
-                case TriggerTypes.ItemCode:
+                case TriggerTypes.BarcodeScan:
+                case TriggerTypes.ManualAction:
                     result = saleTrigger.Barcode.Equals(promotionTrigger.Barcode);
                     break;
-                case TriggerTypes.PartialBarcode:
+                case TriggerTypes.BarcodePattern:
                     var indexFirstAsterisk = promotionTrigger.Barcode.IndexOf('*');
                     var indexLastAsterisk = promotionTrigger.Barcode.LastIndexOf('*');
                     if (indexFirstAsterisk >= 0 && indexFirstAsterisk == indexLastAsterisk)
@@ -123,7 +123,7 @@ namespace DiscountEngine.Core
                         }
 
                     break;
-                case TriggerTypes.Card:
+                case TriggerTypes.LoyaltyCard:
                     if (card != null)
                         result = saleTrigger.Barcode.Equals(card.Barcode)
                                  && promotionTrigger.Barcode.Equals(card.SchemaId.ToString());

@@ -4,7 +4,6 @@ using System.Linq;
 using Alvono.SaleModel;
 using Alvono.SaleModel.DiscountEngine;
 using DiscountEngine.Core.Extensions;
-using Alvono.Base.SaleModel.DiscountEngine;
 
 namespace DiscountEngine.Core
 {
@@ -94,8 +93,8 @@ namespace DiscountEngine.Core
 
         public Func<SaleLine, decimal> BuildApplier(SalePromotion promotion, PromotionMatch match, DiscountOnDiscountModes discountOnDiscountMode)
         {
-            Func<SaleLine, decimal> priceGetter = (SaleLine saleLine) => discountOnDiscountMode == DiscountOnDiscountModes.CalculateOnNotDiscountedPrices ? saleLine.Price : saleLine.Price - saleLine.Discount;
-            if (promotion.ItemCount == 0 && promotion.BenefitType == BenefitTypes.Percentage)
+            Func<SaleLine, decimal> priceGetter = (SaleLine saleLine) => discountOnDiscountMode == DiscountOnDiscountModes.CalculateFromOriginalPrice ? saleLine.Price : saleLine.Price - saleLine.Discount;
+            if (promotion.ItemCount == 0 && promotion.BenefitType == BenefitTypes.Perc)
             {
                 return (SaleLine saleLine) => (priceGetter(saleLine) * promotion.BenefitAmount) / 100;
             }
@@ -107,7 +106,7 @@ namespace DiscountEngine.Core
 
         private static void ApplyTicketDiscount(SalePromotion promotion, PromotionMatch match, PromotionApplication state, IEnumerable<SaleLine> saleLines, HashSet<int> allowedDiscountTypes, DiscountOnDiscountModes discountOnDiscountMode, PromotionApplication globalState, SaleDiscountEngineCard card)
         {
-            if (promotion.BenefitType == BenefitTypes.FixedAmt)
+            if (promotion.BenefitType == BenefitTypes.Amount)
             {
                 var totalAmountPerMatch = 0m;
                 for (var i = 0; i < saleLines.Count(); i++)
@@ -166,7 +165,7 @@ namespace DiscountEngine.Core
             }
             else
             {
-                if (promotion.BenefitType == BenefitTypes.Percentage)
+                if (promotion.BenefitType == BenefitTypes.Perc)
                 {
                     for (var idx = 0; idx < saleLines.Count(); idx++)
                     {
@@ -184,7 +183,7 @@ namespace DiscountEngine.Core
                 }
                 else
                 {
-                    if (promotion.BenefitType == BenefitTypes.UnitPrice)
+                    if (promotion.BenefitType == BenefitTypes.ForAmount)
                     {
                         for (var idx = 0; idx < saleLines.Count(); idx++)
                         {
@@ -205,7 +204,7 @@ namespace DiscountEngine.Core
 
         private static decimal CalculateBasePriceForDiscount(decimal originalPrice, decimal totalDiscount, DiscountOnDiscountModes discountOnDiscountMode)
         {
-            return discountOnDiscountMode == DiscountOnDiscountModes.CalculateOnDiscountedPrices
+            return discountOnDiscountMode == DiscountOnDiscountModes.CalculateFromDiscountedPrice
                             ? originalPrice - totalDiscount
                             : originalPrice;
         }
@@ -255,11 +254,11 @@ namespace DiscountEngine.Core
                             continue;
                         }
 
-                        if (promotion.BenefitType == BenefitTypes.Percentage) {
+                        if (promotion.BenefitType == BenefitTypes.Perc) {
                             var benefitAmount = Math.Min(promotion.BenefitAmount, 100);
                             currentDetail.SaleLineDiscounts.Add(new SaleLineDiscount((basePriceForDiscount * benefitAmount / 100).Round(2), promotion.PromotionType, promotion.BenefitType, promotion.PromotionId));
                         }
-                        else if (promotion.BenefitType == BenefitTypes.FixedAmt)
+                        else if (promotion.BenefitType == BenefitTypes.Amount)
                         {
                             var effectiveBenefit = (promotion.BenefitAmount / totalAmountPerMatch * price).Round(2);
                             if (itemsLeft == 1)
@@ -273,7 +272,7 @@ namespace DiscountEngine.Core
 
                             currentDetail.SaleLineDiscounts.Add(new SaleLineDiscount(Math.Min(basePriceForDiscount, effectiveBenefit), promotion.PromotionType, promotion.BenefitType, promotion.PromotionId));
                         }
-                        else if (promotion.BenefitType == BenefitTypes.UnitPrice)
+                        else if (promotion.BenefitType == BenefitTypes.ForAmount)
                         {
                             var effectiveBenefit = (totalAmountForBenefit / totalAmountPerMatch * price).Round(2);
                             if (itemsLeft == 1 || (qty == 1 && isScaling))
