@@ -107,11 +107,14 @@ namespace DiscountEngine.Core.Tests
         [Fact]
         public void ManualLineAndTicketDiscounts()
         {
-            var line = SaleManualDiscount.CreateManualDiscount(2, BenefitTypes.Perc, 10);
-            Assert.Equal(new[] { 0m, 0.5m }, Discounts(Process(NewSale(Line(1, 1, 2, 10), Line(2, 2, 1, 5)), null, line)));
+            // as 007 does: manual discounts kept on the sale and handed in with the promotions
+            var sale = NewSale(Line(1, 1, 2, 10), Line(2, 2, 1, 5));
+            sale.ManualDiscounts.Add(SaleManualDiscount.CreateManualDiscount(2, BenefitTypes.Perc, 10));
+            Assert.Equal(new[] { 0m, 0.5m }, Discounts(Process(sale, null, sale.ManualDiscounts.GetAll().ToArray())));
 
-            var ticket = SaleManualDiscount.CreateTicketDiscount(BenefitTypes.Amount, 3);
-            Assert.Equal(new[] { 2.4m, 0.6m }, Discounts(Process(NewSale(Line(1, 1, 2, 10), Line(2, 2, 1, 5)), null, ticket)));
+            // a ticket amount spread over the units by price; without stacking it competes with the line discount and wins
+            sale.ManualDiscounts.Add(SaleManualDiscount.CreateTicketDiscount(BenefitTypes.Amount, 3));
+            Assert.Equal(new[] { 2.4m, 0.6m }, Discounts(Process(sale, null, sale.ManualDiscounts.GetAll().ToArray())));
 
             // a ticket discount stacks on a promotion only where the settings allow it
             var promotion = Promotion(1, BenefitTypes.Perc, 10, 1, 1);
