@@ -39,6 +39,10 @@ namespace DiscountEngine.Core.Tests
             Assert.Equal(new[] { 2m, 0m }, Discounts(result));
             Assert.Equal(2m, result.TotalDiscount);
             Assert.All(result.Sale.SaleLines[0].SaleLineDetails, d => Assert.Equal(1, d.SaleLineDiscounts.Single().PromotionId));
+
+            // scaling: every whole pair of the five units, in one application
+            var scaling = Promotion(2, BenefitTypes.Perc, 10, 2, 1).With(p => p.Scaling = true);
+            Assert.Equal(4m, Process(NewSale(Line(1, 1, 5, 10)), null, scaling).TotalDiscount);
         }
 
         [Fact]
