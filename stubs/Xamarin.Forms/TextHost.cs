@@ -14,8 +14,7 @@ namespace Xamarin.Forms
     {
         static UiDispatcher _ui;
         static Application _app;
-        static TaskCompletionSource<bool> _alert;
-        static string _alertAccept;
+        static readonly Queue<(string Text, string Accept, TaskCompletionSource<bool> Answer)> Alerts = new Queue<(string, string, TaskCompletionSource<bool>)>();
         static string _lastPrinted;
         static Page _lastPage;
         static bool _commandSincePrint = true, _running, _lastWasBackground;
@@ -63,23 +62,27 @@ namespace Xamarin.Forms
             }
         }
 
+        /// <summary>Alerts wait in turn; the one shown is answered by the next input line.</summary>
         static Task<bool> ShowAlert(string title, string message, string accept, string cancel)
         {
-            Console.WriteLine(Page.AlertText(title, message, accept, cancel));
-            _alert = new TaskCompletionSource<bool>();
-            _alertAccept = accept;
-            return _alert.Task;
+            var answer = new TaskCompletionSource<bool>();
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                Alerts.Enqueue((Page.AlertText(title, message, accept, cancel), accept, answer));
+                if (Alerts.Count == 1) Console.WriteLine(Alerts.Peek().Text);
+            });
+            return answer.Task;
         }
 
         static void Handle(string line)
         {
             _commandSincePrint = true;
-            if (line == null) { _alert?.TrySetResult(false); _alert = null; _running = false; return; }
-            if (_alert != null)
+            if (line == null) { foreach (var a in Alerts) a.Answer.TrySetResult(false); Alerts.Clear(); _running = false; return; }
+            if (Alerts.Count > 0)
             {
-                var alert = _alert;
-                _alert = null;
-                alert.SetResult(Page.IsAccept(line, _alertAccept));
+                var alert = Alerts.Dequeue();
+                if (Alerts.Count > 0) Console.WriteLine(Alerts.Peek().Text);
+                alert.Answer.SetResult(Page.IsAccept(line, alert.Accept));
                 return;
             }
             var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -145,8 +148,8 @@ namespace Xamarin.Forms
         {
             var page = _app?.VisiblePage;
             if (page == null || page.SendBackButtonPressed()) return;
-            if (_app.Modals.Count > 0) _app.PopModal();
-            else if (page.Parent is NavigationPage nav && nav.Stack.Count > 1) nav.Pop();
+            if (page.Parent is NavigationPage nav && nav.Stack.Count > 1) nav.Pop();
+            else if (_app.Modals.Count > 0) _app.PopModal();
             else Console.WriteLine("nothing to go back to");
         }
 
@@ -160,13 +163,14 @@ namespace Xamarin.Forms
 
         static void PrintIfChanged()
         {
-            if (_app == null || _alert != null) return;
+            if (_app == null || Alerts.Count > 0) return;
             var page = _app.VisiblePage;
             var text = Render(out _targets);
             if (text == _lastPrinted) return;
-            // changes that no command caused (timers, data arriving) print at once, then at most every 5 seconds
-            bool due = _commandSincePrint || !ReferenceEquals(page, _lastPage) || _lastPrinted == null
-                       || !_lastWasBackground || (DateTime.UtcNow - _lastPrint).TotalSeconds >= 5;
+            // a change that no command caused (a timer, data arriving) prints at once when lines come or go,
+            // else at most every 5 seconds, so that a ticking clock does not flood the output
+            bool due = _commandSincePrint || !ReferenceEquals(page, _lastPage) || _lastPrinted == null || !_lastWasBackground
+                       || text.Count(c => c == '\n') != _lastPrinted.Count(c => c == '\n') || (DateTime.UtcNow - _lastPrint).TotalSeconds >= 5;
             if (!due) return;
             Console.Write(text);
             Console.Out.Flush();
@@ -221,7 +225,7 @@ namespace Xamarin.Forms
                     Target(name, Path.GetFileNameWithoutExtension(name ?? ""));
                     break;
                 case Entry entry:
-                    var value = entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text;
+                    var value = entry.Text;
                     lines.Add($"[entry {entry.XName ?? entry.Placeholder ?? ""}: {value}" + (string.IsNullOrEmpty(value) && entry.Placeholder != null ? $"({entry.Placeholder})" : "") + "]");
                     Target(entry.Placeholder);
                     break;

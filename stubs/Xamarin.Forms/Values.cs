@@ -101,20 +101,12 @@ namespace Xamarin.Forms
         public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1, 3) + 1);
     }
 
-    /// <summary>An image by name: an embedded resource, a file or a stream. The text host shows its name.</summary>
+    /// <summary>An image by name: an embedded resource or a file. There are no pixels: the text host shows its name.</summary>
     public class ImageSource
     {
         internal string Name;
-        internal Func<Stream> Open;
-
-        public static ImageSource FromResource(string resource, Assembly sourceAssembly = null)
-        {
-            sourceAssembly ??= Assembly.GetCallingAssembly();
-            return new ImageSource { Name = resource, Open = () => sourceAssembly.GetManifestResourceStream(resource) };
-        }
-
-        public static ImageSource FromFile(string file) => new ImageSource { Name = file, Open = () => File.OpenRead(file) };
-        public static ImageSource FromStream(Func<Stream> stream) => new ImageSource { Name = "stream", Open = stream };
+        public static ImageSource FromResource(string resource, Assembly sourceAssembly = null) => new ImageSource { Name = resource };
+        public static ImageSource FromFile(string file) => new ImageSource { Name = file };
         public static implicit operator ImageSource(string source) => FromFile(source);
         public override string ToString() => Name;
     }
@@ -134,7 +126,7 @@ namespace Xamarin.Forms
         public override string ToString() => _name;
     }
 
-    /// <summary>A value per platform; the platform here is UWP, which takes the UWP value, else WinPhone's, else Default.</summary>
+    /// <summary>A value per platform; the platform here is UWP (Windows), which takes WinPhone's value, else Default.</summary>
     public class OnPlatform<T>
     {
         readonly Dictionary<string, T> _values = new Dictionary<string, T>();
@@ -143,12 +135,10 @@ namespace Xamarin.Forms
         public T Android { get => Get("Android"); set => _values["Android"] = value; }
         public T iOS { get => Get("iOS"); set => _values["iOS"] = value; }
         public T WinPhone { get => Get("WinPhone"); set => _values["WinPhone"] = value; }
-        public T UWP { get => Get("UWP"); set => _values["UWP"] = value; }
-        public T macOS { get => Get("macOS"); set => _values["macOS"] = value; }
 
         public static implicit operator T(OnPlatform<T> p)
         {
-            foreach (var key in new[] { Device.RuntimePlatform, "WinPhone", "Default" })
+            foreach (var key in new[] { "WinPhone", "Default" })
                 if (p._values.TryGetValue(key, out var v)) return v;
             return default;
         }
@@ -190,7 +180,6 @@ namespace Xamarin.Forms
     public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
     [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
     public enum StackOrientation { Vertical, Horizontal }
-    public enum ScrollOrientation { Vertical, Horizontal, Both, Neither }
     public enum Aspect { AspectFit, AspectFill, Fill }
     public enum SelectionMode { None, Single, Multiple }
     public enum ItemSizingStrategy { MeasureAllItems, MeasureFirstItem }

@@ -66,16 +66,14 @@ namespace Xamarin.Forms.Xaml
         public object ProvideValue(IServiceProvider serviceProvider) => new RelativeBindingSource(Mode, AncestorType, AncestorLevel);
     }
 
-    /// <summary>The platform here is UWP: its value, else WinPhone's, else Default, converted to the target's type.</summary>
+    /// <summary>The platform here is UWP (Windows): WinPhone's value, else Default, converted to the target's type.</summary>
     public sealed class OnPlatformExtension : IMarkupExtension
     {
         public object Default { get; set; }
         public object Android { get; set; }
         public object iOS { get; set; }
-        public object UWP { get; set; }
         public object WinPhone { get; set; }
-        public object macOS { get; set; }
-        public object ProvideValue(IServiceProvider serviceProvider) => Target.Convert(serviceProvider, UWP ?? WinPhone ?? Default);
+        public object ProvideValue(IServiceProvider serviceProvider) => Target.Convert(serviceProvider, WinPhone ?? Default);
     }
 
     /// <summary>The idiom here is Desktop: its value, else Default, converted to the target's type.</summary>
