@@ -53,7 +53,7 @@ namespace Xamarin.Forms
         {
             while (true)
             {
-                while (!_ui.IsIdle) Thread.Sleep(50);
+                for (int waited = 0; !_ui.IsIdle && waited < 3000; waited += 50) Thread.Sleep(50);
                 var line = Console.ReadLine();
                 using var done = new ManualResetEventSlim();
                 _ui.Post(() => { try { Handle(line); } finally { done.Set(); } });
