@@ -11,7 +11,7 @@ namespace Alvono.Forms.Extensions
     {
         public TranslateExtension()
         {
-            this.Localizer = Localizer.Default;
+            this.Localizer = Localization.Localizer.Default;
         }
         
         public TranslateExtension(

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using Newtonsoft.Json;
-using Alvono.Base.Base.Exceptions;
-using Alvono.Forms.Base;
 
 namespace Alvono.Forms.Services
 {

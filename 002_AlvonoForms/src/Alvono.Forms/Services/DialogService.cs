@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Alvono.Base.Base.Enums;
-using Alvono.Forms.Commands;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.Models;
-using Alvono.Forms.Models.Constants;
 using Alvono.Forms.ViewModels.Modal;
 using Xamarin.Forms;
 
@@ -284,7 +282,7 @@ namespace Alvono.Forms.Services
             }
             catch (Exception ex)
             {
-                _logService.Exception(ex, false, nameof(Select));
+                _logService.Exception(this, ex, false, nameof(Select));
                 throw ex;
             }
         }
@@ -349,7 +347,7 @@ namespace Alvono.Forms.Services
                         }
                         catch (Exception ex)
                         {
-                            _logService.Exception(ex, false, nameof(Select));
+                            _logService.Exception(this, ex, false, nameof(Select));
                         }
                         finally
                         {
@@ -367,7 +365,7 @@ namespace Alvono.Forms.Services
             }
             catch (Exception ex)
             {
-                _logService.Exception(ex, false, nameof(Select));
+                _logService.Exception(this, ex, false, nameof(Select));
                 throw ex;
             }
         }
@@ -406,6 +404,7 @@ namespace Alvono.Forms.Services
             {
                 Message = message,
                 DialogTitle = dialogTitle,
+                Icon = fontIconEnum,
                 ShowButton = false,
             };
             var result = await _mainThreadService.InvokeOnMainThreadAsync(async () => await _navigationService.ShowModalPage(initialViewModel));
@@ -419,6 +418,7 @@ namespace Alvono.Forms.Services
             {
                 Message = message,
                 DialogTitle = dialogTitle,
+                Icon = fontIconEnum,
             };
             var result = await _mainThreadService.InvokeOnMainThreadAsync(async () => await _navigationService.ShowModalPage(initialViewModel));
             return result.DialogResultSuccess;
@@ -431,6 +431,7 @@ namespace Alvono.Forms.Services
             {
                 Message = message,
                 DialogTitle = dialogTitle,
+                Icon = fontIconEnum,
             };
             var result = await _navigationService.ShowModalPage(initialViewModel);
             return result.DialogResultSuccess;
@@ -446,11 +447,11 @@ namespace Alvono.Forms.Services
         {
             try
             {
-                return _mainThreadService.BeginInvokeOnMainThreadAsync(async () => await _navigationService.ShowProgressDialog(_localizer.Translate(msgToTranslate), _localizer.Translate("InProgressDot"), icon, _localizer));
+                return _mainThreadService.BeginInvokeOnMainThreadAsync(async () => await _navigationService.ShowProgressDialog(_localizer.Translate(msgToTranslate), _localizer.Translate("InProgressDot"), icon, _localizer, false));
             }
             catch (Exception ex)
             {
-                _logService.Exception(ex, false, nameof(ShowProgress));
+                _logService.Exception(this, ex, false, nameof(ShowProgress));
                 return Task.FromException(ex);
             }
         }
@@ -463,7 +464,7 @@ namespace Alvono.Forms.Services
             }
             catch (Exception ex)
             {
-                _logService.Exception(ex, false, nameof(ShowProgressWithButton));
+                _logService.Exception(this, ex, false, nameof(ShowProgressWithButton));
                 return Task.FromException(ex);
             }
         }
@@ -480,7 +481,7 @@ namespace Alvono.Forms.Services
             }
             catch (Exception ex)
             {
-                _logService.Exception(ex, false, nameof(HideProgress));
+                _logService.Exception(this, ex, false, nameof(HideProgress));
                 return Task.FromException(ex);
             }
         }
@@ -501,7 +502,7 @@ namespace Alvono.Forms.Services
             }
             catch (Exception ex)
             {
-                _logService.Exception(ex, false, nameof(WithProgress));
+                _logService.Exception(this, ex, false, nameof(WithProgress));
             }
             finally
             {
@@ -524,7 +525,7 @@ namespace Alvono.Forms.Services
             }
             catch (Exception ex)
             {
-                _logService.Exception(ex, false, nameof(WithProgress));
+                _logService.Exception(this, ex, false, nameof(WithProgress));
             }
             finally
             {
@@ -547,7 +548,7 @@ namespace Alvono.Forms.Services
             }
             catch (Exception ex)
             {
-                _logService.Exception(ex, false, nameof(WithProgress));
+                _logService.Exception(this, ex, false, nameof(WithProgress));
             }
             finally
             {

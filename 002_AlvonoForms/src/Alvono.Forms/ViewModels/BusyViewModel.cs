@@ -1,4 +1,5 @@
 using Alvono.Base;
+using Alvono.Base.BosBase;
 using Alvono.Forms.Interfaces;
 
 namespace Alvono.Forms.ViewModels

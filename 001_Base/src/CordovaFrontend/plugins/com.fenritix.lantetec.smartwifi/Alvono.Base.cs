@@ -907,6 +907,10 @@ namespace Alvono.Base.Base.Enums
     Zoom_out = 59648,
     Zoom_out_map = 58731,
     Sentiment_very_dissatisfied = 59409,
+    Clock = 59573,
+    exclamation_triangle = 57346,
+    IosCloseCircleOutline = 59528,
+    IosSync = 58919,
   }
 } // end namespace
 
@@ -1287,6 +1291,11 @@ namespace Alvono.Base.Common.Enums
     Standalone,
     Adyen,
     Six,
+    Generic,
+    IngenicoIpp320,
+    Worldline,
+    IZettleMobile,
+    SixMobile,
   }
 } // end namespace
 

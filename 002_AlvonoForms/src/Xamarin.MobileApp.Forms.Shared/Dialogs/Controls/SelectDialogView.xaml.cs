@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Alvono.Forms.Dialogs.Base;
 
 namespace Alvono.Forms.Dialogs.Controls
 {

@@ -1,0 +1,8 @@
+namespace Alvono.Forms.Models
+{
+    public class DialogResult<T>
+    {
+        public bool Success { get; set; }
+        public T Value { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Alvono.Forms.Interfaces
+{
+    public interface IRepository<T> : IReadOnlyRepository<T>, IWriteOnlyRepository<T>
+    {
+    }
+}
