@@ -69,24 +69,26 @@ namespace Alvono.Forms.Tests
         [Fact]
         public void Message_confirm_detail_and_progress()
         {
-            bool confirmed = false, progressShown = false;
+            bool confirmed = false, acknowledged = false, progressShown = false;
             var output = Run(async d =>
             {
                 await d.Message("Ticket stored", "Info");
                 confirmed = await d.Confirm("Delete line?");
                 await d.Detail("Receipt 42\nTotal 7.50", "Journal");
+                acknowledged = await d.ShowOk("Paper low", dialogTitle: "Printer");
                 await d.WithProgress(async () =>
                 {
                     await Task.Yield();
                     progressShown = Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is MessagePopupDialogPage;
                 });
                 Assert.Empty(Application.Current.MainPage.Navigation.ModalStack);
-            }, "yes", "tap Close");
+            }, "yes", "tap Close", "tap OK");
 
             Assert.Contains("Info: Ticket stored", output);
             Assert.Contains("Delete line?", output);
             Assert.True(confirmed);
             Assert.Contains("Receipt 42", output);
+            Assert.True(acknowledged);
             Assert.True(progressShown);
         }
 

@@ -39,7 +39,7 @@ namespace Alvono.Forms.ActionHandlers
             Register(new BasicActionHandler(action, handler, undo));
         }
 
-        public async Task<ActionHandleAggregatedResult> Handle(ActionHandlerEnum action, object data)
+        public async Task<ActionHandleAggregatedResult> Handle(ActionHandlerEnum action, object data = null)
         {
             var result = new ActionHandleAggregatedResult();
 

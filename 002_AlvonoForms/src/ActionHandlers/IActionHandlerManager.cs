@@ -6,7 +6,7 @@ namespace Alvono.Forms.ActionHandlers
 {
     public interface IActionHandlerManager
     {
-        Task<ActionHandleAggregatedResult> Handle(ActionHandlerEnum action, object data);
+        Task<ActionHandleAggregatedResult> Handle(ActionHandlerEnum action, object data = null);
         void Register(ActionHandlerEnum action, Func<object, Task<ActionHandleResult>> handler, Func<object, Task<ActionHandleResult>> undo = null);
         void Register(IActionHandler handler);
     }
