@@ -82,7 +82,7 @@ namespace Alvono.Forms.Tests
                     progressShown = Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is MessagePopupDialogPage;
                 });
                 Assert.Empty(Application.Current.MainPage.Navigation.ModalStack);
-            }, "yes", "tap Close", "tap OK");
+            }, "ok", "yes", "tap Close", "tap OK");
 
             Assert.Contains("Info: Ticket stored", output);
             Assert.Contains("Delete line?", output);
