@@ -29,7 +29,7 @@ namespace Lantetec.Domain.Services.SaleServices
            
         public async Task<bool> OpenInvoiceAsync(Sale sale)
         {
-            await _busyService.Start("", cancelVisible: true);
+            _busyService.Start("");
             var invoiceDirectory = Path.Combine(_storageService.MyDocumentsPath, "Invoices");
             
             var result = await _bosApiService.DownloadInvoice(sale);
@@ -56,7 +56,7 @@ namespace Lantetec.Domain.Services.SaleServices
                 await _platformFeatures.OpenPdfAsync(invoicePath);
                 await Task.Delay(1000);
             });
-            await _busyService.Stop();         
+            _busyService.Stop();         
 
             return await _dialogService.Confirm(_localizer.Translate("InvoiceSuccessffulyPrintedQuestion"), "");
         }

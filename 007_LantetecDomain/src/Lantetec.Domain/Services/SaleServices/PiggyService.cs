@@ -43,9 +43,9 @@ namespace Lantetec.Domain.Services.SaleServices
                 if (!contactResult.IsSuccess)
                 {
                    
-                    await _busyService.Start("", cancelVisible: true);
+                    _busyService.Start("");
                     var identifier = await _piggyApiService.GetContactIdentifierAsync(sale.PosLoyaltyCard.Barcode);
-                    await _busyService.Stop();
+                    _busyService.Stop();
                     if (!identifier.IsSuccess)
                     {
                         await _dialogService.Message(identifier.Error.Message, "");
@@ -64,9 +64,9 @@ namespace Lantetec.Domain.Services.SaleServices
                 if (uuid != null)
                 {
 
-                    await _busyService.Start("", cancelVisible: true);
+                    _busyService.Start("");
                     var response = await _piggyApiService.GetRewardsAsync(uuid);
-                    await _busyService.Stop();
+                    _busyService.Stop();
                     if (!response.IsSuccess)
                     {
                         await _dialogService.Message(response.Error.Message, "");
@@ -143,9 +143,9 @@ namespace Lantetec.Domain.Services.SaleServices
         {
             async Task<IList<Contact>> SearchFunction(string searchText)
             {
-                await _busyService.Start("", cancelVisible: true);
+                _busyService.Start("");
                 var response = await _piggyApiService.GetContactByEmailAsync(searchText);
-                await _busyService.Stop();
+                _busyService.Stop();
                 if (response.IsSuccess)
                 {
                     return new List<Contact> { response.Result };
