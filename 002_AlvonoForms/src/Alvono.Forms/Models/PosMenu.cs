@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Alvono.Base;
-using Alvono.Base.BosBase;
 using Alvono.Base.Base.Enums;
 using Alvono.Base.Extensions;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using Alvono.Base;
-using Alvono.Base.BosBase;
 using Alvono.Forms.Interfaces;
 
 namespace Alvono.Forms.ViewModels

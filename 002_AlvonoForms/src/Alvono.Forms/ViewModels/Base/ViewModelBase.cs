@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Alvono.Base.BosBase;
+using Alvono.Base;
 using Alvono.Forms.Interfaces;
 using Xamarin.Forms;
 
