@@ -6,7 +6,8 @@ namespace Alvono.Base.Enum
         Promotion, Floor, DeviceMenuConfiguration, ReceiptConfiguration, ItemAddon, ItemTicketInfo, 
         ItemVariants, ItemComponents, PromotionSetting, VatGroup, Device, ItemFormSchema, Currency, VmrGroup, VmrRate, Customer, PriceLine, 
         Airport, Flight, Order, SaleChannel, LocationGroup, PackageDeposit, LoyaltyCardSchema, AgeGroup, PaymentType,
-        BocaTemplate, PromotionClass
+        BocaTemplate, PromotionClass,
+        ClosingDayRecord
     }
 
 }
