@@ -1,4 +1,5 @@
 using Alvono.Base.Base.Enums;
+using Alvono.Base.Common.Enums;
 using SQLite;
 using System;
 using System.Collections.Generic;

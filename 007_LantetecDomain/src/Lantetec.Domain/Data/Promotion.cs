@@ -80,7 +80,7 @@ namespace Lantetec.Domain.Data
                 ItemCount = this.ItemCount,
                 MinAmount = this.MinAmount,
                 MaxAmount = this.MaxAmount,
-                MixLevel = (Alvono.SaleModel.DiscountEngine.MixLevel)this.MixLevel,
+                MixLevel = (Alvono.SaleModel.DiscountEngine.MixLevels)this.MixLevel,
                 Name = this.Name,
                 PromotionId = this.PromotionId,
                 PromotionNumber = this.PromotionNumber,
@@ -93,7 +93,7 @@ namespace Lantetec.Domain.Data
                     MultiUse = t.MultiUse,
                     PromotionId = t.PromotionId,
                     PromotionTriggerId = t.PromotionTriggerId,
-                    TriggerType = (int)t.TriggerType
+                    TriggerType = (Alvono.SaleModel.DiscountEngine.TriggerTypes)t.TriggerType
                 }).ToList() : new List<SalePromotionTrigger>(),
                 PromotionsLists = this.PromotionsLists != null ? this.PromotionsLists.Select(l => new Alvono.SaleModel.DiscountEngine.SalePromotionList()
                 {

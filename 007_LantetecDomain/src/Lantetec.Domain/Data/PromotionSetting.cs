@@ -1,4 +1,3 @@
-using Alvono.Base.SaleModel.DiscountEngine;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Alvono.SaleModel.DiscountEngine;

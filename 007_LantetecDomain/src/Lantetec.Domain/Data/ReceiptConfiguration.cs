@@ -1,6 +1,5 @@
 using Alvono.Base.Enum;
 using Alvono.Base.PrintObjects;
-using Alvono.SaleModel.Helper;
 using Newtonsoft.Json;
 using SQLite;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using Alvono.Base.Data;
-using Alvono.Base.Reseller;
 using SQLite;
 using System.Collections.Generic;
 using Lantetec.Domain.Data.Partial;

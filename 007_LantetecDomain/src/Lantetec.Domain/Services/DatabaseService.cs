@@ -19,6 +19,7 @@ namespace Lantetec.Domain.Services
     {
         public abstract SQLiteConnection Connection { get; set; }
         public abstract void InitializeSqlite();
+        protected virtual Type MigrationMarker => typeof(IMainDatabaseMigration);
         public string DatabaseFileName { get; set; }
 
         public void DeInitializeSqlite()
@@ -60,7 +61,7 @@ namespace Lantetec.Domain.Services
             }
             catch (Exception e)
             {
-                logService.Exception(this, e, context: "Backup", message: "Failed to get size");
+                logService.Exception(this, e, method: "Backup", message: "Failed to get size");
             }
 
             return fileName;
@@ -94,7 +95,7 @@ namespace Lantetec.Domain.Services
             {
                 var migrationTypes = GetType()
                     .Assembly.GetTypes()
-                    .Where(x => x.BaseType == typeof(Database.Migration))
+                    .Where(x => x.BaseType == typeof(Database.Migration) && MigrationMarker.IsAssignableFrom(x))
                     .ToList();
                 if (migrationTypes.Any())
                 {
@@ -153,7 +154,7 @@ namespace Lantetec.Domain.Services
                 {
                     migration.Run(Connection);
                     migration.Applied = DateTime.Now;
-                    Connection.Insert(migration);
+                    Connection.Insert(migration, typeof(Database.Migration));
                 }
             });
         }

@@ -43,6 +43,7 @@ namespace Lantetec.Domain.Services
 
             if (!createNewTables)
             {
+                Migrate();
                 return;
             }
 
@@ -125,6 +126,7 @@ namespace Lantetec.Domain.Services
             db.Execute("update ItemSubGroup set IsActive = ? where IsActive is null", true);
             db.Execute("update Item set AllowRefund = ? where AllowRefund is null", true);
             db.Execute("UPDATE ItemFormSchemaItem SET [Order] = ? WHERE [Order] IS NULL", 10000);
+            Migrate();
         }
     }
 }

@@ -44,6 +44,8 @@ namespace Lantetec.Domain.Services
             set { _sqliteConnection = value; }
         }
 
+        protected override Type MigrationMarker => typeof(Database.PosTicketDatabaseMigrations.IPosRecordDatabaseMigration);
+
         public override void InitializeSqlite()
         {
             throw new NotImplementedException("Call initialize with password instead.");
@@ -52,17 +54,20 @@ namespace Lantetec.Domain.Services
         public void InitializeSqlite(string password)
         {
             _password = password;
-
-            if (!IsEmpty())
-            {
-                return;
-            }
+            var createNewTables = IsEmpty();
 
             var db = Connection;
-            db.CreateTable<PosTicketRecord>();
-            db.CreateTable<Parameters>();
-            db.CreateTable<PosTicketProcessorState>();
-            db.CreateTable<ParkedOrder>();
+            db.CreateTable<Database.Migration>();
+
+            if (createNewTables)
+            {
+                db.CreateTable<PosTicketRecord>();
+                db.CreateTable<Parameters>();
+                db.CreateTable<PosTicketProcessorState>();
+                db.CreateTable<ParkedOrder>();
+            }
+
+            Migrate();
         }
     }
 }

@@ -1,6 +1,5 @@
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
-using Lantetec.Domain.Localization;
 
 namespace Lantetec.Domain.Data
 {

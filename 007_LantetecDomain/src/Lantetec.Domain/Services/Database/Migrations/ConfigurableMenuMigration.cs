@@ -3,7 +3,7 @@ using SQLite;
 
 namespace Lantetec.Domain.Services.Database.Migrations
 {
-    public class ConfigurableMenuMigration : Migration
+    public class ConfigurableMenuMigration : Migration, IMainDatabaseMigration
     {
         public override string Name { get; set; } = "ConfigurableMenu";
         public override string Version { get; set; } = "1.0.3";

@@ -4,7 +4,7 @@ using Lantetec.Domain.Data;
 
 namespace Lantetec.Domain.Services.Database.Migrations
 {
-    public class DevicePaperWidthMigration : Migration
+    public class DevicePaperWidthMigration : Migration, IMainDatabaseMigration
     {
         public override string Name { get; set; } = "DevicePaperWidthMigration";
 

@@ -4,7 +4,7 @@ using Lantetec.Domain.Data.Sqlite;
 
 namespace Lantetec.Domain.Services.Database.Migrations
 {
-    public class DisableDetailedLoggingMigration : Migration
+    public class DisableDetailedLoggingMigration : Migration, IMainDatabaseMigration
     {
         public override string Name { get; set; } = "DisableDetailedLogging";
 

@@ -1,11 +1,10 @@
 using System;
 using SQLite;
-using Lantetec.Domain.Data.BackOffice;
 using Lantetec.Domain.Data.Partial;
 
 namespace Lantetec.Domain.Services.Database.Migrations
 {
-    public class LoyaltyCardsMigration : Migration
+    public class LoyaltyCardsMigration : Migration, IMainDatabaseMigration
     {
         public override string Name { get; set; } = "LoyaltyCards";
 

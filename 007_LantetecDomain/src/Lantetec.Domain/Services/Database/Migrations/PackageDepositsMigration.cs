@@ -1,11 +1,10 @@
 using System;
 using SQLite;
 using Lantetec.Domain.Data;
-using Lantetec.Domain.Data.BackOffice;
 
 namespace Lantetec.Domain.Services.Database.Migrations
 {
-    public class MissingTablesOldVersionMigration : Migration
+    public class MissingTablesOldVersionMigration : Migration, IMainDatabaseMigration
     {
         public override string Name { get; set; } = "PackageDepositsMigration";
 

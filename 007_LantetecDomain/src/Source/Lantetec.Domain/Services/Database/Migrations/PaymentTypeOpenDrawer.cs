@@ -1,6 +1,7 @@
 using System.Linq;
 using SQLite;
 using Lantetec.Domain.Data;
+using Alvono.Base.Base.Enums;
 using Lantetec.Domain.Enums;
 
 namespace Lantetec.Domain.Services.Database.Migrations
@@ -17,7 +18,7 @@ namespace Lantetec.Domain.Services.Database.Migrations
             AlterIfNotExist<DbPaymentType>(connection, "OpenDrawer", "BOOLEAN NOT NULL DEFAULT FALSE");
             AlterIfNotExist<DbPaymentType>(connection, "OpenDrawerRefund", "BOOLEAN NOT NULL DEFAULT FALSE");
 
-            var paymentTypes = connection.Table<DbPaymentType>().Where(x => x.Category == PaymentCategory.CashPayment).ToList();
+            var paymentTypes = connection.Table<DbPaymentType>().Where(x => x.Category == PaymentTypeCategory.Cash).ToList();
             if (paymentTypes.Any())
             {
                 foreach (var item in paymentTypes)

@@ -15,7 +15,7 @@ namespace Lantetec.Domain.Services.Database.Migrations
 
             connection.Insert(new Reimport
             {
-                Type = Alvono.Base.Base.Enums.FenritixExportRecordType.ClosingDayRecord
+                Type = Alvono.Base.Enum.FenritixExportRecordType.ClosingDayRecord
             });
         }
     }

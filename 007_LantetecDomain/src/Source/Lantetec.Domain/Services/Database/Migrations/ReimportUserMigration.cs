@@ -1,5 +1,4 @@
 using SQLite;
-using QuabeZo.Shared.Enums;
 using Lantetec.Domain.Models;
 
 namespace Lantetec.Domain.Services.Database.Migrations
@@ -14,7 +13,7 @@ namespace Lantetec.Domain.Services.Database.Migrations
         {
             connection.Insert(new Reimport
             {
-                Type = Alvono.Base.Base.Enums.FenritixExportRecordType.Users
+                Type = Alvono.Base.Enum.FenritixExportRecordType.User
             });
         }
     }
