@@ -1,5 +1,4 @@
 using Alvono.Base.PosTicket.Base;
-using Alvono.Base.PosTicket.Sale;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Alvono.Base.Base.Enums;
-using Alvono.Base.Base.Printer.PrintObjects;
 using Alvono.Base.PrintObjects;
 using SkiaSharp;
 
@@ -21,7 +20,7 @@ namespace Lantetec.Ticketstorage.PrintEngine.Printers
                 canvas.DrawImage(image, pos, paint);
                 yPosition += image.Height;
                 lineHeight += image.Height;
-                if (printObject.BarcodeType.ToLower() == "code128" || printObject.BarcodeType.ToLower() == ReceiptBarcodeEnum.CODE128.ToString().ToLower())
+                if (printObject.BarcodeType.ToLower() == "code128" || printObject.BarcodeType.ToLower() == ReceiptBarcodeEnum.Code128.ToString().ToLower())
                 {
                     if (!printObject.PureBarcode)
                     {
@@ -40,7 +39,7 @@ namespace Lantetec.Ticketstorage.PrintEngine.Printers
             }
             if(printObject.Bitmap != null)
             {
-                SKImage data = await GetSkImage(printObject.Bitmap);
+                SKImage data = await GetSkImage((byte[])printObject.Bitmap);
                 SKPoint pos = new SKPoint((lineWidth - data.Width) / 2f, yPosition);
                 canvas.DrawImage(data, pos);
                 lineHeight += data.Height + MeasureHeight(paint) / 2f;
