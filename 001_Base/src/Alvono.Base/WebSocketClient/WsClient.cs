@@ -21,7 +21,7 @@ namespace Alvono.Base.WebSocketCommunication
             _ws.OnError += (s, e) => Disconnected?.Invoke(this, EventArgs.Empty);
             _ws.OnMessage += (sender, e) =>
             {
-                if (Enum.TryParse(e.Data, out WebSocketMessageAction action))
+                if (System.Enum.TryParse(e.Data, out WebSocketMessageAction action))
                 {
                     ActionReceived?.Invoke(this, action);
                 }
@@ -36,7 +36,8 @@ namespace Alvono.Base.WebSocketCommunication
         public void ConnectAsync()
         {
             _ws.WaitTime = TimeSpan.FromSeconds(5);
-            _ws.ConnectAsync();
+            // WebSocketSharp's ConnectAsync starts Connect through Delegate.BeginInvoke, which .NET does not support
+            System.Threading.Tasks.Task.Run(_ws.Connect);
         }
 
         public void Dispose()
