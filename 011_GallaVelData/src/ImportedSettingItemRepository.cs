@@ -20,7 +20,7 @@ namespace GallaVel.Data
 
         public bool CanSplitCart()
         {
-            return Convert.ToBoolean(Get(PosSettingsEnum.CanSplitSale.ToString())?.Value ?? "true");
+            return Convert.ToBoolean(Get(PosSettingsEnum.CanSplitCart.ToString())?.Value ?? "true");
         }
 
         public bool CanOfflineRefund()

@@ -24,5 +24,14 @@ namespace GallaVel.Data
 
             return result;
         }
+
+        /// <summary>
+        /// The fields of the form schemas that are linked to the item.
+        /// </summary>
+        public IEnumerable<ItemFormField> GetFields(long itemId)
+        {
+            var schemaIds = _connection.Table<ItemFormSchemaItem>().Where(s => s.ItemId == itemId).ToList().Select(s => s.SchemaId);
+            return schemaIds.SelectMany(GetFormFieldsForSchema).ToList();
+        }
     }
 }

@@ -302,7 +302,7 @@ namespace GallaVel.Data
             _connection.RemoveRange("ItemPrice", "ItemId", itemIds);
             _connection.RemoveRange("ItemVariant", "ItemId", itemIds);
             _connection.RemoveRange("ItemComponent", "MasterItemId", itemIds);
-            _connection.RemoveRange("ItemImage", "Id", itemIds);
+            _connection.RemoveRange("ItemImage", "ItemId", itemIds);
             _connection.RemoveRange("ItemFormSchemaItem", "ItemId", itemIds);
             _connection.RemoveRange("ItemTicketInfo", "ItemId", itemIds);
         }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Lantetec.Domain.Exceptions;
 using Lantetec.Domain.Interfaces;
 
 namespace GallaVel.Data.Sqlite
@@ -56,7 +55,7 @@ namespace GallaVel.Data.Sqlite
                         result = record;
                     }
 
-                    AddRelatedData(result.ToL());
+                    AddRelatedData(record.ToL());
                     return result;
                 }
 

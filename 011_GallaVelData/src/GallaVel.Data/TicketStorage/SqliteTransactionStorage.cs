@@ -1,8 +1,6 @@
 using Alvono.Base;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket.Base;
-using Alvono.Data;
-using Alvono.Forms.Terminal;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -286,5 +286,15 @@ namespace Alvono.Base.PosTicket.Enums
         /// Ticket generated when payment for an order has been submitted
         /// </summary>
         OrderPayment = 150,
+
+        /// <summary>
+        /// Ticket generated when a parked sale is taken up again (its parked order is removed)
+        /// </summary>
+        ParkedSale = 151,
+
+        /// <summary>
+        /// Ticket generated when the lines of an open sale are edited (an unfinished one is kept as parked order)
+        /// </summary>
+        ItemEdit = 152,
     }
 }

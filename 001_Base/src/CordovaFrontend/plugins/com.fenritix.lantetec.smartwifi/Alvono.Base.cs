@@ -1048,6 +1048,10 @@ namespace Alvono.Base.Base.Enums
     Assigned,
     InProgress,
     Closed,
+    // the states a kitchen screen reports for an order line
+    Received,
+    Preparing,
+    Prepared,
   }
 } // end namespace
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alvono.Base.Base.Enums;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Repositories;
@@ -88,7 +89,7 @@ namespace GallaVel.Data
 
         public List<Order> GetAllOnHold()
         {
-            return Query(x => x.State == OrderState.Hold).ToList();
+            return Query(x => x.State == OrderState.OnHold).ToList();
         }
 
         private Order LoadRelatedData(Order order)

@@ -19,7 +19,7 @@ namespace GallaVel.Data
             orderLineGuids.ForEach(guid =>
             {
                 var orderLine = Query(ol => ol.Guid == guid).Single();
-                _connection.Execute("INSERT INTO OrderLineDevices (OrderLineId, DeviceId) VALUES (?, ?) ", orderLine.OrderLineId, kitchenScreenId);
+                _connection.Execute("INSERT INTO OrderLineDevice (OrderLineId, DeviceId) VALUES (?, ?) ", orderLine.OrderLineId, kitchenScreenId);
             });
         }
 

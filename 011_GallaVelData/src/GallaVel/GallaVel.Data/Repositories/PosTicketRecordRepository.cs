@@ -4,6 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using Alvono.Base.Base.Enums;
 using Alvono.Base.PosTicket.Base;
+using Alvono.Base.PosTicket.Enums;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Repositories;
@@ -96,5 +97,17 @@ namespace GallaVel.Data
             record => record.TicketTypeEnum == PosTicketType.Ordering ||
                       record.TicketTypeEnum == PosTicketType.CardPayment ||
                       record.TicketTypeEnum == PosTicketType.Cashtransaction;
+    }
+
+    /// <summary>
+    /// The ticket types of PosTicketRecord.TicketTypeEnum under the names that the record queries use:
+    /// a reprint is stored as a ticket copy; an order, a card sale and a cash sale are all stored as a sale.
+    /// </summary>
+    public static class PosTicketType
+    {
+        public const TicketTypeEnum Reprint = TicketTypeEnum.TicketCopyPrinted;
+        public const TicketTypeEnum Ordering = TicketTypeEnum.Sale;
+        public const TicketTypeEnum CardPayment = TicketTypeEnum.Sale;
+        public const TicketTypeEnum Cashtransaction = TicketTypeEnum.Sale;
     }
 }
