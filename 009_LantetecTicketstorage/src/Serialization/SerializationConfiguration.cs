@@ -11,7 +11,8 @@ namespace Lantetec.Ticketstorage.Serialization
         {
             PreserveReferencesHandling = PreserveReferencesHandling.Objects,
             ObjectCreationHandling = ObjectCreationHandling.Replace,
-            ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            TypeNameHandling = TypeNameHandling.Auto
         };
     }
 }

@@ -11,6 +11,8 @@ namespace Alvono.Base.PrintObjects
 
         public bool Fill { get; set; }
 
+        public string Color { get; set; }
+
         public PrintObject Left { get; set; }
 
         public PrintObject Center { get; set; }

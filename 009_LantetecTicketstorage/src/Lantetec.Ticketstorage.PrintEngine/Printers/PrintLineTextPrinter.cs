@@ -117,7 +117,7 @@ namespace Lantetec.Ticketstorage.PrintEngine.Printers
 
         private void SetFontType(SKPaint paint, FontType fontType)
         {
-            if (fontType == FontType.B)
+            if (fontType == FontType.Bold)
             {
                 paint.FakeBoldText = true;
                 return;

@@ -44,7 +44,7 @@ namespace Lantetec.Ticketstorage
 
         public bool HasRefundInfo => GetRefundInfo() != null;
 
-        public bool IsStopped => TicketTypeEnum == TicketTypeEnum.Stop;
+        public bool IsStopped => TicketTypeEnum == TicketTypeEnum.StoppedTransaction;
 
         public bool HasMergedTransactions
         {
@@ -69,12 +69,12 @@ namespace Lantetec.Ticketstorage
 
         public PosTicketRefundInfo GetRefundInfo()
         {
-            return GetFirstObjectOfType<PosTicketRefundInfo>(TicketObjectTypes.TicketRefundInfo);
+            return GetFirstObjectOfType<PosTicketRefundInfo>(TicketObjectTypes.RefundInfo);
         }
 
         public IEnumerable<PosTicketMergeInfo> GetMergeInfo()
         {
-            return GetObjectsOfType<PosTicketMergeInfo>(TicketObjectTypes.TicketMergeInfo);
+            return GetObjectsOfType<PosTicketMergeInfo>(TicketObjectTypes.MergeInfo);
         }
 
         public PosTicketDeviceInfo GetDeviceInfo()
@@ -84,12 +84,12 @@ namespace Lantetec.Ticketstorage
 
         public PosTicketSKFiscalization GetSKFiscalization()
         {
-            return GetFirstObjectOfType<PosTicketSKFiscalization>(TicketObjectTypes.FiscalizationObject);
+            return GetFirstObjectOfType<PosTicketSKFiscalization>(TicketObjectTypes.SKFiscalization);
         }
 
-        public Alvono.Base.Base.PosTicket.PosTicketSale GetPosTicketSale()
+        public PosTicketSale GetPosTicketSale()
         {
-            return GetFirstObjectOfType<Alvono.Base.Base.PosTicket.PosTicketSale>(TicketObjectTypes.PosTicketSale);
+            return GetFirstObjectOfType<PosTicketSale>(TicketObjectTypes.Sale);
         }
 
         private IEnumerable<T> GetObjectsOfType<T>(TicketObjectTypes ticketObjectType)

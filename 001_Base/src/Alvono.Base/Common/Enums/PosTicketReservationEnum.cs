@@ -6,6 +6,7 @@ namespace Alvono.Base.Common.Enums
         Reserved = 1,
         NotFound = 2,
         Failed = 3,
-        PendingChanges = 4
+        PendingChanges = 4,
+        AlreadyReserved = 5
     }
 }

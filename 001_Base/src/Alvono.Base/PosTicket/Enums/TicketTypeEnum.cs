@@ -286,5 +286,20 @@ namespace Alvono.Base.PosTicket.Enums
         /// Ticket generated when payment for an order has been submitted
         /// </summary>
         OrderPayment = 150,
+
+        /// <summary>
+        /// Ticket generated when a part of a sale is refunded
+        /// </summary>
+        PartialRefund = 151,
+
+        /// <summary>
+        /// Ticket generated when a payment is refunded
+        /// </summary>
+        PaymentRefund = 152,
+
+        /// <summary>
+        /// Ticket generated when a refund is made without voiding the transaction
+        /// </summary>
+        RefundNoVoidTrans = 153,
     }
 }

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Alvono.Base.Base.PrintObjects;
 using Alvono.Base.PrintObjects;
 using SkiaSharp;
 

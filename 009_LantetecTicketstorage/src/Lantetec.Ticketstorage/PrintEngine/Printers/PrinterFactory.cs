@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Alvono.Base.Base.PrintObjects;
 using Alvono.Base.PrintObjects;
 using SkiaSharp;
 
