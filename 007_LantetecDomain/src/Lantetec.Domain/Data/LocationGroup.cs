@@ -6,7 +6,7 @@ namespace Lantetec.Domain.Data
     public class LocationGroup
     {
         [PrimaryKey]
-        public int Id { get; set; }
+        public long Id { get; set; }
 
         public string Name { get; set; }
 
@@ -22,7 +22,7 @@ namespace Lantetec.Domain.Data
     public class LocationGroupLocation
     {
         [Indexed(Name = "LocationGroupLocation_Key", Order = 1, Unique = true)]
-        public int LocationGroupId { get; set; }
+        public long LocationGroupId { get; set; }
 
         [Indexed(Name = "LocationGroupLocation_Key", Order = 2, Unique = true)]
         public int LocationId { get; set; }
@@ -31,7 +31,7 @@ namespace Lantetec.Domain.Data
     public class LocationGroupItemTag
     {
         [Indexed(Name = "LocationGroupItemTag_Key", Order = 1, Unique = true)]
-        public int LocationGroupId { get; set; }
+        public long LocationGroupId { get; set; }
 
         [Indexed(Name = "LocationGroupItemTag_Key", Order = 2, Unique = true)]
         public long ItemTagId { get; set; }
