@@ -1139,6 +1139,12 @@ namespace Alvono.Base.Common.Enums
     Ticketing,
     Prokasa,
     MyKassa,
+    // the brands (themes) of the POS app (Lantetec.Domain.Configuration.SolutionConfig)
+    Lordatix,
+    Selvenix,
+    ZalraRio,
+    Altazo,
+    Lanmerio,
   }
 } // end namespace
 

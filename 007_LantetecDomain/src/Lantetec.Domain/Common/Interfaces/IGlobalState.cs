@@ -131,7 +131,7 @@ namespace Lantetec.Domain.Interfaces
         int KitchenReceiptCount { get; set; }
         Task<string> GetPosticketDatabasePassword();
         Task SetPosticketDatabasePassword(string password);
-        Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum ReceiptBarcodeMode { get; set; }
+        Alvono.Base.Base.Enums.ReceiptBarcodeEnum ReceiptBarcodeMode { get; set; }
         bool UseLocalParking { get; set; }
         int? PrinterPaperWidth { get; set; }
         OrderNumberPrintingEnum OrderNumberPrinting { get; set; }
