@@ -110,9 +110,9 @@ namespace Xamarin.Forms
             if (origin == SetOrigin.Style) _styled.Add(property); else _styled.Remove(property);
             if (Equals(old, value)) return;
             property.Changing?.Invoke(this, old, value);
+            if (origin != SetOrigin.Binding && binding != null) binding.WriteBack(value); // as Xamarin: the source first, then the change handlers
             property.Changed?.Invoke(this, old, value);
             OnPropertyChanged(property.PropertyName);
-            if (origin != SetOrigin.Binding && binding != null) binding.WriteBack(value);
         }
 
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)

@@ -154,6 +154,8 @@ namespace Xamarin.Forms
         public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
         public Style Style { get => (Style)GetValue(StyleProperty); set => SetValue(StyleProperty, value); }
         public IList<Behavior> Behaviors => _behaviors ??= new Behaviors(this);
+        /// <summary>Asks for the input focus (the text host has one input line, so a visible, enabled element gets it).</summary>
+        public bool Focus() => IsVisible && IsEnabled;
 
         public ResourceDictionary Resources
         {
