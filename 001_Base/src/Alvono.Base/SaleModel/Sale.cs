@@ -153,6 +153,8 @@ namespace Alvono.SaleModel
         public bool HasPosLoyaltyCard => PosLoyaltyCard != null;
         public bool HasAnyInfo => Customer != null || Card != null || Payments.Any() || Triggers.Any() || !string.IsNullOrEmpty(Remark) || FloorObjectId.HasValue || PosTicketFlightInfo != null;
         public bool HasUnfinishedWork => !IsFinished && (SaleLines.Any() || HasAnyInfo);
+        /// <summary>The text of the first line, shown for a parked sale.</summary>
+        public string TransactionFirstSaleLineText => SaleLines.FirstOrDefault()?.ProductTitle;
         public string OrderNumber => $"{DeviceNumber}-{DeviceOrderNumber}";
         public (string key, string value) LogContext => ("Sale", Guid.ToString());
 

@@ -286,5 +286,30 @@ namespace Alvono.Base.PosTicket.Enums
         /// Ticket generated when payment for an order has been submitted
         /// </summary>
         OrderPayment = 150,
+
+        /// <summary>
+        /// Ticket generated when a part of a sale is refunded
+        /// </summary>
+        PartialRefund = 151,
+
+        /// <summary>
+        /// Ticket generated when a payment is refunded
+        /// </summary>
+        PaymentRefund = 152,
+
+        /// <summary>
+        /// Ticket generated when a refund is made without voiding the transaction
+        /// </summary>
+        RefundNoVoidTrans = 153,
+
+        /// <summary>
+        /// Ticket generated when a parked sale is taken up again (its parked order is removed)
+        /// </summary>
+        ParkedSale = 154,
+
+        /// <summary>
+        /// Ticket generated when the lines of an open sale are edited (an unfinished one is kept as parked order)
+        /// </summary>
+        ItemEdit = 155,
     }
 }

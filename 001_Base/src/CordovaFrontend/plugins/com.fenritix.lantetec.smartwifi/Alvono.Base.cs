@@ -1052,6 +1052,10 @@ namespace Alvono.Base.Base.Enums
     Assigned,
     InProgress,
     Closed,
+    // the states a kitchen screen reports for an order line
+    Received,
+    Preparing,
+    Prepared,
   }
 } // end namespace
 
@@ -1139,6 +1143,12 @@ namespace Alvono.Base.Common.Enums
     Ticketing,
     Prokasa,
     MyKassa,
+    // the brands (themes) of the POS app (Lantetec.Domain.Configuration.SolutionConfig)
+    Lordatix,
+    Selvenix,
+    ZalraRio,
+    Altazo,
+    Lanmerio,
   }
 } // end namespace
 

@@ -1,4 +1,5 @@
 using Alvono.Base.PosTicket;
+using Alvono.Base.Base.PosTicket;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.Base.PrintObjects;
 using System.Collections.Generic;
