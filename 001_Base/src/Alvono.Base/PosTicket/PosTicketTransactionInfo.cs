@@ -59,7 +59,7 @@ namespace Alvono.Base.PosTicket
         {
         }
 
-        public Guid Id { get; set; }
+        public int Id { get; set; }
         public DateTime Created { get; set; }
 
         public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)

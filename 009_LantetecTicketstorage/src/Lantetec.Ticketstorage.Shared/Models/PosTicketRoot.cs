@@ -87,9 +87,9 @@ namespace Lantetec.Ticketstorage
             return GetFirstObjectOfType<PosTicketSKFiscalization>(TicketObjectTypes.SKFiscalization);
         }
 
-        public PosTicketSale GetPosTicketSale()
+        public Alvono.Base.Base.PosTicket.PosTicketSale GetPosTicketSale()
         {
-            return GetFirstObjectOfType<PosTicketSale>(TicketObjectTypes.Sale);
+            return GetFirstObjectOfType<Alvono.Base.Base.PosTicket.PosTicketSale>(TicketObjectTypes.Sale);
         }
 
         private IEnumerable<T> GetObjectsOfType<T>(TicketObjectTypes ticketObjectType)

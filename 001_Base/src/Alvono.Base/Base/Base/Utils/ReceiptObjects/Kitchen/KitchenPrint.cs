@@ -16,7 +16,7 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.Kitchen
             if (posTicket.TicketTypeEnum == TicketTypeEnum.KitchenPrint)
             {
                 posTicket = receiptInfo.PosTicket.GetFirstOfType<PosTicketPrintCopy>().OriginalPosTicket;
-                tableOrder = posTicket.GetFirstOfType<PosTicketSale>()?.Sale;
+                tableOrder = posTicket.GetFirstOfType<Base.PosTicket.PosTicketSale>()?.Sale;
             }
 
             var posTicketTableInfo = posTicket.GetFirstOfType<Alvono.Base.PosTicket.PosTicketTableInfo>();
