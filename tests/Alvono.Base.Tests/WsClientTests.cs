@@ -40,6 +40,9 @@ namespace Alvono.Base.Tests
                     Assert.True(client.IsAlive);
 
                     var sessions = server.WebSocketServices["/orders"].Sessions;
+                    // the client sees its open before the server lists the session: wait for it, or the broadcast misses it
+                    for (var i = 0; i < 100 && sessions.Count == 0; i++)
+                        await Task.Delay(50);
                     sessions.Broadcast("PosTicketOrderCreated");
                     sessions.Broadcast("{\"order\":1}");
 
