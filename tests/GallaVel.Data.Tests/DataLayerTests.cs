@@ -166,7 +166,12 @@ public class DataLayerTests
         using var pos = new Pos();
         var service = pos.Get<ITransactionStorageService>();
         var sale = Ticket(TicketTypeEnum.Sale, 50);
+        sale.Objects.Add(new PosTicketItemSale { ItemSaleId = 1, Description = "Cola", Qty = 1, Price = 2.5m });
         await service.Store(Pos.CompanyId, 3, sale.Serialize());
+        var stored = await service.GetTransactionByGuid(Pos.CompanyId, sale.Guid);
+        Assert.Empty(await service.GetTransactionsForRefund(Pos.CompanyId, stored.TransactionIdentifier));
+        stored.IsExported = true; // as the back-office upload (TransactionStorageProcessorService) marks it
+        await pos.Get<ITransactionStorage>().Update([stored], Pos.CompanyId);
 
         var reserved = await service.ReservePosTickerForRefund(Pos.CompanyId, 3, sale.Guid);
         Assert.Equal((PosTicketReservationEnum.Reserved, sale.Guid), (reserved.Status, reserved.PosTicket.Guid));
@@ -175,6 +180,8 @@ public class DataLayerTests
         Assert.True(await service.ReleasePosTicketRefundLock(Pos.CompanyId, 3, sale.Guid));
         Assert.Equal(PosTicketReservationEnum.Reserved, (await service.ReservePosTickerForRefund(Pos.CompanyId, 4, sale.Guid)).Status);
         Assert.Equal(PosTicketReservationEnum.NotFound, (await service.ReservePosTickerForRefund(Pos.CompanyId, 4, Guid.NewGuid())).Status);
+        var lookup = Assert.Single(await service.GetTransactionsForRefund(Pos.CompanyId, stored.TransactionIdentifier));
+        Assert.Equal((sale.Guid, "Cola"), (lookup.Guid, Assert.Single(lookup.GetObjectsOfType<PosTicketItemSale>()).Description));
 
         var refund = Ticket(TicketTypeEnum.Refund, 51, deviceId: 4);
         refund.Objects.Add(new PosTicketRefundInfo { Guid = sale.Guid, TicketNumber = 50 });
@@ -185,6 +192,7 @@ public class DataLayerTests
         Assert.Null(parent.RefundingOnDevice);
         Assert.Equal(sale.Guid, (await service.GetTransactionByGuid(Pos.CompanyId, refund.Guid)).ParentTransactionGuid);
         Assert.Equal([sale.Guid, refund.Guid], (await service.GetTransactions(Pos.CompanyId, DateTime.UtcNow)).Select(t => t.Guid));
+        Assert.Empty(Assert.Single(await service.GetTransactionsForRefund(Pos.CompanyId, stored.TransactionIdentifier)).Objects);
 
         var again = Ticket(TicketTypeEnum.Refund, 52, deviceId: 4);
         again.Objects.Add(new PosTicketRefundInfo { Guid = sale.Guid });

@@ -129,7 +129,7 @@ namespace GallaVel.Data.TicketStorage
 
         private void MapToDbObject(TransactionStorageItem source, PosTransactionStorageItem target)
         {
-            target.TicketData = JsonConvert.SerializeObject(source.PosTicket, new JsonSerializerSettings() { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+            target.TicketData = JsonConvert.SerializeObject(source.PosTicket, new JsonSerializerSettings() { ReferenceLoopHandling = ReferenceLoopHandling.Ignore, TypeNameHandling = TypeNameHandling.Auto });
             target.DeviceId = source.PosTicket.DeviceId;
             target.DeviceShiftId = source.PosTicket.ShiftId;
             target.Guid = source.PosTicket.Guid;
