@@ -3,9 +3,11 @@ using System.Linq;
 using Alvono.Base.Base.PosTicket;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
+using Alvono.Base.PrintObjects;
 using Alvono.SaleEngine.Services;
 using Alvono.SaleModel;
 using Alvono.SaleModel.DiscountEngine;
+using Newtonsoft.Json;
 
 namespace Alvono.Base.Tests
 {
@@ -20,7 +22,7 @@ namespace Alvono.Base.Tests
             sale.ManualDiscounts.Add(SaleManualDiscount.CreateManualDiscount(1, BenefitTypes.Amount, 1m));
             sale.Customer = new Customer { Id = 8, Name = "Jansen", Email = "j@example.org" };
             PaymentService.Pay(sale, 20m, 20m, PaymentType.Cash());
-            PaymentService.Pay(sale, 4m, 4m, PaymentType.PinPad(), cardName: "VISA");
+            PaymentService.Pay(sale, 4m, 4m, PaymentType.PinPad(), eftPrintLines: new() { PrintLineText.CreateCenter("VISA ****1234") }, cardName: "VISA");
             return sale;
         }
 
@@ -36,8 +38,8 @@ namespace Alvono.Base.Tests
             Assert.Equal(3.71m, posTicket.GetFirstOfType<PosTicketTotal>().TotalVatAmount);
             Assert.Equal("j@example.org", posTicket.GetCustomerEmail());
 
-            // as stored: JSON, and without the embedded open sale, so that the sale is rebuilt from the objects
-            var stored = posTicket.Serialize().Deserialize<Alvono.Base.PosTicket.Base.PosTicket>();
+            // as stored and read by plain JsonConvert (011, 007), and without the embedded open sale, so that the sale is rebuilt from the objects
+            var stored = JsonConvert.DeserializeObject<Alvono.Base.PosTicket.Base.PosTicket>(JsonConvert.SerializeObject(posTicket));
             Assert.Equal(1, stored.RemoveObjectsOfType<PosTicketSale>());
             Assert.False(stored.ContainsType<PosTicketSale>());
             var restored = PosTicketConverter.ConvertPosTicketToSale(stored);
@@ -50,14 +52,16 @@ namespace Alvono.Base.Tests
             Assert.Equal(sale.TotalPaid, restored.TotalPaid);
             Assert.Equal(new[] { "Cash", "PinPad" }, restored.Payments.Select(p => p.PaymentType.Name));
             Assert.Equal("VISA", restored.Payments[1].MappedCardName);
+            Assert.Equal("VISA ****1234", Assert.IsType<PrintLineText>(Assert.Single(restored.Payments[1].EftPrintLines)).Center.Text);
             var manual = Assert.IsType<SaleManualDiscount>(Assert.Single(restored.ManualDiscounts));
             Assert.Equal(1, manual.SaleLineIndex);
             Assert.Equal("Jansen", restored.Customer.Name);
 
             // with the embedded sale, the open sale comes back as it was
-            var reopened = PosTicketConverter.ConvertPosTicketToSale(posTicket.Serialize().Deserialize<Alvono.Base.PosTicket.Base.PosTicket>());
+            var reopened = PosTicketConverter.ConvertPosTicketToSale(JsonConvert.DeserializeObject<Alvono.Base.PosTicket.Base.PosTicket>(JsonConvert.SerializeObject(posTicket)));
             Assert.Equal(sale.TotalAmount, reopened.TotalAmount);
-            Assert.Equal(sale.ManualDiscounts.Count(), reopened.ManualDiscounts.Count());
+            Assert.Equal(1, Assert.IsType<SaleManualDiscount>(Assert.Single(reopened.ManualDiscounts)).SaleLineIndex);
+            Assert.IsType<PrintLineText>(Assert.Single(reopened.Payments[1].EftPrintLines));
         }
 
         [Fact]

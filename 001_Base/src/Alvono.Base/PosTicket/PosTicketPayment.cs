@@ -3,6 +3,7 @@ using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.Base.PrintObjects;
 using Alvono.Base.Base.Utils.ReceiptObjects;
+using Newtonsoft.Json;
 
 namespace Alvono.Base.PosTicket
 {
@@ -35,6 +36,7 @@ namespace Alvono.Base.PosTicket
         public string EftResultData { get; set; }
         public int ProviderType { get; set; }
         public string TerminalId { get; set; }
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
         public List<PrintLineBase> TicketPrintLines { get; set; }
 
         public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)

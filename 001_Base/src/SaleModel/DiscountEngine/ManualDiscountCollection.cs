@@ -12,7 +12,7 @@ namespace Alvono.SaleModel.DiscountEngine
     [JsonObject(MemberSerialization.OptIn)]
     public class ManualDiscountCollection : IEnumerable<SalePromotion>
     {
-        [JsonProperty]
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
         public List<SalePromotion> Collection { get; set; } = new List<SalePromotion>();
 
         public bool HasTicketDiscount => Collection.OfType<SaleTicketDiscount>().Any();

@@ -1,6 +1,7 @@
 using Alvono.Base;
 using Alvono.Base.PosTicket.Enums;
 using Alvono.Base.PrintObjects;
+using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 
@@ -68,6 +69,7 @@ namespace Alvono.SaleModel
             }
         }
 
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
         public List<PrintLineBase> EftPrintLines
         {
             get { return _eftPrintLines; }

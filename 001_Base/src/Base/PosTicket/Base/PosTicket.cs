@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alvono.Base.PosTicket.Enums;
+using Newtonsoft.Json;
 
 namespace Alvono.Base.PosTicket.Base
 {
@@ -54,6 +55,8 @@ namespace Alvono.Base.PosTicket.Base
         public bool FiscalizationFailed { get; set; }
         public PosTicketAttributes Attributes { get; set; } = new PosTicketAttributes();
         public List<PosTicketManualDiscount> ManualDiscounts { get; set; } = new List<PosTicketManualDiscount>();
+        /// <summary>Each object is written with its type, so that a plain JsonConvert reader (007, 009, 011) gets it back as it was.</summary>
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
         public List<PosTicketObject> Objects { get; set; } = new List<PosTicketObject>();
 
         public (string key, string value) LogContext => ("PosTicket", Guid.ToString());
