@@ -126,6 +126,7 @@ namespace Alvono.Base.Tests
             addition.AddSaleLine(Line(3, 2, 4m));
             addition.ManualDiscounts.Add(SaleManualDiscount.CreateManualDiscount(2, BenefitTypes.Perc, 10));
             addition.ManualDiscounts.Add(SaleManualDiscount.CreateTicketDiscount(BenefitTypes.Amount, 1, "Staff"));
+            addition.Payments.Add(new Payment { IsSuccess = false, Amount = 11m, PaymentType = PaymentType.PinPad() });   // declined, as 007 books it
             PaymentService.Pay(addition, 5m, 5m, PaymentType.Cash());
 
             var merged = SaleMergeService.MergeSales(main, addition);

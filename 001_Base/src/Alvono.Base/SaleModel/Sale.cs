@@ -166,7 +166,7 @@ namespace Alvono.SaleModel
         public decimal ReturnAmount => SaleLines.Where(l => l.Returned).Sum(l => l.Amount);
         public int ReturnCount => SaleLines.Count(l => l.Returned);
         public int DiscountCount => SaleLines.Count(l => l.HasDiscount);
-        public decimal TotalPaid => Payments.Sum(p => p.Amount);
+        public decimal TotalPaid => Payments.Where(p => p.IsSuccess).Sum(p => p.Amount);   // a declined card stays listed (007) but pays nothing
 
         /// <summary>Lines added or changed since the restoration point; a removed line comes back with a negative quantity.</summary>
         public List<SaleLine> Delta
