@@ -95,6 +95,12 @@ namespace DiscountEngine.Core
             }
 
             var (list, lines) = lists[listIndex];
+            // a list that can no longer reach its MinHit fails the application at once (else every way of filling the lists before it is tried)
+            if (lineIndex == 0 && lists.Skip(listIndex).Any(l => l.Lines.Sum(i => free[i] - used[i]) < (l.List.MinHit ?? 0)))
+            {
+                return false;
+            }
+
             if (lineIndex == lines.Count)
             {
                 return inList >= (list.MinHit ?? 0) && Fill(promotion, lists, listIndex + 1, 0, 0, left, used, advantage, free);
@@ -102,7 +108,7 @@ namespace DiscountEngine.Core
 
             var line = lines[lineIndex];
             var canTake = advantage[line].HasValue && advantage[line] != list.IsAdvantage ? 0
-                : Math.Min(Math.Min(free[line] - used[line], left), (list.MaxHit ?? promotion.ItemCount) - inList);
+                : Math.Min(Math.Min(free[line] - used[line], left - lists.Skip(listIndex + 1).Sum(l => l.List.MinHit ?? 0)), (list.MaxHit ?? promotion.ItemCount) - inList);
             var previous = advantage[line];
             for (int take = Math.Max(canTake, 0); take >= 0; take--)
             {
