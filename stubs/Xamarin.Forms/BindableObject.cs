@@ -185,7 +185,7 @@ namespace Xamarin.Forms
         readonly BindableProperty _property;
         readonly Binding _binding;
         readonly string[] _parts;
-        readonly List<INotifyPropertyChanged> _listened = new List<INotifyPropertyChanged>();
+        readonly List<(INotifyPropertyChanged Source, int Part)> _listened = new List<(INotifyPropertyChanged, int)>();
         object _leaf;
         PropertyInfo _leafProperty;
         bool _applied;
@@ -246,7 +246,7 @@ namespace Xamarin.Forms
                 if (Mode != BindingMode.OneTime && value is INotifyPropertyChanged npc)
                 {
                     npc.PropertyChanged += OnSourceChanged;
-                    _listened.Add(npc);
+                    _listened.Add((npc, i));
                 }
                 var prop = FindProperty(value.GetType(), _parts[i]);
                 if (i == _parts.Length - 1) { _leaf = value; _leafProperty = prop; }
@@ -263,8 +263,7 @@ namespace Xamarin.Forms
 
         void OnSourceChanged(object sender, PropertyChangedEventArgs e)
         {
-            int level = _listened.IndexOf(sender as INotifyPropertyChanged);
-            if (level < 0 || (!string.IsNullOrEmpty(e.PropertyName) && e.PropertyName != _parts[level])) return;
+            if (!_listened.Any(l => ReferenceEquals(l.Source, sender) && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == _parts[l.Part]))) return;
             if (Device.IsInvokeRequired) Device.BeginInvokeOnMainThread(Apply); else Apply();
         }
 
@@ -279,7 +278,7 @@ namespace Xamarin.Forms
 
         public void Detach()
         {
-            foreach (var npc in _listened) npc.PropertyChanged -= OnSourceChanged;
+            foreach (var l in _listened) l.Source.PropertyChanged -= OnSourceChanged;
             _listened.Clear();
         }
     }
