@@ -147,6 +147,9 @@ namespace Alvono.Forms.Tests
             Assert.Equal("banana", fruit);
             Assert.Same(orders[1], order);
             Assert.Contains("Takeaway", output);
+            var searched = output.Substring(output.LastIndexOf("=== SelectTemplatedDialogPage", StringComparison.Ordinal));
+            Assert.Contains("Table 4", searched);
+            Assert.DoesNotContain("Takeaway", searched);
         }
     }
 }
