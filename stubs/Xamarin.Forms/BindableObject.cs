@@ -18,9 +18,6 @@ namespace Xamarin.Forms
     public sealed class BindableProperty
     {
         public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate void BindingPropertyChangingDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate bool ValidateValueDelegate(BindableObject bindable, object value);
-        public delegate object CoerceValueDelegate(BindableObject bindable, object value);
 
         public string PropertyName { get; private set; }
         public Type ReturnType { get; private set; }
@@ -28,29 +25,22 @@ namespace Xamarin.Forms
         public object DefaultValue { get; private set; }
         public BindingMode DefaultBindingMode { get; private set; }
         internal BindingPropertyChangedDelegate Changed;
-        internal BindingPropertyChangingDelegate Changing;
-        internal ValidateValueDelegate Validate;
-        internal CoerceValueDelegate Coerce;
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
-            BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-            BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-            CoerceValueDelegate coerceValue = null)
+            BindingMode defaultBindingMode = BindingMode.OneWay, BindingPropertyChangedDelegate propertyChanged = null)
         {
             if (defaultValue == null && returnType.IsValueType) defaultValue = Activator.CreateInstance(returnType);
             return new BindableProperty
             {
                 PropertyName = propertyName, ReturnType = returnType, DeclaringType = declaringType, DefaultValue = defaultValue,
                 DefaultBindingMode = defaultBindingMode == BindingMode.Default ? BindingMode.OneWay : defaultBindingMode,
-                Changed = propertyChanged, Changing = propertyChanging, Validate = validateValue, Coerce = coerceValue
+                Changed = propertyChanged
             };
         }
 
         public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
-            BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-            BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-            CoerceValueDelegate coerceValue = null)
-            => Create(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue);
+            BindingMode defaultBindingMode = BindingMode.OneWay, BindingPropertyChangedDelegate propertyChanged = null)
+            => Create(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, propertyChanged);
 
         public override string ToString() => DeclaringType.Name + "." + PropertyName;
     }
@@ -95,9 +85,6 @@ namespace Xamarin.Forms
         internal void SetValueCore(BindableProperty property, object value, SetOrigin origin)
         {
             if (origin == SetOrigin.Style && _values.ContainsKey(property) && !_styled.Contains(property)) return;
-            if (property.Validate != null && !property.Validate(this, value))
-                throw new ArgumentException($"Value is an invalid value for {property.PropertyName}", nameof(value));
-            if (property.Coerce != null) value = property.Coerce(this, value);
             Bindings.TryGetValue(property, out var binding);
             if (origin == SetOrigin.Local && binding != null && binding.Mode != BindingMode.TwoWay && binding.Mode != BindingMode.OneWayToSource)
             {
@@ -109,7 +96,6 @@ namespace Xamarin.Forms
             _values[property] = value;
             if (origin == SetOrigin.Style) _styled.Add(property); else _styled.Remove(property);
             if (Equals(old, value)) return;
-            property.Changing?.Invoke(this, old, value);
             if (origin != SetOrigin.Binding && binding != null) binding.WriteBack(value); // as Xamarin: the source first, then the change handlers
             property.Changed?.Invoke(this, old, value);
             OnPropertyChanged(property.PropertyName);
@@ -162,18 +148,11 @@ namespace Xamarin.Forms
         public object Source { get; set; }
     }
 
-    public enum RelativeBindingSourceMode { TemplatedParent, Self, FindAncestor, FindAncestorBindingContext }
-
+    /// <summary>The nearest ancestor of a type; when the type is no element, the nearest ancestor's binding context of that type.</summary>
     public sealed class RelativeBindingSource
     {
-        public RelativeBindingSource(RelativeBindingSourceMode mode, Type ancestorType = null, int ancestorLevel = 1)
-        {
-            Mode = mode; AncestorType = ancestorType; AncestorLevel = ancestorLevel;
-        }
-
-        public RelativeBindingSourceMode Mode { get; }
+        public RelativeBindingSource(Type ancestorType) { AncestorType = ancestorType; }
         public Type AncestorType { get; }
-        public int AncestorLevel { get; }
     }
 
     /// <summary>A binding applied to one target property: walks the dotted path from its source, listens to every
@@ -220,14 +199,11 @@ namespace Xamarin.Forms
         {
             if (_binding.Source is RelativeBindingSource rel)
             {
-                if (rel.Mode == RelativeBindingSourceMode.Self) return _target;
-                int level = rel.AncestorLevel;
-                bool context = rel.Mode == RelativeBindingSourceMode.FindAncestorBindingContext
-                               || (rel.AncestorType != null && !typeof(Element).IsAssignableFrom(rel.AncestorType));
+                bool context = !typeof(Element).IsAssignableFrom(rel.AncestorType);
                 for (var e = (_target as Element)?.Parent; e != null; e = e.Parent)
                 {
                     var candidate = context ? e.BindingContext : e;
-                    if (candidate != null && rel.AncestorType.IsInstanceOfType(candidate) && --level == 0) return candidate;
+                    if (rel.AncestorType.IsInstanceOfType(candidate)) return candidate;
                 }
                 return null;
             }
@@ -297,11 +273,9 @@ namespace Xamarin.Forms
         public Command(Action<object> execute) { _execute = execute ?? throw new ArgumentNullException(nameof(execute)); }
         public Command(Action execute) : this(o => execute()) { if (execute == null) throw new ArgumentNullException(nameof(execute)); }
         public Command(Action<object> execute, Func<object, bool> canExecute) : this(execute) { _canExecute = canExecute; }
-        public Command(Action execute, Func<bool> canExecute) : this(execute) { if (canExecute != null) _canExecute = o => canExecute(); }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged { add { } remove { } } // the project never asks a command to re-check
         public bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
         public void Execute(object parameter) => _execute(parameter);
-        public void ChangeCanExecute() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }

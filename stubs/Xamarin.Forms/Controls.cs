@@ -227,21 +227,9 @@ namespace Xamarin.Forms
         public ItemsLayoutOrientation Orientation { get; set; }
     }
 
-    public class SelectionChangedEventArgs : EventArgs
-    {
-        public SelectionChangedEventArgs(IReadOnlyList<object> previousSelection, IReadOnlyList<object> currentSelection)
-        {
-            PreviousSelection = previousSelection; CurrentSelection = currentSelection;
-        }
-        public IReadOnlyList<object> PreviousSelection { get; }
-        public IReadOnlyList<object> CurrentSelection { get; }
-    }
-
     public class CollectionView : ItemsView
     {
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(CollectionView), null, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((CollectionView)b).SelectionChanged?.Invoke(b, new SelectionChangedEventArgs(
-                o == null ? new object[0] : new[] { o }, n == null ? new object[0] : new[] { n })));
+        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(CollectionView), null, BindingMode.TwoWay);
         public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(SelectionMode), typeof(CollectionView));
 
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
@@ -249,7 +237,6 @@ namespace Xamarin.Forms
         public IItemsLayout ItemsLayout { get; set; } = new LinearItemsLayout(ItemsLayoutOrientation.Vertical);
         public ItemSizingStrategy ItemSizingStrategy { get; set; }
         public ItemsUpdatingScrollMode ItemsUpdatingScrollMode { get; set; }
-        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
         internal override object Selected => SelectedItem;
 
         internal override void SelectItem(int index)
@@ -266,14 +253,6 @@ namespace Xamarin.Forms
         public int SelectedItemIndex { get; }
     }
 
-    public class ItemTappedEventArgs : EventArgs
-    {
-        public ItemTappedEventArgs(object group, object item, int itemIndex) { Group = group; Item = item; ItemIndex = itemIndex; }
-        public object Group { get; }
-        public object Item { get; }
-        public int ItemIndex { get; }
-    }
-
     public class ListView : ItemsView
     {
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(ListView), null, BindingMode.OneWayToSource,
@@ -283,14 +262,9 @@ namespace Xamarin.Forms
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
-        public event EventHandler<ItemTappedEventArgs> ItemTapped;
         internal override object Selected => SelectedItem;
 
-        internal override void SelectItem(int index)
-        {
-            SelectedItem = Items[index];
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, Items[index], index));
-        }
+        internal override void SelectItem(int index) => SelectedItem = Items[index];
     }
 
     public abstract class Cell : Element { }

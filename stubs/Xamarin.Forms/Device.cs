@@ -5,11 +5,11 @@ using System.Collections.Concurrent;
 
 namespace Xamarin.Forms
 {
-    public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
+    public enum TargetIdiom { Phone, Tablet, Desktop }
 
     public static class Device
     {
-        public const string iOS = "iOS", Android = "Android", UWP = "UWP", macOS = "macOS", WPF = "WPF", GTK = "GTK", Tizen = "Tizen";
+        public const string Android = "Android", UWP = "UWP", macOS = "macOS";
 
         public static string RuntimePlatform => UWP;
         public static TargetIdiom Idiom => TargetIdiom.Desktop;
@@ -65,8 +65,6 @@ namespace Xamarin.Forms
         public bool TryTake(out Action action, int milliseconds) => _queue.TryTake(out action, milliseconds);
     }
 
-    public enum DependencyFetchTarget { GlobalInstance, NewInstance }
-
     public static class DependencyService
     {
         static readonly object Gate = new object();
@@ -80,7 +78,7 @@ namespace Xamarin.Forms
 
         public static void RegisterSingleton<T>(T instance) where T : class { lock (Gate) Instances[typeof(T)] = instance; }
 
-        public static T Get<T>(DependencyFetchTarget fetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
+        public static T Get<T>() where T : class
         {
             lock (Gate)
             {
@@ -88,14 +86,12 @@ namespace Xamarin.Forms
                 if (!Mapped.TryGetValue(typeof(T), out var impl))
                     impl = Implementations.LastOrDefault(typeof(T).IsAssignableFrom);
                 if (impl == null) return null;
-                if (fetchTarget == DependencyFetchTarget.NewInstance) return (T)Activator.CreateInstance(impl, true);
                 if (!Instances.TryGetValue(impl, out var instance))
                     Instances[impl] = instance = Activator.CreateInstance(impl, true);
                 return (T)instance;
             }
         }
 
-        public static T Resolve<T>(DependencyFetchTarget fallbackFetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
-            => Get<T>(fallbackFetchTarget);
+        public static T Resolve<T>() where T : class => Get<T>();
     }
 }

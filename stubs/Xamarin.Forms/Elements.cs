@@ -18,7 +18,6 @@ namespace Xamarin.Forms
         internal string XName;
 
         public string AutomationId { get; set; }
-        public string StyleId { get; set; }
 
         public Element Parent
         {
@@ -29,12 +28,9 @@ namespace Xamarin.Forms
                 _parent = value;
                 if (value != null) InheritContext(value.BindingContext);
                 Attached(this);
-                OnParentSet();
                 OnPropertyChanged(nameof(Parent));
             }
         }
-
-        protected virtual void OnParentSet() { }
 
         internal virtual IEnumerable<Element> LogicalChildren => Enumerable.Empty<Element>();
 
@@ -113,17 +109,11 @@ namespace Xamarin.Forms
         IReadOnlyList<Page> ModalStack { get; }
         IReadOnlyList<Page> NavigationStack { get; }
         Task PushAsync(Page page);
-        Task PushAsync(Page page, bool animated);
         Task<Page> PopAsync();
-        Task<Page> PopAsync(bool animated);
-        Task PopToRootAsync();
-        Task PopToRootAsync(bool animated);
         Task PushModalAsync(Page page);
         Task PushModalAsync(Page page, bool animated);
         Task<Page> PopModalAsync();
         Task<Page> PopModalAsync(bool animated);
-        void InsertPageBefore(Page page, Page before);
-        void RemovePage(Page page);
     }
 
     public class NavigableElement : Element

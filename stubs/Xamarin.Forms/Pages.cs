@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms' Application and pages: Application (Current, MainPage, Resources, OnStart/OnSleep/
-// OnResume, the modal stack), Page (Appearing/Disappearing, DisplayAlert, back button), ContentPage, NavigationPage
+// OnResume, the modal stack), Page (OnAppearing/OnDisappearing, DisplayAlert, back button), ContentPage, NavigationPage
 // (navigation stack, HasNavigationBar, TitleView), MasterDetailPage, and INavigation as pages see it.
 // Written from the project's callers.
 namespace Xamarin.Forms
@@ -93,13 +93,11 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page));
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
-        public event EventHandler Appearing;
-        public event EventHandler Disappearing;
 
         protected virtual void OnAppearing() { }
         protected virtual void OnDisappearing() { }
-        internal void SendAppearing() { OnAppearing(); Appearing?.Invoke(this, EventArgs.Empty); }
-        internal void SendDisappearing() { OnDisappearing(); Disappearing?.Invoke(this, EventArgs.Empty); }
+        internal void SendAppearing() => OnAppearing();
+        internal void SendDisappearing() => OnDisappearing();
 
         protected virtual bool OnBackButtonPressed() => false;
         public bool SendBackButtonPressed() => OnBackButtonPressed();
@@ -154,11 +152,6 @@ namespace Xamarin.Forms
         public NavigationPage(Page root) { Push(root); }
 
         public Page CurrentPage => Stack.LastOrDefault();
-        public Page RootPage => Stack.FirstOrDefault();
-
-        public Task PushAsync(Page page) => Navigation.PushAsync(page);
-        public Task<Page> PopAsync() => Navigation.PopAsync();
-        public Task PopToRootAsync() => Navigation.PopToRootAsync();
 
         internal void Push(Page page) => Change(() => { Stack.Add(page); AddLogical(page); });
 
@@ -182,15 +175,13 @@ namespace Xamarin.Forms
 
     public class MasterDetailPage : Page
     {
-        Page _master, _detail;
-        public Page Master { get => _master; set { RemoveLogical(_master); _master = value; AddLogical(value); } }
+        Page _detail;
         public Page Detail
         {
             get => _detail;
             set { RemoveLogical(_detail); _detail = value; AddLogical(value); Application.Current?.UpdateShown(); }
         }
-        public bool IsPresented { get; set; }
-        internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(_master).Append(_detail);
+        internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(_detail);
     }
 
     /// <summary>INavigation as an element sees it: push/pop go to the navigation page that holds it, modal pushes to
@@ -224,34 +215,12 @@ namespace Xamarin.Forms
             }
         }
 
-        public Task PushAsync(Page page) => PushAsync(page, true);
-        public Task PushAsync(Page page, bool animated) { RequireNav.Push(page); return Task.CompletedTask; }
-        public Task<Page> PopAsync() => PopAsync(true);
-        public Task<Page> PopAsync(bool animated) => Task.FromResult(RequireNav.Pop());
-        public Task PopToRootAsync() => PopToRootAsync(true);
-
-        public Task PopToRootAsync(bool animated)
-        {
-            var nav = RequireNav;
-            nav.Change(() => { foreach (var p in nav.Stack.Skip(1).ToList()) { nav.Stack.Remove(p); nav.RemoveLogical(p); } });
-            return Task.CompletedTask;
-        }
+        public Task PushAsync(Page page) { RequireNav.Push(page); return Task.CompletedTask; }
+        public Task<Page> PopAsync() => Task.FromResult(RequireNav.Pop());
 
         public Task PushModalAsync(Page page) => PushModalAsync(page, true);
         public Task PushModalAsync(Page page, bool animated) { App.PushModal(page); return Task.CompletedTask; }
         public Task<Page> PopModalAsync() => PopModalAsync(true);
         public Task<Page> PopModalAsync(bool animated) => Task.FromResult(App.PopModal());
-
-        public void InsertPageBefore(Page page, Page before)
-        {
-            var nav = RequireNav;
-            nav.Change(() => { nav.Stack.Insert(nav.Stack.IndexOf(before), page); nav.AddLogical(page); });
-        }
-
-        public void RemovePage(Page page)
-        {
-            var nav = RequireNav;
-            nav.Change(() => { nav.Stack.Remove(page); nav.RemoveLogical(page); });
-        }
     }
 }

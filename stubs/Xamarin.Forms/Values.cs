@@ -66,9 +66,6 @@ namespace Xamarin.Forms
         public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAuto => GridUnitType == GridUnitType.Auto;
-        public bool IsStar => GridUnitType == GridUnitType.Star;
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
         public static readonly GridLength Auto = new GridLength(1, GridUnitType.Auto);
         public static readonly GridLength Star = new GridLength(1, GridUnitType.Star);
         public static implicit operator GridLength(double value) => new GridLength(value);
@@ -91,23 +88,17 @@ namespace Xamarin.Forms
         public static readonly LayoutOptions FillAndExpand = new LayoutOptions(LayoutAlignment.Fill, true);
     }
 
+    /// <summary>The animations complete at once, so an easing is only a name here.</summary>
     public class Easing
     {
-        readonly Func<double, double> _f;
-        public Easing(Func<double, double> easingFunc) { _f = easingFunc; }
-        public double Ease(double v) => _f(v);
-        public static readonly Easing Linear = new Easing(x => x);
-        public static readonly Easing CubicIn = new Easing(x => x * x * x);
-        public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1, 3) + 1);
+        public static readonly Easing Linear = new Easing(), CubicIn = new Easing(), CubicOut = new Easing();
     }
 
-    /// <summary>An image by name: an embedded resource or a file. There are no pixels: the text host shows its name.</summary>
+    /// <summary>An embedded image by name. There are no pixels: the text host shows its name.</summary>
     public class ImageSource
     {
         internal string Name;
         public static ImageSource FromResource(string resource, Assembly sourceAssembly = null) => new ImageSource { Name = resource };
-        public static ImageSource FromFile(string file) => new ImageSource { Name = file };
-        public static implicit operator ImageSource(string source) => FromFile(source);
         public override string ToString() => Name;
     }
 
@@ -118,11 +109,6 @@ namespace Xamarin.Forms
         public static Keyboard Default { get; } = new Keyboard("Default");
         public static Keyboard Text { get; } = new Keyboard("Text");
         public static Keyboard Numeric { get; } = new Keyboard("Numeric");
-        public static Keyboard Telephone { get; } = new Keyboard("Telephone");
-        public static Keyboard Email { get; } = new Keyboard("Email");
-        public static Keyboard Url { get; } = new Keyboard("Url");
-        public static Keyboard Chat { get; } = new Keyboard("Chat");
-        public static Keyboard Plain { get; } = new Keyboard("Plain");
         public override string ToString() => _name;
     }
 
@@ -154,8 +140,6 @@ namespace Xamarin.Forms
         public T Phone { get => Get(TargetIdiom.Phone); set => _values[TargetIdiom.Phone] = value; }
         public T Tablet { get => Get(TargetIdiom.Tablet); set => _values[TargetIdiom.Tablet] = value; }
         public T Desktop { get => Get(TargetIdiom.Desktop); set => _values[TargetIdiom.Desktop] = value; }
-        public T TV { get => Get(TargetIdiom.TV); set => _values[TargetIdiom.TV] = value; }
-        public T Watch { get => Get(TargetIdiom.Watch); set => _values[TargetIdiom.Watch] = value; }
         public T Default { get => _default; set { _default = value; _hasDefault = true; } }
 
         public static implicit operator T(OnIdiom<T> o)

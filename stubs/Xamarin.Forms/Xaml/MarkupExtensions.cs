@@ -1,5 +1,5 @@
 // Stand-in for the markup extensions Xamarin.Forms' XAML offers and the project's XAML uses: Binding, StaticResource,
-// DynamicResource, x:Reference, x:Type, x:Null, OnPlatform, OnIdiom and RelativeSource. Written from the .xaml files.
+// DynamicResource, x:Reference, x:Type, OnPlatform, OnIdiom and RelativeSource. Written from the .xaml files.
 namespace Xamarin.Forms.Xaml
 {
     [ContentProperty(nameof(Path))]
@@ -52,18 +52,10 @@ namespace Xamarin.Forms.Xaml
         }
     }
 
-    public sealed class NullExtension : IMarkupExtension
-    {
-        public object ProvideValue(IServiceProvider serviceProvider) => null;
-    }
-
-    [ContentProperty(nameof(Mode))]
     public sealed class RelativeSourceExtension : IMarkupExtension
     {
-        public RelativeBindingSourceMode Mode { get; set; } = RelativeBindingSourceMode.FindAncestor;
         public Type AncestorType { get; set; }
-        public int AncestorLevel { get; set; } = 1;
-        public object ProvideValue(IServiceProvider serviceProvider) => new RelativeBindingSource(Mode, AncestorType, AncestorLevel);
+        public object ProvideValue(IServiceProvider serviceProvider) => new RelativeBindingSource(AncestorType);
     }
 
     /// <summary>The platform here is UWP (Windows): WinPhone's value, else Default, converted to the target's type.</summary>
@@ -83,8 +75,6 @@ namespace Xamarin.Forms.Xaml
         public object Phone { get; set; }
         public object Tablet { get; set; }
         public object Desktop { get; set; }
-        public object TV { get; set; }
-        public object Watch { get; set; }
         public object ProvideValue(IServiceProvider serviceProvider) => Target.Convert(serviceProvider, Desktop ?? Default);
     }
 

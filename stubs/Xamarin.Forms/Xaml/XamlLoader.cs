@@ -83,10 +83,7 @@ namespace Xamarin.Forms.Xaml
         internal const string FormsNs = "http://xamarin.com/schemas/2014/forms", XNs = "http://schemas.microsoft.com/winfx/2009/xaml";
         static readonly Dictionary<string, Type> XTypes = new Dictionary<string, Type>
         {
-            ["Double"] = typeof(double), ["String"] = typeof(string), ["Int32"] = typeof(int), ["Boolean"] = typeof(bool),
-            ["Object"] = typeof(object), ["Single"] = typeof(float), ["Int64"] = typeof(long), ["Decimal"] = typeof(decimal),
-            ["Char"] = typeof(char), ["TimeSpan"] = typeof(TimeSpan), ["DateTime"] = typeof(DateTime), ["Uri"] = typeof(Uri),
-            ["Reference"] = typeof(ReferenceExtension), ["Type"] = typeof(TypeExtension), ["Null"] = typeof(NullExtension),
+            ["Double"] = typeof(double), ["Reference"] = typeof(ReferenceExtension), ["Type"] = typeof(TypeExtension),
         };
 
         readonly object _root, _handlerTarget;
