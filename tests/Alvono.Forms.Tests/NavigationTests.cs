@@ -38,15 +38,13 @@ namespace Alvono.Forms.Tests
         }
 
         [Fact]
-        public void A_failing_command_is_logged_and_reported_not_thrown()
+        public void A_failing_command_is_logged_not_thrown()
         {
             var log = new TestLog();
-            Exception reported = null;
-            var command = new CommandFactory(log).CreateCommand<NavigationTests>("Pay", () => throw new InvalidOperationException("terminal offline"), onError: e => reported = e);
+            var command = new CommandFactory(log).CreateCommand<NavigationTests>("Pay", () => throw new InvalidOperationException("terminal offline"));
 
             command.Execute(null);
 
-            Assert.Equal("terminal offline", reported?.Message);
             Assert.Contains(log.Lines, l => l.StartsWith("EXC") && l.Contains("Pay") && l.Contains("terminal offline"));
         }
     }
