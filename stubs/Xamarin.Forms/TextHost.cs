@@ -114,7 +114,11 @@ namespace Xamarin.Forms
                     foreach (var tap in taps) tap.SendTapped(v);
                     return;
                 }
-                if (e is View item && item.OwnerList != null) { item.OwnerList.SelectItem(item.ItemIndex); return; }
+                if (e is View item && item.OwnerList != null)
+                {
+                    if (item.OwnerList.IsEnabled) item.OwnerList.SelectItem(item.ItemIndex); else Console.WriteLine($"disabled: {what}");
+                    return;
+                }
             }
             Console.WriteLine($"nothing happens on tapping: {what}");
         }
@@ -141,7 +145,7 @@ namespace Xamarin.Forms
                 Console.WriteLine($"cannot pick: {arg}");
                 return;
             }
-            list.SelectItem(index);
+            if (list.IsEnabled) list.SelectItem(index); else Console.WriteLine($"disabled: {arg}");
         }
 
         static void Back()
