@@ -76,6 +76,7 @@ namespace Xamarin.Forms
 
         static void Handle(string line)
         {
+            PrintIfChanged(); // the screen the command answers is shown first, even when the UI thread had no quiet moment to print it
             _commandSincePrint = true;
             if (line == null) { foreach (var a in Alerts) a.Answer.TrySetResult(false); Alerts.Clear(); _running = false; return; }
             if (Alerts.Count > 0)
