@@ -1,13 +1,13 @@
 namespace Lantetec.Domain.Services
 {
-    public class ItemStockInfo
+    public class ItemStockDto
     {
         public long ItemId { get; set; }
         public int Quantity { get; set; }
     }
 
 
-    public class ItemStockLocationInfo
+    public class ItemLocationStockDto
     {
         public string VariantName { get; set; }
         public string LocationName { get; set; }

@@ -9,18 +9,16 @@ namespace Lantetec.Domain.Sync
     using Alvono.Base.PosTicket.Base;
     using Alvono.Forms.Interfaces;
     using Alvono.SaleModel;
-    using EnumMapper;
     using Interfaces;
+    using Models;
     using Models.Sync;
     using Services;
-    using Shared.Models;
-    using Shared.Models.Orders;
+    using QuabeZo.Shared.Models;
     using System;
     using System.Linq;
     using QuabeZo.Shared.Models.Orders;
     using Extensions;
     using Alvono.Base.Enum;
-    using Alvono.Base.PosTicket.Templates.EsclPrinter;
     using Device = Domain.Data.Device;
     using Floor = Domain.Data.Floor;
     using Items = Domain.Data.Partial;
@@ -245,7 +243,7 @@ namespace Lantetec.Domain.Sync
                     return typeof(Items.ItemAddon);
                 case FenritixExportRecordType.ItemGroup:
                     return typeof(Items.ItemGroup);
-                case FenritixExportRecordType.ItemCategory:
+                case FenritixExportRecordType.ItemSubGroup:
                     return typeof(Items.ItemSubGroup);
                 case FenritixExportRecordType.ItemBrand:
                     return typeof(Items.ItemBrand);
@@ -257,9 +255,9 @@ namespace Lantetec.Domain.Sync
                     return typeof(Data.ItemPrice);
                 case FenritixExportRecordType.ItemTicketInfo:
                     return typeof(Items.ItemTicketInfo);
-                case FenritixExportRecordType.ItemVariant:
+                case FenritixExportRecordType.ItemVariants:
                     return typeof(Data.ItemVariant);
-                case FenritixExportRecordType.ItemComponent:
+                case FenritixExportRecordType.ItemComponents:
                     return typeof(Data.ItemComponent);
                 case FenritixExportRecordType.Location:
                     return typeof(Location);
@@ -271,7 +269,7 @@ namespace Lantetec.Domain.Sync
                     return typeof(Data.DeviceMenuConfiguration);
                 case FenritixExportRecordType.ReceiptConfiguration:
                     return typeof(Data.ReceiptConfiguration);
-                case FenritixExportRecordType.ImportedSettingItem:
+                case FenritixExportRecordType.DeviceSettingOverview:
                     return typeof(Data.ImportedSettingItem);
                 case FenritixExportRecordType.Promotion:
                     return typeof(Data.Promotion);
@@ -463,7 +461,7 @@ namespace Lantetec.Domain.Sync
                     : new List<DeviceEftProvider>();
                 result.PrintKitchenRemarkArea = response.CompanySettings.PrintKitchenRemarkArea;
                 result.KitchenReceiptCount = response.CompanySettings.KitchenReceiptCount > 0 ? response.CompanySettings.KitchenReceiptCount : 1;
-                result.ReceiptBarcodeMode = (Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum)response.CompanySettings.ReceiptBarcodeMode;
+                result.ReceiptBarcodeMode = (Alvono.Base.Base.Enums.ReceiptBarcodeEnum)response.CompanySettings.ReceiptBarcodeMode;
                 result.BocaTemplateFileStoreItemId = response.CompanySettings.BocaTemplateFileStoreItemId;
                 result.BocaTemplateFileName = response.CompanySettings.BocaTemplateFileName;
                 result.LastOrderNumber = response.LastOrderNumber;

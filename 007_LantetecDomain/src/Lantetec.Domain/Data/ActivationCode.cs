@@ -32,26 +32,26 @@ namespace Lantetec.Domain.Data
                         case LantetecEnvironments.Local:
                           result= "local";
                             break;
-                        case LantetecEnvironments.DevizV:
+                        case LantetecEnvironments.AlvonoDev:
                          result = "dev";
                             break; 
-                        case LantetecEnvironments.Acceptance:
+                        case LantetecEnvironments.AlvonoAcc:
                         result = "acceptance";
                             break;
-                        case LantetecEnvironments.Production:
+                        case LantetecEnvironments.AlvonoProd:
                        result = "prod";
                             break;
 
-                        case LantetecEnvironments.LORDATIXDev:
+                        case LantetecEnvironments.LordatixDev:
                            result = "lordatix.dev";
                             break;
-                        case LantetecEnvironments.LORDATIXTest:
+                        case LantetecEnvironments.LordatixTest:
                         result = "lordatix.test";
                             break;
-                        case LantetecEnvironments.LORDATIXAcc:
+                        case LantetecEnvironments.LordatixAcc:
                            result = "lordatix.acceptance";
                             break;
-                        case LantetecEnvironments.LORDATIXProd:
+                        case LantetecEnvironments.LordatixProd:
                         result = "lordatix.prod";
                             break;
                        

@@ -22,7 +22,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.FlowPlanFlight_Fenritix_Export;
+            return FenritixExportRecordType.Flight;
         }
 
         protected override int BulkInsert(List<Flight> flights)

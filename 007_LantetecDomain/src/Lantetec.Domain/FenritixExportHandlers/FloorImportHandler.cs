@@ -25,7 +25,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.FloorName_Fenritix_Export;
+            return FenritixExportRecordType.Floor;
         }
 
         protected override bool Exist(Floor item)

@@ -29,7 +29,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.ReportApi_DeviceSettingOverview_Fenritix_Export;
+            return FenritixExportRecordType.DeviceSettingOverview;
         }
 
         protected override bool Exist(ImportedSettingItem item)

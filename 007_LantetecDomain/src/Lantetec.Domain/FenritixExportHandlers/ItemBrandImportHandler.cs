@@ -23,7 +23,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.ItemBrand_Fenritix_Export;
+            return FenritixExportRecordType.ItemBrand;
         }
 
         protected override bool Exist(ItemBrand item)

@@ -100,7 +100,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.ItemFormSchema_Fenritix_Export;
+            return FenritixExportRecordType.ItemFormSchema;
         }
 
         protected override bool Exist(ItemFormSchema item)

@@ -23,7 +23,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.ItemGroup_Fenritix_Export;
+            return FenritixExportRecordType.ItemGroup;
         }
 
         protected override bool Exist(ItemGroup item)

@@ -6,14 +6,11 @@ using Alvono.Forms.ViewModels;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Repositories;
-using Lantetec.Domain.Resources;
-using Lantetec.Domain.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using Alvono.Base.Base.Common.Enums;
 using Alvono.Base.Base.Enums;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Forms.Interfaces;
@@ -26,9 +23,6 @@ using System.Threading.Tasks;
 using Alvono.Forms.Services;
 using Alvono.Base.ApiComunication;
 using Newtonsoft.Json;
-using ESCPOS_NET.Utilities;
-using Alvono.Base.Common.Constants;
-using Lantetec.Domain.Managers;
 
 namespace Lantetec.Domain.Services
 {
@@ -431,9 +425,7 @@ namespace Lantetec.Domain.Services
 
                 if (userDto != null && userDto.IsDisabled)
                 {
-                    await _mainThreadService.BeginInvokeOnMainThreadAsync(async () =>
-                        await _navigationService.NavigateAsync<HomeViewModel>(x => { x.LogoutAfterInit = true; }));
-
+                    // the home screen (HomeViewModel, LogoutAfterInit) that logs the disabled user out is not in the build yet
                     return null;
                 }
             }

@@ -6,4 +6,8 @@ namespace Lantetec.Domain.Sync
     {
         PosTicket PosTicket { get; set; }
     }
+
+    public interface IExportResult : ISyncResult
+    {
+    }
 }

@@ -113,7 +113,7 @@ namespace Lantetec.Domain.Sync
 
         string MobileDbPassword { get; set; }
 
-        Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum ReceiptBarcodeMode { get; set; }
+        Alvono.Base.Base.Enums.ReceiptBarcodeEnum ReceiptBarcodeMode { get; set; }
 
         string BocaTemplateFileStoreItemId { get; set; }
 

@@ -1,8 +1,5 @@
 using Alvono.Base.Base.ApiComunication;
-using Alvono.Base.Base.UnitTest;
 using Alvono.Forms;
-using Alvono.Forms.Common.Extensions;
-using Alvono.Forms.Enum;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.ViewModels.Modal;
@@ -12,7 +9,6 @@ using System.Net;
 using System.Threading.Tasks;
 using Lantetec.Domain.Extensions;
 using Lantetec.Domain.Interfaces;
-using Lantetec.Domain.Pages;
 using IDialogService = Alvono.Forms.Interfaces.IDialogService;
 
 namespace Lantetec.Domain.Services

@@ -2,7 +2,7 @@ using Alvono.Base.Common.Enums;
 using Lantetec.Domain.Sync;
 using System;
 using System.Collections.Generic;
-using Alvono.Base.Base.Common.Enums;
+using Alvono.Base.Base.Enums;
 
 namespace Lantetec.Domain.Models.Sync
 {

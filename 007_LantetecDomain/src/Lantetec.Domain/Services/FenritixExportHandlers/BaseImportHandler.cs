@@ -227,7 +227,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
             }
         }
 
-        protected abstract int BulkDelete(List<long> ids);
+        protected virtual int BulkDelete(List<long> ids) => ids.Sum(SingleDelete);
 
         private List<long> GetIds(List<IImportResultItem> fenritixExports)
         {
@@ -243,7 +243,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
             return idList;
         }
 
-        protected void LogFailedImportRecord(string bosRecordData, long? id, Exception e, long lastImportedId, ImportActionEnum action)
+        protected void LogFailedImportRecord(string bosRecordData, long? id, Exception e, long lastImportedId, ImportActionEnum action = ImportActionEnum.None)
         {
             string exceptionErrorMessage = e.GetAllMessages();
             FailedImportRecord failedRecord = new()
@@ -266,6 +266,10 @@ namespace Lantetec.Domain.FenritixExportHandlers
             LogService?.Error<SynchronizeServiceTask>(failParam);
         }
 
-        protected abstract int SingleDelete(long id);
+        protected virtual int SingleDelete(long id)
+        {
+            _repository.Delete(_repository.Find(id));
+            return 1;
+        }
     }
 }

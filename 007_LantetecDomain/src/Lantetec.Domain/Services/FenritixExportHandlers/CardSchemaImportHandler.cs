@@ -15,7 +15,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.ERC_CARD_SCHEME;
+            return FenritixExportRecordType.LoyaltyCardSchema;
         }
 
         protected override int BulkInsert(List<CardSchema> schemas)

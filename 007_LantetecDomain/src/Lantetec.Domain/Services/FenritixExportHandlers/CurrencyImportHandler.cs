@@ -16,7 +16,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.ERC_CURRENCY;
+            return FenritixExportRecordType.Currency;
         }
 
         protected override bool Exist(Currency item)

@@ -21,7 +21,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.ERC_DEVICE;
+            return FenritixExportRecordType.Device;
         }
 
         protected override bool Exist(Device item)
@@ -82,13 +82,13 @@ namespace Lantetec.Domain.FenritixExportHandlers
                 GlobalState.IsEnabled = device.IsEnabled;
                 GlobalState.DeviceNumber = device.Number;
                 GlobalState.GroupSaleLines = device.CompanySettings?.GroupSaleLines ?? false;
-                GlobalState.CashcountMode = device.CompanySettings?.CashcountMode ?? CashcountModeEnum.CloseAtDrawerClosingAndCashcount;
-                GlobalState.MultiSignOn = device.CompanySettings?.MultiSignOn ?? MultiSignOnEnum.Off;
+                GlobalState.CashcountMode = device.CompanySettings?.CashcountMode ?? CashcountModeEnum.PerShift;
+                GlobalState.MultiSignOn = device.CompanySettings?.MultiSignOn ?? MultiSignOnEnum.No;
                 GlobalState.AllowCashcountOverview = device.CompanySettings?.AllowCashcountOverview ?? true;
-                GlobalState.EnforceEnterAmount = device.CompanySettings?.EnforceEnterAmount ?? EnforceEnterAmountEnum.CashcountsOpeningAndClosing;
+                GlobalState.EnforceEnterAmount = device.CompanySettings?.EnforceEnterAmount ?? EnforceEnterAmountEnum.Yes;
                 GlobalState.AllowedDifference = device.CompanySettings?.AllowedDifference ?? 0m;
                 GlobalState.PrintCashcountReport = device.CompanySettings?.PrintCashcountReport ?? true;
-                GlobalState.CashcountEntry = device.CompanySettings?.CashcountEntry ?? CashcountEntryEnum.OnExpected;
+                GlobalState.CashcountEntry = device.CompanySettings?.CashcountEntry ?? CashcountEntryEnum.Simple;
                 GlobalState.AirportCode = device.CompanySettings?.AirportCode;
                 GlobalState.SecondScreenImageStoreItemId = device.CompanySettings.SecondScreenImageStoreItemId;
                 GlobalState.SecondScreenImageFileName = device.CompanySettings.SecondScreenImageFileName;
@@ -111,7 +111,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
                 }
 
                 GlobalState.EftProviders = device.EftProviders;
-                GlobalState.ReceiptBarcodeMode = device.CompanySettings?.ReceiptBarcodeMode ?? Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum.Shortest;
+                GlobalState.ReceiptBarcodeMode = device.CompanySettings?.ReceiptBarcodeMode ?? Alvono.Base.Base.Enums.ReceiptBarcodeEnum.Code128;
                 GlobalState.BocaTemplateFileName = device.CompanySettings.BocaTemplateFileName;
                 GlobalState.BocaTemplateFileStoreItemId = device.CompanySettings.BocaTemplateFileStoreItemId;
                 GlobalState.OrderNumberPrinting = device.CompanySettings.OrderNumberPrintingPolicy;

@@ -15,7 +15,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.ERC_DEVICE_MENU_CONFIGURATION;
+            return FenritixExportRecordType.DeviceMenuConfiguration;
         }
 
         protected override bool Exist(DeviceMenuConfiguration item)

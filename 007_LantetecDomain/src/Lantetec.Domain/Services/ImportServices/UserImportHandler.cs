@@ -10,6 +10,7 @@ using Serilog;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Extensions;
 using Lantetec.Domain.Interfaces;
+using Lantetec.Domain.Repositories;
 using Lantetec.Domain.Sync;
 
 namespace Lantetec.Domain.FenritixExportHandlers
@@ -19,7 +20,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
         public UserImportHandler(
             IGlobalState globalState, 
             ILogService logService, 
-            IRepository<User> repository,
+            IUserRepository repository, // the repository that logs in by PIN, so its cache sees the imported users
             IRepository<FailedImportRecord> failedImportRepository)
             : base(globalState, logService, repository, failedImportRepository)
         {

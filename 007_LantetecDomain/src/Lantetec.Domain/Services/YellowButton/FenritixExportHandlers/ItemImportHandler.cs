@@ -1,14 +1,13 @@
 namespace Lantetec.Domain.FenritixExportHandlers
 {
     using Alvono.Base.Enum;
-    using Alvono.Forms.FormsServices;
     using Alvono.Forms.Interfaces;
     using Newtonsoft.Json;
     using System.Collections.Generic;
     using System.Linq;
     using Lantetec.Domain.Data;
+    using Partial = Lantetec.Domain.Data.Partial;
     using Lantetec.Domain.Interfaces;
-    using Lantetec.Domain.OnlineRepositories;
     using Lantetec.Domain.Repositories;
     using Lantetec.Domain.Sync;
 
@@ -122,13 +121,13 @@ namespace Lantetec.Domain.FenritixExportHandlers
                     }
                     if (itemAssortmentForSaleChannel == null)
                     {
-                        t.Status = VeltaZa.Common.Models.VeltaZa.Enums.ItemStatus.NoStatus;
+                        t.Status = default(VeltaZa.Common.Models.VeltaZa.Enums.ItemStatus);
                         return;
                     }
 
                     if (itemAssortmentForSaleChannel.Status == ItemAssortmentStatus.None)
                     {
-                        t.Status = VeltaZa.Common.Models.VeltaZa.Enums.ItemStatus.NoStatus;
+                        t.Status = default(VeltaZa.Common.Models.VeltaZa.Enums.ItemStatus);
                         return;
                     }
 

@@ -5,6 +5,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
     using System.Collections.Generic;
     using System.Linq;
     using Lantetec.Domain.Data;
+    using Partial = Lantetec.Domain.Data.Partial;
     using Lantetec.Domain.Interfaces;
     using Lantetec.Domain.Sync;
 
@@ -29,7 +30,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override FenritixExportRecordType GetFenritixExportRecordType()
         {
-            return FenritixExportRecordType.Variant;
+            return FenritixExportRecordType.ItemSubGroup;
         }
 
         protected override bool Exist(global::Lantetec.Domain.Data.Partial.ItemSubGroup item)

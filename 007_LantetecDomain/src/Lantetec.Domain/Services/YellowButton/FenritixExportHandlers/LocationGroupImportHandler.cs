@@ -1,7 +1,6 @@
 namespace Lantetec.Domain.FenritixExportHandlers
 {
     using Alvono.Base.Enum;
-    using Alvono.Forms.FormsServices;
     using Alvono.Forms.Interfaces;
     using Newtonsoft.Json;
     using System.Collections.Generic;

@@ -1,0 +1,138 @@
+// Stand-in for the back office (BOS) that 007's BosApiService and SyncWebApi call: device activation, the export feed of
+// master data, uploaded tickets. Written from those callers; its data comes from a JSON seed file (seed.json).
+using System.Collections.Concurrent;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+
+namespace BackOffice;
+
+public sealed class BackOfficeServer : IAsyncDisposable
+{
+    // The record types of the export feed (their numbers on the wire) and the key of each seed section.
+    static readonly (string Section, int RecordType, string Key)[] Feed =
+    [
+        ("users", 1, "Id"), ("itemGroups", 3, "ItemGroupId"), ("locations", 10, "Id"),
+        ("vatGroups", 21, "VatGroupId"), ("currencies", 24, "CurrencyId"), ("priceLines", 28, "Id"), ("items", 2, "ItemId"),
+    ];
+
+    readonly WebApplication _app;
+    readonly JsonObject _seed;
+    readonly List<JsonObject> _exports = new();
+    readonly ConcurrentDictionary<string, JsonObject> _devicesByToken = new();
+    readonly ConcurrentDictionary<string, string> _tickets = new();
+
+    public string Url { get; private set; }
+
+    BackOfficeServer(WebApplication app, JsonObject seed)
+    {
+        _app = app;
+        _seed = seed;
+        foreach (var (section, recordType, key) in Feed)
+        {
+            foreach (var record in (_seed[section] as JsonArray ?? []).OfType<JsonObject>())
+            {
+                _exports.Add(new JsonObject
+                {
+                    ["Id"] = (long)_exports.Count + 1, ["RecordType"] = recordType,
+                    ["RecordKey"] = record[key]?.GetValue<long>() ?? 0, ["RecordData"] = record.ToJsonString(),
+                });
+            }
+        }
+    }
+
+    /// <summary>Starts the back office on 127.0.0.1 (port 0: any free port) and returns it; Url is its base address.</summary>
+    public static async Task<BackOfficeServer> Start(int port = 0, string seedFile = null)
+    {
+        seedFile ??= Path.Combine(AppContext.BaseDirectory, "seed.json");
+        var builder = WebApplication.CreateSlimBuilder();
+        builder.Logging.ClearProviders();
+        builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
+        var server = new BackOfficeServer(builder.Build(), JsonNode.Parse(File.ReadAllText(seedFile)).AsObject());
+        server.MapRoutes();
+        await server._app.StartAsync();
+        server.Url = server._app.Urls.First() + "/";
+        return server;
+    }
+
+    public Task WaitForShutdownAsync() => _app.WaitForShutdownAsync();
+
+    public ValueTask DisposeAsync() => _app.DisposeAsync();
+
+    void MapRoutes()
+    {
+        _app.MapGet("/service/isalive", () => Results.Json(true));
+        _app.MapGet("/DeviceActivations/activate/{code}", (string code) => Activate(code));
+        _app.MapGet("/fenritixexports/GetUpdates", (HttpRequest request, long idFrom) =>
+            Authorized(request, () => Results.Json(After(idFrom).ToList())));
+        _app.MapGet("/fenritixexports/GetUpdatesPaged", (HttpRequest request, long idFrom, int pageSize) => Authorized(request, () =>
+        {
+            var after = After(idFrom).ToList();
+            var page = pageSize > 0 ? after.Take(pageSize).ToList() : after;
+            return Results.Json(new JsonObject
+            {
+                ["TotalCount"] = _exports.Count, ["RemainingCount"] = after.Count - page.Count,
+                ["Items"] = new JsonArray(page.Select(x => x.DeepClone()).ToArray()),
+            });
+        }));
+        _app.MapPost("/PosTicket/store2", (HttpRequest request, JsonElement body) => Authorized(request, () =>
+        {
+            // The till posts its ticket serialized as a JSON string; the ticket is found again by its transaction identifier.
+            var json = body.ValueKind == JsonValueKind.String ? body.GetString() : body.GetRawText();
+            var ticket = JsonNode.Parse(json).AsObject();
+            _tickets[TransactionIdentifier(ticket)] = json;
+            return Results.Json(new { Success = true });
+        }));
+        _app.MapGet("/PosTicket/GetPosTicketsForRefund", (HttpRequest request, string transactionIdentifier) => Authorized(request, () =>
+            Results.Text("[" + (_tickets.TryGetValue(transactionIdentifier, out var json) ? json : "") + "]", "application/json")));
+    }
+
+    IEnumerable<JsonObject> After(long idFrom) => _exports.Where(x => x["Id"].GetValue<long>() > idFrom);
+
+    // Every call but the activation carries the token that the activation gave the device.
+    IResult Authorized(HttpRequest request, Func<IResult> answer) =>
+        _devicesByToken.ContainsKey(request.Headers["ApiToken"].ToString()) ? answer() : Results.Unauthorized();
+
+    IResult Activate(string code)
+    {
+        var device = (_seed["devices"] as JsonArray ?? []).OfType<JsonObject>()
+            .FirstOrDefault(d => (string)d["activationCode"] == code);
+        if (device == null)
+        {
+            return Results.Json(new { ErrorMessage = $"Activation code {code} is not known." }, statusCode: 404);
+        }
+
+        lock (device)
+        {
+            if (device["apiToken"] != null)
+            {
+                return Results.Json(new { ErrorMessage = $"Activation code {code} was already used." }, statusCode: 409);
+            }
+
+            device["apiToken"] = Guid.NewGuid().ToString("N");
+        }
+
+        var token = (string)device["apiToken"];
+        _devicesByToken[token] = device;
+        var company = _seed["company"].AsObject();
+        var location = (_seed["locations"] as JsonArray).OfType<JsonObject>().First(l => (int)l["Id"] == (int)device["locationId"]);
+        return Results.Json(new JsonObject
+        {
+            ["ApiToken"] = token, ["IsEnabled"] = true,
+            ["CompanyId"] = company["id"]?.DeepClone(), ["CompanyName"] = company["name"]?.DeepClone(),
+            ["CountryISOCode"] = company["countryISOCode"]?.DeepClone(), ["MobileDbPassword"] = company["mobileDbPassword"]?.DeepClone(),
+            ["DeviceId"] = device["id"]?.DeepClone(), ["DeviceName"] = device["name"]?.DeepClone(), ["DeviceNumber"] = device["number"]?.DeepClone(),
+            ["DefaultUserId"] = device["defaultUserId"]?.DeepClone(), ["Guid"] = Guid.NewGuid(),
+            ["LocationId"] = location["Id"]?.DeepClone(), ["LocationName"] = location["Name"]?.DeepClone(),
+            ["CompanySettings"] = company["settings"]?.DeepClone() ?? new JsonObject(),
+        });
+    }
+
+    // As the POS names a transaction: company_location_device_ticket.
+    static string TransactionIdentifier(JsonObject ticket) =>
+        $"{ticket["CompanyId"]}_{ticket["LocationId"]}_{ticket["DeviceId"]}_{ticket["TicketNumber"]}";
+}

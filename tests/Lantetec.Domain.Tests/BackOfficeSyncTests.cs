@@ -1,0 +1,126 @@
+using Alvono.Forms.Interfaces;
+using Lantetec.Domain.Data;
+using Lantetec.Domain.Data.Partial;
+using Lantetec.Domain.Extensions;
+using Lantetec.Domain.Interfaces;
+using Lantetec.Domain.Models.Sync;
+using Lantetec.Domain.Repositories;
+using Lantetec.Domain.Sync;
+
+namespace Lantetec.Domain.Tests;
+
+public class BackOfficeSyncTests
+{
+    const string Code = "01000003";
+
+    static async Task<IRegisterDeviceResult> Activate(Till till, string code = Code)
+    {
+        Assert.Equal("local", new ActivationCode(code).GetEnvironment());
+        var result = await till.Get<ISyncWebApi>().RegisterDevice(new RegisterDeviceRequest { Code = code });
+        if (result.Success)
+        {
+            await till.GlobalState.FillGlobalStateAsync(result);
+        }
+        return result;
+    }
+
+    static async Task<List<SynchronizeProgressEventArgs>> Sync(Till till)
+    {
+        var task = till.Get<SynchronizeServiceTask>();
+        var before = task.GetProgressEvents<SynchronizeProgressEventArgs>().Count;
+        Assert.True((await task.Start()).Success);
+        return task.GetProgressEvents<SynchronizeProgressEventArgs>().Skip(before).ToList();
+    }
+
+    [Fact]
+    public async Task ActivationWithASeededCodeRegistersTheDeviceAndKeepsItsToken()
+    {
+        await using var till = await Till.Start();
+        Assert.False((await till.Get<ISyncWebApi>().ImportPaged(new ImportRequest())).Success); // no token yet: refused
+
+        var result = await Activate(till);
+
+        Assert.True(result.Success, result.ErrorMessage);
+        Assert.Equal(32, result.ApiToken.Length);
+        Assert.Equal(result.ApiToken, await till.GlobalState.GetApiToken());
+        Assert.Equal((3, "Till 1", 1, "Demo Shop", 1, "Main street", "demo-db-password", 4),
+            (till.GlobalState.DeviceId, till.GlobalState.DeviceName, till.GlobalState.CompanyId, till.GlobalState.CompanyName,
+             till.GlobalState.LocationId, till.GlobalState.LocationName, result.MobileDbPassword, result.DefaultUserId));
+        Assert.True((await till.Get<ISyncWebApi>().ImportPaged(new ImportRequest { BatchSize = 1 })).Success);
+    }
+
+    [Theory]
+    [InlineData("01999999", "is not known")]
+    [InlineData(Code, "already used")]
+    public async Task AWrongOrUsedCodeIsRefused(string code, string error)
+    {
+        await using var till = await Till.Start();
+        if (code == Code)
+        {
+            Assert.True((await Activate(till)).Success);
+        }
+
+        var result = await Activate(till, code);
+
+        Assert.False(result.Success);
+        Assert.Contains(error, result.ErrorMessage);
+        Assert.Null(code == Code ? null : await till.GlobalState.GetApiToken());
+    }
+
+    [Fact]
+    public async Task AFullSyncImportsTheSeedAndASecondSyncGoesOnFromTheLastRecord()
+    {
+        await using var till = await Till.Start();
+        await Activate(till);
+
+        var events = await Sync(till);
+
+        Assert.DoesNotContain(events, e => e.Status == Enums.SynchronizeStatusEnum.Error);
+        Assert.Equal(10, till.GlobalState.LastSyncId);
+        var (cola, colaPrice) = till.Get<IItemRepository>().GetItemByBarcode("8710000000010", 1, null, false);
+        Assert.Equal(("Cola", 2.50m), (cola.Name, colaPrice.Price));
+        Assert.Equal(2.90m, till.Get<IItemRepository>().GetItemByBarcode("8710000000011", 1, 1, false).Item2.Price);
+        var anna = till.Get<IUserRepository>().Login("1234");
+        Assert.Equal(("Anna", "1,2"), (anna.Name, anna.PosAccessCodes));
+        Assert.Null(till.Get<IUserRepository>().Login("5678").PosAccessCodes);
+        Assert.Equal([21m, 9m], till.Get<IRepository<VatRate>>().GetAll().OrderBy(r => r.Id).Select(r => r.Percentage));
+        Assert.Equal(2, till.Get<IRepository<VatGroup>>().GetAll().Count);
+        Assert.Equal("Drinks", till.Get<IRepository<ItemGroup>>().Find(1L).Name);
+        Assert.Equal("Main street", till.Get<IRepository<Location>>().Find(1).Name);
+        Assert.Equal("EUR", till.Get<IRepository<Currency>>().GetAll().Single().IsoCode);
+        Assert.Equal("Standard", till.Get<IRepository<PriceLine>>().GetAll().Single().Description);
+
+        var again = await Sync(till);
+
+        Assert.Equal(10, till.GlobalState.LastSyncId);
+        Assert.Equal(nameof(SynchronizeServiceTask), Assert.Single(again).Source);
+        Assert.Equal(10, again[0].LastImportedId);
+        Assert.Equal(2, till.Get<IItemRepository>().GetAll().Count);
+        Assert.Equal(3, till.Get<IRepository<ItemPrice>>().GetAll().Count);
+    }
+
+    [Fact]
+    public async Task ARecordThatFailsGoesToFailedImportRecordAndTheOthersAreImported()
+    {
+        var seed = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+        File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")).Replace("\"Price\": 3.20", "\"Price\": \"three\""));
+        try
+        {
+            await using var till = await Till.Start(seed);
+            await Activate(till);
+
+            var events = await Sync(till);
+
+            var failed = Assert.Single(till.Get<IRepository<FailedImportRecord>>().GetAll());
+            Assert.Equal(("Item", 11L), (failed.ItemType, failed.BosRecordKey));
+            Assert.Contains("three", failed.BosRecordData);
+            Assert.Contains(events, e => e.Status == Enums.SynchronizeStatusEnum.Error && e.Type == typeof(Item));
+            Assert.Equal("Cola", till.Get<IItemRepository>().GetAll().Single().Name);
+            Assert.Equal(10, till.GlobalState.LastSyncId);
+        }
+        finally
+        {
+            File.Delete(seed);
+        }
+    }
+}
