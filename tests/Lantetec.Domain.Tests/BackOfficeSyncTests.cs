@@ -5,6 +5,7 @@ using Lantetec.Domain.Extensions;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Models.Sync;
 using Lantetec.Domain.Repositories;
+using Lantetec.Domain.Services.SaleServices;
 using Lantetec.Domain.Sync;
 
 namespace Lantetec.Domain.Tests;
@@ -24,12 +25,17 @@ public class BackOfficeSyncTests
         return result;
     }
 
-    static async Task<List<SynchronizeProgressEventArgs>> Sync(Till till)
+    // As the app syncs: SyncService starts (first) or triggers (later) the scheduled sync job; done when the task reports its end.
+    static async Task<List<SynchronizeProgressEventArgs>> Sync(Till till, Action<SyncService> start)
     {
-        var task = till.Get<SynchronizeServiceTask>();
-        var before = task.GetProgressEvents<SynchronizeProgressEventArgs>().Count;
-        Assert.True((await task.Start()).Success);
-        return task.GetProgressEvents<SynchronizeProgressEventArgs>().Skip(before).ToList();
+        var events = till.Get<SynchronizeServiceTask>().GetProgressEvents<SynchronizeProgressEventArgs>();
+        var before = events.Count;
+        start(till.Get<SyncService>());
+        for (var i = 0; i < 200 && !events.Skip(before).Any(e => e.Source == nameof(SynchronizeServiceTask)); i++)
+        {
+            await Task.Delay(50);
+        }
+        return events.Skip(before).ToList();
     }
 
     [Fact]
@@ -72,8 +78,9 @@ public class BackOfficeSyncTests
     {
         await using var till = await Till.Start();
         await Activate(till);
+        till.ScheduleSync();
 
-        var events = await Sync(till);
+        var events = await Sync(till, s => s.Sync());
 
         Assert.DoesNotContain(events, e => e.Status == Enums.SynchronizeStatusEnum.Error);
         Assert.Equal(10, till.GlobalState.LastSyncId);
@@ -90,7 +97,7 @@ public class BackOfficeSyncTests
         Assert.Equal("EUR", till.Get<IRepository<Currency>>().GetAll().Single().IsoCode);
         Assert.Equal("Standard", till.Get<IRepository<PriceLine>>().GetAll().Single().Description);
 
-        var again = await Sync(till);
+        var again = await Sync(till, s => s.Resync());
 
         Assert.Equal(10, till.GlobalState.LastSyncId);
         Assert.Equal(nameof(SynchronizeServiceTask), Assert.Single(again).Source);
@@ -108,8 +115,9 @@ public class BackOfficeSyncTests
         {
             await using var till = await Till.Start(seed);
             await Activate(till);
+            till.ScheduleSync();
 
-            var events = await Sync(till);
+            var events = await Sync(till, s => s.Sync());
 
             var failed = Assert.Single(till.Get<IRepository<FailedImportRecord>>().GetAll());
             Assert.Equal(("Item", 11L), (failed.ItemType, failed.BosRecordKey));

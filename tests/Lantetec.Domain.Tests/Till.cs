@@ -10,6 +10,8 @@ using Lantetec.Domain.FenritixExportHandlers;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Repositories;
 using Lantetec.Domain.Services;
+using Lantetec.Domain.Services.SaleServices;
+using Lantetec.Ticketstorage.Interfaces;
 using Lantetec.Domain.Sync;
 using SimpleInjector;
 
@@ -39,7 +41,9 @@ public sealed class Till : IAsyncDisposable
         Directory.CreateDirectory(Folder);
         var c = _container;
         foreach (var type in new[] { typeof(IAppInfo), typeof(INavigationService), typeof(IDialogService), typeof(ILogService), typeof(ILocalizer),
-                     typeof(ISaleStorage), typeof(ISalePageSettings), typeof(IBackgroundJobManager), typeof(IOrderImportHandler) }) // no ParkingService yet for OrderImportHandler
+                     typeof(ISaleStorage), typeof(ISalePageSettings), typeof(IOrderImportHandler),
+                     typeof(IPosTicketProcessService), typeof(IFenritixExportHubService), typeof(ITicketBarcodeRangeService), typeof(ITransactionProcessService),
+                     typeof(IKitchenScreenService), typeof(ITransactionCleanupService) }) // no ParkingService yet for OrderImportHandler
         {
             c.RegisterInstance(type, typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!
                 .MakeGenericMethod(type, typeof(Nothing)).Invoke(null, null)!);
@@ -72,6 +76,9 @@ public sealed class Till : IAsyncDisposable
         c.Register<ISyncWebApi, SyncWebApi>(Lifestyle.Singleton);
         c.Register<IFenritixExportService, FenritixExportService>(Lifestyle.Singleton);
         c.Register<SynchronizeServiceTask>(Lifestyle.Singleton);
+        c.Register<IBackgroundJobManager, BackgroundJobManager>(Lifestyle.Singleton);
+        c.Register<BaseBackgroundTask<LocationChangedEventArgs>, NoLocation>(Lifestyle.Singleton);
+        c.Register<SyncService>(Lifestyle.Singleton);
         c.Register<IFloorImportHandler, FloorImportHandler>(Lifestyle.Singleton);
         c.Register<IDeviceImportHandler, DeviceImportHandler>(Lifestyle.Singleton);
         c.Register<IUserImportHandler, UserImportHandler>(Lifestyle.Singleton);
@@ -102,8 +109,13 @@ public sealed class Till : IAsyncDisposable
 
     public T Get<T>() where T : class => _container.GetInstance<T>();
 
+    /// <summary>The app's start schedules the sync task as the job that SyncService starts and triggers.</summary>
+    public void ScheduleSync() =>
+        Get<IBackgroundJobManager>().ScheduleAsyncJob(nameof(SynchronizeServiceTask), () => Get<SynchronizeServiceTask>().Start(), start: false);
+
     public async ValueTask DisposeAsync()
     {
+        Get<IBackgroundJobManager>().Dispose();
         Get<IDatabaseService>().DeInitializeSqlite();
         await BackOffice.DisposeAsync();
         Directory.Delete(Folder, true);
@@ -146,6 +158,12 @@ public sealed class Till : IAsyncDisposable
     public class Config : DispatchProxy
     {
         protected override object Invoke(MethodInfo method, object[] args) => (string)args[0] == "BatchSize" ? 2 : args[1];
+    }
+
+    class NoLocation(ILogService log, IMainThreadService mainThread) : BaseBackgroundTask<LocationChangedEventArgs>(log, mainThread)
+    {
+        public override Task DoWork() => Task.CompletedTask;
+        public override Task DoFinish() => Task.CompletedTask;
     }
 
     class InlineMainThread : IMainThreadService
