@@ -84,7 +84,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
             // The till posts its ticket serialized as a JSON string; the ticket is found again by its transaction identifier.
             var json = body.ValueKind == JsonValueKind.String ? body.GetString() : body.GetRawText();
             var ticket = JsonNode.Parse(json).AsObject();
-            _tickets[TransactionIdentifier(ticket)] = json;
+            _tickets[TransactionIdentifier(ticket, _devicesByToken[request.Headers["ApiToken"].ToString()])] = json;
             return Results.Json(new { Success = true });
         }));
         _app.MapGet("/PosTicket/GetPosTicketsForRefund", (HttpRequest request, string transactionIdentifier) => Authorized(request, () =>
@@ -132,7 +132,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
         });
     }
 
-    // As the POS names a transaction: company_location_device_ticket.
-    static string TransactionIdentifier(JsonObject ticket) =>
-        $"{ticket["CompanyId"]}_{ticket["LocationId"]}_{ticket["DeviceId"]}_{ticket["TicketNumber"]}";
+    // As the POS names a transaction: company_location number_device number_ticket number (the device that uploaded it).
+    static string TransactionIdentifier(JsonObject ticket, JsonObject device) =>
+        $"{ticket["CompanyId"]}_{ticket["LocationNumber"]}_{device["number"]}_{ticket["TicketNumber"]}";
 }

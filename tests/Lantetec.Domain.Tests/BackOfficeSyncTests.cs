@@ -131,4 +131,19 @@ public class BackOfficeSyncTests
             File.Delete(seed);
         }
     }
+
+    [Fact]
+    public async Task AnUploadedTicketIsFoundAgainForItsRefund()
+    {
+        await using var till = await Till.Start();
+        await Activate(till);
+        var ticket = new Alvono.Base.PosTicket.Base.PosTicket(Alvono.Base.PosTicket.Enums.TicketTypeEnum.Sale, 7, 1, 4, "Anna", 1, 1, 3, 1, 4) { IsFinished = true };
+
+        Assert.True((await till.Get<ISyncWebApi>().Export(new ExportRequest { PosTicket = ticket })).Success);
+
+        var bos = till.Get<Services.BosApiService>();
+        var found = Assert.Single(await bos.GetPosTicketsForRefund("1_1_3_7"));
+        Assert.Equal((ticket.Guid, 7, true), (found.Guid, found.TicketNumber, found.IsFinished));
+        Assert.Empty(await bos.GetPosTicketsForRefund("1_1_3_8"));
+    }
 }

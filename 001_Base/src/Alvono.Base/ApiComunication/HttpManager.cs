@@ -73,7 +73,7 @@ namespace Alvono.Base.ApiComunication
 
         public async Task<TOut> PostAsync<TIn, TOut>(string resource, TIn content, bool throwOnError = false, bool asJson = true)
         {
-            return Deserialize<TOut>(await SendAsync(HttpMethod.Post, resource, asJson ? content : (object)content?.ToString(), throwOnError));
+            return Deserialize<TOut>(await SendAsync(HttpMethod.Post, resource, content, throwOnError, asJson));
         }
 
         public Task PutAsync<T>(string resource, T content, bool throwOnError = false)
@@ -86,12 +86,12 @@ namespace Alvono.Base.ApiComunication
             return _client.SendAsync(request, token);
         }
 
-        private async Task<string> SendAsync(HttpMethod method, string resource, object content, bool throwOnError)
+        private async Task<string> SendAsync(HttpMethod method, string resource, object content, bool throwOnError, bool asJson = true)
         {
             using var request = new HttpRequestMessage(method, NormalizeResource(resource));
             if (content != null)
             {
-                request.Content = new StringContent(JsonConvert.SerializeObject(content), Encoding.UTF8, "application/json");
+                request.Content = new StringContent(asJson ? JsonConvert.SerializeObject(content) : content.ToString(), Encoding.UTF8, "application/json");
             }
 
             using var response = await _client.SendAsync(request);
