@@ -16,8 +16,9 @@ public sealed class BackOfficeServer : IAsyncDisposable
     // The record types of the export feed (their numbers on the wire) and the key of each seed section.
     static readonly (string Section, int RecordType, string Key)[] Feed =
     [
-        ("users", 1, "Id"), ("itemGroups", 3, "ItemGroupId"), ("locations", 10, "Id"),
-        ("vatGroups", 21, "VatGroupId"), ("currencies", 24, "CurrencyId"), ("priceLines", 28, "Id"), ("items", 2, "ItemId"),
+        ("users", 1, "Id"), ("itemGroups", 3, "ItemGroupId"), ("itemSubGroups", 4, "ItemSubGroupId"), ("itemBrands", 5, "ItemBrandId"),
+        ("itemTags", 6, "ItemTagId"), ("locations", 10, "Id"), ("vatGroups", 21, "VatGroupId"), ("currencies", 24, "CurrencyId"),
+        ("priceLines", 28, "Id"), ("loyaltyCardSchemas", 35, "SchemaId"), ("ageGroups", 36, "Id"), ("items", 2, "ItemId"),
     ];
 
     readonly WebApplication _app;

@@ -83,7 +83,7 @@ public class BackOfficeSyncTests
         var events = await Sync(till, s => s.Sync());
 
         Assert.DoesNotContain(events, e => e.Status == Enums.SynchronizeStatusEnum.Error);
-        Assert.Equal(10, till.GlobalState.LastSyncId);
+        Assert.Equal(16, till.GlobalState.LastSyncId);
         var (cola, colaPrice) = till.Get<IItemRepository>().GetItemByBarcode("8710000000010", 1, null, false);
         Assert.Equal(("Cola", 2.50m), (cola.Name, colaPrice.Price));
         Assert.Equal(2.90m, till.Get<IItemRepository>().GetItemByBarcode("8710000000011", 1, 1, false).Item2.Price);
@@ -93,15 +93,17 @@ public class BackOfficeSyncTests
         Assert.Equal([21m, 9m], till.Get<IRepository<VatRate>>().GetAll().OrderBy(r => r.Id).Select(r => r.Percentage));
         Assert.Equal(2, till.Get<IRepository<VatGroup>>().GetAll().Count);
         Assert.Equal("Drinks", till.Get<IRepository<ItemGroup>>().Find(1L).Name);
+        Assert.Equal(("Soft drinks", "House brand"), (till.Get<IRepository<ItemSubGroup>>().Find(cola.ItemSubGroupId).Name, till.Get<IRepository<ItemBrand>>().Find(1L).Name));
+        Assert.Equal(("Favourites", "Stamps", 18), (till.Get<IRepository<ItemTag>>().Find(1L).Name, till.Get<IRepository<CardSchema>>().Find(1).Name, (int)till.Get<IRepository<AgeGroup>>().Find(1).Age));
         Assert.Equal("Main street", till.Get<IRepository<Location>>().Find(1).Name);
         Assert.Equal("EUR", till.Get<IRepository<Currency>>().GetAll().Single().IsoCode);
         Assert.Equal("Standard", till.Get<IRepository<PriceLine>>().GetAll().Single().Description);
 
         var again = await Sync(till, s => s.Resync());
 
-        Assert.Equal(10, till.GlobalState.LastSyncId);
+        Assert.Equal(16, till.GlobalState.LastSyncId);
         Assert.Equal(nameof(SynchronizeServiceTask), Assert.Single(again).Source);
-        Assert.Equal(10, again[0].LastImportedId);
+        Assert.Equal(16, again[0].LastImportedId);
         Assert.Equal(2, till.Get<IItemRepository>().GetAll().Count);
         Assert.Equal(3, till.Get<IRepository<ItemPrice>>().GetAll().Count);
     }
@@ -124,7 +126,7 @@ public class BackOfficeSyncTests
             Assert.Contains("three", failed.BosRecordData);
             Assert.Contains(events, e => e.Status == Enums.SynchronizeStatusEnum.Error && e.Type == typeof(Item));
             Assert.Equal("Cola", till.Get<IItemRepository>().GetAll().Single().Name);
-            Assert.Equal(10, till.GlobalState.LastSyncId);
+            Assert.Equal(16, till.GlobalState.LastSyncId);
         }
         finally
         {
