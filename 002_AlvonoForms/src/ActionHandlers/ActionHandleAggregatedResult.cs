@@ -9,7 +9,8 @@ namespace Alvono.Forms.ActionHandlers
             Success,
             Failed,
             UndoFailed,
-            RefundNeeded
+            RefundNeeded,
+            SuccessNotAllDone
         }
 
         public ResultType Result { get; set; }

@@ -1,5 +1,4 @@
 using Alvono.SaleModel;
-using Alvono.SaleModel.DTO;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

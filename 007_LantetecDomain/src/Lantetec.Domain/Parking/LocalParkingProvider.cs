@@ -46,7 +46,7 @@ namespace Lantetec.Domain.Parking
             {
                 Sale = saleModel.Serialize(),
                 ReservationStatus = saleModel != null && !saleModel.Stopped
-                    ? Alvono.Base.Common.Enums.PosTicketReservationEnum.Available
+                    ? Alvono.Base.Common.Enums.PosTicketReservationEnum.Success
                     : Alvono.Base.Common.Enums.PosTicketReservationEnum.Reserved
             }.ToTask();
         }

@@ -122,7 +122,7 @@ namespace Lantetec.Domain.Services
         {
             sale.Triggers.Add(new SaleTrigger
             {
-                Barcode = barcode, TriggerType = TriggerTypes.ScannedBarcode
+                Barcode = barcode, TriggerType = TriggerTypes.BarcodeScan
             });
         }
 

@@ -4,6 +4,8 @@ namespace Alvono.Base.Common.Enums
     {
         Always = 0,
         Ask = 1,
-        Button = 2
+        Button = 2,
+        Browser = 3,
+        PaymentProvider = 4
     }
 }

@@ -6,10 +6,11 @@ using System.Linq;
 using Alvono.SaleEngine.Services;
 using Alvono.SaleModel;
 using Lantetec.Domain.Interfaces;
-using GlobalConstants = Lantetec.Domain.Constants.GlobalConstants;
+using GlobalConstants = Alvono.Base.Common.Enums.GlobalConstants;
 using Alvono.Base.PrintObjects;
 using System.Collections.Generic;
 using Alvono.Forms;
+using Alvono.Base.Base.Enums;
 using Lantetec.Domain.Data;
 
 namespace Lantetec.Domain.Services.SaleServices
@@ -116,7 +117,7 @@ namespace Lantetec.Domain.Services.SaleServices
             {
                 return false;
             }
-            if (sale.Payments.Any(x => x.PaymentType.PaymentTypeCategory == PaymentTypeCategory.EFT && x.IsSuccess))
+            if (sale.Payments.Any(x => x.PaymentType.PaymentTypeCategory == PaymentTypeCategory.Eft && x.IsSuccess))
             {
                 if (!await Confirm(_localizer.Translate("AbortSaleWithEFTPayment")))
                 {
@@ -124,7 +125,7 @@ namespace Lantetec.Domain.Services.SaleServices
                 }
                 else
                 {
-                    await PrintEftTickets(sale.Payments.Where(x => x.PaymentType.PaymentTypeCategory == PaymentTypeCategory.EFT && x.IsSuccess));
+                    await PrintEftTickets(sale.Payments.Where(x => x.PaymentType.PaymentTypeCategory == PaymentTypeCategory.Eft && x.IsSuccess));
                 }
             }
 

@@ -1,5 +1,4 @@
 using Alvono.Base.PrintObjects;
-using Alvono.Base.Ticketing.Factories.Base;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Lantetec.Domain.Interfaces;
@@ -33,7 +32,7 @@ namespace Lantetec.Domain.Services
             _mainThreadService = mainThreadService;
         }
 
-        public async Task PrintWithRetry(List<PrintLineBase> printObjects, Guid? saleGuid, bool throwExOnCancel = false)
+        public async Task PrintWithRetry(List<PrintLineBase> printObjects, Guid? saleGuid = null, bool throwExOnCancel = false)
         {
             if (printObjects != null && printObjects.Count > 0)
             {

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Alvono.Base.Base.PosTicket;
-using Alvono.Base.Base.PosTicket.SearchOptions;
 using Alvono.Base.Common.Enums;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket.Base;
-using Alvono.Base.Ticketing.Factories.Base;
 using Alvono.Forms.ActionHandlers;
-using Alvono.Forms.Common.Exceptions;
 using Alvono.Forms.Extensions;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
@@ -48,7 +45,7 @@ namespace Lantetec.Domain.Services
 
         public async Task ShowActionHandleAggregatedResult(ActionHandleAggregatedResult result, string operation)
         {
-            if (result.Result == ActionHandleAggregatedResult.ResultType.Error)
+            if (result.Result == ActionHandleAggregatedResult.ResultType.Failed)
             {
                 await _dialogService.Message($"{operation} {result.Message}");
             }
