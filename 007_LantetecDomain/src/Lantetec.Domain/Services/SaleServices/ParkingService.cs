@@ -44,7 +44,7 @@ namespace Lantetec.Domain.Services.SaleServices
             }
 
             var selected = await _dialogService.Select(overviews.OrdersOverviews,
-                o => $"{o.Created:g} {o.FirstItemName} {o.Amount:0.00} {o.TableName}".Trim(),
+                o => $"{o.Created:HH:mm} {o.FirstItemName} {o.Amount:0.00}",
                 title: _localizer.Translate("SelectTransactionForRestore"));
             if (!selected.Success || selected.Value == null)
             {
