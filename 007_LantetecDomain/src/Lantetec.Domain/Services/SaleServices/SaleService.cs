@@ -128,7 +128,7 @@ namespace Lantetec.Domain.Services.SaleServices
 
             if (percentage != null)
             {
-                DiscountEngineService.AddManualDiscount(sale, BenefitTypes.Percentage, percentage.Value);
+                DiscountEngineService.AddManualDiscount(sale, BenefitTypes.Perc, percentage.Value);
             }
 
             await this.UpdateTotals(sale);
@@ -150,7 +150,7 @@ namespace Lantetec.Domain.Services.SaleServices
 
             if (price != null)
             {
-                DiscountEngineService.AddManualDiscount(sale, BenefitTypes.SpecialPrice, price.Value);
+                DiscountEngineService.AddManualDiscount(sale, BenefitTypes.ForAmount, price.Value);
             }
 
             await this.UpdateTotals(sale);
@@ -189,7 +189,7 @@ namespace Lantetec.Domain.Services.SaleServices
 
             if (percentage != null)
             {
-                DiscountEngineService.AddManualTicketDiscount(sale, BenefitTypes.Percentage, percentage.Value);
+                DiscountEngineService.AddManualTicketDiscount(sale, BenefitTypes.Perc, percentage.Value);
 
                 var promotionsSettings = _promotionSettingsRepository.GetAll().FirstOrDefault()?.ToDomain();
                 var posPromotions = this.GetSalePromotions();
