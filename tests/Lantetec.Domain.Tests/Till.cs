@@ -8,6 +8,7 @@ using GallaVel.Data;
 using GallaVel.Data.Sqlite;
 using Lantetec.Domain.FenritixExportHandlers;
 using Lantetec.Domain.Interfaces;
+using Lantetec.Domain.Parking;
 using Lantetec.Domain.Repositories;
 using Lantetec.Domain.Services;
 using Lantetec.Domain.Services.SaleServices;
@@ -41,9 +42,9 @@ public sealed class Till : IAsyncDisposable
         Directory.CreateDirectory(Folder);
         var c = _container;
         foreach (var type in new[] { typeof(IAppInfo), typeof(INavigationService), typeof(IDialogService), typeof(ILogService), typeof(ILocalizer),
-                     typeof(ISaleStorage), typeof(ISalePageSettings), typeof(IOrderImportHandler),
+                     typeof(ISaleStorage), typeof(ISalePageSettings), typeof(IParkingProvider),
                      typeof(IPosTicketProcessService), typeof(IFenritixExportHubService), typeof(ITicketBarcodeRangeService), typeof(ITransactionProcessService),
-                     typeof(IKitchenScreenService), typeof(ITransactionCleanupService) }) // no ParkingService yet for OrderImportHandler
+                     typeof(IKitchenScreenService), typeof(ITransactionCleanupService) })
         {
             c.RegisterInstance(type, typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!
                 .MakeGenericMethod(type, typeof(Nothing)).Invoke(null, null)!);
@@ -105,6 +106,8 @@ public sealed class Till : IAsyncDisposable
         c.Register<IPackageDepositImportHandler, PackageDepositImportHandler>(Lifestyle.Singleton);
         c.Register<ICardSchemaImportHandler, CardSchemaImportHandler>(Lifestyle.Singleton);
         c.Register<IAgeGroupImportHandler, AgeGroupImportHandler>(Lifestyle.Singleton);
+        c.Register<ParkingService>(Lifestyle.Singleton);
+        c.Register<IOrderImportHandler, OrderImportHandler>(Lifestyle.Singleton);
     }
 
     public T Get<T>() where T : class => _container.GetInstance<T>();

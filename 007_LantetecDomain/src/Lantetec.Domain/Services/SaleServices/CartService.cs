@@ -6,7 +6,6 @@ using System.Linq;
 using Alvono.SaleEngine.Services;
 using Alvono.SaleModel;
 using Lantetec.Domain.Interfaces;
-using GlobalConstants = Alvono.Base.Common.Enums.GlobalConstants;
 using Alvono.Base.PrintObjects;
 using System.Collections.Generic;
 using Alvono.Forms;
