@@ -52,6 +52,8 @@ public class BackOfficeSyncTests
         Assert.Equal((3, "Till 1", 1, "Demo Shop", 1, "Main street", "demo-db-password", 4),
             (till.GlobalState.DeviceId, till.GlobalState.DeviceName, till.GlobalState.CompanyId, till.GlobalState.CompanyName,
              till.GlobalState.LocationId, till.GlobalState.LocationName, result.MobileDbPassword, result.DefaultUserId));
+        Assert.Equal((true, 1, 2), (till.GlobalState.UseVat, (int)till.GlobalState.EftReceiptMerchantCopyPrintMode, (int)till.GlobalState.OrderNumberPrinting));
+        Assert.True(till.GlobalState.IsTagMenuTagAssociationRestricted);
         Assert.True((await till.Get<ISyncWebApi>().ImportPaged(new ImportRequest { BatchSize = 1 })).Success);
     }
 

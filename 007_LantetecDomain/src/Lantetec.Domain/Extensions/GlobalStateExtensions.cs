@@ -19,6 +19,11 @@ namespace Lantetec.Domain.Extensions
             {
                 to.SetValue(globalState, from.GetValue(registration));
             }
+
+            // the settings that the global state holds under another name (as the device import sets them)
+            globalState.EftReceiptMerchantCopyPrintMode = registration.PrintMerchantCopyMode;
+            globalState.IsTagMenuTagAssociationRestricted = registration.TagMenuRestrictTagAssociation;
+            globalState.OrderNumberPrinting = registration.OrderNumberPrintingPolicy;
         }
 
         /// <summary>Forgets the activation: no token, and the registration's values and the sync position back to their defaults.</summary>
