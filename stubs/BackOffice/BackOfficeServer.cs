@@ -1,5 +1,5 @@
-// Stand-in for the back office (BOS) that 007's BosApiService and SyncWebApi call: device activation, the export feed of
-// master data, uploaded tickets. Written from those callers; its data comes from a JSON seed file (seed.json).
+// Stand-in for the back office (BOS) that 007's BosApiService and SyncWebApi and 005's WebApiClient call: device activation,
+// the export feed of master data, uploaded tickets, and a kitchen screen's login, orders and their states. Written from those callers; its data comes from a JSON seed file (seed.json).
 using System.Collections.Concurrent;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -26,6 +26,10 @@ public sealed class BackOfficeServer : IAsyncDisposable
     readonly List<JsonObject> _exports = new();
     readonly ConcurrentDictionary<string, JsonObject> _devicesByToken = new();
     readonly ConcurrentDictionary<string, string> _tickets = new();
+    // Kitchen orders the back office hands to kitchen screens (KitchenOrderDto as JSON), and the states kitchen screens set on their lines.
+    readonly List<JsonObject> _kitchenOrders = new();
+    readonly ConcurrentDictionary<long, int> _kitchenLineStates = new(); // PosTicketOrderKitchenState numbers: 5 Preparing, 10 Done
+    readonly ConcurrentDictionary<long, bool> _removedKitchenLines = new();
 
     public string Url { get; private set; }
 
@@ -55,6 +59,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
         builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
         var server = new BackOfficeServer(builder.Build(), JsonNode.Parse(File.ReadAllText(seedFile)).AsObject());
         server.MapRoutes();
+        server.MapKitchenScreenRoutes();
         await server._app.StartAsync();
         server.Url = server._app.Urls.First() + "/";
         return server;
@@ -67,10 +72,12 @@ public sealed class BackOfficeServer : IAsyncDisposable
     void MapRoutes()
     {
         _app.MapGet("/service/isalive", () => Results.Json(true));
-        _app.MapGet("/DeviceActivations/activate/{code}", (string code) => Activate(code));
-        _app.MapGet("/fenritixexports/GetUpdates", (HttpRequest request, long idFrom) =>
+        foreach (var api in new[] { "", "/api" }) // the tills call the routes as they are, the kitchen screen under /api
+        {
+        _app.MapGet(api + "/DeviceActivations/activate/{code}", (string code) => Activate(code));
+        _app.MapGet(api + "/fenritixexports/GetUpdates", (HttpRequest request, long idFrom) =>
             Authorized(request, () => Results.Json(After(idFrom).ToList())));
-        _app.MapGet("/fenritixexports/GetUpdatesPaged", (HttpRequest request, long idFrom, int pageSize) => Authorized(request, () =>
+        _app.MapGet(api + "/fenritixexports/GetUpdatesPaged", (HttpRequest request, long idFrom, int pageSize) => Authorized(request, () =>
         {
             var after = After(idFrom).ToList();
             var page = pageSize > 0 ? after.Take(pageSize).ToList() : after;
@@ -80,6 +87,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
                 ["Items"] = new JsonArray(page.Select(x => x.DeepClone()).ToArray()),
             });
         }));
+        }
         _app.MapPost("/PosTicket/store2", (HttpRequest request, JsonElement body) => Authorized(request, () =>
         {
             // The till posts its ticket serialized as a JSON string; the ticket is found again by its transaction identifier.
@@ -90,6 +98,52 @@ public sealed class BackOfficeServer : IAsyncDisposable
         }));
         _app.MapGet("/PosTicket/GetPosTicketsForRefund", (HttpRequest request, string transactionIdentifier) => Authorized(request, () =>
             Results.Text("[" + (_tickets.TryGetValue(transactionIdentifier, out var json) ? json : "") + "]", "application/json")));
+    }
+
+    void MapKitchenScreenRoutes()
+    {
+        _app.MapPost("/api/kitchenscreens/login", (HttpRequest request, JsonObject body) => Authorized(request, () =>
+        {
+            var user = (_seed["users"] as JsonArray ?? []).OfType<JsonObject>().FirstOrDefault(u => (string)u["PinCode"] == (string)body["UserPin"]);
+            return user == null ? Results.NotFound() : Results.Json(new { UserNumber = user["Number"].ToString(), UserName = (string)user["Name"] });
+        }));
+        _app.MapGet("/api/kitchenscreens/orders", (HttpRequest request) => Authorized(request, () =>
+        {
+            lock (_kitchenOrders)
+            {
+                var orders = _kitchenOrders.Select(o => o.DeepClone().AsObject()).ToList();
+                foreach (var line in orders.SelectMany(o => o["OrderLines"].AsArray().OfType<JsonObject>()))
+                    if (_kitchenLineStates.TryGetValue((long)line["Id"], out var state))
+                        line["State"] = state;
+                return Results.Json(orders.Where(o => o["OrderLines"].AsArray().Any(l => !_removedKitchenLines.ContainsKey((long)l["Id"]))).ToList());
+            }
+        }));
+        foreach (var (action, state) in new[] { ("start", 5), ("finish", 10) })
+            _app.MapPut("/api/kitchenscreens/orders/" + action, (HttpRequest request, JsonObject body) => Authorized(request, () =>
+            {
+                foreach (var line in body["Lines"].AsArray())
+                    _kitchenLineStates[(long)line["LineId"]] = state;
+                return Results.Ok();
+            }));
+        _app.MapPut("/api/kitchenscreens/orders/remove", (HttpRequest request, JsonObject body) => Authorized(request, () =>
+        {
+            foreach (var id in body["LineIds"].AsArray())
+                _removedKitchenLines[(long)id] = true;
+            return Results.Ok();
+        }));
+        // The device gives up its token: it must be activated again.
+        _app.MapPut("/api/kitchenscreens/deactivate", (HttpRequest request) => Authorized(request, () =>
+        {
+            _devicesByToken.TryRemove(request.Headers["ApiToken"].ToString(), out var device);
+            lock (device) device.Remove("apiToken");
+            return Results.Ok();
+        }));
+    }
+
+    /// <summary>An order that a till hands the back office for its kitchen screens (a KitchenOrderDto).</summary>
+    public void AddKitchenOrder(string kitchenOrderJson)
+    {
+        lock (_kitchenOrders) _kitchenOrders.Add(JsonNode.Parse(kitchenOrderJson).AsObject());
     }
 
     IEnumerable<JsonObject> After(long idFrom) => _exports.Where(x => x["Id"].GetValue<long>() > idFrom);

@@ -6,5 +6,8 @@ namespace Alvono.Forms.Interfaces
         int GetBuild();
         string GetDeviceId();
         string PackageName { get; }
+        string Model { get; }
+        string OperatingSystem { get; }
+        string Vendor { get; }
     }
 }

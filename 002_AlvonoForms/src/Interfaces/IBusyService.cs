@@ -39,11 +39,17 @@ namespace Alvono.Forms.Interfaces
         /// Start busy indicator
         /// </summary>
         /// <param name="message"></param>
-        void Start(string message = "");
+        /// <param name="resetTimeOut">restart the indicator's time-out (this busy view has none)</param>
+        Task Start(string message = "", bool resetTimeOut = true);
 
         /// <summary>
         /// Stop busy indicator
         /// </summary>
-        void Stop();
+        Task Stop();
+
+        /// <summary>
+        /// Change the message of the running busy indicator
+        /// </summary>
+        Task SetMessage(string message);
     }
 }

@@ -9,9 +9,9 @@ namespace KitchenScreen.ViewModel
     public class LoginViewModel : BindableBase
     {
         private readonly IConfigurationService _configService;
-        private readonly Lantetec.Domain.Interfaces.ILogService _logService;
+        private readonly Alvono.Forms.Interfaces.ILogService _logService;
 
-        public LoginViewModel(IDependencyResolver dependencyResolver, IConfigurationService configurationService, Lantetec.Domain.Interfaces.ILogService logService, Lantetec.Domain.Interfaces.ILocalizer localizer, Lantetec.Domain.Interfaces.IBusyService busyService)
+        public LoginViewModel(IDependencyResolver dependencyResolver, IConfigurationService configurationService, Alvono.Forms.Interfaces.ILogService logService, Alvono.Forms.Localization.ILocalizer localizer, Alvono.Forms.Interfaces.IBusyService busyService)
         {
             _configService = configurationService;
             _logService = logService;

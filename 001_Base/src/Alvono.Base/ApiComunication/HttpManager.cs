@@ -56,6 +56,11 @@ namespace Alvono.Base.ApiComunication
             return Deserialize<T>(await SendAsync(HttpMethod.Get, resource, null, throwOnError));
         }
 
+        public Task<string> GetAsync(string resource)
+        {
+            return SendAsync(HttpMethod.Get, resource, null, false);
+        }
+
         public Task<string> GetStringAsync(string resource)
         {
             return SendAsync(HttpMethod.Get, resource, null, true);

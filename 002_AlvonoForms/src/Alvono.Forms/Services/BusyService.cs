@@ -54,16 +54,24 @@ namespace Alvono.Forms.Services
             });
         }
 
-        public void Start(string message = "")
+        public Task Start(string message = "", bool resetTimeOut = true)
         {
             _busyViewModel.Message = message;
             _busyViewModel.IsBusy = true;
+            return Task.CompletedTask;
         }
 
-        public void Stop()
+        public Task Stop()
         {
             _busyViewModel.IsBusy = false;
             _busyViewModel.Message = null;
+            return Task.CompletedTask;
+        }
+
+        public Task SetMessage(string message)
+        {
+            _busyViewModel.Message = message;
+            return Task.CompletedTask;
         }
     }
 }

@@ -1,4 +1,5 @@
 using Alvono.Base.Base.Enums;
+using Alvono.Base.Enum;
 using Alvono.Base.Extensions;
 using KitchenScreen.Extensions;
 using KitchenScreen.Interfaces;

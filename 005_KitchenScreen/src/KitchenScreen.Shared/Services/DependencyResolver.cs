@@ -69,6 +69,7 @@ namespace KitchenScreen.Services
             //services
             _builder.RegisterSingleton<IMainThreadService, MainThreadService>();
             _builder.RegisterSingleton<IBusyService, BusyService>();
+            _builder.RegisterSingleton<IBusyViewModel, BusyViewModel>();
         }
 
         public T Resolve<T>() where T : class

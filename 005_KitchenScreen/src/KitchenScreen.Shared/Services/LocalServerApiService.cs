@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
-using QuabeZo.Shared.Models.Messages;
 using QuabeZo.Shared.Models.Orders;
 
 namespace KitchenScreen.Services

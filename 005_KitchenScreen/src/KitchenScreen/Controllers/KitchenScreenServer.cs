@@ -1,6 +1,5 @@
 using Alvono.Forms.Services;
 using EmbedIO;
-using EmbedIO.Files;
 using Lantetec.Domain.WebServers;
 
 namespace KitchenScreen.Controllers

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using QuabeZo.Shared.Models;
 using Alvono.Base.Base.Enums;
+using Device = Xamarin.Forms.Device;
 
 namespace KitchenScreen.ViewModel
 {
@@ -109,7 +110,7 @@ namespace KitchenScreen.ViewModel
                 catch (Exception ex)
                 {
                     this.Message = localizer.Translate("FailedToRegisterDevice");
-                    this._logService.Exception<RegisterViewModel>(ex, methodNameOfCaller: nameof(this.EnterCommand), message: "Failed to register device - " + ex.Message);
+                    this._logService.Exception<RegisterViewModel>(ex, method: nameof(this.EnterCommand), message: "Failed to register device - " + ex.Message);
                 }
                 finally
                 {

@@ -29,6 +29,9 @@ namespace Lantetec.Domain.Data
 
         public bool IsKitchenScreen { get; set; }
 
+        [Ignore]
+        public string ApplicationConfiguration { get; set; } // JSON settings of the device's app (a kitchen screen's proxy device, default user, kitchen group)
+
         public int? PrinterPaperWidth { get; set; }
 
         public string TID { get; set; }

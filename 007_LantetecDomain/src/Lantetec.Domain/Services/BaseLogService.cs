@@ -110,57 +110,57 @@ namespace Lantetec.Domain.Services
             return Log.Logger.Here(type, method);
         }
 
-        public void Exception<T>(string message, Exception exception, bool fullStack = false, [CallerMemberName] string method = null, (string Name, string Value) context = default)
+        public void Exception<T>(string message, Exception exception, bool fullStack = false, [CallerMemberName] string method = null, (string key, string value) context = default)
         {
             Exception<T>(exception, fullStack, method, message, context);
         }
 
-        public void Exception<T>(Exception exception, bool fullStack = false, [CallerMemberName] string method = null, string message = "", (string Name, string Value) context = default)
+        public void Exception<T>(Exception exception, bool fullStack = false, [CallerMemberName] string method = null, string message = "", (string key, string value) context = default)
         {
                 GetLogger<T>(method, context).Error(exception, message ?? string.Empty);            
         }
 
-        public void Exception<T>(T callerInstance, Exception exception, bool fullStack = false, [CallerMemberName] string method = null, string message = "", (string Name, string Value) context = default)
+        public void Exception<T>(T callerInstance, Exception exception, bool fullStack = false, [CallerMemberName] string method = null, string message = "", (string key, string value) context = default)
         {
             Exception<T>(exception, fullStack, method, message, context);
         }
 
-        public void Warning<T>(string message, [CallerMemberName] string method = null, (string Name, string Value) context = default)
+        public void Warning<T>(string message, [CallerMemberName] string method = null, (string key, string value) context = default)
         {
             TryLog(() => GetLogger<T>(method, context).Warning, message);
         }
 
-        public void Warning<T>(T callerInstance, string message, [CallerMemberName] string method = null, (string Name, string Value) context = default)
+        public void Warning<T>(T callerInstance, string message, [CallerMemberName] string method = null, (string key, string value) context = default)
         {
             Warning<T>(message, method, context);
         }
 
-        public void Debug<T>(string message, [CallerMemberName] string method = null, (string Name, string Value) context = default)
+        public void Debug<T>(string message, [CallerMemberName] string method = null, (string key, string value) context = default)
         {
             TryLog(() => GetLogger<T>(method, context).Debug, message);
         }
 
-        public void Debug<T>(T callerInstance, string message, [CallerMemberName] string method = null, (string Name, string Value) context = default)
+        public void Debug<T>(T callerInstance, string message, [CallerMemberName] string method = null, (string key, string value) context = default)
         {
             Debug<T>(message, method, context);
         }
 
-        public void Error<T>(string message, [CallerMemberName] string method = null, (string Name, string Value) context = default)
+        public void Error<T>(string message, [CallerMemberName] string method = null, (string key, string value) context = default)
         {
             TryLog(() => GetLogger<T>(method, context).Error, message);
         }
 
-        public void Error<T>(T callerInstance, string message, [CallerMemberName] string method = null, (string Name, string Value) context = default)
+        public void Error<T>(T callerInstance, string message, [CallerMemberName] string method = null, (string key, string value) context = default)
         {
             Error<T>(message, method, context);
         }
 
-        public void Information<T>(string message, [CallerMemberName] string method = null, (string Name, string Value) context = default)
+        public void Information<T>(string message, [CallerMemberName] string method = null, (string key, string value) context = default)
         {
             TryLog(() => GetLogger<T>(method, context).Information, message);
         }
 
-        public void Information<T>(T callerInstance, string message, [CallerMemberName] string method = null, (string Name, string Value) context = default)
+        public void Information<T>(T callerInstance, string message, [CallerMemberName] string method = null, (string key, string value) context = default)
         {
             Information<T>(message, method, context);
         }

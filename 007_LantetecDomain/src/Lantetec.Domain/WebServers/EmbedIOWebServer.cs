@@ -1,5 +1,6 @@
 namespace Lantetec.Domain.WebServers {
     using Alvono.Base.Base.Extensions;
+    using Alvono.Base.Extensions;
     using Alvono.Forms.Services;
     using EmbedIO;
     using EmbedIO.Utilities;
@@ -10,7 +11,7 @@ namespace Lantetec.Domain.WebServers {
     using System.Text;
     using System.Threading.Tasks;
     using Lantetec.Domain;
-    using Lantetec.Domain.Interfaces;
+    using Alvono.Forms.Interfaces;
     using Swan.Logging;
 
     public abstract class EmbedIOWebServer : IDisposable

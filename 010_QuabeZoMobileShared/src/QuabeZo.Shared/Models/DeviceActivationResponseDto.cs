@@ -21,6 +21,8 @@ namespace QuabeZo.Shared.Models
         public int? DefaultUserId { get; set; }
         public int DeviceId { get; set; }
         public string DeviceName { get; set; }
+        public int? ProxyDeviceId { get; set; }
+        public string ProxyDeviceIp { get; set; }
         public long DeviceNumber { get; set; }
         public Guid Guid { get; set; }
         public int LocationId { get; set; }
@@ -54,6 +56,7 @@ namespace QuabeZo.Shared.Models
     public class CompanySettingsDto
     {
         public int ReceiptPrintingMode { get; set; }
+        public Alvono.Base.Base.Enums.KitchenDistributionPolicy KitchenDistributionPolicy { get; set; }
         public int SaleMode { get; set; }
         public bool AskRemarkOnHold { get; set; }
         public bool AskMergeOnHold { get; set; }

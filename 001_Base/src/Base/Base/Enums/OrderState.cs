@@ -2,6 +2,8 @@ namespace Alvono.Base.Base.Enums
 {
     public enum OrderState
     {
-        New = 1, OnHold = 2, Paid = 3, Closed = 4, Refunded = 5, Stopped = 6
+        New = 1, OnHold = 2, Paid = 3, Closed = 4, Refunded = 5, Stopped = 6,
+        // the states a kitchen screen keeps for an order
+        closed, closed_refund, stopped, Finished
     }
 }

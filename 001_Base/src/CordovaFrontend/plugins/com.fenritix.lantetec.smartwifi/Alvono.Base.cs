@@ -1056,6 +1056,7 @@ namespace Alvono.Base.Base.Enums
     Received,
     Preparing,
     Prepared,
+    Waiting, Ready, PartialCompletion, Done, All,
   }
 } // end namespace
 

@@ -11,6 +11,7 @@ using Alvono.Forms.Services;
 using Lantetec.Domain.Sync;
 using QuabeZo.Shared.Models;
 using QuabeZo.Shared.Models.Orders;
+using User = Lantetec.Domain.Data.User;
 
 namespace KitchenScreen.Services
 {

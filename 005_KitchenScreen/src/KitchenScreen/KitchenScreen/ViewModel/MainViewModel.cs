@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Alvono.Base;
 using Alvono.Base.Base.Enums;
 using Alvono.Base.Base.Extensions;
-using Alvono.Base.Containers;
 using Alvono.Base.Extensions;
 using Alvono.Forms.Services;
 using KitchenScreen.Database;
@@ -22,7 +21,6 @@ using Xamarin.Forms;
 using QuabeZo.Shared.Models.Orders;
 using Command = Xamarin.Forms.Command;
 using Lantetec.Domain;
-using Lantetec.Domain.DTO;
 using Lantetec.Domain.Interfaces;
 
 namespace KitchenScreen.ViewModel

@@ -15,11 +15,14 @@ namespace QuabeZo.Shared.Models.Orders
         public string SaleData { get; set; }
         public string TableName { get; set; }
         public string Remark { get; set; }
+        public DateTime Created { get; set; }
         public List<KitchenOrderLineDto> OrderLines { get; set; } = new List<KitchenOrderLineDto>();
     }
 
     public class KitchenOrderLineDto
     {
+        public int Id { get; set; }
+        public Guid LineGuid { get; set; }
         public string ItemDescription { get; set; }
         public Guid ItemGuid { get; set; }
         public decimal Qty { get; set; }

@@ -17,7 +17,6 @@ using Lantetec.Domain.Sync;
 using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
-using Alvono.Base.Helpers;
 using Alvono.Base.Extensions;
 
 namespace KitchenScreen

@@ -1,0 +1,8 @@
+using KitchenScreen.ImportHandlers;
+
+namespace KitchenScreen.Interfaces
+{
+    public interface IDeviceImportHandler : IBaseImportHandler
+    {
+    }
+}
