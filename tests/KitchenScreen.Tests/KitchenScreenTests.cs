@@ -1,0 +1,85 @@
+using System.Text;
+using BackOffice;
+using KitchenScreen.Host;
+using Xamarin.Forms;
+using Xunit;
+
+namespace KitchenScreen.Tests
+{
+    /// <summary>The kitchen screen as its host starts it, on the text host, against the back-office stand-in on the address
+    /// that a local activation code maps to (localhost:62050); a till's order is posted to the app's server on 127.0.0.1:8088.</summary>
+    public class KitchenScreenTests
+    {
+        /// <summary>Input lines for the text host; a line "wait &lt;text&gt;" waits until the screen shows the text, an action runs in between.</summary>
+        class Script : TextReader
+        {
+            readonly Queue<object> _steps;
+            readonly StringWriter _screen;
+            public Script(StringWriter screen, params object[] steps) { _screen = screen; _steps = new Queue<object>(steps); }
+
+            public override string ReadLine()
+            {
+                while (_steps.Count > 0)
+                {
+                    var step = _steps.Dequeue();
+                    if (step is Action action) { action(); continue; }
+                    var line = (string)step;
+                    if (!line.StartsWith("wait ")) return line;
+                    var text = line.Substring(5);
+                    var seen = _screen.ToString().Length;
+                    for (var waited = 0; waited < 20000 && !Screen.Contains(text); waited += 100) Thread.Sleep(100);
+                    if (!Screen.Contains(text)) { _steps.Clear(); Failed = $"never shown: {text}"; return "quit"; }
+                }
+                return "quit";
+            }
+
+            string Screen { get { lock (_screen) return _screen.ToString(); } }
+            public string Failed;
+        }
+
+        static void Post(string json)
+        {
+            using var client = new HttpClient();
+            var answer = client.PostAsync("http://127.0.0.1:8088/api/service/post", new StringContent(json, Encoding.UTF8, "application/json")).Result;
+            Assert.Equal("true", answer.Content.ReadAsStringAsync().Result);
+        }
+
+        const string Order = @"{""OrderId"":17,""OrderNumber"":""17"",""OrderState"":1,""SaleGuid"":""5b0c2f9e-2d1a-4c43-9a39-6f1f0c1d2e17"",""TableName"":""Table 4"",
+            ""Remark"":""no onions"",""OrderLines"":[{""Id"":171,""ItemDescription"":""Burger"",""Qty"":2},{""Id"":172,""ItemDescription"":""Fries"",""Qty"":1}]}";
+
+        [Fact]
+        public async Task Activate_sync_log_in_receive_an_order_start_and_finish_it()
+        {
+            var data = Directory.CreateTempSubdirectory("ks").FullName;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            await using var backOffice = await BackOfficeServer.Start(62050);
+            var screen = new StringWriter();
+            var script = new Script(screen,
+                "wait Activation code", "type CodeEntry 01000009", "tap ActivateButton", "wait is not known",
+                "type CodeEntry 01000006", "tap ActivateButton",
+                "wait === LoginPage", "type PinEntry 9999", "tap LoginButton", "wait PIN code not found", "ok",
+                "type PinEntry 1234", "tap LoginButton", "wait === MainPageEx",
+                (Action)(() => Post(Order)), "wait #17 Table 4", "show", "wait New",
+                "tap #17 Table 4", "wait Preparing", "tap #17 Table 4", "wait Closed");
+            var (stdin, stdout) = (Console.In, Console.Out);
+            var context = SynchronizationContext.Current;
+            Console.SetIn(script);
+            Console.SetOut(TextWriter.Synchronized(screen));
+            try
+            {
+                DependencyService.Register<Alvono.Forms.Interfaces.IAppInfo, AppInfo>();
+                DependencyService.Register<Alvono.Forms.Interfaces.IStorageService, StorageService>();
+                DependencyService.Register<Lantetec.Domain.Interfaces.IActivationService, ActivationService>();
+                TextHost.Run(() => new App());
+            }
+            finally
+            {
+                Console.SetIn(stdin);
+                Console.SetOut(stdout);
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+            Assert.True(script.Failed == null, script.Failed + "\n" + screen);
+            Assert.Contains("Burger", screen.ToString());
+        }
+    }
+}
