@@ -10,7 +10,8 @@ namespace KitchenScreen.Tests
     /// that a local activation code maps to (localhost:62050); a till's order is posted to the app's server on 127.0.0.1:8088.</summary>
     public class KitchenScreenTests
     {
-        /// <summary>Input lines for the text host; a line "wait &lt;text&gt;" waits until the screen shows the text, an action runs in between.</summary>
+        /// <summary>Input lines for the text host; "wait &lt;text&gt;" waits until the last screen shows the text, "gone &lt;text&gt;"
+        /// until it no longer does; an action runs in between.</summary>
         class Script : TextReader
         {
             readonly Queue<object> _steps;
@@ -24,16 +25,15 @@ namespace KitchenScreen.Tests
                     var step = _steps.Dequeue();
                     if (step is Action action) { action(); continue; }
                     var line = (string)step;
-                    if (!line.StartsWith("wait ")) return line;
-                    var text = line.Substring(5);
-                    var seen = _screen.ToString().Length;
-                    for (var waited = 0; waited < 20000 && !Screen.Contains(text); waited += 100) Thread.Sleep(100);
-                    if (!Screen.Contains(text)) { _steps.Clear(); Failed = $"never shown: {text}"; return "quit"; }
+                    if (!line.StartsWith("wait ") && !line.StartsWith("gone ")) return line;
+                    var (text, shown) = (line.Substring(5), line.StartsWith("wait "));
+                    for (var waited = 0; waited < 20000 && Screen.Contains(text) != shown; waited += 100) Thread.Sleep(100);
+                    if (Screen.Contains(text) != shown) { _steps.Clear(); Failed = $"{line}: not so"; return "quit"; }
                 }
                 return "quit";
             }
 
-            string Screen { get { lock (_screen) return _screen.ToString(); } }
+            string Screen { get { var all = _screen.ToString(); return all.Substring(Math.Max(0, all.LastIndexOf("=== "))); } }
             public string Failed;
         }
 
@@ -44,11 +44,13 @@ namespace KitchenScreen.Tests
             Assert.Equal("true", answer.Content.ReadAsStringAsync().Result);
         }
 
-        const string Order = @"{""OrderId"":17,""OrderNumber"":""17"",""OrderState"":1,""SaleGuid"":""5b0c2f9e-2d1a-4c43-9a39-6f1f0c1d2e17"",""TableName"":""Table 4"",
+        static readonly string Order = @"{""Created"":""" + DateTime.UtcNow.ToString("o") + @""",""OrderId"":17,""OrderNumber"":""17"",""OrderState"":1,""SaleGuid"":""5b0c2f9e-2d1a-4c43-9a39-6f1f0c1d2e17"",""TableName"":""Table 4"",
             ""Remark"":""no onions"",""OrderLines"":[{""Id"":171,""ItemDescription"":""Burger"",""Qty"":2},{""Id"":172,""ItemDescription"":""Fries"",""Qty"":1}]}";
 
+        // The app keeps its container and view models in statics (DependencyResolver.Current, MainViewModel.Default) and its
+        // server on a fixed port: one app per process, so the jobs run in turn through one start.
         [Fact]
-        public async Task Activate_sync_log_in_receive_an_order_start_and_finish_it()
+        public async Task Activate_log_in_receive_start_finish_remove_history_tiles_language_log_out_deactivate()
         {
             var data = Directory.CreateTempSubdirectory("ks").FullName;
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
@@ -60,7 +62,14 @@ namespace KitchenScreen.Tests
                 "wait === LoginPage", "type PinEntry 9999", "tap LoginButton", "wait PIN code not found", "ok",
                 "type PinEntry 1234", "tap LoginButton", "wait === MainPageEx",
                 (Action)(() => Post(Order)), "wait #17 Table 4", "show", "wait New",
-                "tap #17 Table 4", "wait Preparing", "tap #17 Table 4", "wait Closed");
+                "tap #17 Table 4", "wait Preparing", "tap #17 Table 4", "wait Closed", "gone #17",
+                (Action)(() => Post(Order.Replace("17", "18"))), "wait #18 Table 4", "tap Remove", "gone #18",
+                "tap settings.png", "wait Show history", "tap Show history", "wait === HistoryPage", "wait #17 Table 4", "tap Cancel",
+                "wait === MainPageEx", "tap settings.png", "wait Tiles", "tap Tiles", "wait === SettingsPage", "type RowsEntry 3", "tap SaveButton",
+                "wait === MainPageEx", "tap settings.png", "wait NL", "tap NL", "wait Vernieuwen",
+                "tap logout.png", "wait Wilt u uitloggen?", "yes", "wait === LoginPage",
+                "type PinEntry 1234", "tap LoginButton", "wait === MainPageEx", "tap settings.png", "wait Deactiveren", "tap Deactiveren",
+                "wait Wilt u dit apparaat deactiveren?", "yes", "wait === RegisterPage");
             var (stdin, stdout) = (Console.In, Console.Out);
             var context = SynchronizationContext.Current;
             Console.SetIn(script);
@@ -79,7 +88,7 @@ namespace KitchenScreen.Tests
                 SynchronizationContext.SetSynchronizationContext(context);
             }
             Assert.True(script.Failed == null, script.Failed + "\n" + screen);
-            Assert.Contains("Burger", screen.ToString());
+            Assert.Contains("2 x Burger", screen.ToString());
         }
     }
 }

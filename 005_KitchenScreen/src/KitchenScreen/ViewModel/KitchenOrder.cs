@@ -29,7 +29,11 @@ namespace KitchenScreen.ViewModel
                     return;
                 HandleItemsStatesChanges(Items.Where(x => x.State != ItemProcessingState.Closed && (State != ItemProcessingState.New || x.State == ItemProcessingState.New)).ToList());
             });
-            MoveToOtherCommand = new Command(() => RemoveOrderRequested?.Invoke(this, Items.ToList()));
+            MoveToOtherCommand = new Command(() =>
+            {
+                State = ItemProcessingState.Removed;
+                RemoveOrderRequested?.Invoke(this, Items.ToList());
+            });
             ShowAsModalCommand = new Command(() => OpenDetailRequested?.Invoke(this, EventArgs.Empty));
             Update(order);
         }
