@@ -26,7 +26,8 @@ public sealed class BackOfficeServer : IAsyncDisposable
     readonly List<JsonObject> _exports = new();
     readonly ConcurrentDictionary<string, JsonObject> _devicesByToken = new();
     readonly ConcurrentDictionary<string, string> _tickets = new();
-    // Kitchen orders the back office hands to kitchen screens (KitchenOrderDto as JSON), and the states kitchen screens set on their lines.
+    // Kitchen orders the back office hands to kitchen screens (KitchenOrderDto as JSON: the item lines of the sales tills
+    // stored), and the states kitchen screens set on their lines.
     readonly List<JsonObject> _kitchenOrders = new();
     readonly ConcurrentDictionary<long, int> _kitchenLineStates = new(); // PosTicketOrderKitchenState numbers: 5 Preparing, 10 Done
     readonly ConcurrentDictionary<long, bool> _removedKitchenLines = new();
@@ -94,6 +95,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
             var json = body.ValueKind == JsonValueKind.String ? body.GetString() : body.GetRawText();
             var ticket = JsonNode.Parse(json).AsObject();
             _tickets[TransactionIdentifier(ticket, _devicesByToken[request.Headers["ApiToken"].ToString()])] = json;
+            AddKitchenOrder(ticket);
             return Results.Json(new { Success = true });
         }));
         _app.MapGet("/PosTicket/GetPosTicketsForRefund", (HttpRequest request, string transactionIdentifier) => Authorized(request, () =>
@@ -140,10 +142,25 @@ public sealed class BackOfficeServer : IAsyncDisposable
         }));
     }
 
-    /// <summary>An order that a till hands the back office for its kitchen screens (a KitchenOrderDto).</summary>
-    public void AddKitchenOrder(string kitchenOrderJson)
+    // A stored sale with item lines (ticket objects of type 1, SaleItem) becomes an order for the kitchen screens.
+    void AddKitchenOrder(JsonObject ticket)
     {
-        lock (_kitchenOrders) _kitchenOrders.Add(JsonNode.Parse(kitchenOrderJson).AsObject());
+        var items = (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>().Where(o => o["ObjectType"]?.ToString() is "1" or "SaleItem").ToList();
+        if (items.Count == 0) return;
+        lock (_kitchenOrders)
+        {
+            var orderId = _kitchenOrders.Count + 1;
+            _kitchenOrders.Add(new JsonObject
+            {
+                ["OrderId"] = orderId, ["OrderNumber"] = ticket["TicketNumber"]?.ToString(), ["OrderState"] = 1,
+                ["SaleGuid"] = ticket["Guid"]?.DeepClone(), ["Remark"] = ticket["Remark"]?.DeepClone(), ["Created"] = ticket["Created"]?.DeepClone() ?? DateTime.UtcNow,
+                ["OrderLines"] = new JsonArray(items.Select((item, i) => (JsonNode)new JsonObject
+                {
+                    ["Id"] = (long)(orderId * 1000 + i + 1), ["LineGuid"] = item["Guid"]?.DeepClone() ?? Guid.Empty.ToString(), ["ItemDescription"] = item["Description"]?.DeepClone(),
+                    ["Qty"] = item["Qty"]?.DeepClone(), ["State"] = 0,
+                }).ToArray()),
+            });
+        }
     }
 
     IEnumerable<JsonObject> After(long idFrom) => _exports.Where(x => x["Id"].GetValue<long>() > idFrom);

@@ -1,4 +1,5 @@
 using System.Text;
+using System.Text.Json.Nodes;
 using BackOffice;
 using KitchenScreen.Host;
 using Xamarin.Forms;
@@ -23,7 +24,7 @@ namespace KitchenScreen.Tests
                 while (_steps.Count > 0)
                 {
                     var step = _steps.Dequeue();
-                    if (step is Action action) { action(); continue; }
+                    if (step is Action action) { try { action(); } catch (Exception e) { _steps.Clear(); Failed = e.ToString(); } continue; }
                     var line = (string)step;
                     if (!line.StartsWith("wait ") && !line.StartsWith("gone ")) return line;
                     var (text, shown) = (line.Substring(5), line.StartsWith("wait "));
@@ -42,6 +43,16 @@ namespace KitchenScreen.Tests
             using var client = new HttpClient();
             var answer = client.PostAsync("http://127.0.0.1:8088/api/service/post", new StringContent(json, Encoding.UTF8, "application/json")).Result;
             Assert.Equal("true", answer.Content.ReadAsStringAsync().Result);
+        }
+
+        // A till (activated with its own code) stores a sale with one item line in the back office.
+        static void StoreSale(string backOffice)
+        {
+            using var client = new HttpClient { BaseAddress = new Uri(backOffice) };
+            var token = JsonNode.Parse(client.GetStringAsync("DeviceActivations/activate/01000003").Result)["ApiToken"].ToString();
+            client.DefaultRequestHeaders.Add("ApiToken", token);
+            var sale = @"{""Guid"":""" + Guid.NewGuid() + @""",""TicketNumber"":21,""Created"":""" + DateTime.UtcNow.ToString("o") + @""",""Objects"":[{""ObjectType"":1,""Description"":""Soup"",""Qty"":1}]}";
+            Assert.True(client.PostAsync("PosTicket/store2", new StringContent(sale, Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
         }
 
         static readonly string Order = @"{""Created"":""" + DateTime.UtcNow.ToString("o") + @""",""OrderId"":17,""OrderNumber"":""17"",""OrderState"":1,""SaleGuid"":""5b0c2f9e-2d1a-4c43-9a39-6f1f0c1d2e17"",""TableName"":""Table 4"",
@@ -64,6 +75,7 @@ namespace KitchenScreen.Tests
                 (Action)(() => Post(Order)), "wait #17 Table 4", "show", "wait New",
                 "tap #17 Table 4", "wait Preparing", "tap #17 Table 4", "wait Closed", "gone #17",
                 (Action)(() => Post(Order.Replace("17", "18"))), "wait #18 Table 4", "tap Remove", "gone #18",
+                (Action)(() => StoreSale(backOffice.Url)), "tap Refresh", "wait 1 x Soup",
                 "tap settings.png", "wait Show history", "tap Show history", "wait === HistoryPage", "wait #17 Table 4", "tap Cancel",
                 "wait === MainPageEx", "tap settings.png", "wait Tiles", "tap Tiles", "wait === SettingsPage", "type RowsEntry 3", "tap SaveButton",
                 "wait === MainPageEx", "tap settings.png", "wait NL", "tap NL", "wait Vernieuwen",
