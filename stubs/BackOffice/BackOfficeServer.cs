@@ -117,7 +117,8 @@ public sealed class BackOfficeServer : IAsyncDisposable
                 foreach (var line in orders.SelectMany(o => o["OrderLines"].AsArray().OfType<JsonObject>()))
                     if (_kitchenLineStates.TryGetValue((long)line["Id"], out var state))
                         line["State"] = state;
-                return Results.Json(orders.Where(o => o["OrderLines"].AsArray().Any(l => !_removedKitchenLines.ContainsKey((long)l["Id"]))).ToList());
+                // an order is handed out while it has a line that is neither removed nor finished
+                return Results.Json(orders.Where(o => o["OrderLines"].AsArray().Any(l => !_removedKitchenLines.ContainsKey((long)l["Id"]) && (int)l["State"] != 10)).ToList());
             }
         }));
         foreach (var (action, state) in new[] { ("start", 5), ("finish", 10) })

@@ -72,10 +72,11 @@ namespace KitchenScreen.Tests
                 "type CodeEntry 01000006", "tap ActivateButton",
                 "wait === LoginPage", "type PinEntry 9999", "tap LoginButton", "wait PIN code not found", "ok",
                 "type PinEntry 1234", "tap LoginButton", "wait === MainPageEx",
-                (Action)(() => Post(Order)), "wait #17 Table 4", "show", "wait New",
+                (Action)(() => Post(Order)), "wait #17 Table 4", "show", "wait New", "wait 2 x Burger",
                 "tap #17 Table 4", "wait Preparing", "tap #17 Table 4", "wait Closed", "gone #17",
                 (Action)(() => Post(Order.Replace("17", "18"))), "wait #18 Table 4", "tap Remove", "gone #18",
                 (Action)(() => StoreSale(backOffice.Url)), "tap Refresh", "wait 1 x Soup",
+                "tap #21", "wait Preparing", "tap #21", "wait Closed", "gone #21", (Action)(() => Thread.Sleep(6000)), "gone #21", // the back office has it done
                 "tap settings.png", "wait Show history", "tap Show history", "wait === HistoryPage", "wait #17 Table 4", "tap Cancel",
                 "wait === MainPageEx", "tap settings.png", "wait Tiles", "tap Tiles", "wait === SettingsPage", "type RowsEntry 3", "tap SaveButton",
                 "wait === MainPageEx", "tap settings.png", "wait NL", "tap NL", "wait Vernieuwen",
@@ -100,7 +101,6 @@ namespace KitchenScreen.Tests
                 SynchronizationContext.SetSynchronizationContext(context);
             }
             Assert.True(script.Failed == null, script.Failed + "\n" + screen);
-            Assert.Contains("2 x Burger", screen.ToString());
         }
     }
 }

@@ -86,8 +86,11 @@ namespace KitchenScreen.ViewModel
             CreateImage();
         }
 
+        /// <summary>Each line carries the state it is to take (the cloud starts the lines set Preparing and finishes those set Ready).</summary>
         public void HandleItemsStatesChanges(List<KitchenOrderLine> lines)
         {
+            foreach (var line in lines)
+                line.Line.State = line.State == ItemProcessingState.New ? PosTicketOrderKitchenState.Preparing : PosTicketOrderKitchenState.Ready;
             if (lines.Any())
                 StateChanged?.Invoke(this, lines);
         }
