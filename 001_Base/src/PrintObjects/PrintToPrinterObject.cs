@@ -6,7 +6,8 @@ namespace Alvono.Base.PrintObjects
     {
         Normal = 1,
         Bold = 2,
-        Inverse = 3
+        Inverse = 3,
+        FontB = 4
     }
 
     public enum TextAlign

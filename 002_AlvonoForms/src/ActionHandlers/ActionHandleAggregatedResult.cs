@@ -10,7 +10,8 @@ namespace Alvono.Forms.ActionHandlers
             Failed,
             UndoFailed,
             RefundNeeded,
-            SuccessNotAllDone
+            SuccessNotAllDone,
+            Failure = Failed
         }
 
         public ResultType Result { get; set; }

@@ -3,7 +3,8 @@ namespace Alvono.Forms.Enums
     public enum InputModesEnum
     {
         ItemNumber,
-        Qty
+        Qty,
+        Number = ItemNumber
     }
 
     public enum RoutingViewTypeEnum

@@ -9,7 +9,6 @@ using Alvono.Base.PosTicket.Enums;
 using Alvono.Forms.ActionHandlers;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Repositories;
-using Alvono.Base.Localization;
 using Alvono.SaleEngine.Services;
 
 namespace Lantetec.Domain.ActionHandlers

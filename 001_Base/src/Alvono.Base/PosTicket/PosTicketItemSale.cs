@@ -102,7 +102,9 @@ namespace Alvono.Base.PosTicket
         public DateTime? ValidFrom { get; set; }
         public DateTime? ValidTill { get; set; }
         public int? VmrGroupId { get; set; }
-        public string BookingId { get; set; }
+        public int? BookingId { get; set; }
+        public List<int> MealIds { get; set; } = new List<int>();
+        public bool CanPrintTickets => Barcodes.Any();
         public List<string> Barcodes { get; set; } = new List<string>();
         public PosTicketPackageDetails PackageDetails { get; set; }
     }

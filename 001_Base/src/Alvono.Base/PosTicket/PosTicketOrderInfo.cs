@@ -23,6 +23,8 @@ namespace Alvono.Base.PosTicket
         public bool IsPrepayment { get; set; }
         public string ResellerId { get; set; }
         public string ResellerName { get; set; }
+        public int? OrderId { get; set; }
+        public List<PosTicketTaxInfo> TaxInfo { get; set; } = new List<PosTicketTaxInfo>();
         public List<BarcodeInfo> Barcodes { get; set; } = new List<BarcodeInfo>();
 
         public class BarcodeInfo
@@ -32,6 +34,10 @@ namespace Alvono.Base.PosTicket
             public string VariantDescription { get; set; }
             public decimal Price { get; set; }
             public DateTime? Timeslot { get; set; }
+            public string ItemNumber { get; set; }
+            public string PrintTicketInfo { get; set; }
+            public int? ValidTimeInMinutes { get; set; }
+            public bool IsOpenTicket { get; set; }
         }
     }
 

@@ -69,6 +69,13 @@ namespace Alvono.Base.PosTicket
         {
         }
 
+        public PosTicketInvoicePayment(string invoiceNumber, decimal amount, string remark) : this()
+        {
+            InvoiceNumber = invoiceNumber;
+            Amount = amount;
+            Remark = remark;
+        }
+
         public string InvoiceNumber { get; set; }
 
         public override IEnumerable<PrintLineBase> GetPrintLines(ReceiptInfo receiptInfo)

@@ -4,12 +4,12 @@ namespace Alvono.SaleEngine.Services
 {
     public static class CurrencyService
     {
-        public static decimal FromCurrency(decimal amount, decimal rate)
+        public static decimal FromCurrency(this decimal amount, decimal rate)
         {
             return Math.Round(amount * rate, 2);
         }
 
-        public static decimal ToCurrency(decimal amount, decimal rate, decimal? roundUnit = null)
+        public static decimal ToCurrency(this decimal amount, decimal rate, decimal? roundUnit = null)
         {
             if (rate == 0) return 0;
 

@@ -17,6 +17,19 @@ namespace Alvono.Base.Extensions
             return matching.Any() ? matching : list.Where(i => !key(i).HasValue).ToList();
         }
 
+        /// <summary>The items of the source <paramref name="count"/> times over (one form per unit sold).</summary>
+        public static IEnumerable<T> Repeat<T>(this IEnumerable<T> source, int count)
+        {
+            return Enumerable.Range(0, Math.Max(count, 0)).SelectMany(_ => source);
+        }
+
+        /// <summary>The largest key of the items, or the key type's default when there are none.</summary>
+        public static TKey MaxOrDefault<T, TKey>(this IEnumerable<T> source, Func<T, TKey> key)
+        {
+            var list = source.ToList();
+            return list.Any() ? list.Max(key) : default;
+        }
+
         public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
         {
             foreach (var item in source.ToList())

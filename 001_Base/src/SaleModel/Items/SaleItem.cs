@@ -11,7 +11,8 @@ namespace Alvono.SaleModel
         Calculated = 0,
         Asked = 1,
         Selected = 2,
-        Barcode = 3
+        Barcode = 3,
+        Unknown = Calculated
     }
 
     /// <summary>

@@ -7,6 +7,8 @@ namespace Alvono.SaleModel
         public string Description { get; set; }
         public bool GenerateBarcode { get; set; }
         public int OrderPriority { get; set; }
-        public decimal? Quantity { get; set; }
+        public int Quantity { get; set; }
+        public decimal Price { get; set; }
+        public decimal TotalPrice => Price * Quantity;
     }
 }

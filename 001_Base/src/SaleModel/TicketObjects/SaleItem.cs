@@ -13,7 +13,8 @@ namespace Alvono.SaleModel
         New = 5,
         Readied = 6,
         Delivered = 7,
-        ChangedAfterDelivery = 8
+        ChangedAfterDelivery = 8,
+        Normal = Unknown
     }
 
     public enum SaleItemTypes

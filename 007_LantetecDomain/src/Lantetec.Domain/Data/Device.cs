@@ -44,6 +44,12 @@ namespace Lantetec.Domain.Data
 
         public bool IsEnabled { get; set; }
 
+        public DeviceTypeEnum Type { get; set; }
+
+        public string HardwareId { get; set; }
+
+        public int? MaxCharsPerLine { get; set; }
+
         public SaleModeEnum SaleMode { get; set; }
 
         public ReceiptPrintingMode ReceiptPrintingMode { get; set; }

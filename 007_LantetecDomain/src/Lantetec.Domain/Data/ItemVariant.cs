@@ -35,7 +35,7 @@ namespace Lantetec.Domain.Data
                 Description = this.Description,
                 GenerateBarcode = this.GenerateBarcode,
                 OrderPriority = this.OrderPriority,
-                Quantity = this.Quantity,
+                Quantity = (int)(this.Quantity ?? 0),
             };
         }
     }

@@ -7,7 +7,7 @@ namespace Lantetec.Domain.Interfaces
     {
         void Subscribe(IAppMessageReceiver messageReceiver, List<AppEvent> messages);
         void Publish(AppEvent @event, object data);
-        void PublishAll(AppEvent @event, object data);
+        void PublishAll(AppEvent @event, object data = null);
 
         void Clear();
     }

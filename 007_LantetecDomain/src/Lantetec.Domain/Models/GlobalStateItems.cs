@@ -34,7 +34,7 @@ namespace Lantetec.Domain.Models
     public class PaymentInfo
     {
         public int PaymentTypeId { get; set; }
-        public decimal AmountToPay { get; set; }
+        public decimal? AmountToPay { get; set; }
         public EftProviderType? EftProviderType { get; set; }
         public bool WasEftInitiated { get; set; }
     }

@@ -64,7 +64,8 @@ namespace Lantetec.Domain.PosDevices
             INTERLEAVED,
             CODE39,
             UPC,
-            QR
+            QR,
+            QRCODE = QR
         }
 
         protected BocaTemplate CurrentTemplate;

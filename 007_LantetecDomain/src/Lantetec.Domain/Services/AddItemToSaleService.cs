@@ -7,24 +7,18 @@ using Alvono.Base.Common.Enums;
 using Alvono.Base.PosTicket;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Enums;
-using Lantetec.Domain.Helpers;
 using Lantetec.Domain.Interfaces;
 using Alvono.Forms.Localization;
 using Lantetec.Domain.Models;
-using Lantetec.Domain.Models.Data;
 using Lantetec.Domain.Services;
 using Lantetec.Domain.ViewModels.Dialogs;
 using Lantetec.Domain.ViewModels;
-using Alvono.MessageBus.Core;
 using Alvono.Base.Extensions;
 using Alvono.Forms;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Models;
-using Alvono.Forms.Models.Log;
 using Alvono.Forms.ViewModels;
 using Alvono.Forms.ViewModels.Modal;
-using Alvono.Mobile.POS.Data;
-using Alvono.Mobile.POS.Extensions;
 using VeltaZa.Common.Models.VeltaZa.Enums;
 using Alvono.SaleEngine.Services;
 using Alvono.SaleModel;
@@ -338,8 +332,8 @@ namespace Lantetec.Domain.Services
             }
             catch (InvalidOperationException e)
             {
-                _logService.Exception(this, e, doLog: false,
-                    info: $"Invalid operation: {e.Message} for item {item.ItemId}");
+                _logService.Exception(this, e, false,
+                    message: $"Invalid operation: {e.Message} for item {item.ItemId}");
                 _dialogService.ToastShort(_localizer.Translate(e.Message));
                 return null;
             }
@@ -353,7 +347,7 @@ namespace Lantetec.Domain.Services
             }
             catch (Exception e)
             {
-                _logService.Exception(this, e, doLog: false, info: "ParseContent");
+                _logService.Exception(this, e, false, message: "ParseContent");
             }
 
             return saleLine;
@@ -432,7 +426,7 @@ namespace Lantetec.Domain.Services
                     item.ItemPrices,
                     item.ItemVariants,
                     _globalState.LocationId, _globalState.FallbackPriceLine,
-                    sale.PriceLineId, _globalState.SaleChannelId, date: date);
+                    sale.PriceLineId, _globalState.SaleChannelId, baseDate: date);
 
                 if (!prices.Any(p => p.Value != null))
                 {
@@ -584,7 +578,7 @@ namespace Lantetec.Domain.Services
                     item.ItemPrices,
                     item.ItemVariants,
                     _globalState.LocationId, _globalState.FallbackPriceLine,
-                    sale.PriceLineId, _globalState.SaleChannelId, date: date);
+                    sale.PriceLineId, _globalState.SaleChannelId, baseDate: date);
 
                 if (!prices.Any(p => p.Value != null))
                 {
@@ -875,7 +869,7 @@ namespace Lantetec.Domain.Services
 
                     foreach (var variant in saleItemVariantResult.SaleItemVariants.Where(x => x.Quantity > 0))
                     {
-                        var field = schema.ItemFormFields.FirstOrDefault(c => c.Type == FormFieldType.Multiselect);
+                        var field = schema.ItemFormFields.FirstOrDefault(c => c.Type == Alvono.Base.Base.Enums.FormFieldType.Multiselect);
                         var quantities = field?.Options.Select(c => new QuantityItem
                         {
                             Name = c.Value,

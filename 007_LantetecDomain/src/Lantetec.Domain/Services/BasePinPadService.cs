@@ -1,3 +1,5 @@
+using Alvono.Forms.Interfaces;
+using Alvono.Forms.Localization;
 using Alvono.Forms.ViewModels.Modal;
 using System;
 using System.Threading.Tasks;
@@ -25,6 +27,8 @@ namespace Lantetec.Domain.Services
 
         protected TaskCompletionSource<EftPaymentResult> Completion { get; set; }
 
+        private MessagePopupDialogViewModel _progress;
+
         protected async Task StartTransactionWithDialog(Func<Task> transaction, Action cancel = null)
         {
             var showCancelButton = false;
@@ -42,7 +46,7 @@ namespace Lantetec.Domain.Services
                 Completion = new TaskCompletionSource<EftPaymentResult>();
                 await transaction();
                 await Completion.Task;
-            }, "InProgressDot", showCancelButton, cancelText, cancelCommand);
+            }, _progress = new MessagePopupDialogViewModel(_localizer) { Message = _localizer.Translate("InProgressDot"), ShowButton = showCancelButton, ButtonText = cancelText, ButtonCommand = cancelCommand });
         }
 
         protected async Task SetMessage(string message)
@@ -50,9 +54,10 @@ namespace Lantetec.Domain.Services
             await _busyService.SetMessage(message);
         }
 
-        protected async Task ShowButton(bool show)
+        protected Task ShowButton(bool show)
         {
-            await _busyService.ShowButton(show);
+            _progress.ShowButton = show;
+            return Task.CompletedTask;
         }
     }
 }

@@ -1,4 +1,3 @@
-using Alvono.Base.Exceptions;
 using Alvono.Forms.Interfaces;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.Common.Enums;
@@ -10,7 +9,6 @@ using Alvono.Base.PosTicket;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Data.Partial;
 using Lantetec.Domain.PosDevices;
-using Lantetec.Domain.Data.Query;
 using VeltaZa.Common.Models.VeltaZa.Enums;
 
 namespace Lantetec.Domain.Services
@@ -44,7 +42,7 @@ namespace Lantetec.Domain.Services
         {
             if (IsConfigured)
                 return true;
-            var receiptPrinter = _deviceRepository.GetAll(d => d.Type == DeviceType.TICKETPRINTER).FirstOrDefault();
+            var receiptPrinter = _deviceRepository.GetAll(d => d.Type == Alvono.Base.Base.Enums.DeviceTypeEnum.TicketPrinter).FirstOrDefault();
             if (receiptPrinter == null)
                 return false;
             _printerIpAddress = receiptPrinter.IpAddress;

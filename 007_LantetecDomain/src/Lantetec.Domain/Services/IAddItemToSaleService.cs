@@ -10,7 +10,7 @@ namespace Lantetec.Domain.Services;
 
 public interface IAddItemToSaleService
 {
-    Task<SaleLine> AddItemToSale(SaleItem item, Sale sale, string barcode, bool editing = false,
+    Task<SaleLine> AddItemToSale(SaleItem item, Sale sale, string barcode = null, bool editing = false,
         SaleItemPrice price = null);
 
     Task<Item> GetInvoiceItem();

@@ -11,7 +11,6 @@ using Alvono.Forms.Extensions;
 using Alvono.Base.Models;
 using Alvono.Base.Base.Enums;
 using Alvono.Base.PosTicket;
-using Alvono.Mobile.POS.Data;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Models;
 using Alvono.Base.Common.Enums;
@@ -21,8 +20,6 @@ using Alvono.Base.Extensions;
 using Lantetec.Domain.Ticketing;
 using Lantetec.Domain.Models.Cashcount;
 using Lantetec.Domain.Repositories;
-using Lantetec.Domain.Helpers;
-using Lantetec.Domain.Services.Api.Messages;
 
 namespace Lantetec.Domain.Services
 {
@@ -202,6 +199,7 @@ namespace Lantetec.Domain.Services
             return _navigationService.ShowModalPage<QuantityItemsViewModel>(x =>
             {
                 x.DialogTitle = title ?? _localizer.Translate("QuantityItems");
+                x.Items = new ObservableCollectionEx<QuantityItem>(items);
                 x.TotalIsVisible = showTotal;
                 x.LeftPanelView = leftPanelView;
             });

@@ -25,6 +25,20 @@ namespace Lantetec.Domain.ViewModels
         private ObservableCollection<CustomerSale> _sales;
         private OrdersViewModel _ordersViewModel;
 
+        public CustomerViewModel(Customer customer, bool newCustomer, ILogService logService, Alvono.Forms.Localization.ILocalizer localizer, IDialogService dialogService,
+            INavigationService navigationService, IRepository<Data.CardSchema> cardSchemaRepository, BosApiService bosApiService,
+            Services.SaleServices.ParkingService parkingService, Services.SaleServices.RefundService refundService, CommandFactory commandFactory) : base(localizer)
+        {
+            _customer = customer;
+            _logService = logService;
+            _bosApiService = bosApiService;
+            NewCustomer = newCustomer;
+            Result = new CustomerResult { Customer = customer };
+            Sales = new ObservableCollection<CustomerSale>();
+            OkCommand = commandFactory.CreateCommand<CustomerViewModel>("Ok", () => Close(CanSave));
+            LoadCommand = commandFactory.CreateCommand<CustomerViewModel>("Load", ItemsTresholdReached);
+        }
+
         public ICommand OkCommand
         {
             get => _okCommand;
@@ -111,7 +125,7 @@ namespace Lantetec.Domain.ViewModels
             IsBusy = true;
             try
             {
-                var items = (await _bosApiService.GetCustomerSales(_customer.Id.Value, ++_page))
+                var items = (await _bosApiService.GetCustomerSales(_customer.Id.Value, ++_page, 20))
                     .OrderByDescending(x => x.DateTimeUtc);
                 foreach (var item in items)
                 {

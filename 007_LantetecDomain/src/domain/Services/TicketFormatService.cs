@@ -12,10 +12,7 @@ using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Newtonsoft.Json;
 using Lantetec.Domain.Interfaces;
-using Lantetec.Domain.Models.Settings;
-using Lantetec.Domain.ViewModel.Controls;
 using Lantetec.Domain.Data;
-using Lantetec.Domain.Enum;
 using Lantetec.Domain.Repositories;
 
 namespace Lantetec.Domain.Services

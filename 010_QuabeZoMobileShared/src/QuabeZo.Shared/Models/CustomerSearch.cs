@@ -9,5 +9,9 @@ namespace QuabeZo.Shared.Models
     /// <summary>A sale of a customer (customers/{id}/sales).</summary>
     public class CustomerSale
     {
+        public Guid Guid { get; set; }
+        public int TicketNumber { get; set; }
+        public DateTime DateTimeUtc { get; set; }
+        public decimal TotalAmount { get; set; }
     }
 }

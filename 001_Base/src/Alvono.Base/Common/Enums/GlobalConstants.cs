@@ -17,7 +17,7 @@ namespace Alvono.Base.Common.Enums
 
         public static string TimeFormat { get; set; } = "HH:mm";
 
-        public static string FormatNumberString(this decimal value, int decimals, bool hideZeroDecimals)
+        public static string FormatNumberString(this decimal value, int decimals = 2, bool hideZeroDecimals = false)
         {
             var digits = new string(hideZeroDecimals ? '#' : '0', decimals);
             return value.ToString(decimals > 0 ? "#,##0." + digits : "#,##0", CultureInfo.CurrentCulture);
@@ -43,7 +43,7 @@ namespace Alvono.Base.Common.Enums
         }
 
         /// <summary>Reads an amount typed with either a comma or a point as decimal separator; null when it is no number.</summary>
-        public static decimal? ParseDecimal(string text)
+        public static decimal? ParseDecimal(this string text)
         {
             if (string.IsNullOrWhiteSpace(text))
                 return null;

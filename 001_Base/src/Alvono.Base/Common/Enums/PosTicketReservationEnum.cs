@@ -7,6 +7,8 @@ namespace Alvono.Base.Common.Enums
         NotFound = 2,
         Failed = 3,
         PendingChanges = 4,
-        AlreadyReserved = 5
+        AlreadyReserved = 5,
+        ReservationFailed = 6,
+        SaleNotFound = NotFound
     }
 }

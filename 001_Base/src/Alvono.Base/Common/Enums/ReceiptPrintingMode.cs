@@ -6,6 +6,7 @@ namespace Alvono.Base.Common.Enums
         Ask = 1,
         Button = 2,
         Browser = 3,
-        PaymentProvider = 4
+        PaymentProvider = 4,
+        Never = Button
     }
 }

@@ -311,5 +311,17 @@ namespace Alvono.Base.PosTicket.Enums
         /// Ticket generated when the lines of an open sale are edited (an unfinished one is kept as parked order)
         /// </summary>
         ItemEdit = 155,
+        // the names the till's sale services give the types above,
+        RECEIPT = Sale,
+        RECEIPT_UPFRONT = OrderPayment,
+        ArticleVoid = Sale,
+        CashDrawer = OpenDrawer,
+        Copy = TicketCopyPrinted,
+        BalanceShiftStart = BalanceSignOn,
+        CASHCOUNT = BalanceSignOff,
+        CASHCOUNT_UPFRONT = BalanceSignOn,
+        ReceiptOut = SaleInfo,
+        KitchenOutAndSale = KitchenPrint,
+        PrintTickets = AccessTicketsPrinted
     }
 }

@@ -9,6 +9,7 @@ namespace Alvono.Base.Base.Enums
         SelfCheckout,
         KitchenPrinter,
         InvoicePrinter,
-        Lantetec
+        Lantetec,
+        TicketPrinter
     }
 }

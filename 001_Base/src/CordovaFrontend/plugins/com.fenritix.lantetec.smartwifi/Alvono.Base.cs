@@ -911,6 +911,8 @@ namespace Alvono.Base.Base.Enums
     exclamation_triangle = 57346,
     IosCloseCircleOutline = 59528,
     IosSync = 58919,
+    InfoSmall = Info,
+    TickSmall = Check
   }
 } // end namespace
 
@@ -933,6 +935,7 @@ namespace Alvono.Base.Base.Enums
     Tiles,
     ImageTiles,
     QtySelection,
+    Toggle
   }
 } // end namespace
 
@@ -1169,6 +1172,7 @@ namespace Alvono.Base.Common.Enums
   {
     Simple,
     Detailed,
+    NOTES = Detailed
   }
 } // end namespace
 
@@ -1189,6 +1193,7 @@ namespace Alvono.Base.Common.Enums
     No,
     PerUser,
     PerShift,
+    BalanceTotal = PerShift
   }
 } // end namespace
 
@@ -1209,6 +1214,8 @@ namespace Alvono.Base.Common.Enums
     BalanceCheck,
     BalanceSignOff,
     BalanceSignOn,
+    ShiftStart = BalanceSignOn,
+    ShiftEnd = BalanceSignOff
   }
 } // end namespace
 
@@ -1273,6 +1280,8 @@ namespace Alvono.Base.Common.Enums
   {
     Sale = 1,
     Reprint = 2,
+    Pay = Sale,
+    Payment = Sale
   }
 } // end namespace
 
@@ -1327,6 +1336,7 @@ namespace Alvono.Base.Common.Enums
     Always,
     Ask,
     OnSignature,
+    Info
   }
 } // end namespace
 
@@ -1348,6 +1358,9 @@ namespace Alvono.Base.Common.Enums
     Yes,
     CheckDifference,
     CheckDifferencePerc,
+    None = No,
+    AbsoluteDifference = CheckDifference,
+    PercentageDifference = CheckDifferencePerc
   }
 } // end namespace
 
@@ -1390,6 +1403,10 @@ namespace Alvono.Base.Common.Enums
     PerUnit = 1,
     PerProduct = 2,
     PerSale = 3,
+    PerEa = PerUnit,
+    PosTicket = PerProduct,
+    Pos = PerSale,
+    PosMeals = 4
   }
 } // end namespace
 
@@ -1430,6 +1447,9 @@ namespace Alvono.Base.Common.Enums
     No,
     Select,
     Pin,
+    None = No,
+    Double = Pin,
+    Full = Select
   }
 } // end namespace
 

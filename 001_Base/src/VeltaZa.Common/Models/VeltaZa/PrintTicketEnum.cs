@@ -5,6 +5,7 @@ namespace VeltaZa.Common.Models.VeltaZa.Enums
         Disabled = 1,
         NoBarcode = 2,
         GeneratedBarcode = 3,
-        Online = 4
+        Online = 4,
+        NeverPrint = Disabled
     }
 }

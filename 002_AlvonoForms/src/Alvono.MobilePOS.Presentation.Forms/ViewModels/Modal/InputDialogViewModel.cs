@@ -20,7 +20,7 @@ namespace Alvono.Forms.ViewModels.Modal
         private string _validationMessage;
         private bool _isNotValid;
         private TResult _defaultValue;
-        private object _result;
+        private TResult _result;
 
         public InputDialogViewModel(ILocalizer localizer)
         {
@@ -44,11 +44,13 @@ namespace Alvono.Forms.ViewModels.Modal
         public Action NavigatedAction { get; set; }
         public ICommand CloseCommand { get; set; }
 
-        public object Result
+        public TResult Result
         {
             get => _result;
             set => SetProperty(ref _result, value);
         }
+
+        object IInputDialogViewModel.Result => Result;
 
         public virtual TResult DefaultValue
         {

@@ -16,6 +16,7 @@ namespace Alvono.Forms.ViewModels.Modal
         /// <summary>
         /// Display numeric keyboard
         /// </summary>
-        Numeric = 2
+        Numeric = 2,
+        Alpha = Text
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Alvono.Base.Extensions;
 using System.Windows.Input;
 using Alvono.Forms.Localization;
 using Alvono.Forms.Models;
@@ -24,7 +25,7 @@ namespace Alvono.Forms.ViewModels.Modal
 
         public SelectDialogViewModel(ILocalizer localizer) : this(null, localizer) { }
 
-        public ObservableCollection<SelectListItem> Items { get; } = new ObservableCollection<SelectListItem>();
+        public ObservableCollectionEx<SelectListItem> Items { get; } = new ObservableCollectionEx<SelectListItem>();
         public ICommand ItemSelectedCommand { get; set; }
 
         public SelectListItem SelectedItem
@@ -33,7 +34,7 @@ namespace Alvono.Forms.ViewModels.Modal
             set
             {
                 SetProperty(ref _selectedItem, value);
-                Result = value?.Instance;
+                Result = value?.Instance is T item ? item : default;
             }
         }
 
@@ -89,7 +90,7 @@ namespace Alvono.Forms.ViewModels.Modal
             set
             {
                 SetProperty(ref _selectedItem, value);
-                Result = value;
+                Result = value is T item ? item : default;
             }
         }
 

@@ -154,12 +154,12 @@ namespace Lantetec.Domain.Services
             var viewModel = new ItemFormFieldsDialogViewModel(localizer) { DialogTitle = localizer.Translate(isOffline ? "OfflineRefund" : "TransactionDetails") };
             if (!isOffline)
             {
-                viewModel.Items.Add(new InputItemFormField(localizer, Alvono.Mobile.POS.Data.FormFieldType.TextBox, localizer.Translate("LocationId"), 1, false, false));
+                viewModel.Items.Add(new InputItemFormField(localizer, Alvono.Base.Base.Enums.FormFieldType.TextBox, localizer.Translate("LocationId"), 1, false, false));
 
-                viewModel.Items.Add(new InputItemFormField(localizer, Alvono.Mobile.POS.Data.FormFieldType.TextBox, localizer.Translate("DeviceNumber"), 2, false, false));
+                viewModel.Items.Add(new InputItemFormField(localizer, Alvono.Base.Base.Enums.FormFieldType.TextBox, localizer.Translate("DeviceNumber"), 2, false, false));
             }
 
-            viewModel.Items.Add(new InputItemFormField(localizer, Alvono.Mobile.POS.Data.FormFieldType.TextBox, localizer.Translate("TicketNumber"), 3, false, false));
+            viewModel.Items.Add(new InputItemFormField(localizer, Alvono.Base.Base.Enums.FormFieldType.TextBox, localizer.Translate("TicketNumber"), 3, false, false));
 
             var result = await navigationService.ShowModalPage(viewModel);
             if (!result.DialogResultSuccess)

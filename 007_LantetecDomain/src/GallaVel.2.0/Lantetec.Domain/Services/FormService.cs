@@ -4,7 +4,6 @@ using Alvono.Base.PosTicket;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.ViewModels.Modal;
-using Alvono.Mobile.POS.Data;
 using Alvono.SaleEngine.Services;
 using Alvono.SaleModel;
 using Newtonsoft.Json;

@@ -46,7 +46,7 @@ namespace Lantetec.Domain.Services
         {
             try
             {
-                var invoicePrinters = _deviceRepository.GetAll(d => d.Type == DeviceTypeEnum.InvoicePrinter &&
+                var invoicePrinters = _deviceRepository.GetAll(d => d.Type == Alvono.Base.Base.Enums.DeviceTypeEnum.InvoicePrinter &&
                                                                     d.LocationId == _globalState.LocationId &&
                                                                     d.IpAddress != null)
                                                        .Where(d => string.IsNullOrEmpty(d.HardwareId))
@@ -195,6 +195,16 @@ namespace Lantetec.Domain.Services
         public decimal UnitPriceExclusive { get; set; }
         public decimal UnitPrice { get; set; }
         public decimal TotalPrice { get; set; }
+    }
+
+    public class PosInvoiceVatLine
+    {
+        public int VatId { get; set; }
+        public string VatGroupNumber { get; set; }
+        public decimal VatPercentage { get; set; }
+        public string VatDescription { get; set; }
+        public decimal VatTotal { get; set; }
+        public decimal ExlusiveTotal { get; set; }
     }
 
     public class PosInvoicePayment

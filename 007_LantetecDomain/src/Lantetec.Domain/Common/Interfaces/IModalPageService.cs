@@ -12,8 +12,6 @@ using Lantetec.Domain.Models.Cashcount;
 using Lantetec.Domain.Ticketing;
 using Lantetec.Domain.ViewModels;
 using Lantetec.Domain.ViewModels.Dialogs;
-using Item = Alvono.Base.PosTicket.Item;
-using PosTicketOrder = Alvono.Base.PosTicket.PosTicketOrder;
 using Xamarin.Forms;
 
 namespace Lantetec.Domain.Interfaces

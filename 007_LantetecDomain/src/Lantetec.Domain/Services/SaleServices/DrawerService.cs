@@ -2,14 +2,11 @@ using System;
 using System.Threading.Tasks;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
-using Alvono.SaleModel.Utility;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
 using Lantetec.Domain.Interfaces;
-using GlobalConstants = Lantetec.Domain.Constants.GlobalConstants;
 using Lantetec.Domain.Models.Notifications;
 using Lantetec.Domain.Enums;
-using Lantetec.Domain.Constants;
 
 namespace Lantetec.Domain.Services.SaleServices
 {

@@ -84,7 +84,7 @@ public class LoyaltyService :BaseSaleService
                 UserId = _globalState.LoggedUser.Id,
                 Customer = new CustomerDto
                 {
-                    Id = customer.Id,
+                    Id = customer.Id ?? 0,
                     BusinessId = customer.BusinessId,
                     City = customer.City,
                     ContactPerson = customer.ContactPerson,

@@ -102,7 +102,7 @@ namespace Lantetec.Domain.Services.SaleServices
                 decimal amountHolder = amountToPay ?? 0;
                 if (paymentType.PaymentTypeCategory == PaymentTypeCategory.Cash)
                 {
-                    await _drawerService.OpenDrawer();
+                    await _drawerService.OpenDrawer(false);
                     List<Currency> currencies = _currencyRepository.GetAll(c => !c.IsDefault).ToList();
                     currency = currencies.FirstOrDefault(c => c.CurrencyId == paymentType.CurrencyId);
 
@@ -180,7 +180,7 @@ namespace Lantetec.Domain.Services.SaleServices
             }
             if (paymentType.IsForCustomer && sale.Customer == null)
             {
-                Customer result = await _customerService.SearchCustomer(sale, true);
+                var result = await _customerService.SearchCustomer(sale, true);
                 if (result == null)
                     return false;
             }
@@ -258,7 +258,7 @@ namespace Lantetec.Domain.Services.SaleServices
 
                 if (eftPaymentResult.HasError && eftPaymentResult.EftReceiptLinesToPrint != null && eftPaymentResult.EftReceiptLinesToPrint.Any())
                 {
-                    await _printHelperService.PrintWithRetry(eftPaymentResult.EftReceiptLinesToPrint, isPinPadResult: true);
+                    await _printHelperService.PrintWithRetry(eftPaymentResult.EftReceiptLinesToPrint);
                 }
 
                 string text = null;
@@ -295,7 +295,7 @@ namespace Lantetec.Domain.Services.SaleServices
             }
             catch (Exception ex2)
             {
-                _logService.Exception(this, ex2, alertUser: false, "HandlePinPad");
+                _logService.Exception(this, ex2, false, "HandlePinPad");
                 return new PinPadInfo
                 {
                     Success = false,

@@ -9,11 +9,8 @@ using Lantetec.Domain.Repositories;
 using Lantetec.Domain.ViewModels.Dialogs;
 using Xamarin.Forms;
 using Lantetec.Domain.Interfaces;
-using Alvono.Base.Base.ExtensionMethods;
-using Lantetec.Domain.Messages;
 using System;
 using Serilog;
-using Lantetec.Domain.MakoSDK.Models.JujuModels;
 
 namespace Lantetec.Domain.Services.SaleServices
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Alvono.Base.Extensions;
-using Alvono.Base.Localization;
 using Alvono.Forms;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
@@ -11,9 +10,7 @@ using Alvono.Forms.Services;
 using Alvono.SaleEngine.Services;
 using Alvono.SaleModel;
 using Alvono.SaleModel.DiscountEngine;
-using Alvono.SaleModel.DiscountEngine.Extensions;
 using Lantetec.Domain.Data;
-using Lantetec.Domain.Exceptions;
 using Lantetec.Domain.Extensions;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.ViewModels;
@@ -402,7 +399,7 @@ namespace Lantetec.Domain.Services.SaleServices
                 return percentage;
             }
 
-            var result = await _dialogService.GetIntInput(title, "", defaultValue: 0, min: 0, max: 100);
+            var result = await _dialogService.GetIntInput(title, "", defaultValue: 0, minValue: 0, maxValue: 100);
             return result.Success ? result.Value : (int?)null;
         }
 
@@ -413,7 +410,7 @@ namespace Lantetec.Domain.Services.SaleServices
                 return amount;
             }
 
-            var result = await _dialogService.GetDecimalInput(title, "", defaultValue: 0, min: 0, max: maxAmount, decimalPlaces: 2);
+            var result = await _dialogService.GetDecimalInput(title, "", defaultValue: 0, minValue: 0, maxValue: maxAmount, decimalPlaces: 2);
 
             return result.Success ? result.Value : (decimal?)null;
         }

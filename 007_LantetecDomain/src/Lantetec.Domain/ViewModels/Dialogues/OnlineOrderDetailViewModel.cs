@@ -7,7 +7,6 @@ using Alvono.Forms;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.Models;
-using Alvono.Forms.Timing;
 using Alvono.Forms.ViewModels.Modal;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Models;
@@ -122,7 +121,7 @@ namespace Lantetec.Domain.ViewModels
 				if (dlgResult.Success)
 				{
 					var line = dlgResult.Value;
-					var dialog = await _modalPageService.ShowSaleTimeslotDialogPage(line.TimeSlotStart.Value.Date, line.ItemNumber, line.LineDescription, timeslotId: line.TimeSlotId);
+					var dialog = await _modalPageService.ShowSaleTimeslotDialogPage(line.TimeSlotStart.Value.Date, line.ItemNumber, line.LineDescription, timeslotIdToMatchPackageGroup: line.TimeSlotId);
 
 					if (dialog.DialogResultSuccess)
 					{

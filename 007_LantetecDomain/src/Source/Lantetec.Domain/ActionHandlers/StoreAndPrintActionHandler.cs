@@ -249,7 +249,7 @@ namespace Lantetec.Domain.ActionHandlers
 
             merchantCopyLines.Add(new PrintLineEmpty(2));
 
-            await _printHelperService.PrintWithRetry(merchantCopyLines, posTicket.Guid, throwException: false);
+            await _printHelperService.PrintWithRetry(merchantCopyLines, posTicket.Guid, throwExOnCancel: false);
 
             return;
         }

@@ -158,7 +158,7 @@ namespace Lantetec.Domain.ViewModels
 
         protected void OnSelectedItemChanged()
         {
-            Result = SelectedItem.Instance;
+            Result = SelectedItem.Instance is TResult result ? result : default;
         }
 
         protected override bool IsValid()
@@ -167,6 +167,8 @@ namespace Lantetec.Domain.ViewModels
         }
 
         public bool IsEnabledSearch => !IsBusy;
+
+        public string Title { get; set; }
 
         public string PlaceHolderText
         {

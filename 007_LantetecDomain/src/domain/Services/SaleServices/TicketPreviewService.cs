@@ -42,7 +42,7 @@ namespace Lantetec.Domain.Services.SaleServices
             var user = await _userService.SelectLoggedUser();
             if (user == null) return;
 
-            var ticket = new PosTicket(TicketTypeEnum.CashIn, 0, _globalState.ShiftId, user.Id, user.Name,
+            var ticket = new PosTicket(TicketTypeEnum.TicketPreviewPrinted, 0, _globalState.ShiftId, user.Id, user.Name,
                 _globalState.CompanyId, _globalState.LocationId, 
             _globalState.DeviceId, _globalState.Location.Number, user.Number);
             var fakeSale = new Alvono.SaleModel.Sale();
@@ -79,7 +79,7 @@ namespace Lantetec.Domain.Services.SaleServices
 
             var barcode = barcodeDialogResult.Value;
 
-            var line = SaleLineCreateService.CreateSaleLine(item, 0, _globalState.LocationId, _globalState.FallbackPriceLine, fakeSale.PriceLineId, _globalState.SaleChannelId, null, barcode, variant:saleItemVariant);
+            var line = SaleLineCreateService.CreateSaleLine(item, 0, _globalState.LocationId, _globalState.FallbackPriceLine, fakeSale.PriceLineId, _globalState.SaleChannelId, null, barcode, itemVariant:saleItemVariant);
             line.TicketDetails.Barcodes.Add(barcode);
             fakeSale.AddSaleLine(line);
 

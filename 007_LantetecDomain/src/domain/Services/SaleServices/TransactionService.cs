@@ -34,7 +34,7 @@ namespace Lantetec.Domain.Services.SaleServices
             }
             catch (Exception e)
             {
-                _logService.Exception(e, caller: "OfflineTransaction");
+                _logService.Exception(e, method: "OfflineTransaction");
             }
         }
     }

@@ -11,7 +11,8 @@ namespace VeltaZa.Common.Models.VeltaZa.Enums
         Variant = 6,
         Component = 7,
         Button = 8,
-        SalesItem = 9
+        SalesItem = 9,
+        TGI = 10
     }
 
     public enum UnitType

@@ -1,6 +1,5 @@
 using System.Globalization;
 using Alvono.Base.Common.Enums;
-using Alvono.Base.Common.ValueObjects;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
 using Alvono.Forms.Enums;
@@ -261,7 +260,7 @@ public class AddItemService : BaseSaleService
         var saleItem = item.ToDomain();
         if (!ValidateItemStatus(saleItem))
             return true;
-        await _addItemToSaleService.AddItemToSale(saleItem!, sale, barcode, itemPriceDomain: itemPrice?.ToDomain());
+        await _addItemToSaleService.AddItemToSale(saleItem!, sale, barcode, price: itemPrice?.ToDomain());
 
         var previousQty = sale.SelectedSaleLine.Qty++;
         HandleQtyInput(sale, previousQty.ToString(CultureInfo.InvariantCulture), InputModesEnum.Number);
@@ -280,13 +279,13 @@ public class AddItemService : BaseSaleService
                         var item = _itemRepository.Get(line.ItemId)?.ToDomain();
                         if (item is null)
                         {
-                            _logService.Warning<AddItemService>(this, $"Item {line.ItemId} not found", logContext: sale.LogContext);
+                            _logService.Warning<AddItemService>(this, $"Item {line.ItemId} not found", context: sale.LogContext);
                             return false;
                         }
                         var price = SaleItemPriceService.GetPrice(item.ItemPrices, _globalState.LocationId, _globalState.FallbackPriceLine, newPriceLineId, _globalState.SaleChannelId, variantId: line.ItemVariantId);
                         if (price is null)
                         {
-                            _logService.Warning<AddItemService>(this, $"Price for item {line.ItemId} in priceline {newPriceLineId} not found", logContext: sale.LogContext);
+                            _logService.Warning<AddItemService>(this, $"Price for item {line.ItemId} in priceline {newPriceLineId} not found", context: sale.LogContext);
                             return false;
                         }
                         line.Price = price.Price; break;
@@ -296,19 +295,19 @@ public class AddItemService : BaseSaleService
                         var (item, itemPrice) = _itemRepository.GetItemByBarcode(line.Barcode!, _globalState.LocationId, newPriceLineId, _globalState.FallbackPriceLine);
                         if (itemPrice is null || item is null)
                         {
-                            _logService.Warning<AddItemService>(this, $"Price for barcode {line.Barcode} in priceline {newPriceLineId} not found", logContext: sale.LogContext);
+                            _logService.Warning<AddItemService>(this, $"Price for barcode {line.Barcode} in priceline {newPriceLineId} not found", context: sale.LogContext);
                             return false;
                         }
                         if (item.ItemId != line.ItemId)
                         {
-                            _logService.Warning<AddItemService>(this, $"Barcode {line.Barcode} in priceline {newPriceLineId} matched to item {item.ItemId} instead of {line.ItemId}", logContext: sale.LogContext);
+                            _logService.Warning<AddItemService>(this, $"Barcode {line.Barcode} in priceline {newPriceLineId} matched to item {item.ItemId} instead of {line.ItemId}", context: sale.LogContext);
                             return false;
                         }
                         line.Price = itemPrice.Price; break;
                     }
                 case SaleLinePriceSource.Selected:
                     {
-                        _logService.Warning<AddItemService>(this, $"Cannot recalculate price for {line.ItemId} in priceline {newPriceLineId} because it was selected", logContext: sale.LogContext);
+                        _logService.Warning<AddItemService>(this, $"Cannot recalculate price for {line.ItemId} in priceline {newPriceLineId} because it was selected", context: sale.LogContext);
                         return false;
                     }
             }

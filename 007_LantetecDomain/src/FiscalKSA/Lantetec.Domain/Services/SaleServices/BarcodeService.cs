@@ -1,6 +1,5 @@
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
-using Alvono.PaymentEngine.Services;
 using Lantetec.Domain.Enums;
 using Lantetec.Domain.Interfaces;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Alvono.Base.Common.Enums;
-using Alvono.Base.Common.Interface;
 using Alvono.Forms.Interfaces;
 using Alvono.SaleModel;
 using Lantetec.Domain.Interfaces;

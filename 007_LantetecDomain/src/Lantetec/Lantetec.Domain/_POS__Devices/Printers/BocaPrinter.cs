@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using Alvono.Forms.Interfaces;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Sync;
-using Lantetec.Domain.Utils.PosDevice;
+using Lantetec.Domain.Utils;
 
 namespace Lantetec.Domain.PosDevices
 {

@@ -5,9 +5,6 @@ using Alvono.SaleModel;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Alvono.Base.Validation;
-using DiscountEngine.Core.Services;
-using Lantetec.Domain.Services.Interfaces;
 using Lantetec.Domain.ViewModels;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
@@ -171,7 +168,7 @@ namespace Lantetec.Domain.Services.SaleServices
         {
             var saleItemIds = viewModel.SaleLines.Select(sl => sl.ItemId).ToList();
 
-            var schemas = _itemFormSchemaRepository.GetAll(s => s.IsActive && s.Type == ItemFormSchemaType.Pos).ToList().Where(
+            var schemas = _itemFormSchemaRepository.GetAll(s => s.IsActive && s.Type == Alvono.Base.Common.Enums.ItemFormSchemaType.Pos).ToList().Where(
                 schema =>
                     !schema.FormSchemaItems.Any() ||
                     schema.FormSchemaItems.Any(
@@ -189,7 +186,7 @@ namespace Lantetec.Domain.Services.SaleServices
 
                 forms.Add(new Alvono.Base.PosTicket.PosTicketFormData()
                 {
-                    Id = formSchema.Id,
+                    Id = (int)formSchema.Id,
                     Name = formSchema.Name,
                     Data = data
                 });

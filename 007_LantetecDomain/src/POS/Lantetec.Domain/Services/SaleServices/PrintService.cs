@@ -6,7 +6,6 @@ using Alvono.SaleModel;
 using System.Threading.Tasks;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Enums;
-using DiscountEngine.Core.Services;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
 

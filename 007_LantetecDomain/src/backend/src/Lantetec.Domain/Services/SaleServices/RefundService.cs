@@ -1,5 +1,6 @@
 using Alvono.Base.Common.Enums;
 using Alvono.Base.Extensions;
+using Alvono.Base.Base.Extensions;
 using Alvono.Forms.Dialogs.ItemTemplates;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
@@ -214,8 +215,8 @@ namespace Lantetec.Domain.Services.SaleServices
 
             var selectTransactionTranslation = _localizer.Translate("SelectTransaction");
 
-            DialogResult<Sale> dialogResult = await _dialogService.Select<Sale>(tickets, dataTemplate, selectedListSize: null, selectedItem: null, placeholder: selectTransactionTranslation,
-                                        searchFunc: searchPredicate, refreshFunc: refreshFunc, placeholder2: _localizer.Translate("Remark"), showSelection: true);
+            DialogResult<Sale> dialogResult = await _dialogService.Select<Sale>(tickets, dataTemplate, title: selectTransactionTranslation,
+                                        searchFunc: searchPredicate, refreshFunc: refreshFunc, placeHolder: _localizer.Translate("Remark"));
 
             if (dialogResult.Success == false)
                 return null;
@@ -303,7 +304,7 @@ namespace Lantetec.Domain.Services.SaleServices
             if (response.ReservationStatus == PosTicketReservationEnum.Success)
             {
                 var refunded = Alvono.SaleEngine.Services.RefundService.StartRefund(
-                      selected, SaleState.Refunded, _globalState.LoggedUser.Id, _globalState.LoggedUser.Name, _globalState.LoggedUser.Number,
+                      selected, 0, _globalState.LoggedUser.Id, _globalState.LoggedUser.Name, _globalState.LoggedUser.Number,
                       _globalState.ShiftId, _globalState.LocationId, _globalState.Location.Number, _globalState.DeviceId, _globalState.DeviceNumber);
 
                 refunded.Locked = lockSale || refunded.ReservationId.HasValue;

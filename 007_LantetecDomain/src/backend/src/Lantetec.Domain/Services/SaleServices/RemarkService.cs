@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Data.Partial;
 using Lantetec.Domain.Interfaces;
-using Lantetec.Domain.ViewModels.Modal;
 
 namespace Lantetec.Domain.Services.SaleServices
 {
@@ -55,7 +54,7 @@ namespace Lantetec.Domain.Services.SaleServices
             }
 
             var dlg = await _dialogService.GetStringInput(_localizer.Translate("SetLineRemark"), "",
-                placeholder: null, value: sale.SelectedSaleLine.Remark ?? string.Empty, "OK", "Cancel");
+                dialogTitle: null, defaultValue: sale.SelectedSaleLine.Remark ?? string.Empty, "OK", "Cancel");
 
             if (dlg.Success)
             {
@@ -70,7 +69,7 @@ namespace Lantetec.Domain.Services.SaleServices
             if (remark == null)
             {
                 var dlg = await _dialogService.GetStringInput(_localizer.Translate("SetRemark"), "",
-                    placeholder: string.Empty, value: sale.Remark ?? string.Empty, "OK", "Cancel");
+                    dialogTitle: string.Empty, defaultValue: sale.Remark ?? string.Empty, "OK", "Cancel");
 
                 if (!dlg.Success)
                 {

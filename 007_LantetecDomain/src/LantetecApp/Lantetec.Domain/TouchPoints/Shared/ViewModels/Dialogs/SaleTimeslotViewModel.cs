@@ -1,6 +1,4 @@
 using Alvono.Base.Extensions;
-using Alvono.EntityModel;
-using Alvono.Forms.CachedOdataEndpoints;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.ViewModels.Modal;
@@ -11,7 +9,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Alvono.Forms.Attributes;
 using Lantetec.Domain.Interfaces;
 
 namespace Lantetec.Domain.ViewModels.Dialogs

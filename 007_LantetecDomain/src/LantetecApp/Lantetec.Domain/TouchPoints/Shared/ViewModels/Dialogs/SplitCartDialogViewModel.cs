@@ -9,7 +9,6 @@ using Alvono.Forms.Enums;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.ViewModels.Modal;
-using Alvono.Forms.XamarinLayer;
 using Xamarin.Forms;
 
 namespace Lantetec.Domain.ViewModels.Dialogs
