@@ -16,7 +16,7 @@ namespace Lantetec.Domain.ActionHandlers
             _posTicketRecordRepository = posTicketRecordRepository;
         }
 
-        public ActionHandlerEnum Action => ActionHandlerEnum.LockUnlockTables;
+        public ActionHandlerEnum Action => ActionHandlerEnum.ExportSaleToEKasaAgainActionHandler;
 
         public ActionHandlerPriority Priority => ActionHandlerPriority.High;
 
