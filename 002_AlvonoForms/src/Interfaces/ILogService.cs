@@ -9,6 +9,7 @@ namespace Alvono.Forms.Interfaces
         void Exception<T>(string message, Exception exception, bool fullStack = false, [CallerMemberName] string method = null, (string key, string value) context = default);
         void Exception<T>(T callerInstance, Exception exception, bool fullStack = false, [CallerMemberName] string method = null, string message = null, (string key, string value) context = default);
         void Exception(Exception exception, bool fullStack = false, [CallerMemberName] string method = null) => Exception<object>(exception, fullStack, method);
+        void Exception(Exception exception, bool fullStack, string method, string message) => Exception<object>(exception, fullStack, method, message);
         void Error<T>(string message,
             [CallerMemberName] string method = null,
             (string key, string value) context = default);

@@ -34,6 +34,6 @@ namespace Alvono.Base.PosTicket
         public string DIC { get; set; }
         public string ICDPH { get; set; }
         public string ICO { get; set; }
-        public string EkasaTicketNumber { get; set; }
+        public int EkasaTicketNumber { get; set; }
     }
 }

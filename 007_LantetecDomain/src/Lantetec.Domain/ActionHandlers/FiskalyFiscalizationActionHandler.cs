@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Alvono.Base.Base.Enums;
+using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
@@ -30,14 +31,14 @@ namespace Lantetec.Domain.ActionHandlers
         {
             var posTicket = data as PosTicket;
 
-            if (posTicket.TicketTypeEnum != TicketTypeEnum.Payment
+            if (posTicket.TicketTypeEnum != TicketTypeEnum.Sale
                 || !posTicket.IsFinished)
             {
                 return ActionHandleResult.Success();
             }
 
 
-            if (posTicket.TicketTypeEnum != TicketTypeEnum.Payment &&
+            if (posTicket.TicketTypeEnum != TicketTypeEnum.Sale &&
                 posTicket.TicketTypeEnum != TicketTypeEnum.Closing)
             {
                 return ActionHandleResult.Success();

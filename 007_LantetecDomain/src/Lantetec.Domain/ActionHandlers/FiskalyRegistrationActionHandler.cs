@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Alvono.Base.Base.Enums;
+using Alvono.Base.Extensions;
 using Alvono.Forms.ActionHandlers;
 using Newtonsoft.Json;
 using Lantetec.Domain.Interfaces;
@@ -24,7 +25,7 @@ namespace Lantetec.Domain.ActionHandlers
 
         public async Task<ActionHandleResult> Handle(object data)
         {
-            var registrationResult = (RegisterDeviceResult) data;
+            var registrationResult = (IRegisterDeviceResult) data;
 
             var anonimousJSON =  new
             {  

@@ -6,7 +6,7 @@ namespace Lantetec.Domain.Interfaces
     public interface IFiskalyService
     {
         bool IsInitialized { get; }
-        bool Init(string deviceGuid, string deviceId, string url, string apiKey, string apiSecret);
-        FiskalyResult SendReceipt(PosTicket posTicket);
+        Task<bool> InitAsync(string deviceGuid, string deviceId, string url, string apiKey, string apiSecret);
+        Task<FiskalyResult> SendReceiptAsync(PosTicket posTicket);
     }
 }

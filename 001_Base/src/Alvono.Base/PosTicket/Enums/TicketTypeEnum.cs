@@ -311,5 +311,20 @@ namespace Alvono.Base.PosTicket.Enums
         /// Ticket generated when the lines of an open sale are edited (an unfinished one is kept as parked order)
         /// </summary>
         ItemEdit = 155,
+
+        /// <summary>
+        /// Ticket generated when a card payment is returned on its own, without its sale
+        /// </summary>
+        CDCreditCardIndependentReturn = 160,
+
+        /// <summary>
+        /// Ticket generated when a voucher is returned
+        /// </summary>
+        VoucherReturn = 161,
+
+        /// <summary>
+        /// Ticket generated when the register is closed
+        /// </summary>
+        Closing = 162,
     }
 }

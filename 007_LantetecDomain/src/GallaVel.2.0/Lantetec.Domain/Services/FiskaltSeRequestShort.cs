@@ -114,7 +114,7 @@ namespace Lantetec.Domain.Services
     public class FiskalyResult
     {
         public bool Success { get; set; }
-        public FiskalyTxResponseShort Data { get; set; }
+        public Fiskaly.FiskalyTransaction Data { get; set; }
     }
 
     public class FisklayResponseError

@@ -42,7 +42,7 @@ namespace Lantetec.Domain.ActionHandlers
                 return ActionHandleResult.Success();
             }
 
-            if (posTicket.TicketTypeEnum != TicketTypeEnum.ArticleVoid && posTicket.TicketTypeEnum != TicketTypeEnum.CDCreditCardIndependentReturn && posTicket.TicketTypeEnum != TicketTypeEnum.VoucherReturn)
+            if (posTicket.TicketTypeEnum != TicketTypeEnum.Sale && posTicket.TicketTypeEnum != TicketTypeEnum.CDCreditCardIndependentReturn && posTicket.TicketTypeEnum != TicketTypeEnum.VoucherReturn)
             {
                 return ActionHandleResult.Success();
             }

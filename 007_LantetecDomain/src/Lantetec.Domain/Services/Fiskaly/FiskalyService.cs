@@ -10,6 +10,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using Lantetec.Domain.Interfaces;
+using Alvono.Forms.Interfaces;
 
 namespace Lantetec.Domain.Services.Fiskaly
 {

@@ -35,7 +35,7 @@ namespace Lantetec.Domain.Services.Fiskaly
         public int LatestRevision { get; set; }
 
         [JsonProperty("log")]
-        public FiskalyResultLog Log { get; set; }
+        public ActionHandlers.FiskalyResultLog Log { get; set; }
 
         [JsonProperty("signature")]
         public FiskalyResultSignature Signature { get; set; }

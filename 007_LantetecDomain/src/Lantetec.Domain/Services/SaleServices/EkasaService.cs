@@ -7,7 +7,6 @@ using Alvono.Forms.ActionHandlers;
 using Alvono.Forms.Interfaces;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Sync;
-using GlobalConstants = Lantetec.Domain.Constants.GlobalConstants;
 
 namespace Lantetec.Domain.Services.SaleServices
 {

@@ -1,6 +1,5 @@
 using Serilog;
 using System.ServiceModel;
-using TimApi;
 using Lantetec.Domain.Services;
 
 namespace Lantetec.Domain.Services

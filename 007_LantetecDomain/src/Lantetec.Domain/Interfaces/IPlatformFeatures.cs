@@ -1,0 +1,10 @@
+namespace Lantetec.Domain.Interfaces
+{
+    /// <summary>
+    /// What the platform the app runs on offers; the platform hands in its implementation.
+    /// </summary>
+    public interface IPlatformFeatures
+    {
+        bool IsUwp { get; }
+    }
+}
