@@ -188,7 +188,8 @@ public sealed class FiskalyServer : IAsyncDisposable
                     ["metadata"] = body["metadata"]?.DeepClone() ?? new JsonObject(),
                 };
                 tx["state"] = state;
-                tx["revision"] = tx["latest_revision"] = tx_revision;
+                tx["revision"] = tx_revision;
+                tx["latest_revision"] = tx_revision;
                 var processData = "";
                 if (state == "FINISHED")
                 {
