@@ -311,7 +311,7 @@ namespace Alvono.Base.PosTicket.Enums
         /// Ticket generated when the lines of an open sale are edited (an unfinished one is kept as parked order)
         /// </summary>
         ItemEdit = 155,
-        // the names the till's sale services give the types above,
+        // the names the till's sale services give the types above
         RECEIPT = Sale,
         RECEIPT_UPFRONT = OrderPayment,
         ArticleVoid = Sale,
@@ -322,6 +322,21 @@ namespace Alvono.Base.PosTicket.Enums
         CASHCOUNT_UPFRONT = BalanceSignOn,
         ReceiptOut = SaleInfo,
         KitchenOutAndSale = KitchenPrint,
-        PrintTickets = AccessTicketsPrinted
+        PrintTickets = AccessTicketsPrinted,
+
+        /// <summary>
+        /// Ticket generated when a card payment is returned on its own, without its sale
+        /// </summary>
+        CDCreditCardIndependentReturn = 160,
+
+        /// <summary>
+        /// Ticket generated when a voucher is returned
+        /// </summary>
+        VoucherReturn = 161,
+
+        /// <summary>
+        /// Ticket generated when the register is closed
+        /// </summary>
+        Closing = 162,
     }
 }

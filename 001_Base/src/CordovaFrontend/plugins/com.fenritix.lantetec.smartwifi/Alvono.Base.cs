@@ -1383,6 +1383,7 @@ namespace Alvono.Base.Common.Enums
     Epson,
     Fiskaly,
     SRV4POS,
+    ServerCall = SRV4POS,
   }
 } // end namespace
 
