@@ -26,6 +26,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
     readonly List<JsonObject> _exports = new();
     readonly ConcurrentDictionary<string, JsonObject> _devicesByToken = new();
     readonly ConcurrentDictionary<string, string> _tickets = new();
+    readonly ConcurrentDictionary<Guid, bool> _reservedForRefund = new();
     // Kitchen orders the back office hands to kitchen screens (KitchenOrderDto as JSON: the item lines of the sales tills
     // stored), and the states kitchen screens set on their lines.
     readonly List<JsonObject> _kitchenOrders = new();
@@ -100,6 +101,22 @@ public sealed class BackOfficeServer : IAsyncDisposable
         }));
         _app.MapGet("/PosTicket/GetPosTicketsForRefund", (HttpRequest request, string transactionIdentifier) => Authorized(request, () =>
             Results.Text("[" + (_tickets.TryGetValue(transactionIdentifier, out var json) ? json : "") + "]", "application/json")));
+        // A stored sale is reserved once for its refund (0 Success); a second reservation is refused (5 AlreadyReserved), an unknown sale is 2 NotFound.
+        _app.MapPost("/PosOrders/{guid}/reserve", (HttpRequest request, Guid guid) => Authorized(request, () =>
+            Results.Json(new { ReservationStatus = !Tickets().Any(t => (Guid?)t["Guid"] == guid) ? 2 : _reservedForRefund.TryAdd(guid, true) ? 0 : 5 })));
+        // The balance of a device's shift, from the tickets it uploaded in that shift: sales, payments by kind.
+        _app.MapGet("/cashcount", (HttpRequest request, int userId, int deviceId, int deviceShiftId) => Authorized(request, () =>
+        {
+            var tickets = Tickets().Where(t => (int?)t["DeviceId"] == deviceId && (int?)t["ShiftId"] == deviceShiftId && (int?)t["TicketTypeEnum"] is 5 or 8).ToList();
+            var payments = tickets.SelectMany(t => (t["Objects"] as JsonArray ?? []).OfType<JsonObject>()).ToList();
+            decimal Sum(int objectType) => payments.Where(o => (int?)o["ObjectType"] == objectType && (bool?)o["Successful"] != false).Sum(o => (decimal?)o["Amount"] ?? 0);
+            return Results.Json(new
+            {
+                ShiftId = deviceShiftId, TransactionCount = tickets.Count, TotalCashPayments = Sum(9), TotalEftPayments = Sum(10),
+                CashPaymentCount = payments.Count(o => (int?)o["ObjectType"] == 9), EftPaymentCount = payments.Count(o => (int?)o["ObjectType"] == 10),
+                Total = Sum(9) + Sum(10), RefundCount = tickets.Count(t => (int?)t["TicketTypeEnum"] == 8),
+            });
+        }));
     }
 
     void MapKitchenScreenRoutes()
@@ -163,6 +180,8 @@ public sealed class BackOfficeServer : IAsyncDisposable
             });
         }
     }
+
+    IEnumerable<JsonObject> Tickets() => _tickets.Values.Select(json => JsonNode.Parse(json).AsObject());
 
     IEnumerable<JsonObject> After(long idFrom) => _exports.Where(x => x["Id"].GetValue<long>() > idFrom);
 

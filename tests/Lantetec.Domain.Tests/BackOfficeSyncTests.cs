@@ -14,7 +14,7 @@ public class BackOfficeSyncTests
 {
     const string Code = "01000003";
 
-    static async Task<IRegisterDeviceResult> Activate(Till till, string code = Code)
+    internal static async Task<IRegisterDeviceResult> Activate(Till till, string code = Code)
     {
         Assert.Equal("local", new ActivationCode(code).GetEnvironment());
         var result = await till.Get<ISyncWebApi>().RegisterDevice(new RegisterDeviceRequest { Code = code });
@@ -26,7 +26,7 @@ public class BackOfficeSyncTests
     }
 
     // As the app syncs: SyncService starts (first) or triggers (later) the scheduled sync job; done when the task reports its end.
-    static async Task<List<SynchronizeProgressEventArgs>> Sync(Till till, Action<SyncService> start)
+    internal static async Task<List<SynchronizeProgressEventArgs>> Sync(Till till, Action<SyncService> start)
     {
         var events = till.Get<SynchronizeServiceTask>().GetProgressEvents<SynchronizeProgressEventArgs>();
         var before = events.Count;

@@ -2,7 +2,10 @@ using System.Reflection;
 using Alvono.Base.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
+using Alvono.Base.PrintObjects;
 using Alvono.Forms;
+using Alvono.Forms.ActionHandlers;
+using Alvono.Forms.ViewModels;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.Services;
@@ -18,6 +21,8 @@ using Lantetec.Domain.Parking;
 using Lantetec.Domain.Repositories;
 using Lantetec.Domain.Services;
 using Lantetec.Domain.Services.SaleServices;
+using Lantetec.Domain.Sync;
+using Lantetec.Domain.ViewModels;
 using SimpleInjector;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -34,13 +39,27 @@ public sealed class Pos : IDependencyBuilder
     readonly Container _container = new();
     public readonly List<string> Log = new();
 
-    public Pos()
+    readonly Dictionary<Type, Type> _services = new();
+    readonly Dictionary<Type, object> _instances = new();
+
+    /// <summary>With a till: on its database synced from the back office, with its global state and back-office client.</summary>
+    public Pos(Till till = null)
     {
         Directory.CreateDirectory(_folder);
-        _container.Register<IDatabaseService>(() => { var db = new MainDatabaseService(_folder); db.InitializeSqlite(); return db; }, Lifestyle.Singleton);
+        if (till == null)
+        {
+            _container.Register<IDatabaseService>(() => { var db = new MainDatabaseService(_folder); db.InitializeSqlite(); return db; }, Lifestyle.Singleton);
+            _container.RegisterInstance(DispatchProxy.Create<IGlobalState, GlobalState>());
+        }
+        else
+        {
+            _container.RegisterInstance(till.Get<IDatabaseService>());
+            _container.RegisterInstance(till.GlobalState);
+            _container.RegisterInstance(till.Get<BosApiService>());
+            _container.RegisterInstance(till.Get<ISyncWebApi>());
+        }
         _container.Register<IPosTicketRecordsDatabaseService>(() => new PosTicketRecordsDatabaseService(Path.Combine(_folder, "records")), Lifestyle.Singleton);
         _container.RegisterSingleton(typeof(IRepository<>), typeof(CachedSqliteRepository<>));
-        _container.RegisterInstance(DispatchProxy.Create<IGlobalState, GlobalState>());
         _container.Register<IItemRepository, ItemRepository>(Lifestyle.Singleton);
         _container.Register<IVatGroupRepository, VatGroupRepository>(Lifestyle.Singleton);
         _container.Register<IPromotionRepository, PromotionRepository>(Lifestyle.Singleton);
@@ -54,14 +73,44 @@ public sealed class Pos : IDependencyBuilder
         _container.Register<CommandFactory>(Lifestyle.Singleton);
         _container.Register<IParkingProvider, LocalParkingProvider>(Lifestyle.Singleton);
         _container.Register<ParkingService>(Lifestyle.Singleton);
+        _container.Register<IUserRepository, UserRepository>(Lifestyle.Singleton);
+        _container.Register<IItemFormSchemaRepository, ItemFormSchemaRepository>(Lifestyle.Singleton);
+        _container.Register<IReceiptConfigurationRepository, ReceiptConfigurationRepository>(Lifestyle.Singleton);
+        // the services the sale flow takes by interface, one each, as 008's DependencyBuilder registers them
+        foreach (var (service, implementation) in new[]
+                 {
+                     (typeof(IAddItemToSaleService), typeof(AddItemToSaleService)), (typeof(IUserService), typeof(UserService)),
+                     (typeof(IModalPageService), typeof(ModalPageService)), (typeof(IPosTicketStorage), typeof(PosTicketStorageService)),
+                     (typeof(ISaleStorageService), typeof(SaleStorageService)), (typeof(ISaleStorage), typeof(SaleStorage)),
+                     (typeof(IActionHandlerManager), typeof(ActionHandlerManager)), (typeof(IPrintServiceFactory), typeof(PrintServiceFactory)),
+                     (typeof(ITransactionDescriptor), typeof(TransactionDescriptor)), (typeof(IAppMessageService), typeof(AppMessageService)),
+                     (typeof(IBusyService), typeof(BusyService)), (typeof(IBusyViewModel), typeof(BusyViewModel)),
+                     (typeof(IInvoicePrinterService), typeof(InvoicePrinterService)), (typeof(IUsbDrawerService), typeof(SimpleDrawerService)),
+                     (typeof(SaleViewModel), typeof(SaleViewModel)),
+                 })
+        {
+            _services[service] = implementation;
+        }
+        _instances[typeof(IEnumerable<IPrintService>)] = new List<IPrintService> { DispatchProxy.Create<IPrintService, Printer>().With(p => ((Printer)(object)p).Printed = Printed) };
         Get<IPosTicketRecordsDatabaseService>().InitializeSqlite("mobile-db-password");
     }
+
+    /// <summary>What the receipt printer got, a list of lines per print.</summary>
+    public readonly List<List<PrintLineBase>> Printed = new();
 
     public T Get<T>() where T : class => (T)Resolve(typeof(T));
     public object Resolve(Type type)
     {
         var registration = _container.GetRegistration(type);
         if (registration != null) return registration.GetInstance();
+        if (_instances.TryGetValue(type, out var instance)) return instance;
+        if (_services.TryGetValue(type, out var implementation)) return _instances[type] = Construct(implementation);
+        if (type.IsInterface) return _instances[type] = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(Till.Nothing)).Invoke(null, null);
+        return Construct(type);
+    }
+
+    object Construct(Type type)
+    {
         var ctor = type.GetConstructors()[0];
         return ctor.Invoke(ctor.GetParameters().Select(p => Resolve(p.ParameterType)).ToArray());
     }
@@ -115,6 +164,17 @@ public sealed class Pos : IDependencyBuilder
     {
         protected override object Invoke(MethodInfo method, object[] args) =>
             method.Name is "get_CompanyId" or "get_LocationId" ? 1 : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+    }
+
+    /// <summary>The receipt printer: keeps the lines of each print.</summary>
+    public class Printer : DispatchProxy
+    {
+        public List<List<PrintLineBase>> Printed;
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            if (method.Name == nameof(IPrintService.PrintLines)) Printed.Add((List<PrintLineBase>)args[0]);
+            return null;
+        }
     }
 
     /// <summary>Log that keeps the message of each call.</summary>

@@ -136,10 +136,13 @@ public sealed class Till : IAsyncDisposable
             : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
     }
 
-    /// <summary>The device's global state: properties keep what is set; the token as the device keeps it (GetApiToken/SetApiToken).</summary>
+    /// <summary>The device's global state: properties keep what is set (read-only ones through <see cref="Set"/>); the token as the device keeps it
+    /// (GetApiToken/SetApiToken); ticket and order numbers count up.</summary>
     public class GlobalStateValues : DispatchProxy
     {
         readonly Dictionary<string, object> _values = new();
+
+        public void Set(string name, object value) => _values[name] = value;
 
         protected override object Invoke(MethodInfo method, object[] args)
         {
@@ -152,6 +155,14 @@ public sealed class Till : IAsyncDisposable
             if (method.Name == nameof(IGlobalState.GetApiToken))
             {
                 return Task.FromResult((string)_values.GetValueOrDefault("ApiToken"));
+            }
+            if (method.Name is nameof(IGlobalState.GetNextTicketNumber) or nameof(IGlobalState.GetNextOrderNumber))
+            {
+                return _values[name] = (int)_values.GetValueOrDefault(name, 0) + 1;
+            }
+            if (method.Name == "get_LoggedUsers" && !_values.ContainsKey(name))
+            {
+                _values[name] = new List<Data.User>();
             }
             return method.Name.StartsWith("get_") && _values.TryGetValue(name, out var value) ? value : Nothing.Default(method.ReturnType);
         }

@@ -75,6 +75,7 @@ namespace Lantetec.Domain.Services
                     _logService.Information(this, $"Assigned ticket number {posTicket.TicketNumber}", context: posTicket.LogContext);
                 }
 
+                await _actionHandlerManager.Handle(Alvono.Base.Base.Enums.ActionHandlerEnum.OfflineCompletPosTicket, posTicket);
                 var result = await _actionHandlerManager.Handle(Alvono.Base.Base.Enums.ActionHandlerEnum.StorePosTicket, posTicket);
                 await ShowActionHandleAggregatedResult(result, _localizer.Translate("StoreFailed"));
                 if (result.Result == ActionHandleAggregatedResult.ResultType.Success ||

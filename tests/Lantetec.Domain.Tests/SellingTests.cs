@@ -1,0 +1,234 @@
+using System.Reflection;
+using Alvono.Base.Base.Enums;
+using Alvono.Base.Common.Enums;
+using Alvono.Base.PosTicket;
+using Alvono.Base.PosTicket.Enums;
+using Alvono.Base.PrintObjects;
+using Alvono.Forms.ActionHandlers;
+using Alvono.Forms.Interfaces;
+using Alvono.SaleModel;
+using Lantetec.Domain.ActionHandlers;
+using Lantetec.Domain.Data;
+using Lantetec.Domain.Interfaces;
+using Lantetec.Domain.Models;
+using Lantetec.Domain.Repositories;
+using Lantetec.Domain.Services;
+using Lantetec.Domain.Services.SaleServices;
+using Lantetec.Domain.Services.SaleServices.BarcodeProcessor;
+using Lantetec.Domain.ViewModels;
+using Xamarin.Forms;
+
+namespace Lantetec.Domain.Tests;
+
+/// <summary>The till's sale flow on a database synced from the back-office stand-in: the sale services wired as 008 wires them,
+/// StoreAndPrintActionHandler and DeviceInfoActionHandler registered on the ActionHandlerManager as 008's App does.</summary>
+public class SellingTests
+{
+    const string Cola = "8710000000010", Coffee = "8710000000011";
+
+    static async Task<(Till Till, Pos Pos)> SyncedTill()
+    {
+        var till = await Till.Start();
+        Assert.True((await BackOfficeSyncTests.Activate(till)).Success);
+        await BackOfficeSyncTests.Sync(till, s => s.Sync());
+        var pos = new Pos(till);
+        var state = (Till.GlobalStateValues)(object)till.GlobalState;
+        state.Set("Location", pos.Get<IRepository<Location>>().GetAll().First(l => l.Id == till.GlobalState.LocationId));
+        state.Set("EftProviders", new List<DeviceEftProvider> { new() { Name = "Simulator" } });
+        var handlers = pos.Get<IActionHandlerManager>();
+        handlers.Register(pos.Get<StoreAndPrintActionHandler>());
+        handlers.Register(pos.Get<DeviceInfoActionHandler>());
+        return (till, pos);
+    }
+
+    static Sale NewSale(Till till) => new(0, 4, "Anna", till.GlobalState.ShiftId, till.GlobalState.LocationId, till.GlobalState.DeviceId, 1, 4);
+
+    static async Task<bool> Scan(Pos pos, Sale sale, string barcode) =>
+        await new ItemBarcodeHandler(pos.Get<ILogService>(), pos.Get<AddItemService>()).Handle(barcode, sale);
+
+    static async Task Login(Pos pos) => Assert.Null(await pos.Get<LoginService>().LoginAsync("1234"));
+
+    [Fact]
+    public async Task ScanningAKnownBarcodeAddsTheItemWithItsSyncedPriceAndVatAndAnUnknownOneAddsNothing()
+    {
+        var (till, pos) = await SyncedTill();
+        await using var _ = till;
+        using var __ = pos;
+        var sale = NewSale(till);
+        bool known = false, unknown = true;
+
+        pos.Run(async () =>
+        {
+            known = await Scan(pos, sale, Cola);
+            unknown = await Scan(pos, sale, "4000000000000");
+        });
+
+        Assert.True(known);
+        Assert.False(unknown);
+        var line = Assert.Single(sale.SaleLines);
+        Assert.Equal(("Cola", 1m, 2.50m, 21m), (line.ProductTitle, line.Qty, line.Price, line.VatPerc));
+        Assert.Equal(2.50m, sale.TotalAmount);
+    }
+
+    [Fact]
+    public async Task QuantityPriceDiscountsDeleteAndRemarkChangeTheSale()
+    {
+        var (till, pos) = await SyncedTill();
+        await using var _ = till;
+        using var __ = pos;
+        var sale = NewSale(till);
+        var sales = pos.Get<SaleService>();
+        var totals = new List<decimal>();
+
+        pos.Run(async () =>
+        {
+            await Scan(pos, sale, Cola);
+            await sales.SetQty(sale, 4);
+            totals.Add(sale.TotalAmount);
+            await sales.ChangePrice(sale, 2.00m);
+            totals.Add(sale.TotalAmount);
+            await sales.PercDiscount(sale, "10");
+            totals.Add(sale.TotalAmount);
+            await Scan(pos, sale, Coffee);
+            await sales.AmountDiscount(sale, 0.20m);
+            totals.Add(sale.TotalAmount);
+            await pos.Get<CartService>().DeleteSelectedLine(sale);
+            totals.Add(sale.TotalAmount);
+            await pos.Get<RemarkService>().SetRemark(sale, "Table 4", new List<string>());
+        }, "ok");
+
+        Assert.Equal(new[] { 10.00m, 8.00m, 7.20m, 7.20m + 3.00m, 7.20m }, totals);
+        Assert.Equal("Table 4", sale.Remark);
+        Assert.Equal("Cola", Assert.Single(sale.SaleLines).ProductTitle);
+    }
+
+    [Fact]
+    public async Task CashPaysWithChangeAndACardIsPaidThroughTheSimulatorOrDeclinedLeavingTheSaleOpen()
+    {
+        var (till, pos) = await SyncedTill();
+        await using var _ = till;
+        using var __ = pos;
+        DependencyService.RegisterSingleton<IPinPadFactory>(new SimulatorFactory());
+        var payment = pos.Get<PaymentService>();
+        var types = PaymentType.GetPaymentTypes();
+        var card = PaymentType.PinPad().With(t => t.Name = "Simulator");
+        var cash = new Sale[2];
+        var cards = new Sale[2];
+        var results = new List<bool>();
+
+        var output = pos.Run(async () =>
+        {
+            cash[0] = NewSale(till);
+            await Scan(pos, cash[0], Cola);
+            results.Add((await payment.PayAndValidate(cash[0], types[0], types, 10m, cash[0].TotalAmount)).Success);
+
+            cards[0] = NewSale(till);
+            await Scan(pos, cards[0], Coffee);
+            results.Add((await payment.PayAndValidate(cards[0], card, types, cards[0].TotalAmount, cards[0].TotalAmount)).Success);
+
+            cards[1] = NewSale(till);
+            await Scan(pos, cards[1], Coffee);
+            await pos.Get<SaleService>().ChangePrice(cards[1], 3.99m);
+            results.Add((await payment.PayAndValidate(cards[1], card, types, 3.99m, 3.99m)).Success);
+        }, "ok");
+
+        Assert.Equal(new[] { true, true, false }, results);
+        Assert.Contains("7.50", output); // the change to hand back
+        Assert.Equal(2.50m, cash[0].TotalPaid);
+        var approved = Assert.Single(cards[0].Payments);
+        Assert.Equal((true, "Simulator"), (approved.IsSuccess, approved.CardName));
+        Assert.Contains(approved.EftPrintLines.OfType<PrintLineText>(), l => l.Center?.Text == "APPROVED");
+        Assert.Equal(0m, cards[1].TotalPaid);
+        Assert.False(cards[1].IsFinished);
+        Assert.Equal("Declined by the card issuer", Assert.Single(cards[1].Payments).Remark);
+    }
+
+    [Fact]
+    public async Task APaidSaleIsStoredAndPrintedReprintedOnceAndRefundedByScanningItsReceipt()
+    {
+        var (till, pos) = await SyncedTill();
+        await using var _ = till;
+        using var __ = pos;
+        pos.Get<IActionHandlerManager>().Register(pos.Get<LimitReprintTo1ActionHandler>());
+        var records = pos.Get<IPosTicketRecordRepository>();
+        var types = PaymentType.GetPaymentTypes();
+        var sale = NewSale(till);
+        var refundSale = NewSale(till);
+        var stored = false;
+        string barcode = null;
+
+        var output = pos.Run(async () =>
+        {
+            await Login(pos);
+            await Scan(pos, sale, Cola);
+            await pos.Get<PaymentService>().PayAndValidate(sale, types[0], types, 2.50m, 2.50m);
+            stored = await pos.Get<PayService>().StoreAndPrintAsync(sale, false);
+
+            var ticket = records.GetByGuid(sale.Guid).Ticket();
+            Assert.True((await till.Get<BosApiService>().Store(ticket)).Success); // uploaded to the back office, as the till's uploader does
+            barcode = pos.Get<ITransactionDescriptor>().CreateBarcode(ticket);
+
+            await pos.Get<ReprintService>().ReprintLastSale();
+            await pos.Get<ReprintService>().ReprintLastSale();
+
+            Assert.True(await new SaleBarcodeHandler(pos.Get<ILogService>(), pos.Get<ITransactionDescriptor>(), pos.Get<RefundService>(), pos.Get<SaleViewModel>())
+                .Handle(barcode, refundSale));
+        }, "ok", "ok", "ok");
+
+        Assert.True(stored);
+        Assert.Equal(sale.Guid, records.GetLastSale().Guid);
+        Assert.Equal(2, pos.Printed.Count(lines => lines.OfType<PrintLineText>().Any(l => l.Left?.Text?.Contains("Cola") == true))); // receipt and its one copy
+        Assert.Contains("Receipt already reprinted!", output);
+        var refund = pos.Get<SaleViewModel>().Sale;
+        Assert.True(refund.IsRefund);
+        Assert.Equal(sale.Guid, refund.Refund.Guid);
+        Assert.Equal(-1m, Assert.Single(refund.SaleLines).Qty);
+    }
+
+    [Fact]
+    public async Task LoginByPinCashCountAndLogoutAreStoredAsTickets()
+    {
+        var (till, pos) = await SyncedTill();
+        await using var _ = till;
+        using var __ = pos;
+        var users = pos.Get<LoginService>();
+        string wrong = null;
+        var counted = false;
+
+        pos.Run(async () =>
+        {
+            wrong = await users.LoginAsync("0000");
+            await Login(pos);
+            var sale = NewSale(till);
+            await Scan(pos, sale, Cola);
+            await pos.Get<PaymentService>().PayAndValidate(sale, PaymentType.Cash(), PaymentType.GetPaymentTypes(), 2.50m, 2.50m);
+            await pos.Get<PayService>().StoreAndPrintAsync(sale, false);
+            await till.Get<BosApiService>().Store(pos.Get<IPosTicketRecordRepository>().GetByGuid(sale.Guid).Ticket());
+            counted = await pos.Get<CashcountService>().StoreBalanceReport(TicketTypeEnum.BalanceCheck, till.GlobalState.LoggedUser, null, null);
+            await pos.Get<LogoutService>().LogoutAsync();
+        }, "ok");
+
+        Assert.Equal("PincodeNotFound", wrong);
+        Assert.True(counted);
+        Assert.Null(till.GlobalState.LoggedUser);
+        var tickets = pos.Get<IPosTicketRecordRepository>().GetAll().Select(r => r.Ticket()).ToList();
+        Assert.Equal(new[] { TicketTypeEnum.SignOn, TicketTypeEnum.Sale, TicketTypeEnum.BalanceCheck, TicketTypeEnum.SignOff },
+            tickets.OrderBy(t => t.Created).Select(t => t.TicketTypeEnum));
+        var balance = tickets.Single(t => t.TicketTypeEnum == TicketTypeEnum.BalanceCheck).GetFirstOfType<PosTicketBalanceReport>();
+        Assert.Equal((1, 2.50m), (balance.TransactionCount, balance.TotalCashPayments));
+    }
+
+    /// <summary>The pin-pad factory of the device: its one EFT provider is the simulator.</summary>
+    class SimulatorFactory : IPinPadFactory
+    {
+        public bool Init(ILogService logService, IGlobalState globalState, IDialogService dialogService, Alvono.Forms.Localization.ILocalizer localizer) => true;
+        public IPinPadService GetPinPadService(string name) => new SimulatorPinPadService(new PinpadSimulator());
+        public IPinPadService GetPinPadService(int requestCode) => GetPinPadService("");
+    }
+}
+
+static class RecordExtensions
+{
+    public static Alvono.Base.PosTicket.Base.PosTicket Ticket(this PosTicketRecord record) =>
+        Newtonsoft.Json.JsonConvert.DeserializeObject<Alvono.Base.PosTicket.Base.PosTicket>(record.SerializedPosTicket);
+}
