@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Essentials on a desktop machine, written from the project's callers:
-// Permissions are granted; SecureStorage keeps its values in a file under the app-data folder; Connectivity reports
-// the network access this machine has; DeviceInfo gives the machine's model; Geolocation knows no location;
-// Launcher prints the address it is asked to open.
+// Permissions are granted; SecureStorage and Preferences keep their values in files under the app-data folder;
+// Connectivity reports the network access and interfaces this machine has; Battery reads the kernel's battery;
+// DeviceInfo gives the machine's model; Geolocation knows no location; Launcher prints the address it is asked to open.
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Text.Json;
@@ -29,52 +29,81 @@ namespace Xamarin.Essentials
             => new TPermission().RequestAsync();
     }
 
-    /// <summary>Values by key in securestorage.json under the app-data folder of the running program (not encrypted).</summary>
-    public static class SecureStorage
+    /// <summary>Values by key in a JSON file under the app-data folder of the running program.</summary>
+    sealed class ValueFile
     {
-        static readonly object Gate = new object();
+        readonly string _path;
+        public ValueFile(string name) { _path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            Assembly.GetEntryAssembly()?.GetName().Name ?? "app", name + ".json"); }
 
-        static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-            Assembly.GetEntryAssembly()?.GetName().Name ?? "app", "securestorage.json");
+        Dictionary<string, string> Load()
+            => File.Exists(_path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(_path)) : new Dictionary<string, string>();
 
-        static Dictionary<string, string> Load()
-            => File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
+        public string Get(string key) { lock (this) return Load().TryGetValue(key, out var v) ? v : null; }
 
-        static void Save(Dictionary<string, string> values)
+        public bool Set(string key, string value)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
-        }
-
-        public static Task<string> GetAsync(string key)
-        {
-            lock (Gate) return Task.FromResult(Load().TryGetValue(key, out var v) ? v : null);
-        }
-
-        public static Task SetAsync(string key, string value)
-        {
-            lock (Gate)
+            lock (this)
             {
                 var values = Load();
-                values[key] = value ?? throw new ArgumentNullException(nameof(value));
-                Save(values);
-            }
-            return Task.CompletedTask;
-        }
-
-        public static bool Remove(string key)
-        {
-            lock (Gate)
-            {
-                var values = Load();
-                if (!values.Remove(key)) return false;
-                Save(values);
-                return true;
+                var changed = value != null || values.Remove(key);
+                if (value != null) values[key] = value;
+                Directory.CreateDirectory(Path.GetDirectoryName(_path));
+                File.WriteAllText(_path, JsonSerializer.Serialize(values));
+                return changed;
             }
         }
     }
 
+    /// <summary>Values by key in securestorage.json under the app-data folder of the running program (not encrypted).</summary>
+    public static class SecureStorage
+    {
+        static readonly ValueFile Values = new ValueFile("securestorage");
+
+        public static Task<string> GetAsync(string key) => Task.FromResult(Values.Get(key));
+
+        public static Task SetAsync(string key, string value)
+        {
+            Values.Set(key, value ?? throw new ArgumentNullException(nameof(value)));
+            return Task.CompletedTask;
+        }
+
+        public static bool Remove(string key) => Values.Get(key) != null && Values.Set(key, null);
+    }
+
+    /// <summary>Values by key in preferences.json (or preferences.&lt;shared name&gt;.json) under the app-data folder.</summary>
+    public static class Preferences
+    {
+        static ValueFile File(string sharedName) => new ValueFile(sharedName == null ? "preferences" : "preferences." + sharedName);
+
+        public static string Get(string key, string defaultValue, string sharedName = null) => File(sharedName).Get(key) ?? defaultValue;
+
+        public static void Set(string key, string value, string sharedName = null) => File(sharedName).Set(key, value);
+    }
+
+    public enum BatteryState { Unknown, Charging, Discharging, Full, NotCharging, NotPresent }
+
+    /// <summary>The first battery the kernel reports (/sys/class/power_supply); a machine without one is NotPresent and full.</summary>
+    public static class Battery
+    {
+        static string Read(string name)
+        {
+            var battery = Directory.Exists("/sys/class/power_supply") ? Directory.GetDirectories("/sys/class/power_supply", "BAT*").FirstOrDefault() : null;
+            try { return battery == null ? null : System.IO.File.ReadAllText(Path.Combine(battery, name)).Trim(); } catch (IOException) { return null; }
+        }
+
+        public static double ChargeLevel => double.TryParse(Read("capacity"), out var percent) ? percent / 100 : 1.0;
+
+        public static BatteryState State => Read("status") switch
+        {
+            null => BatteryState.NotPresent, "Charging" => BatteryState.Charging, "Discharging" => BatteryState.Discharging,
+            "Full" => BatteryState.Full, "Not charging" => BatteryState.NotCharging, _ => BatteryState.Unknown
+        };
+    }
+
     public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+
+    public enum ConnectionProfile { Unknown, Bluetooth, Cellular, Ethernet, WiFi }
 
     public class ConnectivityChangedEventArgs : EventArgs
     {
@@ -101,6 +130,11 @@ namespace Xamarin.Essentials
                 catch (NetworkInformationException) { return NetworkAccess.Unknown; }
             }
         }
+
+        /// <summary>The kinds of the network interfaces that are up (loopback aside).</summary>
+        public static IEnumerable<ConnectionProfile> ConnectionProfiles => NetworkInterface.GetAllNetworkInterfaces()
+            .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+            .Select(n => n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 ? ConnectionProfile.WiFi : ConnectionProfile.Ethernet).Distinct().ToList();
 
         public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged
         {

@@ -4,6 +4,7 @@
 //   tap <x:Name or visible text>   press a button, fire tap gestures, or select the list item that holds the text
 //   type <x:Name> <text>           enter text into an entry (by x:Name or placeholder; the only entry takes all), then Enter
 //   pick <list x:Name> <index>     select a list item (the first list on screen when only an index is given)
+//   scan <code>                    a barcode scanner attached to the machine reads the code (see Scanned)
 //   back | show | quit
 // DisplayAlert prints its message; the next input line answers it.
 using System.Text;
@@ -20,6 +21,9 @@ namespace Xamarin.Forms
         static bool _commandSincePrint = true, _running, _lastWasBackground;
         static DateTime _lastPrint;
         static List<(Element Element, string[] Keys)> _targets = new List<(Element, string[])>();
+
+        /// <summary>Raised on the UI thread with the code of each "scan &lt;code&gt;" command (the Windows stand-in's scanner listens).</summary>
+        public static event Action<string> Scanned;
 
         public static void Run(Application app) => Run(() => app);
 
@@ -97,8 +101,9 @@ namespace Xamarin.Forms
                 case "pick": Pick(arg); break;
                 case "back": Back(); break;
                 case "show": _lastPrinted = null; break;
+                case "scan": Scanned?.Invoke(arg); break;
                 case "quit": _running = false; break;
-                default: Console.WriteLine("commands: tap <name|text>, type <name> <text>, pick <list> <index>, back, show, quit"); break;
+                default: Console.WriteLine("commands: tap <name|text>, type <name> <text>, pick <list> <index>, scan <code>, back, show, quit"); break;
             }
         }
 

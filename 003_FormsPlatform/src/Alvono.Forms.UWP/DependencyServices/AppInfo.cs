@@ -13,6 +13,10 @@ namespace Alvono.Forms.UWP
         public string PackageName
             => Package.Current.Id.FamilyName;
 
+        public string Model => new Windows.Security.ExchangeActiveSyncProvisioning.EasClientDeviceInformation().SystemProductName;
+        public string OperatingSystem => new Windows.Security.ExchangeActiveSyncProvisioning.EasClientDeviceInformation().OperatingSystem;
+        public string Vendor => new Windows.Security.ExchangeActiveSyncProvisioning.EasClientDeviceInformation().SystemManufacturer;
+
         public string GetVersion()
         {
             if (_version == null)

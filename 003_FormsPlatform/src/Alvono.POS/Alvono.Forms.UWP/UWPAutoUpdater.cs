@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
+using Alvono.Forms.Interfaces;
 using Alvono.Forms.Models;
 using Windows.ApplicationModel;
 using Windows.ApplicationModel.AppService;
@@ -16,6 +17,7 @@ namespace Alvono.Forms.UWP
     {
         public const string UpdatePackageLocation = "PackageUpdateLocation";
         public const string ErrorMessage = "ErrorMessage";
+        public const string UpdateInstallerLocation = "AppInstallerLocation"; // a local setting that points the check at another .appinstaller
 
         private ILogService _logService;
         private IGlobalState _globalState;
@@ -101,6 +103,8 @@ namespace Alvono.Forms.UWP
                 }
 
 
+                appInstallerFileLocation = new UwpLocalPreferencesService().Get(UpdateInstallerLocation) ?? appInstallerFileLocation;
+
                 _logService.Information<UWPAutoUpdater>(
                     $"Checking for new application version. Environment: {_globalState.Environment}, url: {appInstallerFileLocation}.");
 
@@ -144,17 +148,17 @@ namespace Alvono.Forms.UWP
             }
             catch (ArgumentNullException ex)
             {
-                _logService.Exception<UWPAutoUpdater>(ex, stackTrace: "CheckForUpdatesAsync");
+                _logService.Exception<UWPAutoUpdater>(ex, method: "CheckForUpdatesAsync");
                 return new UpdateInfo($"Invalid appinstaller package.");
             }
             catch (NullReferenceException ex)
             {
-                _logService.Exception<UWPAutoUpdater>(ex, stackTrace: "CheckForUpdatesAsync");
+                _logService.Exception<UWPAutoUpdater>(ex, method: "CheckForUpdatesAsync");
                 return new UpdateInfo($"Invalid appinstaller package.");
             }
             catch (Exception ex)
             {
-                _logService.Exception<UWPAutoUpdater>(ex, stackTrace: "CheckForUpdatesAsync");
+                _logService.Exception<UWPAutoUpdater>(ex, method: "CheckForUpdatesAsync");
                 return new UpdateInfo(ex.Message);
             }
         }

@@ -1,4 +1,4 @@
-using Lantetec.Domain.Interfaces;
+using Alvono.Forms.Interfaces;
 
 namespace Alvono.Forms.UWP
 {

@@ -3,6 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Alvono.Forms;
+using Alvono.Forms.Interfaces;
+using Alvono.Forms.Localization;
 using Alvono.Forms.Models;
 using Alvono.Forms.Services;
 
@@ -37,7 +39,7 @@ namespace Alvono.Forms.UWP
                 var dialogService = dependencyBuilder.Resolve<IDialogService>();
                 try
                 {
-                    await busyService.Start("Looking for USB printers", showProgress: true);
+                    await busyService.Start("Looking for USB printers");
                     var usbPrinterService = new EscUsbPrinterService();
                     var list = (await usbPrinterService.GetPrinters()).ToList();
                     await busyService.Stop();

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Windows.ApplicationModel.AppService;
 using Windows.Foundation.Collections;
 using Windows.Storage;
-using Lantetec.Domain.Interfaces;
+using Alvono.Forms.Interfaces;
 
 namespace Alvono.Forms.UWP
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Alvono.Base.PrintObjects;
-using Lantetec.Domain.Interfaces;
+using Alvono.Forms.Interfaces;
 using Alvono.Forms.UWP;
 using Windows.Storage;
 using GallaVel.UWP.DependencyServices;

@@ -5,7 +5,7 @@ using ESCPOS_NET.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lantetec.Domain.Interfaces;
+using Alvono.Forms.Interfaces;
 
 namespace Alvono.Forms.UWP
 {

@@ -1,7 +1,6 @@
 using Windows.UI.Core.Preview;
 using Windows.UI.ViewManagement;
 using Windows.UI.Xaml;
-using Windows.UI.Xaml.Input;
 using Lantetec.Domain.Interfaces;
 
 namespace Alvono.Forms.UWP

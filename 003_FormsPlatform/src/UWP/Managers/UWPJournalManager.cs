@@ -7,7 +7,6 @@ using Windows.Foundation.Collections;
 using Alvono.Base.PosTicket.Base;
 using Lantetec.Domain.Interfaces;
 using Newtonsoft.Json;
-using QuabeZo.Shared.Domain.Tools;
 using QuabeZo.Shared.Models;
 
 namespace Alvono.Forms.UWP

@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 
 using Windows.Devices.Enumeration;
 using Windows.Foundation;
-using Windows.Graphics.Imaging;
 using Windows.Storage;
 
 namespace Alvono.Forms.UWP
