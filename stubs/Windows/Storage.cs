@@ -10,7 +10,7 @@ namespace Windows.Storage
     {
         public static ApplicationData Current { get; } = new ApplicationData();
 
-        public StorageFolder LocalFolder => new StorageFolder(PackageFolder(Windows.ApplicationModel.Package.Current));
+        public StorageFolder LocalFolder => new StorageFolder(Directory.CreateDirectory(PackageFolder(Windows.ApplicationModel.Package.Current)).FullName);
 
         internal static string PackageFolder(Windows.ApplicationModel.Package package)
             => Path.Combine(Windows.ApplicationModel.Package.PackagesFolder, package.Id.FamilyName, "LocalState");

@@ -1,7 +1,6 @@
 using System.Text;
 using System.Text.Json.Nodes;
 using BackOffice;
-using KitchenScreen.Host;
 using Xamarin.Forms;
 using Xunit;
 
@@ -89,9 +88,7 @@ namespace KitchenScreen.Tests
             Console.SetOut(TextWriter.Synchronized(screen));
             try
             {
-                DependencyService.Register<Alvono.Forms.Interfaces.IAppInfo, AppInfo>();
-                DependencyService.Register<Alvono.Forms.Interfaces.IStorageService, StorageService>();
-                DependencyService.Register<Lantetec.Domain.Interfaces.IActivationService, ActivationService>();
+                global::KitchenScreen.Host.Program.RegisterPlatformServices();
                 TextHost.Run(() => new App());
             }
             finally
