@@ -32,7 +32,7 @@ namespace Alvono.Forms.Services
         public double BatteryCapacity => Battery.ChargeLevel * 100;
     }
 
-    /// <summary>The device's local settings, through Xamarin.Essentials' Preferences; typed values as JSON.</summary>
+    /// <summary>The device's local settings, through Xamarin.Essentials' Preferences; typed values other than text as JSON.</summary>
     public class LocalPreferencesService : ILocalPreferences
     {
         public string Get(string key) => Preferences.Get(key, null);
@@ -42,10 +42,11 @@ namespace Alvono.Forms.Services
         public T Get<T>(string key)
         {
             var value = Get(key);
-            return value == null ? default : JsonConvert.DeserializeObject<T>(value);
+            return value == null ? default : value is T text ? text : JsonConvert.DeserializeObject<T>(value);
         }
 
-        public void Set<T>(string key, T value) => Set(key, JsonConvert.SerializeObject(value));
+        /// <summary>Set(key, "text") lands here too: a string is kept as it is.</summary>
+        public void Set<T>(string key, T value) => Set(key, value as string ?? JsonConvert.SerializeObject(value), null);
     }
 
     /// <summary>Secrets of the device, through Xamarin.Essentials' SecureStorage.</summary>
