@@ -5,6 +5,8 @@ using System.Text;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PrintObjects;
 using Alvono.Forms.Interfaces;
+using Alvono.Forms.Localization;
+using Alvono.Forms.Models;
 using Alvono.Forms.Tests;
 using GallaVel.UWP.DependencyServices;
 using Lantetec.Domain.Interfaces;
@@ -43,15 +45,20 @@ namespace Alvono.Forms.UWP.Tests
             => Enumerable.Range(0, bytes.Length - part.Length + 1).FirstOrDefault(i => bytes.AsSpan(i, part.Length).SequenceEqual(part), -1);
 
         [Fact]
-        public void A_receipt_image_prints_as_ESC_POS_raster_through_EscPrintService_on_the_chosen_printer_and_through_EpsonPrintService()
+        public async Task A_receipt_image_prints_as_ESC_POS_raster_through_EscPrintService_on_the_chosen_printer_and_through_EpsonPrintService()
         {
             var png = new UWPPrintConverter().ConvertToImage(Receipt, 80, 22);
             using var image = SKBitmap.Decode(png);
             Assert.Equal(512, image.Width);     // 80 mm at 64 units a centimetre
             Assert.True(image.Height > 200, "the QR code (200 high) and the text are drawn");
 
-            Assert.Null(new UWPPrinterResolver().GetPrinterName());
-            new UwpLocalPreferencesService().Set("Printer", "EPSON TM-T20III Receipt");
+            var resolver = new UWPPrinterResolver();
+            Assert.Null(resolver.GetPrinterName());
+            var offered = new List<string>();
+            var dialogs = Fake<IDialogService>((m, a) => { offered.AddRange((List<string>)a[0]); return Task.FromResult(new DialogResult<string> { Success = true, Value = offered[0] }); });
+            await resolver.ChoosePrinterAsync(new TestBuilder(_log, dialogs, Fake<ILocalizer>((m, a) => a[0]), Fake<IBusyService>((m, a) => Task.CompletedTask), Fake<IGlobalState>((m, a) => null)));
+            Assert.Equal(new[] { "EPSON TM-T20III Receipt", "NoPrinter" }, offered);
+            Assert.Equal("EPSON TM-T20III Receipt", resolver.GetPrinterName());
             var esc = new EscPrintService();
             esc.SetLogger(_log);
             esc.Print(png);
@@ -168,7 +175,7 @@ namespace Alvono.Forms.UWP.Tests
             });
             new UwpLocalPreferencesService().Set(UWPAutoUpdater.UpdateInstallerLocation, $"http://127.0.0.1:{port}/MainPOS.appinstaller");
             var updater = new UWPAutoUpdater();
-            updater.SetDependencies(_log, DispatchProxy.Create<IGlobalState, LocalEnvironment>());
+            updater.SetDependencies(_log, Fake<IGlobalState>((m, a) => m.Name == "get_Environment" ? "local" : null));     // a device of the local environment
 
             var found = await updater.CheckForUpdatesAsync();
             Assert.True(found.ShouldUpdate, found.ErrorMessage);
@@ -180,10 +187,18 @@ namespace Alvono.Forms.UWP.Tests
             Assert.Single(AppServiceConnection.Updates);
         }
 
-        /// <summary>A device activated in the local environment: all the updater reads of the global state.</summary>
-        public class LocalEnvironment : DispatchProxy
+        /// <summary>A service that answers each call as the test says.</summary>
+        public class FakeService : DispatchProxy
         {
-            protected override object Invoke(MethodInfo method, object[] args) => method.Name == "get_Environment" ? "local" : null;
+            public Func<MethodInfo, object[], object> Answer;
+            protected override object Invoke(MethodInfo method, object[] args) => Answer(method, args);
+        }
+
+        static T Fake<T>(Func<MethodInfo, object[], object> answer)
+        {
+            var fake = DispatchProxy.Create<T, FakeService>();
+            ((FakeService)(object)fake).Answer = answer;
+            return fake;
         }
 
         [Fact]
