@@ -34,7 +34,8 @@ namespace Windows.ApplicationModel.AppService
 
         public string AppServiceName { get; set; }
         public string PackageFamilyName { get; set; }
-        public event TypedEventHandler<AppServiceConnection, AppServiceClosedEventArgs> ServiceClosed;
+        /// <summary>The stand-in companions never close a connection.</summary>
+        public event TypedEventHandler<AppServiceConnection, AppServiceClosedEventArgs> ServiceClosed { add { } remove { } }
 
         public Task<AppServiceConnectionStatus> OpenAsync()
         {
@@ -58,12 +59,7 @@ namespace Windows.ApplicationModel.AppService
             { return Task.FromResult(new AppServiceResponse(AppServiceResponseStatus.Failure, new ValueSet())); }
         }
 
-        public void Dispose()
-        {
-            if (_service == null) return;
-            _service = null;
-            ServiceClosed?.Invoke(this, new AppServiceClosedEventArgs());
-        }
+        public void Dispose() => _service = null;
 
         static readonly object JournalGate = new object();
 

@@ -45,7 +45,8 @@ namespace Windows.Devices.Enumeration
         internal DeviceWatcher(string selector) { _selector = selector; }
 
         public event TypedEventHandler<DeviceWatcher, DeviceInformation> Added;
-        public event TypedEventHandler<DeviceWatcher, DeviceInformationUpdate> Removed;
+        /// <summary>The stand-in devices stay attached.</summary>
+        public event TypedEventHandler<DeviceWatcher, DeviceInformationUpdate> Removed { add { } remove { } }
         public event TypedEventHandler<DeviceWatcher, object> EnumerationCompleted;
 
         public void Start() => Task.Run(() =>
