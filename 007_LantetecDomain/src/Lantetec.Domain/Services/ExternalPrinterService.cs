@@ -97,8 +97,8 @@ namespace Lantetec.Domain.Services
         public void Print(byte[] data)
         {
             var cp=_externalPrinterManagerService.GetPrinterConfiguration();
-            var ip=cp.ip;
-            var port=cp.port;
+            var ip=cp.PrinterIpAdress;
+            var port=cp.PrinterPort;
             if(!string.IsNullOrEmpty(ip)&& port>0)
             {
                 using (var printer = new NetworkPrinter(ip, port, true))
@@ -122,8 +122,8 @@ namespace Lantetec.Domain.Services
         {
             var printLinesList = new List<byte[]>();
             var cp=_externalPrinterManagerService.GetPrinterConfiguration();
-            var ip=cp.ip;
-            var port=cp.port;
+            var ip=cp.PrinterIpAdress;
+            var port=cp.PrinterPort;
             if(!string.IsNullOrEmpty(ip)&& port>0)
             {
                 using (var printer = new NetworkPrinter(ip, port))
