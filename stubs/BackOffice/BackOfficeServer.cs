@@ -101,20 +101,25 @@ public sealed class BackOfficeServer : IAsyncDisposable
         }));
         _app.MapGet("/PosTicket/GetPosTicketsForRefund", (HttpRequest request, string transactionIdentifier) => Authorized(request, () =>
             Results.Text("[" + (_tickets.TryGetValue(transactionIdentifier, out var json) ? json : "") + "]", "application/json")));
+        // The sales a refund can take back: the sale that an uploaded ticket carries, serialized, by the ticket's transaction identifier.
+        _app.MapGet("/PosOrders/{transactionIdentifier}/refund", (HttpRequest request, string transactionIdentifier) => Authorized(request, () =>
+            Results.Json(_tickets.TryGetValue(transactionIdentifier, out var json)
+                ? (JsonNode.Parse(json)["Objects"] as JsonArray ?? []).OfType<JsonObject>().Where(o => Kind(o, "PosTicketSale")).Select(o => o["Sale"]?.ToJsonString()).ToList()
+                : [])));
         // A stored sale is reserved once for its refund (0 Success); a second reservation is refused (5 AlreadyReserved), an unknown sale is 2 NotFound.
         _app.MapPost("/PosOrders/{guid}/reserve", (HttpRequest request, Guid guid) => Authorized(request, () =>
             Results.Json(new { ReservationStatus = !Tickets().Any(t => (Guid?)t["Guid"] == guid) ? 2 : _reservedForRefund.TryAdd(guid, true) ? 0 : 5 })));
         // The balance of a device's shift, from the tickets it uploaded in that shift: sales, payments by kind.
         _app.MapGet("/cashcount", (HttpRequest request, int userId, int deviceId, int deviceShiftId) => Authorized(request, () =>
         {
-            var tickets = Tickets().Where(t => (int?)t["DeviceId"] == deviceId && (int?)t["ShiftId"] == deviceShiftId && (int?)t["TicketTypeEnum"] is 5 or 8).ToList();
+            var tickets = Tickets().Where(t => ((int?)t["DeviceId"] ?? 0) == deviceId && ((int?)t["ShiftId"] ?? 0) == deviceShiftId && (Is(t["TicketTypeEnum"], 5, "Sale") || Is(t["TicketTypeEnum"], 8, "Refund"))).ToList();
             var payments = tickets.SelectMany(t => (t["Objects"] as JsonArray ?? []).OfType<JsonObject>()).ToList();
-            decimal Sum(int objectType) => payments.Where(o => (int?)o["ObjectType"] == objectType && (bool?)o["Successful"] != false).Sum(o => (decimal?)o["Amount"] ?? 0);
+            decimal Sum(string kind) => payments.Where(o => Kind(o, kind) && (bool?)o["Successful"] != false).Sum(o => (decimal?)o["Amount"] ?? 0);
             return Results.Json(new
             {
-                ShiftId = deviceShiftId, TransactionCount = tickets.Count, TotalCashPayments = Sum(9), TotalEftPayments = Sum(10),
-                CashPaymentCount = payments.Count(o => (int?)o["ObjectType"] == 9), EftPaymentCount = payments.Count(o => (int?)o["ObjectType"] == 10),
-                Total = Sum(9) + Sum(10), RefundCount = tickets.Count(t => (int?)t["TicketTypeEnum"] == 8),
+                ShiftId = deviceShiftId, TransactionCount = tickets.Count, TotalCashPayments = Sum("PosTicketCashPayment"), TotalEftPayments = Sum("PosTicketEftPayment"),
+                CashPaymentCount = payments.Count(o => Kind(o, "PosTicketCashPayment")), EftPaymentCount = payments.Count(o => Kind(o, "PosTicketEftPayment")),
+                Total = Sum("PosTicketCashPayment") + Sum("PosTicketEftPayment"), RefundCount = tickets.Count(t => Is(t["TicketTypeEnum"], 8, "Refund")),
             });
         }));
     }
@@ -180,6 +185,12 @@ public sealed class BackOfficeServer : IAsyncDisposable
             });
         }
     }
+
+    // an enum value as the till serializes it: its number or its name
+    static bool Is(JsonNode value, int number, string name) => value?.ToString() is { } text && (text == number.ToString() || text == name);
+
+    // a ticket object of the given class, as its type name says
+    static bool Kind(JsonObject o, string className) => o["$type"]?.ToString().Split(',')[0].EndsWith("." + className) == true;
 
     IEnumerable<JsonObject> Tickets() => _tickets.Values.Select(json => JsonNode.Parse(json).AsObject());
 

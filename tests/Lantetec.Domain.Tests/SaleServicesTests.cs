@@ -91,6 +91,7 @@ public sealed class Pos : IDependencyBuilder
         {
             _services[service] = implementation;
         }
+        _instances[typeof(IStorageService)] = DispatchProxy.Create<IStorageService, Folders>().With(f => ((Folders)(object)f).Folder = _folder);
         _instances[typeof(IEnumerable<IPrintService>)] = new List<IPrintService> { DispatchProxy.Create<IPrintService, Printer>().With(p => ((Printer)(object)p).Printed = Printed) };
         Get<IPosTicketRecordsDatabaseService>().InitializeSqlite("mobile-db-password");
     }
@@ -99,6 +100,7 @@ public sealed class Pos : IDependencyBuilder
     public readonly List<List<PrintLineBase>> Printed = new();
 
     public T Get<T>() where T : class => (T)Resolve(typeof(T));
+    public void Use<T>(T instance) => _instances[typeof(T)] = instance;
     public object Resolve(Type type)
     {
         var registration = _container.GetRegistration(type);
@@ -164,6 +166,13 @@ public sealed class Pos : IDependencyBuilder
     {
         protected override object Invoke(MethodInfo method, object[] args) =>
             method.Name is "get_CompanyId" or "get_LocationId" ? 1 : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+    }
+
+    /// <summary>The device's storage: every folder it names is the till's temporary folder.</summary>
+    public class Folders : DispatchProxy
+    {
+        public string Folder;
+        protected override object Invoke(MethodInfo method, object[] args) => method.ReturnType == typeof(string) ? Folder : Till.Nothing.Default(method.ReturnType);
     }
 
     /// <summary>The receipt printer: keeps the lines of each print.</summary>

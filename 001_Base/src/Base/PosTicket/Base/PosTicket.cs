@@ -28,6 +28,7 @@ namespace Alvono.Base.PosTicket.Base
             DeviceId = deviceId;
             LocationNumber = locationNumber;
             UserNumber = userNumber;
+            IsFinished = true; // a document made whole (sign-on, copy, cash count); a sale's ticket takes the sale's state (SaleConverter)
         }
 
         public Guid Guid { get; set; } = Guid.NewGuid();

@@ -36,6 +36,31 @@ namespace Lantetec.Domain.ActionHandlers
         private readonly ITransactionDescriptor _transactionDescriptor;
         private readonly TicketTypeEnum[] _printableTicketTypes;
 
+        public StoreAndPrintActionHandler(IPosTicketRecordRepository posTicketRecordRepository, ILogService logService, IPrintServiceFactory printServiceFactory,
+            PrintHelperService printHelperService, TicketFormatService ticketFormatService, IDialogService dialogService, IGlobalState globalState,
+            ILocalizer localizer, IReceiptConfigurationRepository receiptConfigurationRepository, BocaPrinterService bocaPrinterService,
+            ITransactionDescriptor transactionDescriptor)
+        {
+            _posTicketRecordRepository = posTicketRecordRepository;
+            _logService = logService;
+            _printServiceFactory = printServiceFactory;
+            _printHelperService = printHelperService;
+            _ticketFormatService = ticketFormatService;
+            _dialogService = dialogService;
+            _globalState = globalState;
+            _localizer = localizer;
+            _receiptConfigurationRepository = receiptConfigurationRepository;
+            _bocaPrinterService = bocaPrinterService;
+            _transactionDescriptor = transactionDescriptor;
+            // the tickets a customer or the cashier takes along: receipts, their copies, cash counts and printed tickets
+            _printableTicketTypes = new[]
+            {
+                TicketTypeEnum.RECEIPT, TicketTypeEnum.RECEIPT_UPFRONT, TicketTypeEnum.Refund, TicketTypeEnum.Copy, TicketTypeEnum.CASHCOUNT,
+                TicketTypeEnum.CASHCOUNT_UPFRONT, TicketTypeEnum.BalanceCheck, TicketTypeEnum.BalanceDeposit, TicketTypeEnum.PrintTickets,
+                TicketTypeEnum.ReceiptOut, TicketTypeEnum.KitchenOutAndSale, TicketTypeEnum.TicketPreviewPrinted,
+            };
+        }
+
         private IPrintService _printService => _printServiceFactory.GetPrinter();
 
         public ActionHandlerEnum Action => ActionHandlerEnum.StorePosTicket;
