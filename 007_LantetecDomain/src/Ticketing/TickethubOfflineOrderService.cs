@@ -150,7 +150,7 @@ namespace Lantetec.Domain.Ticketing
                             Number = p.TicketCategoryId,
                             Description = p.TicketCategory,
                             PrintTicket = (PrintTicket)p.PrintTicket,
-                            OrderPriority = p.OrderPriority
+                            OrderPriority = p.OrderPriority.GetValueOrDefault()
                         }).ToList(),
                 ItemPrices = item.ItemPricesWithTicketCategories.Select(p =>
                     new ItemPrice()
@@ -172,7 +172,7 @@ namespace Lantetec.Domain.Ticketing
                 {
                     payment = new Payment
                     {
-                        PaymentType = new PaymentType(9999, "OrderPayment", PaymentTypeCategory.Order, false, null, default(FontIconEnum), true, TicketTypeEnum.Order, true, false, "", default(EftProviderType), null),
+                        PaymentType = new PaymentType(9999, "OrderPayment", PaymentTypeCategory.Order, null, default(FontIconEnum), true, TicketTypeEnum.OrderPayment, true, "", default(EftProviderType), null),
                         IsSuccess = true
                     };
                     sale.Payments.Add(payment);

@@ -102,8 +102,9 @@ namespace Alvono.Base.PosTicket
         public DateTime? ValidFrom { get; set; }
         public DateTime? ValidTill { get; set; }
         public int? VmrGroupId { get; set; }
-        public string BookingId { get; set; }
+        public int? BookingId { get; set; }
         public List<string> Barcodes { get; set; } = new List<string>();
+        public bool CanPrintTickets { get; set; } = true; // false once the capacity of its booking could not be confirmed
         public PosTicketPackageDetails PackageDetails { get; set; }
     }
 }

@@ -19,6 +19,8 @@ namespace Alvono.Base.PosTicket
         public string OrderReference { get; set; }
         public string OrderBarcode { get; set; }
         public decimal OrderAmount { get; set; }
+        [Newtonsoft.Json.JsonIgnore]
+        public decimal TotalAmount { get => OrderAmount; set => OrderAmount = value; } // the name 007's order services set it under
         public bool IsOfflineOrder { get; set; }
         public bool IsPrepayment { get; set; }
         public string ResellerId { get; set; }

@@ -7,7 +7,6 @@ using Alvono.SaleModel;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Models;
-using Lantetec.Domain.Models.Adyen;
 
 namespace Lantetec.Domain.Ticketing
 {
@@ -37,7 +36,7 @@ namespace Lantetec.Domain.Ticketing
             }
             catch (Exception e)
             {
-                _logService.Exception(this, e, functionName: nameof(GetTimeslots), customMessage: $"url: {url}");
+                _logService.Exception(this, e, method: nameof(GetTimeslots), message: $"url: {url}");
             }
             return null;
         }
@@ -95,7 +94,7 @@ namespace Lantetec.Domain.Ticketing
             }
             catch (Exception e)
             {
-                _logService.Exception(this, e, customMessage: $"booking: {sale.ReservationId}");
+                _logService.Exception(this, e, message: $"booking: {sale.ReservationId}");
             }
             return false;
         }
@@ -110,7 +109,7 @@ namespace Lantetec.Domain.Ticketing
             }
             catch (Exception e)
             {
-                _logService.Exception(this, e, customMessage: $"booking: {reservationId}");
+                _logService.Exception(this, e, message: $"booking: {reservationId}");
             }
             return false;
         }
@@ -252,7 +251,7 @@ namespace Lantetec.Domain.Ticketing
             }
             catch (Exception e)
             {
-                _logService.Exception(this, e, customMessage: $"booking: {sale.ReservationId}");
+                _logService.Exception(this, e, message: $"booking: {sale.ReservationId}");
             }
             return false;
         }

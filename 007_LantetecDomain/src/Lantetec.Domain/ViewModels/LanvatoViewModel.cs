@@ -8,6 +8,8 @@ namespace Lantetec.Domain.ViewModels {
     using System.Threading.Tasks;
     using Lantetec.Domain;
     using Lantetec.Domain.Interfaces;
+    using Alvono.Forms.Interfaces;
+    using Alvono.Forms.Localization;
     using Lantetec.Domain.Services.Lanvato.Api;
 
     public class LanvatoViewModel : InputDialogViewModel<object>

@@ -35,6 +35,11 @@ namespace Alvono.Base.PosTicket.Enums
         Sale = 5,
 
         /// <summary>
+        /// The name 007's action handlers give the ticket of a finished sale
+        /// </summary>
+        RECEIPT = Sale,
+
+        /// <summary>
         /// Ticket generated when a random item is made
         /// </summary>
         ItemInfo = 6,

@@ -8,6 +8,7 @@ namespace Alvono.Base.Base.Enums
         OnAccount = 4,          // Op rekening van werknemer, klant
         Voucher = 5,            // Elektronisch cadeau
         Loyalty = 6,            // Puntensysteem
+        Order = 7,              // paid with an (offline) order of a reseller
 
         Other = 20,             // Overige betaalmethoden (make yourself)
 

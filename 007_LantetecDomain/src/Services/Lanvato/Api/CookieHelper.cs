@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Lantetec.Domain.Services.Lanvato.Api
 {
@@ -32,8 +31,7 @@ namespace Lantetec.Domain.Services.Lanvato.Api
             using (var stream = File.Create(file))
             {
 
-                var formatter = new BinaryFormatter();
-                formatter.Serialize(stream, cookieJar);
+                System.Text.Json.JsonSerializer.Serialize(stream, cookieJar.GetAllCookies()); // BinaryFormatter is gone from .NET: the cookies are kept as JSON
             }
         }
 
@@ -43,8 +41,9 @@ namespace Lantetec.Domain.Services.Lanvato.Api
             {
                 using (Stream stream = File.Open(file, FileMode.Open))
                 {
-                    var formatter = new BinaryFormatter { Binder = new CookieContainerBinder() };
-                    return (CookieContainer)formatter.Deserialize(stream);
+                    var cookieJar = new CookieContainer();
+                    foreach (var cookie in System.Text.Json.JsonSerializer.Deserialize<Cookie[]>(stream)) cookieJar.Add(cookie);
+                    return cookieJar;
                 }
             }
             catch (Exception e)

@@ -11,7 +11,8 @@ namespace VeltaZa.Common.Models.VeltaZa.Enums
         Variant = 6,
         Component = 7,
         Button = 8,
-        SalesItem = 9
+        SalesItem = 9,
+        Ticket = Tourism // 007's ticketing name for the kind that SaleLineCreateService gives ticket details
     }
 
     public enum UnitType
@@ -40,6 +41,7 @@ namespace VeltaZa.Common.Models.VeltaZa.Enums
         New = 5,
         Readied = 6,
         Delivered = 7,
-        ChangedAfterDelivery = 8
+        ChangedAfterDelivery = 8,
+        Active = ForSale // what 007's ticketing calls an item on sale
     }
 }

@@ -12,6 +12,7 @@ using RenbeTix.Api.Response;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Lantetec.Domain.Interfaces;
+using Alvono.Forms.Interfaces;
 using OrderResponse = Lanvato.Api.Response.OrderResponse;
 using ProductSaleRequest = Lanvato.Api.Request.ProductSaleRequest;
 
