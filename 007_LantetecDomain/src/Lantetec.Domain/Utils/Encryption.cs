@@ -95,7 +95,7 @@ namespace Lantetec.Domain.Utils
 						using (CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
 						{
 							byte[] plainText = new byte[encryptedData.Length];
-							int decryptedCount = cryptoStream.Read(plainText, 0, plainText.Length);
+							int decryptedCount = cryptoStream.ReadAtLeast(plainText, plainText.Length, false); // since .NET 6 one Read may stop short of the end
 
 							memoryStream.Close();
 							cryptoStream.Close();
