@@ -2,6 +2,7 @@ using System.Net;
 using System.Reflection;
 using Alvono.Forms.Interfaces;
 using Lantetec.Domain.Services.Lanvato.Api;
+using Lantetec.Domain.ViewModels;
 using Lanvato;
 using RenbeTix.Api.Request;
 using ProductSaleRequest = Lanvato.Api.Request.ProductSaleRequest;
@@ -34,13 +35,20 @@ public class LanvatoTests
         Assert.Equal("PAID", paid.State);
         Assert.True((await api.CloseSessionAsync()).SuccessfullyClosed);
 
-        // the cookie file is gone: the service refuses the session, the client forgets the cookie, and the view model activates again
+        // the cookie file is gone: the service refuses the session and the client forgets the cookie; the view model
+        // (with the settings the till saved) activates the register again and shows the order page with the new cookie
         CookieHelper.WriteCookiesToDisk(Path.Combine(folder, LanvatoApiService._cookieFile), new CookieContainer());
         Assert.Empty(api.GetAuthCookie(settings.WebUrl));
         Assert.Null((await api.StartSessionAsync()).SessionId);
         Assert.False(api.HasCoockieSet());
-        Assert.True((await api.ActivateAsync(activation)).Authenticated);
-        Assert.NotNull((await api.StartSessionAsync()).SessionId);
+        Directory.CreateDirectory("c:/usbreader");
+        settings.Save();
+        var viewModel = new LanvatoViewModel(null, DispatchProxy.Create<ILogService, Till.Nothing>(), DispatchProxy.Create<IDialogService, Till.Nothing>(), storage);
+        await viewModel.InitializeAsync();
+        var cookie = api.GetAuthCookie(settings.WebUrl);
+        Assert.NotEmpty(cookie);
+        Assert.StartsWith(settings.WebUrl + "#order?deviceId=" + settings.CashRegisterId + "&auth=" + cookie, viewModel.OrderUrl);
+        File.Delete("c:/usbreader/QChessOvcSettings.xml");
         Directory.Delete(folder, true);
     }
 

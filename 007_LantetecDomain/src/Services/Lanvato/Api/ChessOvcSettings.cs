@@ -61,7 +61,8 @@ namespace Lantetec.Domain.Services.Lanvato.Api
 
         public static ChessOvcSettings Load()
         {
-            return new ChessOvcSettings();
+            // the settings Save() keeps, else the defaults
+            return File.Exists("c:/usbreader/QChessOvcSettings.xml") ? DeserializeToObject("c:/usbreader/QChessOvcSettings.xml") : new ChessOvcSettings();
         }
 
         private static ChessOvcSettings DeserializeToObject(string filepath)
