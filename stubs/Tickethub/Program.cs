@@ -1,5 +1,5 @@
 // Stand-in for the Tickethub ticketing server that the POS reaches over HTTP (IGlobalState.CapacityServiceUrl): start it with
-// `dotnet run --project stubs/Tickethub -- <port> [seed.json]`; it listens on 127.0.0.1.
+// `dotnet run --project stubs/Tickethub -- <port> [tickethub-seed.json]`; it listens on 127.0.0.1.
 using Tickethub;
 
 var port = args.Length > 0 ? int.Parse(args[0]) : 5090;

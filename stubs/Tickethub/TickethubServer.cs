@@ -1,7 +1,7 @@
 // Stand-in for the Tickethub ticketing server that 007's TickethubWebservice calls (TickethubCapacityService,
 // TickethubOnlineOrderService, TickethubOfflineOrderService): bearer login, timeslots and their capacity, bookings
 // (reserve, edit, confirm with ticket barcodes, cancel, refund, rebook), barcode ranges, sales orders and resellers.
-// Written from those callers; its data comes from a JSON seed file (seed.json) and what the tills send.
+// Written from those callers; its data comes from a JSON seed file (tickethub-seed.json) and what the tills send.
 using System.Collections.Concurrent;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -57,7 +57,7 @@ public sealed class TickethubServer : IAsyncDisposable
     /// <summary>Starts Tickethub on 127.0.0.1 (port 0: any free port) and returns it; Url is its base address.</summary>
     public static async Task<TickethubServer> Start(int port = 0, string seedFile = null)
     {
-        seedFile ??= Path.Combine(AppContext.BaseDirectory, "seed.json");
+        seedFile ??= Path.Combine(AppContext.BaseDirectory, "tickethub-seed.json");
         var builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
         builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
