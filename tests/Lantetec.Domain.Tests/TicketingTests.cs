@@ -9,6 +9,7 @@ using Alvono.SaleModel;
 using Lantetec.Domain.ActionHandlers;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
+using Lantetec.Domain.Services.SaleServices;
 using Lantetec.Domain.Ticketing;
 using Lantetec.Domain.Ticketing.BarcodeGenerating;
 using Lantetec.Domain.Utils;
@@ -66,7 +67,7 @@ public class TicketingTests
         var stopped = await TicketSale(offline, 1, slots.Single(t => t.TimeslotId == 502));
         Assert.True((await capacity.Reserve(stopped)).IsSuccess);
         Assert.Equal(7, await Available(502));
-        Assert.True(await capacity.Cancel(stopped)); // what CartService.StopSale calls for a sale with a reservation
+        Assert.True(await With<CartService>(capacity, DispatchProxy.Create<IBusyService, Calls>()).StopSale(stopped, needConfirm: false));
         Assert.Equal(8, await Available(502));
 
         // paid: the stored ticket's handler confirms the booking, whose ticket barcodes land on the line
@@ -144,6 +145,11 @@ public class TicketingTests
         Assert.Throws<Exception>(() => GeneratedTicketBarcodeParser.Parse(changed));
         Assert.Equal(barcode, Encryption.Decode(Encryption.Encode(barcode)));
     }
+
+    /// <summary>A service built with the given parts; any other interface it takes does nothing.</summary>
+    static T With<T>(params object[] parts) => (T)typeof(T).GetConstructors()[0].Invoke(typeof(T).GetConstructors()[0].GetParameters()
+        .Select(p => parts.FirstOrDefault(p.ParameterType.IsInstanceOfType) ?? (p.ParameterType.IsInterface ? typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!
+            .MakeGenericMethod(p.ParameterType, typeof(Till.Nothing)).Invoke(null, null) : null)).ToArray());
 
     /// <summary>A busy indicator that runs what it is given.</summary>
     public class Calls : DispatchProxy
