@@ -40,6 +40,7 @@ namespace Lantetec.Domain.Ticketing
         public bool CanConfirm { get; set; }
         public bool CanSelect { get; set; }
         public string CannotSelectReason { get; set; }
+        public string OrderTitle { get; set; } // set by SelectOnlineOrderViewModel
     }
 
     public class OnlineOrderLine
@@ -87,11 +88,17 @@ namespace Lantetec.Domain.Ticketing
         public string DisplayName { get; set; }
     }
 
-    // a line's move from one timeslot to another (TickethubOnlineOrderService.Rebook)
+    // a line's move from one timeslot to another (OnlineOrderDetailViewModel fills it, TickethubOnlineOrderService.Rebook sends it)
     public class OnlineOrderRebooking
     {
+        public int BookingId { get; set; }
+        public long ItemId { get; set; }
+        public int Qty { get; set; }
+        public string Description { get; set; }
         public int OldTimeslotId { get; set; }
+        public DateTime OldTimeslotStart { get; set; }
         public int? NewTimeslotId { get; set; }
+        public DateTime NewTimeslotStart { get; set; }
     }
 
     // what kind of order a Tickethub sales order is, read from its reseller and voucher
