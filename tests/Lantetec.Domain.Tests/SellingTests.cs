@@ -222,6 +222,63 @@ public class SellingTests
         Assert.Equal((1, 2.50m), (balance.TransactionCount, balance.TotalCashPayments));
     }
 
+    [Fact]
+    public async Task ATicketPreviewIsStoredAndPrintedForTheItemAndBarcodeChosen()
+    {
+        var (till, pos) = await SyncedTill();
+        await using var _ = till;
+        using var __ = pos;
+        var navigation = (Alvono.Forms.Services.NavigationService)pos.Get<INavigationService>();
+        navigation.RegisterView<SearchPage, SearchItemDialogViewModel>(Alvono.Forms.Enums.RoutingViewTypeEnum.PushModalAsync);
+        navigation.RegisterView<BarcodePage, ViewModels.Dialogs.BarcodeInputDialogViewModel>(Alvono.Forms.Enums.RoutingViewTypeEnum.PushModalAsync);
+        pos.Get<IRepository<ItemVariant>>().Add(new ItemVariant { ItemVariantId = 201, ItemId = 20, Number = 201, Description = "Adult" });
+        pos.Get<IRepository<Data.Partial.ItemTicketInfo>>().Add(new Data.Partial.ItemTicketInfo { ItemId = 20, Memo = "Valid today" });
+        pos.Get<IItemRepository>().Add(new Data.Partial.Item
+        {
+            ItemId = 20, Number = "20", Name = "Museum", VatGroupId = 1, ItemType = VeltaZa.Common.Models.VeltaZa.Enums.ItemType.Tourism,
+            Status = VeltaZa.Common.Models.VeltaZa.Enums.ItemStatus.Searchable, ItemPrices = [new ItemPrice { ItemPriceId = 200, ItemId = 20, Price = 12m }]
+        });
+
+        pos.Run(async () =>
+        {
+            await Login(pos);
+            await pos.Get<TicketPreviewService>().TicketPreviewPrinted();
+        }, "type search museum", "pick 0", "tap OK", "type barcode 7012345678", "tap OK");
+
+        var preview = pos.Get<IPosTicketRecordRepository>().GetAll().Select(r => r.Ticket()).Single(t => t.TicketTypeEnum == TicketTypeEnum.TicketPreviewPrinted);
+        var line = Assert.Single(preview.GetObjectsOfType<PosTicketItemSale>());
+        Assert.Equal(("Museum", "7012345678"), (line.Description, Assert.Single(line.TicketDetails.Barcodes)));
+        Assert.Contains(pos.Printed, lines => lines.Texts().Any(t => t.Contains("Museum")));
+    }
+
+    /// <summary>The item search and the barcode entry as the till shows them (the main POS app's pages are not in this repository).</summary>
+    public class SearchPage : ContentPage
+    {
+        public SearchPage()
+        {
+            var search = new Entry { Placeholder = "search" };
+            search.SetBinding(Entry.TextProperty, "SearchText");
+            var items = new ListView();
+            items.SetBinding(ItemsView.ItemsSourceProperty, "Items");
+            items.SetBinding(ListView.SelectedItemProperty, "SelectedItem");
+            var ok = new Button { Text = "OK", CommandParameter = "true" };
+            ok.SetBinding(Button.CommandProperty, "CloseCommand");
+            Content = new StackLayout { Children = { search, items, ok } };
+        }
+    }
+
+    public class BarcodePage : ContentPage
+    {
+        public BarcodePage()
+        {
+            var barcode = new Entry { Placeholder = "barcode" };
+            barcode.SetBinding(Entry.TextProperty, "InputText");
+            var ok = new Button { Text = "OK", CommandParameter = "true" };
+            ok.SetBinding(Button.CommandProperty, "CloseCommand");
+            Content = new StackLayout { Children = { barcode, ok } };
+        }
+    }
+
     /// <summary>The refund's choice of lines as the till shows it (the main POS app's page is not in this repository): take all, OK.</summary>
     public class SplitCartPage : ContentPage
     {
