@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using System.Threading;
 using Lantetec.Domain.Utils;
 using Alvono.Base;
-using QuabeZo.Shared.BosApp.Enums;
 using System.Timers;
 
 namespace Lantetec.Domain.EftDevices

@@ -140,8 +140,8 @@ namespace Lantetec.Domain.Services
                     };
 
                     var command = request.PaymentType == EftPaymentType.Reprint
-                        ? EftCommands.Reprint
-                        : request.Amount > 0 ? EftCommands.Payment : EftCommands.Refund;
+                        ? EftCommands.ReprintLastTicket
+                        : request.Amount > 0 ? EftCommands.Sale : EftCommands.Refund;
                     DoTransaction(_eftDevice, command, request.Config, request.Amount, request.TicketNumber, _globalState.LoggedUser.Id);
 
                     await Task.Factory.StartNew(() =>
@@ -163,15 +163,15 @@ namespace Lantetec.Domain.Services
 
         private void InitDevice(EftProviderType eftProviderType)
         {
-            if (eftProviderType == EftProviderType.worldlinephysical)
+            if (eftProviderType == EftProviderType.Worldline)
             {
                 _eftDevice = new GuiDevice("Payplaza", new PayPlazaEftDevice());
             }
-            else if (eftProviderType == EftProviderType.ccv)
+            else if (eftProviderType == EftProviderType.CCV)
             {
                 _eftDevice = new GuiDevice("CCV", new EftDevices.EftDevice());
             }
-            else if (eftProviderType == EftProviderType.sepay)
+            else if (eftProviderType == EftProviderType.Sepay)
             {
                 _eftDevice = new GuiDevice("Sepay", new SepayEftDevice());
             }
@@ -185,7 +185,7 @@ namespace Lantetec.Domain.Services
         {
             if (!device.IsOpened)
             {
-                if (EftError.ITL_EFT_OK != device.DeviceInstance.OpenDevice(device.Name, device.Name, config))
+                if (PosDevice.DeviceError.Success != device.DeviceInstance.OpenDevice(device.Name, device.Name, config))
                 {
                     _paymentResult.HasError = true;
                     _paymentResult.ErrorMessage = "Failed to initialize pinpad device!";
@@ -205,7 +205,7 @@ namespace Lantetec.Domain.Services
             var transactionIdentifier = $"{_globalState.DeviceId}_{ticketId.ToString()}_{ System.DateTime.Now.ToString("HHmmss")}";
             _paymentResult.EftTransactionIdentifier = transactionIdentifier;
 
-            if (EftError.ITL_EFT_OK != device.DeviceInstance.StartTransaction(command, (double)amount, userId, ticketId, transactionIdentifier))
+            if (EftResults.Success != device.DeviceInstance.StartTransaction(command, (double)amount, userId, ticketId, transactionIdentifier))
             {
                 _paymentResult.HasError = true;
                 _paymentResult.ErrorMessage = "transaction failed";
@@ -235,6 +235,7 @@ namespace Lantetec.Domain.Services
                 if (msg == EftMessagesEnum.TransactionApproved)
                 {
                     _paymentResult.HasError = false;
+                    (_paymentResult.CardName, _paymentResult.CardBrand, _paymentResult.TerminalID) = (_eftDevice.DeviceInstance.LastCardName, _eftDevice.DeviceInstance.LastCardName, _eftDevice.DeviceInstance.TerminalId);
                     _cancellationTokenSource.Cancel();
                 }
                 else if (msg == EftMessagesEnum.TransactionFailed)

@@ -19,6 +19,7 @@ namespace Lantetec.Domain.EftDevices
         private string _sid = "";
 
         private string _lastTransactionReference = "";
+        private string _privateKey;
 
         private const string PrivateKey =
             "<RSAKeyValue>" +
@@ -84,10 +85,11 @@ namespace Lantetec.Domain.EftDevices
             try
             {
 
-                _serviceClient = new SEPAYWirelessECRSoapClient(new BasicHttpsBinding(), new EndpointAddress("https://services.sepay.nl/SepayWECR/wecr.asmx"));
-                isDeviceOpen = true;
-
                 var splitted = Parameters.Split('|');
+                var endpoint = splitted.Length > 2 ? splitted[2].Trim() : "https://services.sepay.nl/SepayWECR/wecr.asmx";
+                _privateKey = splitted.Length > 3 ? splitted[3].Trim() : PrivateKey;
+                _serviceClient = new SEPAYWirelessECRSoapClient(endpoint.StartsWith("http:") ? new BasicHttpBinding() : new BasicHttpsBinding(), new EndpointAddress(endpoint));
+                isDeviceOpen = true;
 
                 if (splitted.Length < 2)
                 {
@@ -381,7 +383,7 @@ namespace Lantetec.Domain.EftDevices
 
             using (RSACryptoServiceProvider rsaCryptoServiceProvider = new RSACryptoServiceProvider())
             {
-                rsaCryptoServiceProvider.FromXmlString(PrivateKey, true);
+                rsaCryptoServiceProvider.FromXmlString(_privateKey);
                 bytesToSign = rsaCryptoServiceProvider.SignData(bytesToSign, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
                 return bytesToSign;
             }

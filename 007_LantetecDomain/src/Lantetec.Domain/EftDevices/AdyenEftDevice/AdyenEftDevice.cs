@@ -1,7 +1,6 @@
 using Adyen;
 using Adyen.Model.ApplicationInformation;
 using Adyen.Model.Nexo;
-using Adyen.Model.Terminal;
 using Adyen.Security;
 using Adyen.Service;
 using Serilog;

@@ -67,7 +67,7 @@ namespace Lantetec.Domain.Services.PinPadServices.Six
             {
                 DialogTitle = _localizer.Translate("ProcessingCardPayment"),
                 Message = _localizer.Translate("InProgressDot"),
-                Icon = Alvono.Base.Base.Enums.FontIconEnum.Time,
+                Icon = Alvono.Base.Base.Enums.FontIconEnum.Clock,
                 ShowButton = true,
                 ButtonText = _localizer.Translate("Cancel"),
                 ButtonCommand = new Command(() => { _terminal.Cancel(); })
@@ -123,10 +123,9 @@ namespace Lantetec.Domain.Services.PinPadServices.Six
                 TransactionType? transactionType;
                 switch (_paymentRequest.PaymentType)
                 {
-                    case EftPaymentType.Card:
+                    case EftPaymentType.Sale:
                         transactionType = _paymentRequest.Amount > 0 ? TransactionType.Purchase : TransactionType.Credit;
                         break;
-                    case EftPaymentType.Voucher:
                     default:
                         throw new NotSupportedException();
                 }
