@@ -130,7 +130,7 @@ namespace Adyen.StandIn
                 PaymentReceipt Receipt(DocumentQualifierType copy) => new()
                 {
                     DocumentQualifier = copy,
-                    OutputContent = new OutputContent { OutputText = lines.Prepend(("", copy == DocumentQualifierType.CashierReceipt ? "MERCHANT COPY" : "CARDHOLDER COPY"))
+                    OutputContent = new OutputContent { OutputText = lines.Prepend((Name: "", Value: copy == DocumentQualifierType.CashierReceipt ? "MERCHANT COPY" : "CARDHOLDER COPY"))
                         .Select((l, i) => new OutputText { Text = $"key=line{i}&name={Uri.EscapeDataString(l.Name)}&value={Uri.EscapeDataString(l.Value)}" }).ToArray() }
                 };
                 response = new PaymentResponse
