@@ -82,13 +82,24 @@ public sealed class Pos : IDependencyBuilder
         var app = new TestApp(scenario);
         var (stdin, stdout, context) = (Console.In, Console.Out, SynchronizationContext.Current);
         var output = new StringWriter();
-        Console.SetIn(new StringReader(string.Join("\n", input) + "\n"));
+        Console.SetIn(new InputUntilDone(string.Join("\n", input) + "\n", app));
         Console.SetOut(output);
         try { TextHost.Run(app); }
         finally { Console.SetIn(stdin); Console.SetOut(stdout); SynchronizationContext.SetSynchronizationContext(context); }
         if (app.Error != null) throw new Exception(output.ToString(), app.Error);
         Assert.True(app.Done, output.ToString());
         return output.ToString();
+    }
+
+    /// <summary>The input lines, then the end of input once the scenario is over (a card payment waits on its terminal meanwhile).</summary>
+    class InputUntilDone(string text, TestApp app) : StringReader(text)
+    {
+        public override string ReadLine()
+        {
+            var line = base.ReadLine();
+            if (line == null) SpinWait.SpinUntil(() => app.Done || app.Error != null, 60000);
+            return line;
+        }
     }
 
     class TestApp : Application

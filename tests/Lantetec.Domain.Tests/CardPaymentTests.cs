@@ -1,0 +1,120 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Adyen.StandIn;
+using Alvono.Base.Base.Enums;
+using Alvono.Base.Common.Enums;
+using Alvono.Base.PrintObjects;
+using Alvono.Forms.Interfaces;
+using Alvono.Forms.Localization;
+using Alvono.SaleModel;
+using Lantetec.Domain.Data;
+using Lantetec.Domain.Interfaces;
+using Lantetec.Domain.Models;
+using Lantetec.Domain.Services;
+using Lantetec.Domain.Services.PinPadServices.Six;
+using Lantetec.Domain.Services.SaleServices;
+using Lantetec.Domain.Utils;
+using SIX.TimApi.StandIn;
+using Xamarin.Forms;
+
+namespace Lantetec.Domain.Tests;
+
+/// <summary>Card payments through PaymentService.PayAndValidate with the pin pad that the factory hands out for the device's
+/// EFT provider, against the stand-in of each terminal.</summary>
+public class CardPaymentTests
+{
+    static CardPaymentTests() => PosDevice.LogFilename = Path.Combine(Path.GetTempPath(), "Devices.log");
+
+    /// <summary>Hands out the pin pads as 003's UWPPinPadFactory does: IZettleMobile the standalone one, SixMobile SIX's,
+    /// and the others ExternalPinPadService, which drives the device of the provider's type.</summary>
+    class PinPadFactory : IPinPadFactory
+    {
+        readonly Dictionary<string, IPinPadService> _providers = new();
+
+        public bool Init(ILogService logService, IGlobalState globalState, IDialogService dialogService, ILocalizer localizer)
+        {
+            foreach (var provider in globalState.EftProviders)
+                _providers[provider.Name] = provider.ProviderType switch
+                {
+                    EftProviderType.IZettleMobile => new StandalonePinPadService(globalState),
+                    EftProviderType.SixMobile => new SixPinPadService(localizer, dialogService, logService, globalState),
+                    _ => new ExternalPinPadService(logService, globalState, dialogService, localizer, provider.ProviderType)
+                };
+            return true;
+        }
+
+        public IPinPadService GetPinPadService(string name) => _providers[name];
+        public IPinPadService GetPinPadService(int requestCode) => throw new NotSupportedException();
+    }
+
+    record Paid(bool Success, Sale Sale, string Output)
+    {
+        public Payment Payment => Sale.Payments.Single();
+        public string Receipt => string.Join("\n", Payment.EftPrintLines.OfType<PrintLineText>().Select(l => (l.Left ?? l.Center)?.Text));
+    }
+
+    /// <summary>Pays the whole of a sale of one line by card, on the text host that answers the dialogs with the input.</summary>
+    static Paid Pay(EftProviderType provider, string config, decimal amount, params string[] input)
+    {
+        using var pos = new Pos();
+        var state = DispatchProxy.Create<IGlobalState, Till.GlobalStateValues>();
+        state.EftProviders = [new DeviceEftProvider { Name = "Card", ProviderType = provider }];
+        state.LoggedUser = new User { Id = 7 };
+        state.DeviceId = 3;
+        state.CountryISOCode = "nl-NL";
+        var factory = new PinPadFactory();
+        factory.Init(pos.Get<ILogService>(), state, pos.Get<IDialogService>(), pos.Get<ILocalizer>());
+        DependencyService.RegisterSingleton<IPinPadFactory>(factory);
+        var payments = new PaymentService(pos.Get<ILocalizer>(), pos.Get<IDialogService>(), pos.Get<ILogService>(), null, pos.Get<IRepository<Currency>>(), state, null, null, null);
+        var sale = new Sale(0, 5, "Anna", 1, 1, 3, 20, 55);
+        sale.SaleLines.Add(new SaleLine { ProductTitle = "Soup", Price = amount, Qty = 1 });
+        var card = new PaymentType { Id = 2, Name = "Card", PaymentTypeCategory = PaymentTypeCategory.Eft, EftConfiguration = config };
+        var success = false;
+        var output = pos.Run(async () => success = (await payments.PayAndValidate(sale, card, [card], sale.TotalAmount, sale.TotalAmount)).Success, input);
+        return new Paid(success, sale, output);
+    }
+
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    static string CcvConfig(CcvTerminal.CcvTerminal terminal, int posPort) =>
+        $"CCVEngineIPAddress=127.0.0.1;CCVEngineIPPort={terminal.Port};POSIPAddress=127.0.0.1;POSIPPort={posPort};CCVWSID=POS3";
+
+    [Fact]
+    public void CcvTerminalApprovesThePaymentWithItsReceiptAndCardCircuit()
+    {
+        var posPort = FreePort();
+        using var terminal = new CcvTerminal.CcvTerminal(posPort);
+        var paid = Pay(EftProviderType.CCV, CcvConfig(terminal, posPort), 12.34m);
+        Assert.True(paid.Success, paid.Output);
+        Assert.True(paid.Payment.IsSuccess);
+        Assert.Equal("MAESTRO", paid.Payment.CardName);
+        Assert.Contains("EUR 12.34", paid.Receipt);
+        Assert.Contains("APPROVED", paid.Receipt);
+        Assert.True(paid.Sale.IsFinished || paid.Sale.TotalPaid == 12.34m);
+    }
+
+    [Fact]
+    public void CcvTerminalDeclinesAnAmountEndingIn99AndAbortsWhenTheCashierCancels()
+    {
+        var posPort = FreePort();
+        using var terminal = new CcvTerminal.CcvTerminal(posPort);
+        var declined = Pay(EftProviderType.CCV, CcvConfig(terminal, posPort), 5.99m);
+        Assert.False(declined.Success);
+        Assert.False(declined.Payment.IsSuccess);
+        Assert.Equal("Transaction failed!Failure", declined.Payment.Remark);
+        Assert.Equal(0m, declined.Sale.TotalPaid);
+
+        terminal.CardWait = TimeSpan.FromSeconds(30);
+        var cancelled = Pay(EftProviderType.CCV, CcvConfig(terminal, posPort), 8.00m, "tap Cancel");
+        Assert.False(cancelled.Success, cancelled.Output);
+        Assert.Equal("Transaction failed!Aborted", cancelled.Payment.Remark);
+    }
+}
