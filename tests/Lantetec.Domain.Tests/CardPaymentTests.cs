@@ -117,4 +117,65 @@ public class CardPaymentTests
         Assert.False(cancelled.Success, cancelled.Output);
         Assert.Equal("Transaction failed!Aborted", cancelled.Payment.Remark);
     }
+
+    [Fact]
+    public void StandalonePinPadRecordsThePaymentWithItsOwnReceipt()
+    {
+        var paid = Pay(EftProviderType.IZettleMobile, null, 12.34m);
+        Assert.True(paid.Success, paid.Output);
+        Assert.Contains("Standalone PINPAD", paid.Receipt);
+        Assert.Contains("€ 12,34\n23501468", string.Join("\n", paid.Payment.EftPrintLines.OfType<PrintLineText>().Select(l => l.Right?.Text)));
+    }
+
+    static string SixConfig(SixTerminal terminal) => $"127.0.0.1|TID42|{terminal.Port}";
+
+    [Fact]
+    public void SixTerminalApprovesThePaymentWithCardDataAndBothReceipts()
+    {
+        using var terminal = new SixTerminal();
+        var paid = Pay(EftProviderType.SixMobile, SixConfig(terminal), 12.34m);
+        Assert.True(paid.Success, paid.Output);
+        Assert.Equal("MasterCard", paid.Payment.CardName);
+        Assert.Equal("TID42", paid.Payment.TerminalId);
+        Assert.Contains("CARDHOLDER\nPurchase\nEUR 12.34", paid.Receipt);
+        Assert.Contains("MERCHANT", paid.Receipt);
+    }
+
+    [Fact]
+    public void SixTerminalDeclinesAnAmountEndingIn99AndCancelsWhenTheCashierCancels()
+    {
+        using var terminal = new SixTerminal();
+        var declined = Pay(EftProviderType.SixMobile, SixConfig(terminal), 5.99m);
+        Assert.False(declined.Success);
+        Assert.Equal("Declined by the card issuer", declined.Payment.Remark);
+
+        terminal.CardWait = TimeSpan.FromSeconds(30);
+        var cancelled = Pay(EftProviderType.SixMobile, SixConfig(terminal), 8.00m, "tap Cancel");
+        Assert.False(cancelled.Success, cancelled.Output);
+        Assert.Equal("Transaction cancelled", cancelled.Payment.Remark);
+        Assert.Equal(0m, cancelled.Sale.TotalPaid);
+    }
+
+    const string AdyenConfig = "V400m-1;127.0.0.1;8080;POS3;Merchant;key-id;key-password;TEST;EUR";
+
+    [Fact]
+    public void AdyenTerminalApprovesThePaymentWithCardDataAndTheCustomerReceipt()
+    {
+        using var terminal = new AdyenTerminal();
+        var paid = Pay(EftProviderType.Adyen, AdyenConfig, 12.34m);
+        Assert.True(paid.Success, paid.Output);
+        Assert.Equal("visa", paid.Payment.CardName);
+        Assert.Contains("CARDHOLDER COPY\n PAYMENT\nCard VISA ****1111\nAmount EUR 12.34", paid.Receipt);
+        Assert.DoesNotContain("MERCHANT COPY", paid.Receipt);
+    }
+
+    [Fact]
+    public void AdyenTerminalDeclinesAnAmountEndingIn99()
+    {
+        using var terminal = new AdyenTerminal();
+        var declined = Pay(EftProviderType.Adyen, AdyenConfig, 5.99m);
+        Assert.False(declined.Success);
+        Assert.False(declined.Payment.IsSuccess);
+        Assert.Empty(declined.Payment.EftPrintLines.OfType<PrintLineText>());
+    }
 }
