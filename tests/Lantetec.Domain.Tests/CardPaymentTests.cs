@@ -178,4 +178,22 @@ public class CardPaymentTests
         Assert.False(declined.Payment.IsSuccess);
         Assert.Empty(declined.Payment.EftPrintLines.OfType<PrintLineText>());
     }
+
+    [Fact]
+    public async Task PayPlazaApprovesThePaymentThroughItsRelayAndDeclinesAnAmountEndingIn99()
+    {
+        await using var payPlaza = await PayPlaza.PayPlazaServer.Start(0);
+        var config = "ECR7||||" + payPlaza.RelayUrl;
+        var paid = Pay(EftProviderType.Worldline, config, 12.34m);
+        Assert.True(paid.Success, paid.Output);
+        Assert.Equal("V PAY", paid.Payment.CardName);
+        Assert.Equal("PP000042", paid.Payment.TerminalId);
+        Assert.Contains("PURCHASE\nV PAY 4871 XXXX XXXX 0019\nEUR 12.34", paid.Receipt);
+        Assert.Equal(1, payPlaza.WakeUps);
+
+        var declined = Pay(EftProviderType.Worldline, config, 5.99m);
+        Assert.False(declined.Success);
+        Assert.False(declined.Payment.IsSuccess);
+        Assert.Equal(0m, declined.Sale.TotalPaid);
+    }
 }

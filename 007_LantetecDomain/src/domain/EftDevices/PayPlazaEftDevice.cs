@@ -21,6 +21,7 @@ namespace Lantetec.Domain.EftDevices
         string CertificateName;
         string CertificatePassword;
         string BaseURL;
+        string RelayURL = "https://eft-relay.example/api/PayplazaFunction";
 
         X509Certificate2 certificate;
         string PinpadIPAddress;
@@ -62,6 +63,8 @@ namespace Lantetec.Domain.EftDevices
                 CertificatePassword = string.IsNullOrEmpty(ppp[2]) ? "<certificate-password>" : Encryption.Decode(ppp[2]);
             if (ppp.Length > 3)
                 BaseURL = string.IsNullOrEmpty(ppp[3]) ? "https://cert.payplaza.com:32001/ecr-ws-dev4/rest/ecr/4.0/" : ppp[3];
+            if (ppp.Length > 4 && !string.IsNullOrEmpty(ppp[4]))
+                RelayURL = ppp[4];
 
             StartTransactionEvent = new AutoResetEvent(false);
 
@@ -554,7 +557,7 @@ namespace Lantetec.Domain.EftDevices
         public string Post(string DATA)
         {
 
-            string URL = @"https://eft-relay.example/api/PayplazaFunction?id="+ECRID;
+            string URL = RelayURL + "?id=" + ECRID;
             DATA = "{"+DATA+"}";
 
             DeviceLogger("Sending request to payplaza "+DATA);
@@ -589,7 +592,7 @@ namespace Lantetec.Domain.EftDevices
 
         public string GetNextResponse()
         {
-            string URL = @"https://eft-relay.example/api/PayplazaFunction?id=" + ECRID;
+            string URL = RelayURL + "?id=" + ECRID;
             try
             {
                 using (var handler = new HttpClientHandler())
