@@ -55,7 +55,17 @@ public class CardPaymentTests
     }
 
     /// <summary>Pays the whole of a sale of one line by card, on the text host that answers the dialogs with the input.</summary>
-    static Paid Pay(EftProviderType provider, string config, decimal amount, params string[] input)
+    static Paid Pay(EftProviderType provider, string config, decimal amount, params string[] input) => Pay(provider, config, amount, null, input);
+
+    /// <summary>Dialogs without a screen: progress runs its work, every question is answered yes.</summary>
+    public class ConfirmingDialogs : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo method, object[] args) =>
+            method.Name == nameof(IDialogService.WithProgress) ? ((Func<Task>)args[0])()
+            : method.Name == nameof(IDialogService.Confirm) ? Task.FromResult(true) : Till.Nothing.Default(method.ReturnType);
+    }
+
+    static Paid Pay(EftProviderType provider, string config, decimal amount, IDialogService dialogs, params string[] input)
     {
         using var pos = new Pos();
         var state = DispatchProxy.Create<IGlobalState, Till.GlobalStateValues>();
@@ -64,14 +74,16 @@ public class CardPaymentTests
         state.DeviceId = 3;
         state.CountryISOCode = "nl-NL";
         var factory = new PinPadFactory();
-        factory.Init(pos.Get<ILogService>(), state, pos.Get<IDialogService>(), pos.Get<ILocalizer>());
+        dialogs ??= pos.Get<IDialogService>();
+        factory.Init(pos.Get<ILogService>(), state, dialogs, pos.Get<ILocalizer>());
         DependencyService.RegisterSingleton<IPinPadFactory>(factory);
-        var payments = new PaymentService(pos.Get<ILocalizer>(), pos.Get<IDialogService>(), pos.Get<ILogService>(), null, pos.Get<IRepository<Currency>>(), state, null, null, null);
+        var payments = new PaymentService(pos.Get<ILocalizer>(), dialogs, pos.Get<ILogService>(), null, pos.Get<IRepository<Currency>>(), state, null, null, null);
         var sale = new Sale(0, 5, "Anna", 1, 1, 3, 20, 55);
         sale.SaleLines.Add(new SaleLine { ProductTitle = "Soup", Price = amount, Qty = 1 });
         var card = new PaymentType { Id = 2, Name = "Card", PaymentTypeCategory = PaymentTypeCategory.Eft, EftConfiguration = config };
         var success = false;
-        var output = pos.Run(async () => success = (await payments.PayAndValidate(sale, card, [card], sale.TotalAmount, sale.TotalAmount)).Success, input);
+        Func<Task> pay = async () => success = (await payments.PayAndValidate(sale, card, [card], sale.TotalAmount, sale.TotalAmount)).Success;
+        var output = dialogs is ConfirmingDialogs ? pay().ContinueWith(_ => pos.Log.Last()).Result : pos.Run(pay, input);
         return new Paid(success, sale, output);
     }
 
@@ -195,5 +207,39 @@ public class CardPaymentTests
         Assert.False(declined.Success);
         Assert.False(declined.Payment.IsSuccess);
         Assert.Equal(0m, declined.Sale.TotalPaid);
+    }
+
+    [Fact]
+    public async Task SepayApprovesASignedPaymentDeclinesAnAmountEndingIn99AndCancelsWhenTheCashierCancels()
+    {
+        using var merchantKey = System.Security.Cryptography.RSA.Create(2048);
+        await using var sepay = await Sepay.SepayServer.Start(0, merchantKey.ToXmlString(false));
+        var config = $"SID1|ecr@shop.example|{sepay.Url}|{merchantKey.ToXmlString(true)}";
+        var paid = Pay(EftProviderType.Sepay, config, 1234.50m);
+        Assert.True(paid.Success, paid.Output);
+        Assert.True(paid.Payment.IsSuccess);
+        Assert.Equal(1234.50m, paid.Sale.TotalPaid);
+
+        var declined = Pay(EftProviderType.Sepay, config, 5.99m);
+        Assert.False(declined.Success);
+        Assert.Equal("Transaction failed!(Sepay DECLINED)", declined.Payment.Remark);
+
+        sepay.CardWait = TimeSpan.FromSeconds(30);
+        var cancelled = Pay(EftProviderType.Sepay, config, 8.00m, "tap Cancel");
+        Assert.False(cancelled.Success, cancelled.Output);
+        Assert.Equal("Transaction failed!(Sepay canceled)", cancelled.Payment.Remark);
+
+        // a transaction that another session left waiting on the terminal: the cashier confirms cancelling it, then pays
+        var left = new Lantetec.Domain.EftDevices.SepayEftDevice();
+        left.OpenDevice("Sepay", "Sepay", config);
+        Assert.Equal(EftDeviceBase.EftResults.Success, left.StartTransaction(EftDeviceBase.EftCommands.Sale, 3.00, 1, 1, "left-behind"));
+        Thread.Sleep(300);
+        sepay.CardWait = TimeSpan.FromMilliseconds(100);
+        var afterPending = Pay(EftProviderType.Sepay, config, 8.00m, DispatchProxy.Create<IDialogService, ConfirmingDialogs>());
+        Assert.True(afterPending.Success, afterPending.Output);
+        Assert.Equal(8.00m, afterPending.Sale.TotalPaid);
+
+        var unsigned = Pay(EftProviderType.Sepay, $"SID1|ecr@shop.example|{sepay.Url}|{System.Security.Cryptography.RSA.Create(2048).ToXmlString(true)}", 8.00m);
+        Assert.False(unsigned.Success);
     }
 }
