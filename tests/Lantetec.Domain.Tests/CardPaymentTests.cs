@@ -100,7 +100,7 @@ public class CardPaymentTests
         $"CCVEngineIPAddress=127.0.0.1;CCVEngineIPPort={terminal.Port};POSIPAddress=127.0.0.1;POSIPPort={posPort};CCVWSID=POS3";
 
     [Fact]
-    public void CcvTerminalApprovesThePaymentWithItsReceiptAndCardCircuit()
+    public void CcvTerminalApprovesThePaymentAndTheRefundWithTheirReceiptsAndCardCircuit()
     {
         var posPort = FreePort();
         using var terminal = new CcvTerminal.CcvTerminal(posPort);
@@ -110,7 +110,14 @@ public class CardPaymentTests
         Assert.Equal("MAESTRO", paid.Payment.CardName);
         Assert.Contains("EUR 12.34", paid.Receipt);
         Assert.Contains("APPROVED", paid.Receipt);
-        Assert.True(paid.Sale.IsFinished || paid.Sale.TotalPaid == 12.34m);
+        Assert.Equal(12.34m, paid.Sale.TotalPaid);
+
+        // each till listens on its own port (a device never stops listening)
+        var refundPosPort = FreePort();
+        using var refundTerminal = new CcvTerminal.CcvTerminal(refundPosPort);
+        var refunded = Pay(EftProviderType.CCV, CcvConfig(refundTerminal, refundPosPort), -4.50m);
+        Assert.True(refunded.Success, refunded.Output);
+        Assert.Contains("REFUND\nMAESTRO\nEUR -4.50", refunded.Receipt);
     }
 
     [Fact]
@@ -142,7 +149,7 @@ public class CardPaymentTests
     static string SixConfig(SixTerminal terminal) => $"127.0.0.1|TID42|{terminal.Port}";
 
     [Fact]
-    public void SixTerminalApprovesThePaymentWithCardDataAndBothReceipts()
+    public void SixTerminalApprovesThePaymentAndTheCreditWithCardDataAndBothReceipts()
     {
         using var terminal = new SixTerminal();
         var paid = Pay(EftProviderType.SixMobile, SixConfig(terminal), 12.34m);
@@ -151,6 +158,10 @@ public class CardPaymentTests
         Assert.Equal("TID42", paid.Payment.TerminalId);
         Assert.Contains("CARDHOLDER\nPurchase\nEUR 12.34", paid.Receipt);
         Assert.Contains("MERCHANT", paid.Receipt);
+
+        var credited = Pay(EftProviderType.SixMobile, SixConfig(terminal), -4.50m);
+        Assert.True(credited.Success, credited.Output);
+        Assert.Contains("CARDHOLDER\nCredit\nEUR 4.50", credited.Receipt);
     }
 
     [Fact]
