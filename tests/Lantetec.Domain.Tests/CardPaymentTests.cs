@@ -26,8 +26,9 @@ public class CardPaymentTests
 {
     static CardPaymentTests() => PosDevice.LogFilename = Path.Combine(Path.GetTempPath(), "Devices.log");
 
-    /// <summary>Hands out the pin pads as 003's UWPPinPadFactory does: IZettleMobile the standalone one, SixMobile SIX's,
-    /// and the others ExternalPinPadService, which drives the device of the provider's type.</summary>
+    /// <summary>Hands out the pin pads as 003's UWPPinPadFactory does (Generic/IngenicoIpp320/Worldline ExternalPinPadService,
+    /// IZettleMobile the standalone one, SixMobile SIX's), and ExternalPinPadService also for the other device types that it
+    /// drives (CCV, Sepay, Adyen), which UWPPinPadFactory has no case for yet.</summary>
     class PinPadFactory : IPinPadFactory
     {
         readonly Dictionary<string, IPinPadService> _providers = new();
