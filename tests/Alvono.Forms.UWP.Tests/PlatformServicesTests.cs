@@ -233,5 +233,31 @@ namespace Alvono.Forms.UWP.Tests
             Assert.Equal("/dev/ttyUSB7", Assert.Single(await new UwpUsbService().GetUsbDevices()).Name);
             Assert.True(new UwpDiagnosticsService().GetHeapInfo().Used > 0);
         }
+
+        [Fact]
+        public void The_pin_pad_factory_hands_the_service_that_the_device_EFT_provider_names()
+        {
+            var state = DispatchProxy.Create<IGlobalState, Providers>();
+            var factory = new UWPPinPadFactory();
+
+            Assert.True(factory.Init(_log, state, null, null));
+
+            Assert.Equal(new[] { "ExternalPinPadService", "ExternalPinPadService", "StandalonePinPadService", "SixPinPadService" },
+                new[] { "Card", "CCV", "iZettle", "Six" }.Select(name => factory.GetPinPadService(name).GetType().Name));
+        }
+
+        /// <summary>The device's EFT providers, as the activation sets them.</summary>
+        public class Providers : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo method, object[] args) => method.Name == "get_EftProviders"
+                ? new List<Lantetec.Domain.Models.DeviceEftProvider>
+                {
+                    new() { Name = "Card", ProviderType = Alvono.Base.Common.Enums.EftProviderType.Worldline },
+                    new() { Name = "CCV", ProviderType = Alvono.Base.Common.Enums.EftProviderType.CCV },
+                    new() { Name = "iZettle", ProviderType = Alvono.Base.Common.Enums.EftProviderType.IZettleMobile },
+                    new() { Name = "Six", ProviderType = Alvono.Base.Common.Enums.EftProviderType.SixMobile },
+                }
+                : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+        }
     }
 }
