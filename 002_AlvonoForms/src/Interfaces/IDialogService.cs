@@ -173,6 +173,15 @@ namespace Alvono.Forms.Interfaces
             Func<string, IList<TResult>> searchFunc = null, Func<Task<IList<TResult>>> refreshFunc = null,
             string placeHolder = null, bool showOkButton = true);
         /// <summary>
+        /// Select with object shown by the item template made for its type, or by its display text; searchFunc looks objects up by the text entered
+        /// </summary>
+        Task<DialogResult<TResult>> SelectByObjectType<TResult>(
+            IList<TResult> list,
+            Func<TResult, string> displayMapping = null,
+            string title = null,
+            Func<string, Task<IList<TResult>>> searchFunc = null, Func<Task<IList<TResult>>> refreshFunc = null,
+            string placeHolder = null);
+        /// <summary>
         /// Show modal with view type
         /// </summary>
         /// <typeparam name="T"></typeparam>

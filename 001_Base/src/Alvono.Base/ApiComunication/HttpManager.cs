@@ -86,6 +86,14 @@ namespace Alvono.Base.ApiComunication
             return SendAsync(HttpMethod.Put, resource, content, throwOnError);
         }
 
+        /// <summary>Posts a body that is already JSON and returns the answer's bytes (a document the server made); throws when it is not a success.</summary>
+        public async Task<byte[]> PostAsyncWithByteArray(string resource, string content)
+        {
+            using var response = await _client.PostAsync(NormalizeResource(resource), new StringContent(content, Encoding.UTF8, "application/json"));
+            response.EnsureSuccessStatusCode();
+            return await response.Content.ReadAsByteArrayAsync();
+        }
+
         public Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken token = default)
         {
             return _client.SendAsync(request, token);

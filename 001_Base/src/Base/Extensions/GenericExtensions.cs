@@ -40,6 +40,8 @@ namespace Alvono.Base.Extensions
             PreserveReferencesHandling = PreserveReferencesHandling.Objects
         });
         public static T Deserialize<T>(this string @this) => JsonConvert.DeserializeObject<T>(@this, _serializeSettings);
+        /// <summary>The number a text holds ('.' as decimal separator), or null when it holds none.</summary>
+        public static decimal? ToDecimal(this string @this) => decimal.TryParse(@this, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var value) ? value : null;
 
         public static T Do<T>(this T @this, Action<T> action)
         {

@@ -60,7 +60,8 @@ namespace Alvono.SaleModel.DiscountEngine
         BarcodeScan = 1,    // selector have ITEM scope
         BarcodePattern = 2, // selector have Pattern scope
         ManualAction = 3,    // only manual action
-        LoyaltyCard = 4    // selector have SEGMENT scope
+        LoyaltyCard = 4,    // selector have SEGMENT scope
+        PackageIndicator = 5    // set by a reward or package; matched as its promotion's trigger says
     }
 }
 

@@ -370,6 +370,48 @@ namespace Alvono.Forms.Services
             }
         }
 
+        /// <summary>
+        /// Prompts the user to select from a list shown with the item template made for the items' type (the view cell of
+        /// Alvono.Forms.Dialogs.ItemTemplates named after it, e.g. PiggyRewardItemTemplate for Reward), else by their display text
+        /// </summary>
+        public async Task<DialogResult<TResult>> SelectByObjectType<TResult>(
+            IList<TResult> list,
+            Func<TResult, string> displayMapping = null,
+            string title = null,
+            Func<string, Task<IList<TResult>>> searchFunc = null, Func<Task<IList<TResult>>> refreshFunc = null,
+            string placeHolder = null)
+        {
+            var templateType = typeof(DialogService).Assembly.GetTypes()
+                .FirstOrDefault(t => t.Namespace == "Alvono.Forms.Dialogs.ItemTemplates" && t.Name.EndsWith(typeof(TResult).Name + "ItemTemplate"));
+            var itemTemplate = templateType != null ? new DataTemplate(templateType) : new DataTemplate(() =>
+            {
+                var label = new Label();
+                label.BindingContextChanged += (s, e) => label.Text = label.BindingContext is TResult item ? (displayMapping ?? (x => x?.ToString()))(item) : null;
+                return new ViewCell { View = label };
+            });
+            var viewModel = new SelectTemplatedDialogViewModel<TResult>(itemTemplate, _localizer) { Placeholder = placeHolder };
+            viewModel.SetItems(list);
+            if (!string.IsNullOrEmpty(title))
+            {
+                viewModel.DialogTitle = title;
+            }
+            viewModel.ItemSelectedCommand = new Command(() => viewModel.Close(true));
+            if (searchFunc != null)
+            {
+                viewModel.SearchCommand = new Command(async () => viewModel.SetItems(await searchFunc(viewModel.SearchText)));
+            }
+            if (refreshFunc != null)
+            {
+                viewModel.RefreshCommand = new Command(async () => viewModel.SetItems(await refreshFunc()));
+            }
+            var viewModelResult = await ShowModalPage(viewModel);
+            return new DialogResult<TResult>
+            {
+                Success = viewModelResult.DialogResultSuccess,
+                Value = viewModelResult.Result is TResult item ? item : default,
+            };
+        }
+
         public async Task<T> ShowModalPage<T>(T viewModel, Action openDialogAction = null, Action closeDialogAction = null, bool pushAnimation = false, bool popAnimation = false) where T : class, IInputDialogViewModel, IViewModelBase
         {
             try

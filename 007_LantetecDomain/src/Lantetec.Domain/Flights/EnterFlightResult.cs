@@ -1,5 +1,3 @@
-using Alvono.SaleModel.DTO;
-
 namespace Lantetec.Domain.Flights
 {
     public enum EnterFlightResultCode

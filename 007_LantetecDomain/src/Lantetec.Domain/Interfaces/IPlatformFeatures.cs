@@ -6,5 +6,8 @@ namespace Lantetec.Domain.Interfaces
     public interface IPlatformFeatures
     {
         bool IsUwp { get; }
+
+        /// <summary>Shows a PDF file (an invoice) in the platform's viewer.</summary>
+        System.Threading.Tasks.Task OpenPdfAsync(string path);
     }
 }

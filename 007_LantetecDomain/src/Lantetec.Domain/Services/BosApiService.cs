@@ -4,6 +4,7 @@ using Alvono.Base.Models;
 using Alvono.Base.PosTicket;
 using Alvono.Forms.ViewModels;
 using Lantetec.Domain.Data;
+using Lantetec.Domain.Extensions;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Repositories;
 using System;
@@ -323,6 +324,31 @@ namespace Lantetec.Domain.Services
             {
                 await _httpClient.PutAsync($"posloyalty/{barcode}/redeem", loyaltyRedeemPointsDto, true);
             }
+        }
+
+        public async Task<BosApi.ApiResult<byte[]>> DownloadInvoice(Sale sale)
+        {
+            return await ExecuteRequest(async () =>
+            {
+                var response = await GetHttpClient();
+                return await response.PostAsyncWithByteArray("posinvoices/generate", sale.Serialize());
+            });
+        }
+
+        private async Task<BosApi.ApiResult<T>> ExecuteRequest<T>(Func<Task<T>> execute, T defaultValue = default, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "")
+        {
+            var result = new BosApi.ApiResult<T>(defaultValue);
+
+            try
+            {
+                result.Value = await execute();
+            }
+            catch (Exception e)
+            {
+                result.ErrorMessage = e.Message;
+                _logService.Warning<BosApiService>(e.GetAllMessages(), memberName);
+            }
+            return result;
         }
 
         public async Task<List<CustomerDto>> Search(CustomerSearch query)

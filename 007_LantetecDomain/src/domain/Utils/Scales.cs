@@ -1,6 +1,5 @@
 #region
 
-using ESCPOS_NET;
 
 #endregion
 

@@ -75,6 +75,8 @@ namespace Lantetec.Domain.Interfaces
         bool UseSecondDeviceService { get; set; }
         bool AllowReturningFromSubgroup { get; set; }
         string CapacityServiceUrl { get; set; }
+        string PiggyUrl { get; set; }
+        string PiggyToken { get; set; }
         bool VolumeUpDownScanner { get; set; }
         string DeviceGuid { get; set; }
         EftProviderType EftProviderType { get; set; }

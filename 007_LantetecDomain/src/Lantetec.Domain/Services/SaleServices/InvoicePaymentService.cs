@@ -1,6 +1,8 @@
-using Alvono.Base.SaleModel;
+using Alvono.SaleModel;
 using System.Threading.Tasks;
 using System.IO;
+using Alvono.Forms.Interfaces;
+using Alvono.Forms.Localization;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Services.BosApi;
 

@@ -5,9 +5,11 @@ using Lantetec.Domain.Interfaces;
 using System.Linq;
 using Lantetec.Domain.Services.Piggy;
 using Lantetec.Domain.Data;
-using Alvono.Base.SaleModel;
+using Alvono.SaleModel;
+using Alvono.Forms.Interfaces;
+using Alvono.Forms.Localization;
 using System.Collections.Generic;
-using Alvono.Base.SaleModel.DiscountEngine;
+using Alvono.SaleModel.DiscountEngine;
 
 namespace Lantetec.Domain.Services.SaleServices
 {

@@ -794,6 +794,30 @@ namespace Lantetec.SelfCheckout
             }
         }
 
+        public string PiggyUrl
+        {
+            get => GetDbValue(nameof(PiggyUrl), string.Empty);
+            set
+            {
+                if (string.Equals(PiggyUrl, value, StringComparison.Ordinal))
+                    return;
+                SetDbValue(nameof(PiggyUrl), value);
+                RaisePropertyChanged(nameof(PiggyUrl));
+            }
+        }
+
+        public string PiggyToken
+        {
+            get => GetDbValue(nameof(PiggyToken), string.Empty);
+            set
+            {
+                if (string.Equals(PiggyToken, value, StringComparison.Ordinal))
+                    return;
+                SetDbValue(nameof(PiggyToken), value);
+                RaisePropertyChanged(nameof(PiggyToken));
+            }
+        }
+
         public DeviceDisplayModeEnum DeviceDisplayMode
         {
             get => (DeviceDisplayModeEnum)GetDbValue(nameof(DeviceDisplayMode), (int)DeviceDisplayModeEnum.Pos);

@@ -1,5 +1,6 @@
 using Alvono.Base.Base.PosTicket;
-using Alvono.Base.SaleModel;
+using Alvono.SaleModel;
+using Alvono.Forms.Interfaces;
 using System.Threading.Tasks;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Services.Piggy;

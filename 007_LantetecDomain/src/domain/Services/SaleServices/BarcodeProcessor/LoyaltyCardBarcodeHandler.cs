@@ -105,7 +105,7 @@ namespace Lantetec.Domain.Services.SaleServices.BarcodeProcessor
                             AllowPaymentOnAccount = cardInfo.CustomerDto.AllowedPayByInvoice
                         };
 
-                        await _customerService.UpdatePricelineAndValidatePaymentOnAccount(sale, new CustomerResult() { Customer = customer });
+                        await _customerService.UpdatePricelineAndValidatePaymentOnAccount(sale, new CustomerResult() { Customer = customer }, false);
 
                         var cardSchema = _cardSchemaRepository.Find(cardInfo.SchemaId);
                         sale.Card = CreateCardInfo(cardInfo, cardSchema);
