@@ -11,7 +11,7 @@ using Microsoft.Extensions.Logging;
 
 namespace BackOffice;
 
-public sealed class BackOfficeServer : IAsyncDisposable
+public sealed partial class BackOfficeServer : IAsyncDisposable
 {
     // The record types of the export feed (their numbers on the wire) and the key of each seed section.
     static readonly (string Section, int RecordType, string Key)[] Feed =
@@ -61,6 +61,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
         var server = new BackOfficeServer(builder.Build(), JsonNode.Parse(File.ReadAllText(seedFile)).AsObject());
         server.MapRoutes();
         server.MapKitchenScreenRoutes();
+        server.MapLoyaltyAndInvoiceRoutes();
         await server._app.StartAsync();
         server.Url = server._app.Urls.First() + "/";
         return server;

@@ -14,7 +14,7 @@ public class BackOfficeSyncTests
 {
     const string Code = "01000003";
 
-    static async Task<IRegisterDeviceResult> Activate(Till till, string code = Code)
+    internal static async Task<IRegisterDeviceResult> Activate(Till till, string code = Code)
     {
         Assert.Equal("local", new ActivationCode(code).GetEnvironment());
         var result = await till.Get<ISyncWebApi>().RegisterDevice(new RegisterDeviceRequest { Code = code });

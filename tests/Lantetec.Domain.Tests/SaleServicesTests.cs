@@ -57,12 +57,16 @@ public sealed class Pos : IDependencyBuilder
         Get<IPosTicketRecordsDatabaseService>().InitializeSqlite("mobile-db-password");
     }
 
+    /// <summary>Instances a test hands in (a service on a stand-in, a platform service), found before the container's.</summary>
+    public readonly Dictionary<Type, object> Instances = new();
+
     public T Get<T>() where T : class => (T)Resolve(typeof(T));
     public object Resolve(Type type)
     {
+        if (Instances.TryGetValue(type, out var instance)) return instance;
         var registration = _container.GetRegistration(type);
         if (registration != null) return registration.GetInstance();
-        var ctor = type.GetConstructors()[0];
+        var ctor = type.GetConstructors().FirstOrDefault() ?? throw new InvalidOperationException($"{type} is not registered: hand it in through Instances");
         return ctor.Invoke(ctor.GetParameters().Select(p => Resolve(p.ParameterType)).ToArray());
     }
     public T Resolve<T>() where T : class => Get<T>();

@@ -252,7 +252,7 @@ namespace Lantetec.Domain.Services
                     //Set ticket valid text
                     _ticketsPrinter.ValidText = value.ValidTill;
                     //Set number of ticket printed out of total number to print
-                    _ticketsPrinter.SetTicketCount(index, bocaTickets.Count);
+                    _ticketsPrinter.SetTicketCount(index + 1, bocaTickets.Count);
                     // Finilize ticket data field
                     _ticketsPrinter.FinilizeTicket();
 

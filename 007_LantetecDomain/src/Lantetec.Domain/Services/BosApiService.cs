@@ -309,20 +309,20 @@ namespace Lantetec.Domain.Services
         public async Task<PosLoyaltyCardInfoDto> GetLoyaltyCardInfo(string barcode)
         {
             {
-                return await _httpClient.GetAsync<PosLoyaltyCardInfoDto>($"posloyalty/{barcode}/cardInfo", true);
+                return await (await GetHttpClient()).GetAsync<PosLoyaltyCardInfoDto>($"posloyalty/{barcode}/cardInfo", true);
             }
         }
         public async Task ActivateLoyaltyCard(string barcode, ActivateCardDto activateCardDto)
         {
             {
-                await _httpClient.PutAsync($"posloyalty/{barcode}/activate", activateCardDto, true);
+                await (await GetHttpClient()).PutAsync($"posloyalty/{barcode}/activate", activateCardDto, true);
             }
         }
 
         public async Task RedeemPointsAsync(string barcode, LoyaltyRedeemPointsDto loyaltyRedeemPointsDto)
         {
             {
-                await _httpClient.PutAsync($"posloyalty/{barcode}/redeem", loyaltyRedeemPointsDto, true);
+                await (await GetHttpClient()).PutAsync($"posloyalty/{barcode}/redeem", loyaltyRedeemPointsDto, true);
             }
         }
 
