@@ -210,23 +210,39 @@ public class LoyaltyInvoiceDeviceTests
     }
 
     [Fact]
-    public void ABoardingPassGivesItsFlightAndAFlightNumberEnteredByHandIsLookedUp()
+    public void ABoardingPassScannedOnTheAirportScreenGivesItsFlightAndAFlightNumberEnteredByHandIsLookedUp()
     {
         using var pos = new Pos();
         NewState(pos, ("AirportCode", "AMS"));
-        pos.Get<IRepository<Airport>>().Add(new Airport { Id = 1, AirportCode = "LHR", Name = "London Heathrow" });
-        pos.Get<IRepository<Airport>>().Add(new Airport { Id = 2, AirportCode = "CDG", Name = "Paris", EuIndicator = true });
-        pos.Get<IRepository<Flight>>().Add(new Flight { Id = 1, FlightPrefix = "AF", FlightNumber = 1241, DestinationCode = "CDG", Gate = "D", GateNumber = "7", EuIndicator = true, Route = "AMS CDG" });
-        var flights = pos.Get<FlightService>();
-        // IATA BCBP: one leg AMS to LHR with KL 1001 on day 100, seat 012A
-        var scan = flights.GetFlightInfoFromScan("M1DOE/JOHN            EABC123 AMSLHRKL 1001 100Y012A0001 100");
+        pos.Get<IRepository<Airport>>().Add(new Airport { Id = 1, AirportCode = "LHR", AirportName = "London Heathrow" });
+        pos.Get<IRepository<Airport>>().Add(new Airport { Id = 2, AirportCode = "CDG", AirportName = "Paris", EuIndicator = true });
+        pos.Get<IRepository<Flight>>().Add(new Flight { Id = 1, FlightPrefix = "AF", FlightNumber = 1241, DestinationCode = "CDG", GateNumber = "7", EuIndicator = true, Route = "AMS CDG" });
+        var saleViewModel = new SaleViewModel { IsAirportVisible = true };
+        pos.Instances[typeof(SaleViewModel)] = saleViewModel;
+        var flights = new List<PosTicketFlightInfo>();
+        var codes = new List<EnterFlightResultCode?>();
 
-        Assert.Equal(("KL", "1001", "AMS", "LHR", false, true), (scan.FlightPrefix, scan.FlightNumber, scan.DepartureCode, scan.DestinationCode, scan.IsEu, scan.Scanned));
-        Assert.Null(flights.GetFlightInfoFromScan("M1DOE/JOHN            EABC123 AMSJFKKL 0641 100Y012A0001 100")); // JFK is no known airport
-        var entered = flights.GetFlightInfoFromInput("af 1241");
-        Assert.Equal((EnterFlightResultCode.Ok, "CDG", "7", true), (entered.EnterFlightResultCode, entered.FlightInfo.DestinationCode, entered.FlightInfo.GateNumber, entered.FlightInfo.Entered));
-        Assert.Equal(EnterFlightResultCode.Unknown, flights.GetFlightInfoFromInput("AF 1999").EnterFlightResultCode);
-        Assert.Equal(EnterFlightResultCode.Invalid, flights.GetFlightInfoFromInput("AF12X").EnterFlightResultCode);
+        pos.Run(async () =>
+        {
+            var airport = pos.Get<AirportSaleViewModel>();
+            airport.AddAirportFinishedAction(ok => flights.Add(airport.Result));
+            var scanner = new AirportSaleBarcodeHandler(pos.Get<ILogService>(), saleViewModel, airport);
+            // IATA BCBP: one leg AMS to LHR with KL 1001 on day 100, seat 012A; then one to JFK, no known airport
+            await scanner.Handle("M1DOE/JOHN            EABC123 AMSLHRKL 1001 100Y012A0001 100", null);
+            await scanner.Handle("M1DOE/JOHN            EABC123 AMSJFKKL 0641 100Y012A0001 100", null);
+            codes.Add(airport.Code);
+            foreach (var entered in new[] { "af 1241", "AF 1999", "AF12X" })
+            {
+                airport.FlightNumber = entered;
+                airport.LoadTicketInfoCommand.Execute(null);
+                codes.Add(airport.Code);
+            }
+        });
+
+        Assert.Equal(("KL", "1001", "AMS", "LHR", false, true), (flights[0].FlightPrefix, flights[0].FlightNumber, flights[0].DepartureCode, flights[0].DestinationCode, flights[0].IsEu, flights[0].Scanned));
+        Assert.Equal(("AF", "1241", "CDG", "7", true, true), (flights[1].FlightPrefix, flights[1].FlightNumber, flights[1].DestinationCode, flights[1].GateNumber, flights[1].IsEu, flights[1].Entered));
+        Assert.Equal(2, flights.Count);
+        Assert.Equal([EnterFlightResultCode.Invalid, null, EnterFlightResultCode.Unknown, EnterFlightResultCode.Invalid], codes);
     }
 
     [Fact]

@@ -11,7 +11,7 @@ namespace Lantetec.Domain.Data
         [Indexed]
         public string AirportCode { get; set; }
 
-        public string Name { get; set; }
+        public string AirportName { get; set; }
 
         public bool EuIndicator { get; set; }
     }

@@ -9,7 +9,17 @@ namespace Lantetec.Domain.ViewModels
     {
         private Sale _sale;
 
-        public Sale Sale { get => _sale; private set => SetProperty(ref _sale, value); }
+        public Sale Sale { get => _sale; set => SetProperty(ref _sale, value); }
+
+        /// <summary>The airport screen (flight of the sale) is shown instead of the sale.</summary>
+        public bool IsAirportVisible { get; set; }
+
+        public event System.EventHandler SaleFinished;
+
+        public void RaiseSaleFinished()
+        {
+            SaleFinished?.Invoke(this, System.EventArgs.Empty);
+        }
 
         public void SetSale(Sale sale)
         {

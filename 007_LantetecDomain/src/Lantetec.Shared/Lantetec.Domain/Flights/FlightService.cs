@@ -119,7 +119,7 @@ namespace Lantetec.Domain.Flights
             target.OperatorPrefix = source.OperatorPrefix;
             target.OperatorNumber = source.OperatorFlightNumber;
             target.Cancelled = source.Cancelled;
-            if (target.TransitCode == string.Empty)
+            if (string.IsNullOrEmpty(target.TransitCode))
             {
                 target.DestinationCode = source.DestinationCode;
                 target.Route = source.Route;

@@ -66,7 +66,7 @@ namespace Lantetec.Domain.ViewModels
                     var enterFlightResult = _flightService.GetFlightInfoFromInput(FlightNumber);
                     SetCode(enterFlightResult.EnterFlightResultCode);
 
-                    if (enterFlightResult.EnterFlightResultCode == Success)
+                    if (enterFlightResult.EnterFlightResultCode == Ok)
                     {
                         if (ScanFinalDestinationBoardingPass)
                         {
