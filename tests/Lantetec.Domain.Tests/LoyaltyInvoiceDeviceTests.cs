@@ -85,7 +85,7 @@ public class LoyaltyInvoiceDeviceTests
         var activation = await BackOfficeSyncTests.Activate(till);
         Assert.True(activation.Success, activation.ErrorMessage);
         using var pos = new Pos();
-        var state = NewState(pos, ("WebUrl", till.BackOffice.Url));
+        NewState(pos);
         pos.Instances[typeof(BosApiService)] = till.Get<BosApiService>();
         pos.Get<IRepository<CardSchema>>().Add(new CardSchema { SchemaId = 1, Name = "Stamps", PointsName = "stamps", EarnRatio = 2m, BurnRatio = 0.1m });
         var sale = ItemSale(pos, 10, "Cola", 2.50m, earnPoints: true);
