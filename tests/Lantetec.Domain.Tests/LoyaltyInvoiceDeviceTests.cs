@@ -93,6 +93,7 @@ public class LoyaltyInvoiceDeviceTests
             pos.Get<IRepository<CardSchema>>(), pos.Get<CustomerService>(), pos.Get<LoyaltyService>());
         var loyalty = new PaymentType { Id = 9, Name = "Points", PaymentTypeCategory = PaymentTypeCategory.Loyalty };
 
+        Assert.False(await handler.Handle("LOY9999", new Sale(0, 4, "Anna", 1, 1, 3, 1, 4))); // no card: handed on down the chain
         Assert.True(await handler.Handle("LOY0001", sale));
         Assert.Equal(("LOY0001", 50m, "Stamps", "Eva de Vries", 5m), (sale.Card.Barcode, sale.Card.Points, sale.Card.SchemaName, sale.Customer.Name, sale.Card.EarnedPoints));
 
