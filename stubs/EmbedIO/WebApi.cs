@@ -24,12 +24,6 @@ namespace EmbedIO.Utilities
     }
 }
 
-namespace EmbedIO.WebSockets
-{
-    public abstract class WebSocketModule
-    {
-    }
-}
 
 namespace EmbedIO.WebApi
 {

@@ -59,6 +59,7 @@ namespace EmbedIO
     {
         private readonly HttpListenerContext _context;
         public HttpContextImpl(HttpListenerContext context) { _context = context; }
+        public HttpListenerContext ListenerContext => _context;
         public string RequestPath => _context.Request.Url.AbsolutePath;
         public HttpListenerRequest Request => _context.Request;
         public IHttpResponse Response => this;
@@ -78,6 +79,7 @@ namespace EmbedIO
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly List<WebApiModule> _modules = new List<WebApiModule>();
+        private readonly List<WebSocketModule> _webSocketModules = new List<WebSocketModule>();
         private Func<IHttpContext, Exception, Task> _onUnhandled = (c, e) => Task.CompletedTask;
         private Func<IHttpContext, IHttpException, Task> _onHttpException = (c, e) => Task.CompletedTask;
         private WebServerState _state = WebServerState.Created;
@@ -110,7 +112,7 @@ namespace EmbedIO
             return this;
         }
 
-        public WebServer WithModule(WebSocketModule module) => throw new NotSupportedException("The EmbedIO stand-in serves no web sockets");
+        public WebServer WithModule(WebSocketModule module) { _webSocketModules.Add(module); return this; }
 
         public async Task RunAsync(CancellationToken cancellationToken = default)
         {
@@ -141,6 +143,12 @@ namespace EmbedIO
             try
             {
                 Logger.Log($"{context.Request.HttpMethod} {context.RequestPath}");
+                var webSocketModule = _webSocketModules.FirstOrDefault(m => context.Request.IsWebSocketRequest && m.UrlPath == context.RequestPath);
+                if (webSocketModule != null)
+                {
+                    await webSocketModule.AcceptAsync(context.ListenerContext).ConfigureAwait(false);
+                    return;
+                }
                 var handled = false;
                 foreach (var module in _modules)
                     if (handled = await module.HandleAsync(context).ConfigureAwait(false))

@@ -3,6 +3,7 @@ namespace Alvono.Base.WebSocketCommunication
     public enum WebSocketMessageAction
     {
         PosTicketOrderCreated,
-        UpdatePosTicketOrderState
+        UpdatePosTicketOrderState,
+        KitchenStateChanged
     }
 }

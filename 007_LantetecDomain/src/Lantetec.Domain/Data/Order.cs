@@ -14,7 +14,7 @@ namespace Lantetec.Domain.Data
         public Guid Guid { get; set; }
 
         [Indexed]
-        public Guid PosTicketGuid { get; set; }
+        public Guid? PosTicketGuid { get; set; }
 
         public string OrderNumber { get; set; }
 

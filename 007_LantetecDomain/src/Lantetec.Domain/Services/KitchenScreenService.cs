@@ -1,13 +1,10 @@
-using Alvono.Base.Base.Common.Enums;
 using Alvono.Base.Base.Enums;
-using Alvono.Base.Base.Utils.GlobalFunctions;
 using Alvono.Base.Base.Utils.ReceiptObjects;
 using Alvono.Base.Base.Utils.ReceiptObjects.Kitchen;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Forms.Interfaces;
-using Alvono.Forms.TicketProcessing.Print;
 using Alvono.SaleEngine.Services;
 using Alvono.SaleModel;
 using Newtonsoft.Json;
@@ -88,7 +85,7 @@ namespace Lantetec.Domain.Services
             {
                 var stopWatch = new Stopwatch();
                 stopWatch.Start();
-                var kitchenPrinterDevices = _deviceRepository.GetAll(d => d.Type == DeviceType.KitchenPrinter && d.LocationId == _globalState.LocationId && !string.IsNullOrWhiteSpace(d.IpAddress) && d.IsEnabled);
+                var kitchenPrinterDevices = _deviceRepository.GetAll(d => d.Type == DeviceTypeEnum.KitchenPrinter && d.LocationId == _globalState.LocationId && !string.IsNullOrWhiteSpace(d.IpAddress) && d.IsEnabled);
                 _logService.Information<SaleStorageService>($"GetKitchenPrinterDevices - {stopWatch.Elapsed.TotalSeconds} sec", nameof(ProcessPosTicket_Internal));
                 var kitchenScreens = GetKitchenScreens();
                 _logService.Information<SaleStorageService>($"GetKitchenScreens - {stopWatch.Elapsed.TotalSeconds} sec", nameof(ProcessPosTicket_Internal));
@@ -333,7 +330,7 @@ namespace Lantetec.Domain.Services
         }
         public List<Device> GetKitchenScreens()
         {
-            var kitchenScreens = _deviceRepository.GetAll(d => d.Type == DeviceType.KitchenScreen && d.LocationId == _globalState.LocationId && !string.IsNullOrWhiteSpace(d.IpAddress) && d.IsEnabled).ToList();
+            var kitchenScreens = _deviceRepository.GetAll(d => d.IsKitchenScreen && d.LocationId == _globalState.LocationId && !string.IsNullOrWhiteSpace(d.IpAddress) && d.IsEnabled).ToList();
             return kitchenScreens;
         }
     }

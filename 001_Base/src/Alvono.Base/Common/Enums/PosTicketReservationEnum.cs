@@ -9,6 +9,9 @@ namespace Alvono.Base.Common.Enums
         PendingChanges = 4,
         AlreadyReserved = 5,
         ReservationFailed = 6,
-        SaleNotFound = NotFound
+        SaleNotFound = NotFound,
+        GetFailed = NotFound,
+        ReservationGranted = Success,
+        ReservationRequestFailed = ReservationFailed
     }
 }

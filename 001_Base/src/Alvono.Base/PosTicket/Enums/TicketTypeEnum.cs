@@ -323,6 +323,7 @@ namespace Alvono.Base.PosTicket.Enums
         ReceiptOut = SaleInfo,
         KitchenOutAndSale = KitchenPrint,
         PrintTickets = AccessTicketsPrinted,
+        FinishOrderWithoutPayment = StoppedTransaction,
 
         /// <summary>
         /// Ticket generated when a card payment is returned on its own, without its sale

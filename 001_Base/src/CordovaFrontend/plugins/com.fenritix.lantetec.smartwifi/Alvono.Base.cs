@@ -1060,6 +1060,8 @@ namespace Alvono.Base.Base.Enums
     Preparing,
     Prepared,
     Waiting, Ready, PartialCompletion, Done, All,
+    // the states the till gives a line: in the kitchen, sent to a kitchen screen
+    Cooking = Received, Started = Preparing,
   }
 } // end namespace
 
@@ -1428,6 +1430,8 @@ namespace Alvono.Base.Common.Enums
     No,
     All,
     Balance,
+    PrintPolicyBoth = All,
+    Balanced = Balance,
   }
 } // end namespace
 

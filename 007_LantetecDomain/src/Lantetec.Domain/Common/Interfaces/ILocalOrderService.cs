@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Alvono.Base.Base.Enums;
 using Alvono.Base.PosTicket.Base;
-using Alvono.SaleModel.Enums;
 using QuabeZo.Shared.Models.Orders;
 using Lantetec.Domain.Data;
 

@@ -9,7 +9,6 @@ using Lantetec.Domain.Repositories;
 using Lantetec.Ticketstorage;
 using Lantetec.Ticketstorage.Interfaces;
 using Alvono.Base.Extensions;
-using Alvono.Base.Base.Common.Enums;
 using Alvono.Base.Base.PosTicket;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
