@@ -61,6 +61,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
         var server = new BackOfficeServer(builder.Build(), JsonNode.Parse(File.ReadAllText(seedFile)).AsObject());
         server.MapRoutes();
         server.MapKitchenScreenRoutes();
+        server.MapParkedOrderRoutes();
         await server._app.StartAsync();
         server.Url = server._app.Urls.First() + "/";
         return server;
@@ -141,6 +142,23 @@ public sealed class BackOfficeServer : IAsyncDisposable
             lock (device) device.Remove("apiToken");
             return Results.Ok();
         }));
+    }
+
+    // Parked sales (issue 13): an uploaded ticket of type ParkedSale (154) holds a sale that another till of the location can restore.
+    void MapParkedOrderRoutes()
+    {
+        IEnumerable<JsonObject> ParkedSales() => _tickets.Values.Select(json => JsonNode.Parse(json).AsObject())
+            .Where(ticket => ticket["TicketTypeEnum"]?.ToString() is "154" or "ParkedSale")
+            .Select(ticket => (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>().Select(o => o["Sale"] as JsonObject).First(sale => sale != null));
+        _app.MapGet("/PosOrders/parked2", (HttpRequest request, int locationId) => Authorized(request, () => Results.Json(ParkedSales()
+            .Where(sale => sale["LocationId"]?.GetValue<int>() == locationId)
+            .Select(sale => new JsonObject
+            {
+                ["SaleGuid"] = sale["Guid"]?.DeepClone(), ["Amount"] = sale["TotalAmount"]?.DeepClone(), ["Remark"] = sale["Remark"]?.DeepClone(),
+                ["FirstItemName"] = (sale["SaleLines"] as JsonArray)?.OfType<JsonObject>().FirstOrDefault()?["ItemDescription"]?.DeepClone(),
+            }).ToList())));
+        _app.MapGet("/PosOrders/{guid}/restore", (HttpRequest request, Guid guid) => Authorized(request, () =>
+            ParkedSales().FirstOrDefault(sale => sale["Guid"]?.GetValue<Guid>() == guid) is { } sale ? Results.Json(sale.ToJsonString()) : Results.NotFound()));
     }
 
     // A stored sale with item lines (ticket objects of type 1, SaleItem) becomes an order for the kitchen screens.

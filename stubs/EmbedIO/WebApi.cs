@@ -70,7 +70,7 @@ namespace EmbedIO.WebApi
             var args = route.Method.GetParameters().Select(p =>
             {
                 var text = context.Request.QueryString[p.Name];
-                return text == null ? (p.HasDefaultValue ? p.DefaultValue : null) : Convert.ChangeType(text, Nullable.GetUnderlyingType(p.ParameterType) ?? p.ParameterType);
+                return text == null ? (p.HasDefaultValue ? p.DefaultValue : null) : System.ComponentModel.TypeDescriptor.GetConverter(Nullable.GetUnderlyingType(p.ParameterType) ?? p.ParameterType).ConvertFromInvariantString(text);
             }).ToArray();
 
             object result;

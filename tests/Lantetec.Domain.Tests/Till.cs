@@ -29,18 +29,19 @@ public sealed class Till : IAsyncDisposable
     public IGlobalState GlobalState { get; } = DispatchProxy.Create<IGlobalState, GlobalStateValues>();
     readonly Container _container = new();
 
-    public static async Task<Till> Start(string seedFile = null)
+    public static async Task<Till> Start(string seedFile = null, Action<Container, string> register = null)
     {
-        var till = new Till { BackOffice = await BackOfficeServer.Start(0, seedFile) };
+        var till = new Till(register) { BackOffice = await BackOfficeServer.Start(0, seedFile) };
         till.GlobalState.WebUrl = till.BackOffice.Url;
         till.GlobalState.IsEnabled = true;
         return till;
     }
 
-    Till()
+    Till(Action<Container, string> register)
     {
         Directory.CreateDirectory(Folder);
         var c = _container;
+        c.Options.AllowOverridingRegistrations = true; // a test may register real services over the empty ones
         foreach (var type in new[] { typeof(IAppInfo), typeof(INavigationService), typeof(IDialogService), typeof(ILogService), typeof(ILocalizer),
                      typeof(ISaleStorage), typeof(ISalePageSettings), typeof(IParkingProvider),
                      typeof(IPosTicketProcessService), typeof(IFenritixExportHubService), typeof(ITicketBarcodeRangeService), typeof(ITransactionProcessService),
@@ -108,6 +109,7 @@ public sealed class Till : IAsyncDisposable
         c.Register<IAgeGroupImportHandler, AgeGroupImportHandler>(Lifestyle.Singleton);
         c.Register<ParkingService>(Lifestyle.Singleton);
         c.Register<IOrderImportHandler, OrderImportHandler>(Lifestyle.Singleton);
+        register?.Invoke(c, Folder);
     }
 
     public T Get<T>() where T : class => _container.GetInstance<T>();
@@ -140,6 +142,9 @@ public sealed class Till : IAsyncDisposable
     public class GlobalStateValues : DispatchProxy
     {
         readonly Dictionary<string, object> _values = new();
+
+        /// <summary>Gives a property that the device only reads (such as Location) its value.</summary>
+        public void Set(string name, object value) => _values[name] = value;
 
         protected override object Invoke(MethodInfo method, object[] args)
         {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Alvono.Base.Extensions;
 using Lantetec.Domain.Interfaces;
@@ -19,12 +20,14 @@ namespace Lantetec.Domain.Parking
             _globalState = globalState;
         }
 
-        public Task<IGetSalesOverviewsResult> GetSalesOverviewsOfLocation(int locationId)
+        public async Task<IGetSalesOverviewsResult> GetSalesOverviewsOfLocation(int locationId)
         {
-            return ((IGetSalesOverviewsResult)new GetOrderOverviewsResult()
+            var sales = await _localServerApiService.GetSalesOfLocation(locationId); // the sales the master till holds on hold
+            return new GetOrderOverviewsResult()
             {
-                OrdersOverviews = new List<ParkedOrderDto>()
-            }).ToTask();
+                Success = sales.Success,
+                OrdersOverviews = sales.Sales?.Select(s => new ParkedOrderDto { SaleGuid = s.Guid, Amount = s.TotalAmount, Remark = s.Remark, FirstItemName = s.SaleLines.FirstOrDefault()?.ItemDescription }).ToList() ?? new List<ParkedOrderDto>()
+            };
         }
 
         public Task<OrderReservationResult> Reserve(System.Guid guid)

@@ -352,7 +352,7 @@ namespace Lantetec.Domain.Services
                 _orderRepository.Update(order);
                 _logService.Information<LocalOrderService>($"Order {guid} is reserved for device {deviceId}");
 
-                return new OrderReservationResult { ReservationStatus = PosTicketReservationEnum.ReservationGranted };
+                return new OrderReservationResult { ReservationStatus = PosTicketReservationEnum.ReservationGranted, Sale = order.OrderData };
             }
             catch (Exception ex)
             {
