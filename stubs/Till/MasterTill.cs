@@ -50,7 +50,7 @@ public sealed class MasterTill : IDisposable
             throw new InvalidOperationException("Sync failed: " + synced.Message);
         till.Url = $"http://{address}:8088";
         till._server = new TillWebServer(till.Url, till.Get<IWebSocketService>(), till.Get<NetworkService>());
-        till._server.Start(() => till.Get<PosTicketController>());
+        till._server.Start(() => till.Get<PosTicketController>(), till.Get<ILogService>());
         return till;
     }
 
@@ -58,13 +58,16 @@ public sealed class MasterTill : IDisposable
     {
         Directory.CreateDirectory(folder);
         var c = _container;
-        foreach (var type in new[] { typeof(IAppInfo), typeof(INavigationService), typeof(IDialogService), typeof(ILogService), typeof(ILocalizer),
+        (c.Options.ResolveUnregisteredConcreteTypes, c.Options.DefaultLifestyle) = (true, Lifestyle.Singleton);
+        foreach (var type in new[] { typeof(IAppInfo), typeof(INavigationService), typeof(IDialogService), typeof(ILocalizer),
                      typeof(ISaleStorage), typeof(ISalePageSettings), typeof(IParkingProvider), typeof(IFenritixExportHubService), typeof(IMainThreadService) })
             c.RegisterInstance(type, typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(Nothing)).Invoke(null, null)!);
         c.RegisterInstance(GlobalState);
+        c.RegisterInstance<ILogService>(DispatchProxy.Create<ILogService, ConsoleLog>());
         c.RegisterInstance<IGlobalStateConfig>(DispatchProxy.Create<IGlobalStateConfig, Defaults>());
         c.Register<IDatabaseService>(() => { var db = new MainDatabaseService(folder); db.InitializeSqlite(); return db; }, Lifestyle.Singleton);
         c.RegisterSingleton(typeof(IRepository<>), typeof(CachedSqliteRepository<>));
+        c.Register<IPosTicketRecordsDatabaseService>(() => { var db = new PosTicketRecordsDatabaseService(Path.Combine(folder, "records")); db.InitializeSqlite("master-till"); return db; }, Lifestyle.Singleton);
         // the repositories, the import handlers and the services: each interface of the project that one class of 007 or 011 implements
         var assemblies = new[] { typeof(ItemRepository).Assembly, typeof(BosApiService).Assembly };
         foreach (var service in assemblies.SelectMany(a => a.GetExportedTypes()).Where(t => t.IsInterface && t.Name.EndsWith("Repository") || typeof(IBaseImportHandler).IsAssignableFrom(t) && t.IsInterface && t != typeof(IBaseImportHandler)))
@@ -73,12 +76,15 @@ public sealed class MasterTill : IDisposable
             if (implementations.Count == 1 && !c.GetCurrentRegistrations().Any(r => r.ServiceType == service))
                 c.Register(service, implementations[0], Lifestyle.Singleton);
         }
+        c.Register<IBackgroundJobManager, BackgroundJobManager>(Lifestyle.Singleton);
         c.Register<ISyncWebApi, SyncWebApi>(Lifestyle.Singleton);
         c.Register<IFenritixExportService, FenritixExportService>(Lifestyle.Singleton);
         c.Register<IWebSocketService, WebsocketService>(Lifestyle.Singleton);
         c.Register<ITransactionStorage, SqliteTransactionStorage>(Lifestyle.Singleton);
         c.Register<ITransactionStorageService>(() => new TransactionStorageService(c.GetInstance<ITransactionStorage>()), Lifestyle.Singleton);
         c.Register<ILocalOrderService, LocalOrderService>(Lifestyle.Singleton);
+        c.Register<ITransactionProcessorStateStorage, TransactionProcessorStateStorage>(Lifestyle.Singleton);
+        c.Register<ITransactionProcessService, TransactionStorageProcessorService>(Lifestyle.Singleton);
         c.Register<PosTicketController>(Lifestyle.Transient);
     }
 
@@ -129,6 +135,17 @@ public sealed class MasterTill : IDisposable
             if (method.Name == nameof(IGlobalState.GetApiToken))
                 return Task.FromResult((string)_values.GetValueOrDefault("ApiToken"));
             return method.Name.StartsWith("get_") && _values.TryGetValue(name, out var value) ? value : Nothing.Default(method.ReturnType);
+        }
+    }
+
+    /// <summary>The till's log: warnings, errors and exceptions go to the console's error output.</summary>
+    public class ConsoleLog : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            if (method.Name is "Warning" or "Error" or "Exception")
+                Console.Error.WriteLine($"master till {method.Name}: " + string.Join(" ", args.Where(a => a is string or Exception)));
+            return Nothing.Default(method.ReturnType);
         }
     }
 

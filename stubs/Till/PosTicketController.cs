@@ -1,6 +1,7 @@
 // Stand-in for the master till's /api controller (part of the main POS program, not in this repository): the posticket/*
 // routes that 007's and 005's LocalServerApiService call, each handed to the project's own services: 009's
-// TransactionStorageService, 007's LocalOrderService and 011's UserRepository.
+// TransactionStorageService (and 007's TransactionStorageProcessorService, which uploads what is stored), 007's LocalOrderService
+// and 011's UserRepository.
 using Alvono.Base.Base.Enums;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket.Base;
@@ -14,7 +15,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Till;
 
-public class PosTicketController(IGlobalState globalState, ITransactionStorageService transactions, ILocalOrderService orders, IUserRepository users) : WebApiController
+public class PosTicketController(IGlobalState globalState, ITransactionStorageService transactions, ILocalOrderService orders, IUserRepository users, ITransactionProcessService exports) : WebApiController
 {
     [Route(HttpVerbs.Post, "/posticket/store")]
     public async Task<bool> Store()
@@ -24,6 +25,7 @@ public class PosTicketController(IGlobalState globalState, ITransactionStorageSe
         await transactions.Store(globalState.CompanyId, posTicket.DeviceId, json);
         if (orders.ShouldCreateOrder(posTicket))
             orders.Create(posTicket);
+        await exports.Process(); // the till's background job: stored transactions go on to the back office, and can then be refunded
         return true;
     }
 
