@@ -154,7 +154,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
             .Where(sale => sale["LocationId"]?.GetValue<int>() == locationId)
             .Select(sale => new JsonObject
             {
-                ["SaleGuid"] = sale["Guid"]?.DeepClone(), ["Amount"] = sale["TotalAmount"]?.DeepClone(), ["Remark"] = sale["Remark"]?.DeepClone(),
+                ["SaleGuid"] = sale["Guid"]?.DeepClone(), ["Amount"] = (sale["SaleLines"] as JsonArray)?.OfType<JsonObject>().Sum(line => (decimal?)line["Amount"] ?? 0) ?? 0, ["Remark"] = sale["Remark"]?.DeepClone(),
                 ["FirstItemName"] = (sale["SaleLines"] as JsonArray)?.OfType<JsonObject>().FirstOrDefault()?["ItemDescription"]?.DeepClone(),
             }).ToList())));
         _app.MapGet("/PosOrders/{guid}/restore", (HttpRequest request, Guid guid) => Authorized(request, () =>

@@ -235,4 +235,24 @@ public class MasterTillTests
         Assert.True(await api.ReleasePosTicketRefundLock(3, ticket.Guid));
         Assert.Equal(PosTicketReservationEnum.Reserved, (await api.ReservePosTicketForRefund(4, ticket.Guid)).Status);
     }
+
+    [Fact]
+    public async Task ATillWithoutAMasterTillFindsAndRestoresTheLocationsParkedSalesAtTheBackOffice()
+    {
+        await using var till = await Till.Start(register: (c, folder) =>
+        {
+            Services(c, folder);
+            c.Register<IParkingProvider, RemoteParkingProvider>(Lifestyle.Singleton);
+        });
+        await Activate(till);
+        var parked = Sale(30, ("Burger", true));
+        parked.TicketTypeEnum = TicketTypeEnum.ParkedSale;
+        await till.Get<PosTicketUploader>().UploadPosTicket(Ticket(parked)); // the parking till uploads the parked sale
+
+        var overview = await till.Get<IParkingProvider>().GetSalesOverviewsOfLocation(1);
+
+        Assert.Equal("Burger", Assert.Single(overview.OrdersOverviews, o => o.SaleGuid == parked.Guid).FirstItemName);
+        Assert.Equal("Burger", (await till.Get<BosApiService>().RestoreOrder(parked.Guid)).SaleLines.Single().ItemDescription);
+    }
 }
+
