@@ -67,7 +67,7 @@ public class PosTicketController(IGlobalState globalState, ITransactionStorageSe
     public async Task<bool> UpdateOrderKitchenState()
     {
         var body = JObject.Parse(await HttpContext.GetRequestBodyAsStringAsync());
-        orders.UpdateKitchenState(body.Value<Guid>("lineGuuid"), body["lastState"].ToObject<PosTicketOrderKitchenState>());
+        orders.UpdateKitchenState(body["lineGuuid"].ToObject<Guid>(), body["lastState"].ToObject<PosTicketOrderKitchenState>());
         return true;
     }
 }

@@ -408,7 +408,7 @@ namespace KitchenScreen.ViewModel
                 await _busyService.Start("",false);
 
 
-            if (_configService.Config.UseCloud && _syncService == null)
+            if (_syncService == null) // the local server mode keeps its orders and reports their states through SyncService too
             {
                 _syncService = new SyncService(configService);
                 

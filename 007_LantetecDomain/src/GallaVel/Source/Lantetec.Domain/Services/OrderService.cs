@@ -302,6 +302,7 @@ namespace Lantetec.Domain.Services
                 {
                     ItemDescription = ol.Name,
                     ItemGuid = ol.Guid,
+                    LineGuid = ol.Guid, // the line a kitchen screen reports the state of
                     Qty = ol.Qty,
                     FormDataPerUnit = String.IsNullOrWhiteSpace(ol.FormDataPerUnit) 
                         ? new List<List<PosTicketFormData>>() 
