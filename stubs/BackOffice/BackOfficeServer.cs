@@ -218,6 +218,9 @@ public sealed class BackOfficeServer : IAsyncDisposable
             ["CountryISOCode"] = company["countryISOCode"]?.DeepClone(), ["MobileDbPassword"] = company["mobileDbPassword"]?.DeepClone(),
             ["DeviceId"] = device["id"]?.DeepClone(), ["DeviceName"] = device["name"]?.DeepClone(), ["DeviceNumber"] = device["number"]?.DeepClone(),
             ["DefaultUserId"] = device["defaultUserId"]?.DeepClone(), ["Guid"] = Guid.NewGuid(),
+            // a kitchen screen in local-server mode works with its proxy (master) till (issue 13)
+            ["ProxyDeviceId"] = device["proxyDeviceId"]?.DeepClone(),
+            ["ProxyDeviceIp"] = (_seed["devices"] as JsonArray).OfType<JsonObject>().FirstOrDefault(d => d["id"]?.ToString() == device["proxyDeviceId"]?.ToString())?["ipAddress"]?.DeepClone(),
             ["LocationId"] = location["Id"]?.DeepClone(), ["LocationName"] = location["Name"]?.DeepClone(),
             ["CompanySettings"] = company["settings"]?.DeepClone() ?? new JsonObject(),
         });
