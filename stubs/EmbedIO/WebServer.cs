@@ -1,5 +1,6 @@
 // Stand-in for EmbedIO's WebServer (not served by the registry): a web server over System.Net.HttpListener that hands
-// each request to its Web API modules (EmbedIO.WebApi) and answers 404 when none takes it. Only the members the project calls.
+// each request to its Web API modules (EmbedIO.WebApi), or a web socket request to the web socket module at its path
+// (EmbedIO.WebSockets), and answers 404 when none takes it. Only the members the project calls.
 using System.Net;
 using System.Text;
 using EmbedIO.WebApi;
