@@ -124,9 +124,6 @@ public sealed class MasterTill : IDisposable
     {
         readonly Dictionary<string, object> _values = new();
 
-        /// <summary>Gives a property that the device only reads (such as Location) its value.</summary>
-        public void Set(string name, object value) => _values[name] = value;
-
         protected override object Invoke(MethodInfo method, object[] args)
         {
             var name = method.Name.StartsWith("get_") || method.Name.StartsWith("set_") ? method.Name[4..] : method.Name;

@@ -126,11 +126,41 @@ public sealed class Till : IAsyncDisposable
         Directory.Delete(Folder, true);
     }
 
-    /// <summary>A service that sync does not reach: every call does nothing and answers the type's default (as the master till's).</summary>
-    public class Nothing : global::Till.MasterTill.Nothing;
+    /// <summary>A service that sync does not reach: every call does nothing and answers the type's default.</summary>
+    public class Nothing : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo method, object[] args) => Default(method.ReturnType);
 
-    /// <summary>The device's global state: properties keep what is set; the token as the device keeps it (as the master till's).</summary>
-    public class GlobalStateValues : global::Till.MasterTill.GlobalStateValues;
+        internal static object Default(Type type) =>
+            type == typeof(Task) ? Task.CompletedTask
+            : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>)
+                ? typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(type.GetGenericArguments()[0]).Invoke(null, [Default(type.GetGenericArguments()[0])])
+            : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+    }
+
+    /// <summary>The device's global state: properties keep what is set; the token as the device keeps it (GetApiToken/SetApiToken).</summary>
+    public class GlobalStateValues : DispatchProxy
+    {
+        readonly Dictionary<string, object> _values = new();
+
+        /// <summary>Gives a property that the device only reads (such as Location) its value.</summary>
+        public void Set(string name, object value) => _values[name] = value;
+
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            var name = method.Name.StartsWith("get_") || method.Name.StartsWith("set_") ? method.Name[4..] : method.Name;
+            if (method.Name.StartsWith("set_") || method.Name == nameof(IGlobalState.SetApiToken))
+            {
+                _values[name.Replace("Set", "")] = args[0];
+                return method.Name.StartsWith("set_") ? null : Task.CompletedTask;
+            }
+            if (method.Name == nameof(IGlobalState.GetApiToken))
+            {
+                return Task.FromResult((string)_values.GetValueOrDefault("ApiToken"));
+            }
+            return method.Name.StartsWith("get_") && _values.TryGetValue(name, out var value) ? value : Nothing.Default(method.ReturnType);
+        }
+    }
 
     /// <summary>The embedded configuration's defaults: the feed is read in pages of two records.</summary>
     public class Config : DispatchProxy
