@@ -143,7 +143,6 @@ public sealed class Till : IAsyncDisposable
     {
         readonly Dictionary<string, object> _values = new();
 
-        /// <summary>Gives a property that the device only reads (such as Location) its value.</summary>
         public void Set(string name, object value) => _values[name] = value;
 
         protected override object Invoke(MethodInfo method, object[] args)
