@@ -104,8 +104,8 @@ namespace Alvono.Base.PosTicket
         public int? VmrGroupId { get; set; }
         public int? BookingId { get; set; }
         public List<int> MealIds { get; set; } = new List<int>();
-        public bool CanPrintTickets => Barcodes.Any();
         public List<string> Barcodes { get; set; } = new List<string>();
+        public bool CanPrintTickets { get; set; } = true; // false once the capacity of its booking could not be confirmed
         public PosTicketPackageDetails PackageDetails { get; set; }
     }
 }
