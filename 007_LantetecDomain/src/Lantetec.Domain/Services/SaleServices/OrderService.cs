@@ -88,7 +88,7 @@ namespace Lantetec.Domain.Services.SaleServices
                 }
                 else
                 {
-                    OrderDetailViewModel orderDetailModel = await _modalPageService.ShowOnlineOrderDetail(onlineOrder);
+                    OnlineOrderDetailViewModel orderDetailModel = await _modalPageService.ShowOnlineOrderDetail(onlineOrder);
                     if (!orderDetailModel.DialogResultSuccess)
                         return null;
                 }
