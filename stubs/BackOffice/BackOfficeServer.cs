@@ -63,6 +63,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
         server.MapRoutes();
         server.MapKitchenScreenRoutes();
         server.MapLoyaltyAndInvoiceRoutes();
+        server.MapParkedOrderRoutes();
         await server._app.StartAsync();
         server.Url = server._app.Urls.First() + "/";
         return server;
@@ -166,6 +167,23 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
         }));
     }
 
+    // Parked sales (issue 13): an uploaded ticket of type ParkedSale (154) holds a sale that another till of the location can restore.
+    void MapParkedOrderRoutes()
+    {
+        IEnumerable<JsonObject> ParkedSales() => _tickets.Values.Select(json => JsonNode.Parse(json).AsObject())
+            .Where(ticket => ticket["TicketTypeEnum"]?.ToString() is "154" or "ParkedSale")
+            .Select(ticket => (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>().Select(o => o["Sale"] as JsonObject).First(sale => sale != null));
+        _app.MapGet("/PosOrders/parked2", (HttpRequest request, int locationId) => Authorized(request, () => Results.Json(ParkedSales()
+            .Where(sale => sale["LocationId"]?.GetValue<int>() == locationId)
+            .Select(sale => new JsonObject
+            {
+                ["SaleGuid"] = sale["Guid"]?.DeepClone(), ["Amount"] = (sale["SaleLines"] as JsonArray)?.OfType<JsonObject>().Sum(line => (decimal?)line["Amount"] ?? 0) ?? 0, ["Remark"] = sale["Remark"]?.DeepClone(),
+                ["FirstItemName"] = (sale["SaleLines"] as JsonArray)?.OfType<JsonObject>().FirstOrDefault()?["ItemDescription"]?.DeepClone(),
+            }).ToList())));
+        _app.MapGet("/PosOrders/{guid}/restore", (HttpRequest request, Guid guid) => Authorized(request, () =>
+            ParkedSales().FirstOrDefault(sale => sale["Guid"]?.GetValue<Guid>() == guid) is { } sale ? Results.Json(sale.ToJsonString()) : Results.NotFound()));
+    }
+
     // A stored sale with item lines (ticket objects of type 1, SaleItem) becomes an order for the kitchen screens.
     void AddKitchenOrder(JsonObject ticket)
     {
@@ -231,6 +249,9 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
             ["CountryISOCode"] = company["countryISOCode"]?.DeepClone(), ["MobileDbPassword"] = company["mobileDbPassword"]?.DeepClone(),
             ["DeviceId"] = device["id"]?.DeepClone(), ["DeviceName"] = device["name"]?.DeepClone(), ["DeviceNumber"] = device["number"]?.DeepClone(),
             ["DefaultUserId"] = device["defaultUserId"]?.DeepClone(), ["Guid"] = Guid.NewGuid(),
+            // a kitchen screen in local-server mode works with its proxy (master) till (issue 13)
+            ["ProxyDeviceId"] = device["proxyDeviceId"]?.DeepClone(),
+            ["ProxyDeviceIp"] = (_seed["devices"] as JsonArray).OfType<JsonObject>().FirstOrDefault(d => d["id"]?.ToString() == device["proxyDeviceId"]?.ToString())?["ipAddress"]?.DeepClone(),
             ["LocationId"] = location["Id"]?.DeepClone(), ["LocationName"] = location["Name"]?.DeepClone(),
             ["CompanySettings"] = company["settings"]?.DeepClone() ?? new JsonObject(),
         });

@@ -9,7 +9,6 @@ using Lantetec.Domain.Repositories;
 using Lantetec.Ticketstorage;
 using Lantetec.Ticketstorage.Interfaces;
 using Alvono.Base.Extensions;
-using Alvono.Base.Base.Common.Enums;
 using Alvono.Base.Base.PosTicket;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
@@ -303,6 +302,7 @@ namespace Lantetec.Domain.Services
                 {
                     ItemDescription = ol.Name,
                     ItemGuid = ol.Guid,
+                    LineGuid = ol.Guid, // the line a kitchen screen reports the state of
                     Qty = ol.Qty,
                     FormDataPerUnit = String.IsNullOrWhiteSpace(ol.FormDataPerUnit) 
                         ? new List<List<PosTicketFormData>>() 
@@ -353,7 +353,7 @@ namespace Lantetec.Domain.Services
                 _orderRepository.Update(order);
                 _logService.Information<LocalOrderService>($"Order {guid} is reserved for device {deviceId}");
 
-                return new OrderReservationResult { ReservationStatus = PosTicketReservationEnum.ReservationGranted };
+                return new OrderReservationResult { ReservationStatus = PosTicketReservationEnum.ReservationGranted, Sale = order.OrderData };
             }
             catch (Exception ex)
             {
