@@ -45,8 +45,13 @@ public class SellingTests
 
     static Sale NewSale(Till till) => new(0, 4, "Anna", till.GlobalState.ShiftId, till.GlobalState.LocationId, till.GlobalState.DeviceId, 1, 4);
 
-    static async Task<bool> Scan(Pos pos, Sale sale, string barcode) =>
-        await new ItemBarcodeHandler(pos.Get<ILogService>(), pos.Get<AddItemService>()).Handle(barcode, sale);
+    /// <summary>A scan as the sale screen hands it on: through the barcode processor's chain (promotion trigger, receipt, boarding pass, order, loyalty card, item).</summary>
+    static async Task<bool> Scan(Pos pos, Sale sale, string barcode)
+    {
+        var processor = pos.Get<BarcodeProcessorService>();
+        processor.PrepareChain(pos.Get<AirportSaleViewModel>(), pos.Get<SaleViewModel>());
+        return await processor.Handle(barcode, sale);
+    }
 
     static async Task Login(Pos pos) => Assert.Null(await pos.Get<LoginService>().LoginAsync("1234"));
 
