@@ -76,6 +76,7 @@ public sealed class Pos : IDependencyBuilder
         _container.Register<IUserRepository, UserRepository>(Lifestyle.Singleton);
         _container.Register<IItemFormSchemaRepository, ItemFormSchemaRepository>(Lifestyle.Singleton);
         _container.Register<IReceiptConfigurationRepository, ReceiptConfigurationRepository>(Lifestyle.Singleton);
+        _container.Register<IPosTicketProcessorStateRepository, PosTicketProcessorStateRepository>(Lifestyle.Singleton);
         // the services the sale flow takes by interface, one each, as 008's DependencyBuilder registers them
         foreach (var (service, implementation) in new[]
                  {
@@ -86,7 +87,7 @@ public sealed class Pos : IDependencyBuilder
                      (typeof(ITransactionDescriptor), typeof(TransactionDescriptor)), (typeof(IAppMessageService), typeof(AppMessageService)),
                      (typeof(IBusyService), typeof(BusyService)), (typeof(IBusyViewModel), typeof(BusyViewModel)),
                      (typeof(IInvoicePrinterService), typeof(InvoicePrinterService)), (typeof(IUsbDrawerService), typeof(SimpleDrawerService)),
-                     (typeof(SaleViewModel), typeof(SaleViewModel)),
+                     (typeof(SaleViewModel), typeof(SaleViewModel)), (typeof(IPosTicketProcessService), typeof(PosTicketProcessService)),
                  })
         {
             _services[service] = implementation;

@@ -157,7 +157,6 @@ public class SellingTests
         await using var _ = till;
         using var __ = pos;
         pos.Get<IActionHandlerManager>().Register(pos.Get<LimitReprintTo1ActionHandler>());
-        pos.Use(DispatchProxy.Create<IPosTicketProcessService, Uploaded>()); // the ticket upload (issue 13's PosTicketProcessService) is done by hand below
         ((Alvono.Forms.Services.NavigationService)pos.Get<INavigationService>()).RegisterView<SplitCartPage, ViewModels.Dialogs.SplitCartDialogViewModel>(Alvono.Forms.Enums.RoutingViewTypeEnum.PushModalAsync);
         var records = pos.Get<IPosTicketRecordRepository>();
         var types = PaymentType.GetPaymentTypes();
@@ -173,9 +172,8 @@ public class SellingTests
             await pos.Get<PaymentService>().PayAndValidate(sale, types[0], types, 2.50m, 2.50m);
             stored = await pos.Get<PayService>().StoreAndPrintAsync(sale, false);
 
-            var ticket = records.GetByGuid(sale.Guid).Ticket();
-            Assert.True((await till.Get<BosApiService>().Store(ticket)).Success); // uploaded to the back office, as the till's uploader does
-            barcode = pos.Get<ITransactionDescriptor>().CreateBarcode(ticket);
+            await pos.Get<IPosTicketProcessService>().Process(); // the background job uploads the stored tickets to the back office
+            barcode = pos.Get<ITransactionDescriptor>().CreateBarcode(records.GetByGuid(sale.Guid).Ticket());
 
             await pos.Get<ReprintService>().ReprintLastSale();
             await pos.Get<ReprintService>().ReprintLastSale();
@@ -212,7 +210,7 @@ public class SellingTests
             await Scan(pos, sale, Cola);
             await pos.Get<PaymentService>().PayAndValidate(sale, PaymentType.Cash(), PaymentType.GetPaymentTypes(), 2.50m, 2.50m);
             await pos.Get<PayService>().StoreAndPrintAsync(sale, false);
-            await till.Get<BosApiService>().Store(pos.Get<IPosTicketRecordRepository>().GetByGuid(sale.Guid).Ticket());
+            await pos.Get<IPosTicketProcessService>().Process();
             counted = await pos.Get<CashcountService>().StoreBalanceReport(TicketTypeEnum.BalanceCheck, till.GlobalState.LoggedUser, null, null);
             await pos.Get<LogoutService>().LogoutAsync();
         }, "ok");
@@ -295,12 +293,6 @@ public class SellingTests
             ok.SetBinding(Button.CommandProperty, "CloseCommand");
             Content = new StackLayout { Children = { all, ok } };
         }
-    }
-
-    /// <summary>Tells that a ticket was uploaded to the back office, as the test uploads it itself.</summary>
-    public class Uploaded : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo method, object[] args) => method.ReturnType == typeof(bool) ? true : Till.Nothing.Default(method.ReturnType);
     }
 
     /// <summary>The pin-pad factory of the device: its one EFT provider is the simulator.</summary>
