@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Alvono.Base.Base.Enums;
+using Alvono.Base.Enum;
+using Alvono.Forms.Interfaces;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.FenritixExportHandlers;

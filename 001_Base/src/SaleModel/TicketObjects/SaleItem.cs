@@ -14,7 +14,13 @@ namespace Alvono.SaleModel
         Readied = 6,
         Delivered = 7,
         ChangedAfterDelivery = 8,
-        Normal = Unknown
+        Normal = Unknown,
+        // the states 007's SearchItemViewModel filters and shows the items by
+        Available = ForSale,
+        BlockedTemporarily = 9,
+        BlockedToday = 10,
+        NotVisibleInSale = 11,
+        BlockedByMd = 12
     }
 
     public enum SaleItemTypes

@@ -29,4 +29,5 @@ namespace Lantetec.Domain.FenritixExportHandlers
     public interface ICardSchemaImportHandler : IBaseImportHandler { }
     public interface IAgeGroupImportHandler : IBaseImportHandler { }
     public interface IItemTagMapImportHandler : IBaseImportHandler { }
+    public interface IPaymentTypeImportHandler : IBaseImportHandler { }
 }

@@ -6,5 +6,8 @@ namespace Lantetec.Domain.Interfaces
     public interface IPlatformFeatures
     {
         bool IsUwp { get; }
+
+        /// <summary>Calls back every interval on the UI thread while the callback returns true (SelfClosableViewModel).</summary>
+        void StartTimer(System.TimeSpan interval, System.Func<bool> callback);
     }
 }

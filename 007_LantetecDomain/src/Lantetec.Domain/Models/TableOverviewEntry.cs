@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using Alvono.Base.PosTicket;
 using QuabeZo.Shared.Models.Orders;
-using Alvono.Base.Interfaces;
 
 namespace Lantetec.Domain.Models
 {

@@ -7,6 +7,7 @@ using Alvono.Base.Base.Enums;
 using Alvono.Base.Common.Enums;
 using Alvono.Base.Extensions;
 using Alvono.Forms;
+using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.Models;
 using Lantetec.Domain.Interfaces;

@@ -19,6 +19,7 @@ using QuabeZo.Shared.Models;
 using QuabeZo.Shared.Models.Loyalty;
 using QuabeZo.Shared.Models.Orders;
 using System.Net.Http.Formatting;
+using System.Threading;
 using System.Threading.Tasks;
 using Alvono.Forms.Services;
 using Alvono.Base.ApiComunication;
@@ -106,6 +107,20 @@ namespace Lantetec.Domain.Services
                 using (await fenritixClient.SendAsync(request)) { }
                 _httpClient = null;
             }
+        }
+
+        public async Task UploadStream(Stream file, string fileName, CancellationToken token)
+        {
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, $"api/mobile/uploadMobileDatabase?fileName={Uri.EscapeDataString(fileName)}");
+            request.Content = new StreamContent(file);
+            _httpClient = null;
+            var fenritixClient = await GetHttpClient();
+            fenritixClient.Timeout = TimeSpan.FromMinutes(20);
+            using (var response = await fenritixClient.SendAsync(request, token))
+            {
+                response.EnsureSuccessStatusCode();
+            }
+            _httpClient = null;
         }
 
         public async Task<bool> DisableDevice(int deviceId)

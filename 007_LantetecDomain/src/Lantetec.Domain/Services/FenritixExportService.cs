@@ -35,6 +35,7 @@ namespace Lantetec.Domain.Services
         private readonly IPackageDepositImportHandler _packageDepositImportHandler;
         private readonly ICardSchemaImportHandler _cardSchemaImportHandler;
         private readonly IAgeGroupImportHandler _ageGroupImportHandler;
+        private readonly IPaymentTypeImportHandler _paymentTypeImportHandler;
 
         public FenritixExportService(
             IFloorImportHandler floorImportHandler,
@@ -63,7 +64,8 @@ namespace Lantetec.Domain.Services
             ILocationGroupImportHandler locationGroupImportHandler,
             IPackageDepositImportHandler packageDepositImportHandler,
             ICardSchemaImportHandler cardSchemaImportHandler,
-            IAgeGroupImportHandler ageGroupImportHandler)
+            IAgeGroupImportHandler ageGroupImportHandler,
+            IPaymentTypeImportHandler paymentTypeImportHandler)
         {
             _floorImportHandler = floorImportHandler;
             _deviceImportHandler = deviceImportHandler;
@@ -92,6 +94,7 @@ namespace Lantetec.Domain.Services
             _packageDepositImportHandler = packageDepositImportHandler;
             _cardSchemaImportHandler = cardSchemaImportHandler;
             _ageGroupImportHandler = ageGroupImportHandler;
+            _paymentTypeImportHandler = paymentTypeImportHandler;
         }
 
         public void SubscribeEvents(Action<SynchronizeProgressEventArgs> onProgress)
@@ -122,6 +125,7 @@ namespace Lantetec.Domain.Services
             _packageDepositImportHandler.OnProgressEvent += onProgress;
             _cardSchemaImportHandler.OnProgressEvent += onProgress;
             _ageGroupImportHandler.OnProgressEvent += onProgress;
+            _paymentTypeImportHandler.OnProgressEvent += onProgress;
         }
 
         public void UnsubscribeEvents(Action<SynchronizeProgressEventArgs> onProgress)
@@ -152,6 +156,7 @@ namespace Lantetec.Domain.Services
             _packageDepositImportHandler.OnProgressEvent -= onProgress;
             _cardSchemaImportHandler.OnProgressEvent -= onProgress;
             _ageGroupImportHandler.OnProgressEvent -= onProgress;
+            _paymentTypeImportHandler.OnProgressEvent -= onProgress;
         }
 
         public void ProcessInsertOrUpdateRecords(List<IImportResultItem> fenritixExports, long lastImportedId, bool isInitialImport)
@@ -183,6 +188,7 @@ namespace Lantetec.Domain.Services
             _packageDepositImportHandler.HandleInsertOrUpdate(fenritixExports, lastImportedId, isInitialImport);
             _cardSchemaImportHandler.HandleInsertOrUpdate(fenritixExports, lastImportedId, isInitialImport);
             _ageGroupImportHandler.HandleInsertOrUpdate(fenritixExports, lastImportedId, isInitialImport);
+            _paymentTypeImportHandler.HandleInsertOrUpdate(fenritixExports, lastImportedId, isInitialImport);
         }
 
         public void ProcessDeleteRecords(List<IImportResultItem> fenritixExports, long lastImportedId)
@@ -213,6 +219,7 @@ namespace Lantetec.Domain.Services
             _packageDepositImportHandler.HandleDelete(fenritixExports, lastImportedId);
             _cardSchemaImportHandler.HandleDelete(fenritixExports, lastImportedId);
             _ageGroupImportHandler.HandleDelete(fenritixExports, lastImportedId);
+            _paymentTypeImportHandler.HandleDelete(fenritixExports, lastImportedId);
         }
     }
 }

@@ -117,6 +117,7 @@ namespace Lantetec.Domain.Services
             db.CreateTable<OrderLineDevice>();
             db.CreateTable<CardSchema>();
             db.CreateTable<AgeGroup>();
+            db.CreateTable<DbPaymentType>();
             db.CreateTable<NavigationMenu.NavigationMenu>();
             db.Execute("update Item set MenuOrder = ? where MenuOrder is null", 10000);
             db.Execute("update ItemGroup set MenuOrder = ? where MenuOrder is null", 10000);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Alvono.Forms.CommandBase;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.ViewModels.Modal;
@@ -12,7 +11,6 @@ using Xamarin.Forms;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Data.Partial;
 using Lantetec.Domain.Interfaces;
-using Lantetec.Extensions;
 
 namespace Lantetec.Domain.ViewModels
 {
@@ -68,18 +66,18 @@ namespace Lantetec.Domain.ViewModels
                 .Select(x => ConvertStatusToString(x)));
             Statuses.Insert(0, null);
 
-            OkCommand = commandFactory.CreateCommand<SearchItemViewModel>(nameof(Ok),
+            OkCommand = commandFactory.CreateCommand<SearchItemViewModel>("Ok",
                 param =>
                 {
                     var si = (SaleItemViewModel)param;
-                    if (si.SaleItem?.SaleItemStatus == SaleItemStatus.BlockedByMd)
+                    if (si.SaleItem?.SaleItemStatus != SaleItemStatus.BlockedByMd)
                     {
-                        Result = _itemRepository.Get(si.SaleItem.ItemId).ToDomain();
+                        Result = new SaleItemViewModel(_itemRepository.Get(si.SaleItem.ItemId).ToDomain());
                         CloseCommand.Execute(true);
                     }
                 });
 
-            ItemInfoCommand = commandFactory.CreateCommand<SearchItemViewModel>(nameof(ItemInfo),
+            ItemInfoCommand = commandFactory.CreateCommand<SearchItemViewModel>("ItemInfo",
                 async itemId =>
                 {
                     var saleLineInfo = new SaleLineInfoViewModel(Items.First(x => x.SaleItem.ItemId == (long)itemId).SaleItem,
@@ -97,7 +95,7 @@ namespace Lantetec.Domain.ViewModels
                     await dialogService.ShowModalPage<SaleLineInfoViewModel>(saleLineInfo);
                 });
 
-            SearchCommand = commandFactory.CreateCommand<SearchItemViewModel>(nameof(Search),
+            SearchCommand = commandFactory.CreateCommand<SearchItemViewModel>("Search",
                 async () =>
                 {
                     try
@@ -122,8 +120,8 @@ namespace Lantetec.Domain.ViewModels
                         await busyService.BusyCallOnMainThread(async () =>
                         {
                             var items = await _itemRepository.SearchItems(favorites: favorites,
-                                sendToKitchen: sendToKitchen,
-                                searchText: searchText,
+                                sendToKitchenScreen: sendToKitchen,
+                                search: searchText,
                                 status,
                                 20);
 
@@ -330,7 +328,7 @@ namespace Lantetec.Domain.ViewModels
                     SaleItemViewModel selectedItem = Items.FirstOrDefault(x => x.SaleItem.ItemId == itemStockDto.ItemId);
                     if (selectedItem != null)
                     {
-                        selectedItem.Quantity = itemStockDto.Qty;
+                        selectedItem.Quantity = itemStockDto.Quantity;
                     }
                 }
             }

@@ -1,4 +1,7 @@
 namespace Lantetec.Domain.ViewModels {
+    using Alvono.Forms;
+    using Alvono.Forms.Interfaces;
+    using Alvono.Forms.Localization;
     using Alvono.Forms.ViewModels.Modal;
     using System;
     using System.Threading.Tasks;  

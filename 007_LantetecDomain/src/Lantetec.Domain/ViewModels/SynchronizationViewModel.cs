@@ -79,8 +79,9 @@ namespace Lantetec.Domain.ViewModels
             {
                 _globalState.SynchronizationStateChanged -= HandleOnSynchronizationStateChanged;
 
+                // the main POS's home screen (HomeViewModel) is not in this build: back to the page that started the sync
                 BeginInvokeOnMainThread(
-                    async () => await _navigationService.NavigateAsync<HomeViewModel>());
+                    async () => await _navigationService.GoBackAsync());
             }
 
             TotalRecords = progress.Total;

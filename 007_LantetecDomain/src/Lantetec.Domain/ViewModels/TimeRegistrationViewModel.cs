@@ -40,6 +40,14 @@ namespace Lantetec.Domain.ViewModels
         private TileMenuSource _options;
         private User _user;
 
+        public TimeRegistrationViewModel(ILocalizer localizer, IDialogService dialogService, IGlobalState globalState, IPosTicketStorage posTicketStorage)
+        {
+            _localizer = localizer;
+            _dialogService = dialogService;
+            _globalState = globalState;
+            _posTicketStorage = posTicketStorage;
+        }
+
         public TileMenuSource Options
         {
             get => _options;
@@ -89,7 +97,7 @@ namespace Lantetec.Domain.ViewModels
             var ticket =
                 new PosTicket(ticketTypeEnum, 0, _globalState.ShiftId, user.Id, user.Name, _globalState.CompanyId, _globalState.LocationId, _globalState.DeviceId, _globalState.Location.Number, user.Number);
 
-            var timeClock = new PosTicketTimeClock(user.Id, user.Name, user.Number, PosTicketTimeClock.ClockTypeFrom(ticketTypeEnum), reported: false);
+            var timeClock = new PosTicketTimeClock(user.Id, user.Name, user.Number, PosTicketTimeClock.ClockTypeFrom(ticketTypeEnum));
             ticket.Objects.Add(timeClock);
 
             var result = await _posTicketStorage.StorePosTicket(ticket);

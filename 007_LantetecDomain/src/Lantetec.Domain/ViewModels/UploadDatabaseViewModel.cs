@@ -4,9 +4,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Alvono.Forms.ViewModels.Base;
+using Alvono.Forms;
+using Alvono.Forms.Interfaces;
+using Alvono.Forms.Localization;
 using Alvono.Forms.ViewModels.Modal;
 using Lantetec.Domain.Interfaces;
-using Lantetec.Domain.Services.BosApi;
+using Lantetec.Domain.Services;
 
 namespace Lantetec.Domain.ViewModels
 {

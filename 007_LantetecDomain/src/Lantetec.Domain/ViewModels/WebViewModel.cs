@@ -1,4 +1,6 @@
 using System.Windows.Input;
+using Alvono.Forms;
+using Alvono.Forms.Interfaces;
 using Alvono.Forms.ViewModels.Base;
 using Lantetec.Domain.Interfaces;
 

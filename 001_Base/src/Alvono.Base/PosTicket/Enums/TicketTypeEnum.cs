@@ -323,6 +323,8 @@ namespace Alvono.Base.PosTicket.Enums
         ReceiptOut = SaleInfo,
         KitchenOutAndSale = KitchenPrint,
         PrintTickets = AccessTicketsPrinted,
+        ClockIn = TimeClockIn,
+        ClockOut = TimeClockOut,
 
         /// <summary>
         /// Ticket generated when a card payment is returned on its own, without its sale

@@ -1023,6 +1023,7 @@ namespace Alvono.Base.Base.Enums
     PayOnAccount = 25,
     PayOnInvoice = 26,
     TimeClockBreak = 24,
+    UseTimeBreaks = TimeClockBreak, // the name 007's TimeRegistrationViewModel gives it
     SaleRemark = 27,
     KitchenPrint = 28,
     Proforma = 29,
@@ -1384,6 +1385,7 @@ namespace Alvono.Base.Common.Enums
     Fiskaly,
     SRV4POS,
     ServerCall = SRV4POS,
+    AlvonoSe = SRV4POS, // the Swedish control unit, as 007's AboutViewModel names it
   }
 } // end namespace
 

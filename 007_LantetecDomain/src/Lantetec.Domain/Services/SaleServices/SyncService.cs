@@ -37,6 +37,15 @@ namespace Lantetec.Domain.Services.SaleServices
             _synchronizeServiceTask = synchronizeServiceTask;
         }
 
+        /// <summary>Schedules the till's background jobs; each runs once it is started (Sync, or StartJob by its name).</summary>
+        public void Schedule()
+        {
+            _backgroundJobManager.ScheduleAsyncJob("SynchronizeServiceTask", () => _synchronizeServiceTask.Start(), start: false);
+            _backgroundJobManager.ScheduleAsyncJob("IPosTicketProcessService", () => _posTicketProcessService.Process(), start: false);
+            _backgroundJobManager.ScheduleAsyncJob("ITicketBarcodeRangeService", () => _ticketBarcodeRangeService.Import(), start: false);
+            _backgroundJobManager.ScheduleAsyncJob("ITransactionCleanupService", () => _transactionCleanupService.CleanupAsync(), start: false);
+        }
+
         public void Resync()
         {
             _backgroundJobManager.TriggerJob("SynchronizeServiceTask");

@@ -9,7 +9,7 @@ using Alvono.Forms.Localization;
 using Alvono.Forms.ViewModels.Modal;
 using Lantetec.Domain.Enums;
 using Lantetec.Domain.Interfaces;
-using Lantetec.Domain.Services.HomeServices;
+using Lantetec.Domain.Services;
 
 namespace Lantetec.Domain.ViewModels
 {
