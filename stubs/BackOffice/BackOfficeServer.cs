@@ -19,6 +19,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
         ("users", 1, "Id"), ("itemGroups", 3, "ItemGroupId"), ("itemSubGroups", 4, "ItemSubGroupId"), ("itemBrands", 5, "ItemBrandId"),
         ("itemTags", 6, "ItemTagId"), ("locations", 10, "Id"), ("vatGroups", 21, "VatGroupId"), ("currencies", 24, "CurrencyId"),
         ("priceLines", 28, "Id"), ("loyaltyCardSchemas", 35, "SchemaId"), ("ageGroups", 36, "Id"), ("items", 2, "ItemId"),
+        ("paymentTypes", 37, "Id"),
     ];
 
     readonly WebApplication _app;
@@ -62,6 +63,7 @@ public sealed class BackOfficeServer : IAsyncDisposable
         var server = new BackOfficeServer(builder.Build(), JsonNode.Parse(File.ReadAllText(seedFile)).AsObject());
         server.MapRoutes();
         server.MapKitchenScreenRoutes();
+        server.MapDatabaseUploadRoutes();
         await server._app.StartAsync();
         server.Url = server._app.Urls.First() + "/";
         return server;
@@ -232,6 +234,33 @@ public sealed class BackOfficeServer : IAsyncDisposable
             ["DefaultUserId"] = device["defaultUserId"]?.DeepClone(), ["Guid"] = Guid.NewGuid(),
             ["LocationId"] = location["Id"]?.DeepClone(), ["LocationName"] = location["Name"]?.DeepClone(),
             ["CompanySettings"] = company["settings"]?.DeepClone() ?? new JsonObject(),
+        });
+    }
+
+    // The customers a till searches (SearchCustomerViewModel) by a part of their name, number or e-mail; and a till's database
+    // sent for support (UploadDatabaseViewModel): its chunks, in order, appended to the file of that name in UploadFolder.
+    public string UploadFolder { get; } = Path.Combine(Path.GetTempPath(), "backoffice-uploads-" + Guid.NewGuid().ToString("N"));
+
+    void MapDatabaseUploadRoutes()
+    {
+        _app.MapPost("/customers/search", (HttpRequest request, JsonObject query) => Authorized(request, () =>
+        {
+            var term = (string)query["SearchTerm"] ?? "";
+            return Results.Json((_seed["customers"] as JsonArray ?? []).OfType<JsonObject>()
+                .Where(c => new[] { "Name", "Number", "Email" }.Any(f => c[f]?.ToString().Contains(term, StringComparison.OrdinalIgnoreCase) == true)).ToList());
+        }));
+        _app.MapPost("/api/mobile/uploadMobileDatabase", async (HttpRequest request, string fileName) =>
+        {
+            if (!_devicesByToken.ContainsKey(request.Headers["ApiToken"].ToString()))
+            {
+                return Results.Unauthorized();
+            }
+            Directory.CreateDirectory(UploadFolder);
+            await using (var file = new FileStream(Path.Combine(UploadFolder, Path.GetFileName(fileName)), FileMode.Append))
+            {
+                await request.Body.CopyToAsync(file);
+            }
+            return Results.Ok();
         });
     }
 

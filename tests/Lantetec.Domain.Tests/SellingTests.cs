@@ -26,7 +26,7 @@ public class SellingTests
 {
     const string Cola = "8710000000010", Coffee = "8710000000011";
 
-    static async Task<(Till Till, Pos Pos)> SyncedTill()
+    internal static async Task<(Till Till, Pos Pos)> SyncedTill()
     {
         var till = await Till.Start();
         Assert.True((await BackOfficeSyncTests.Activate(till)).Success);

@@ -15,6 +15,7 @@ using Lantetec.Domain.Services.SaleServices;
 using Lantetec.Ticketstorage.Interfaces;
 using Lantetec.Domain.Sync;
 using SimpleInjector;
+using Lantetec.Domain.Interfaces.FenritixExportHandlers;
 
 namespace Lantetec.Domain.Tests;
 
@@ -106,6 +107,7 @@ public sealed class Till : IAsyncDisposable
         c.Register<IPackageDepositImportHandler, PackageDepositImportHandler>(Lifestyle.Singleton);
         c.Register<ICardSchemaImportHandler, CardSchemaImportHandler>(Lifestyle.Singleton);
         c.Register<IAgeGroupImportHandler, AgeGroupImportHandler>(Lifestyle.Singleton);
+        c.Register<IPaymentTypeImportHandler, PaymentTypeImportHandler>(Lifestyle.Singleton);
         c.Register<ParkingService>(Lifestyle.Singleton);
         c.Register<IOrderImportHandler, OrderImportHandler>(Lifestyle.Singleton);
     }
@@ -141,12 +143,19 @@ public sealed class Till : IAsyncDisposable
     public class GlobalStateValues : DispatchProxy
     {
         readonly Dictionary<string, object> _values = new();
+        EventHandler<Lantetec.Domain.Models.SyncProgress> _synchronizationStateChanged;
 
         public void Set(string name, object value) => _values[name] = value;
 
         protected override object Invoke(MethodInfo method, object[] args)
         {
             var name = method.Name.StartsWith("get_") || method.Name.StartsWith("set_") ? method.Name[4..] : method.Name;
+            switch (method.Name) // the sync's progress, to those who follow it
+            {
+                case "add_SynchronizationStateChanged": _synchronizationStateChanged += (EventHandler<Lantetec.Domain.Models.SyncProgress>)args[0]; return null;
+                case "remove_SynchronizationStateChanged": _synchronizationStateChanged -= (EventHandler<Lantetec.Domain.Models.SyncProgress>)args[0]; return null;
+                case nameof(IGlobalState.RaiseSynchronizationStateChanged): _synchronizationStateChanged?.Invoke(this, (Lantetec.Domain.Models.SyncProgress)args[0]); return null;
+            }
             if (method.Name.StartsWith("set_") || method.Name == nameof(IGlobalState.SetApiToken))
             {
                 _values[name.Replace("Set", "")] = args[0];

@@ -30,7 +30,7 @@ namespace Lantetec.Domain.Services
             var logToFile = _globalStateConfig.GetDefaultValue<bool>("LogToFile", false);
             if (logToFile)
             {
-                loggerConfiguration.WriteTo.File(_logDirectory, outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level}] [{SourceContext}] {Message}{NewLine}{Exception}");
+                loggerConfiguration.WriteTo.File(System.IO.Path.Combine(_logDirectory, "log.txt"), outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level}] [{SourceContext}] {Message}{NewLine}{Exception}");
             }
 
             return loggerConfiguration;

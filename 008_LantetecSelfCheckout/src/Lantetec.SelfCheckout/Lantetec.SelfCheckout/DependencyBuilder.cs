@@ -34,6 +34,7 @@ using TransactionStorage = Lantetec.Ticketstorage;
 using Lantetec.Ticketstorage.Interfaces;
 using Lantetec.Ticketstorage.Services;
 using Lantetec.Domain.Ticketing;
+using Lantetec.Domain.Interfaces.FenritixExportHandlers;
 
 namespace Lantetec.SelfCheckout
 {
@@ -221,6 +222,7 @@ namespace Lantetec.SelfCheckout
             _builder.Register<IPackageDepositImportHandler, PackageDepositImportHandler>(Lifestyle.Singleton);
             _builder.Register<ICardSchemaImportHandler, CardSchemaImportHandler>(Lifestyle.Singleton);
             _builder.Register<IAgeGroupImportHandler, AgeGroupImportHandler>(Lifestyle.Singleton);
+            _builder.Register<IPaymentTypeImportHandler, PaymentTypeImportHandler>(Lifestyle.Singleton);
 
             _builder.Register<ILocalOrderService, LocalOrderService>(Lifestyle.Singleton);
             _builder.Register<ITransactionCleanupService, TransactionCleanupService>(Lifestyle.Singleton);
