@@ -237,6 +237,28 @@ public class ViewModelTests
     }
 
     [Fact]
+    public async Task TheTillMovesToAnotherLocationOfTheCompanyOnlyWhileTheSaleIsEmpty()
+    {
+        var (till, pos) = await SellingTests.SyncedTill();
+        await using var _ = till;
+        using var __ = pos;
+        pos.Get<IRepository<Location>>().Add(new Location { Id = 2, Number = 2, Name = "Station square", CompanyId = 1 });
+        var locations = pos.Get<LocationService>();
+        var moved = new List<bool>();
+
+        var output = pos.Run(async () =>
+        {
+            moved.Add(await locations.ChangeLocation()); // a sale has lines
+            till.GlobalState.IsEnabledChangeLocation = true;
+            moved.Add(await locations.ChangeLocation());
+        }, "ok", "tap 2 Station square");
+
+        Assert.Equal(new[] { false, true }, moved);
+        Assert.Contains("ChangeLocationNotAllowed", output);
+        Assert.Equal((2, "Station square"), (till.GlobalState.LocationId, till.GlobalState.LocationName));
+    }
+
+    [Fact]
     public async Task TheLogServiceWritesItsFileWhileTheSeqServerDoesNotAnswer()
     {
         var folder = Path.Combine(Path.GetTempPath(), "log-" + Guid.NewGuid().ToString("N"));
