@@ -9,5 +9,7 @@ namespace Lantetec.Domain.Interfaces
 
         /// <summary>Shows a PDF file (an invoice) in the platform's viewer.</summary>
         System.Threading.Tasks.Task OpenPdfAsync(string path);
+        /// <summary>Calls back every interval on the UI thread while the callback returns true (SelfClosableViewModel).</summary>
+        void StartTimer(System.TimeSpan interval, System.Func<bool> callback);
     }
 }

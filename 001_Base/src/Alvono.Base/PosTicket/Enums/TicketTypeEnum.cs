@@ -324,6 +324,8 @@ namespace Alvono.Base.PosTicket.Enums
         KitchenOutAndSale = KitchenPrint,
         PrintTickets = AccessTicketsPrinted,
         FinishOrderWithoutPayment = StoppedTransaction,
+        ClockIn = TimeClockIn,
+        ClockOut = TimeClockOut,
 
         /// <summary>
         /// Ticket generated when a card payment is returned on its own, without its sale
