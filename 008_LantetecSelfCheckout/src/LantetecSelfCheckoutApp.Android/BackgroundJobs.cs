@@ -16,5 +16,12 @@ namespace Lantetec.SelfCheckout
             _posTicketProcessService = posTicketProcessService;
             _synchronizeServiceTask = synchronizeServiceTask;
         }
+
+        /// <summary>Schedules the sync (the job that SyncService triggers by its name) and the upload of stored tickets.</summary>
+        public void Initialize()
+        {
+            _backgroundManager.ScheduleAsyncJob(nameof(SynchronizeServiceTask), () => _synchronizeServiceTask.Start(), start: false);
+            _backgroundManager.ScheduleAsyncJob(nameof(IPosTicketProcessService), () => _posTicketProcessService.Process(), intervalSeconds: 30);
+        }
     }
 }

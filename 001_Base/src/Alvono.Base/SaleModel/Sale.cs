@@ -95,6 +95,8 @@ namespace Alvono.SaleModel
         public OfflineTransactionData OfflineTransactionData { get; set; }
         public PosTicketOrderInfo PosTicketOrderInfo { get; set; }
         public PosTicketFlightInfo PosTicketFlightInfo { get; set; }
+
+        public bool HasFlightInfo => PosTicketFlightInfo != null;
         public Customer Customer { get; set; }
         public SaleDiscountEngineCard Card { get; set; }
         public PosTicketLoyaltyCard PosLoyaltyCard { get; set; }
@@ -130,6 +132,9 @@ namespace Alvono.SaleModel
                 RaisePropertyChanged(nameof(SelectedSaleLine));
             }
         }
+
+        /// <summary>Tells the views that the selected line changed (when it was set on the line instance itself).</summary>
+        public void OnSelectedSaleLineChanged() => RaisePropertyChanged(nameof(SelectedSaleLine));
 
         /// <summary>The refunded transaction, when this sale refunds another one.</summary>
         public Refund Refund

@@ -1,3 +1,4 @@
+using VeltaZa.Common.Models.VeltaZa.Enums;
 using SQLite;
 
 namespace Lantetec.Domain.Data
@@ -12,5 +13,7 @@ namespace Lantetec.Domain.Data
         public string Name { get; set; }
 
         public int CompanyId { get; set; }
+
+        public LocationType LocationType { get; set; }
     }
 }

@@ -4,6 +4,8 @@ namespace Lantetec.Domain.Enums {
         BarcodeScanned,
         ResetHome,
         Reload,
-        Notification
+        Notification,
+        Barcode = BarcodeScanned, // the scan that the self-checkout's sale page takes
+        FlightInfoRead = BarcodeScanned // the boarding pass scanned on the self-checkout's idle page
     }
 }

@@ -1,6 +1,7 @@
 namespace Lantetec.Domain.Enums {
     public enum SyncTypeEnum {
         VeltaZa,
-        FenritixOffice
+        FenritixOffice,
+        Time
     }
 }

@@ -26,6 +26,14 @@ namespace Lantetec.Domain.Extensions
             globalState.OrderNumberPrinting = registration.OrderNumberPrintingPolicy;
         }
 
+        /// <summary>Points the configuration's defaults (back-office address and the like) at the environment of the
+        /// activation code, and keeps that environment for the next start.</summary>
+        public static void ReplaceDefaultValuesFromEnvironmentConfig(this IGlobalState globalState, IGlobalStateConfig globalStateConfig, string environment)
+        {
+            globalStateConfig.ReplaceDefaultValuesFromEnvironmentConfig(environment);
+            globalState.Environment = environment;
+        }
+
         /// <summary>Forgets the activation: no token, and the registration's values and the sync position back to their defaults.</summary>
         public static async Task ClearGlobalState(this IGlobalState globalState, bool deactivated = false)
         {

@@ -7,6 +7,7 @@ using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.Forms.ViewModels.Base;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Extensions;
 using Lantetec.Domain.Interfaces;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Alvono.Base.Model.Payment;
 using Alvono.Base.PosTicket;
 using Alvono.Forms;
 using Alvono.Forms.Interfaces;

@@ -6,8 +6,6 @@ using Alvono.Forms.Interfaces;
 using Alvono.SaleModel;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Models;
-using Lantetec.Domain.Models.HospitalityProduct;
-using Lantetec.Domain.PaymentDevices;
 using Lantetec.Domain.Services.SaleServices;
 
 namespace Lantetec.SelfCheckout.ViewModels

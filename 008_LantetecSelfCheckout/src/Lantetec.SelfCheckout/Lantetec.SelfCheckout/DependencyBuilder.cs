@@ -20,7 +20,6 @@ using Lantetec.Domain.Models;
 using Lantetec.Domain.Repositories;
 using Lantetec.Domain.FenritixExportHandlers;
 using Lantetec.Domain.Services;
-using Lantetec.Domain.Services.HomeServices;
 using Lantetec.Domain.Services.SaleServices;
 using Lantetec.Domain.Services.SaleServices.BarcodeProcessor;
 using Lantetec.Domain.Sync;
@@ -48,7 +47,7 @@ namespace Lantetec.SelfCheckout
             #region Registration
 
             {
-                _builder.Options.ConstructorFenritixionBehavior = new InternalConstructorFenritixionBehavior(_builder);
+                _builder.Options.ConstructorResolutionBehavior = new InternalConstructorResolutionBehavior(_builder);
                 _builder.Register<IEnumerable<IPrintService>>(() => {
                         return new List<IPrintService>() {
                                 Xamarin.Forms.DependencyService.Get<IPrintService>()
@@ -305,13 +304,13 @@ namespace Lantetec.SelfCheckout
         {
             return _builder.GetInstance<T>();
         }
-        public class InternalConstructorFenritixionBehavior : SimpleInjector.Advanced.IConstructorFenritixionBehavior
+        public class InternalConstructorResolutionBehavior : SimpleInjector.Advanced.IConstructorResolutionBehavior
         {
-            private SimpleInjector.Advanced.IConstructorFenritixionBehavior _original;
+            private SimpleInjector.Advanced.IConstructorResolutionBehavior _original;
 
-            public InternalConstructorFenritixionBehavior(Container container)
+            public InternalConstructorResolutionBehavior(Container container)
             {
-                _original = container.Options.ConstructorFenritixionBehavior;
+                _original = container.Options.ConstructorResolutionBehavior;
             }
 
             public ConstructorInfo GetConstructor(Type implementationType)

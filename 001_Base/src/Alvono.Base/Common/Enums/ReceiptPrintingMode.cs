@@ -7,6 +7,7 @@ namespace Alvono.Base.Common.Enums
         Button = 2,
         Browser = 3,
         PaymentProvider = 4,
-        Never = Button
+        Never = Button,
+        Options = Ask
     }
 }

@@ -1034,6 +1034,7 @@ namespace Alvono.Base.Base.Enums
     Orders = 35,
     LoyaltyCardPayment = 36,
     PackageDepositReturns = 37,
+    UseClubCardInSales = LoyaltyCardPayment,
   }
 } // end namespace
 
@@ -1153,6 +1154,7 @@ namespace Alvono.Base.Common.Enums
     ZalraRio,
     Altazo,
     Lanmerio,
+    None = NotSet
   }
 } // end namespace
 
@@ -1172,7 +1174,8 @@ namespace Alvono.Base.Common.Enums
   {
     Simple,
     Detailed,
-    NOTES = Detailed
+    NOTES = Detailed,
+    NumericFields = Simple
   }
 } // end namespace
 
@@ -1193,7 +1196,8 @@ namespace Alvono.Base.Common.Enums
     No,
     PerUser,
     PerShift,
-    BalanceTotal = PerShift
+    BalanceTotal = PerShift,
+    OnlyCashierAccess = PerUser
   }
 } // end namespace
 
@@ -1261,6 +1265,7 @@ namespace Alvono.Base.Common.Enums
     Phone,
     Tablet,
     Responsive,
+    Pos
   }
 } // end namespace
 
@@ -1336,7 +1341,8 @@ namespace Alvono.Base.Common.Enums
     Always,
     Ask,
     OnSignature,
-    Info
+    Info,
+    NoPrint
   }
 } // end namespace
 
@@ -1360,7 +1366,8 @@ namespace Alvono.Base.Common.Enums
     CheckDifferencePerc,
     None = No,
     AbsoluteDifference = CheckDifference,
-    PercentageDifference = CheckDifferencePerc
+    PercentageDifference = CheckDifferencePerc,
+    NeedsToBeFilled = Yes
   }
 } // end namespace
 
@@ -1428,6 +1435,7 @@ namespace Alvono.Base.Common.Enums
     No,
     All,
     Balance,
+    PrintToAll = All
   }
 } // end namespace
 
@@ -1450,7 +1458,8 @@ namespace Alvono.Base.Common.Enums
     Pin,
     None = No,
     Double = Pin,
-    Full = Select
+    Full = Select,
+    OnlyPrimaryUser = No
   }
 } // end namespace
 
@@ -1491,6 +1500,7 @@ namespace Alvono.Base.Common.Enums
     No,
     Simple,
     Full,
+    OnlyForKitchenReceipt
   }
 } // end namespace
 

@@ -24,7 +24,7 @@ namespace Lantetec.SelfCheckout.ViewModels
             ReprintService reprintService,
             SyncService syncService)
         {
-            this.CompanyAndLocationName = $"{globalState?.CompanyName} - {globalState?.LocationName ?? localizer.Translate(nameof(localizer.Unknown))}";
+            this.CompanyAndLocationName = $"{globalState?.CompanyName} - {globalState?.LocationName ?? localizer.Translate("Unknown")}";
 
             this.RefreshLastSyncInfo(globalState, localizer);
 
@@ -32,10 +32,10 @@ namespace Lantetec.SelfCheckout.ViewModels
                                                         "Exit",
                                                         async () =>
                                                         {
-                                                            if (await dialogService.Confirm(localizer.Translate(nameof(localizer.ReallyExit)),
-                                                                localizer.Translate(nameof(localizer.ClosingApplication)),
-                                                                localizer.Translate(nameof(localizer.Ok)),
-                                                                localizer.Translate(nameof(localizer.Back))))
+                                                            if (await dialogService.Confirm(localizer.Translate("ReallyExit"),
+                                                                localizer.Translate("ClosingApplication"),
+                                                                localizer.Translate("Ok"),
+                                                                localizer.Translate("Back")))
                                                             {
                                                                 System.Diagnostics.Process.GetCurrentProcess().Kill();
                                                             }
@@ -101,11 +101,11 @@ namespace Lantetec.SelfCheckout.ViewModels
 
         private void RefreshLastSyncInfo(IGlobalState globalState, ILocalizer localizer)
         {
-            string lastSyncInfo = localizer.Translate(nameof(localizer.NotSynced));
+            string lastSyncInfo = localizer.Translate("NotSynced");
 
             if (globalState.LastSyncDate != null)
             {
-                lastSyncInfo = $"{localizer.Translate(nameof(localizer.SynchronizedAt))}: " +
+                lastSyncInfo = $"{localizer.Translate("SynchronizedAt")}: " +
                     (globalState.LastSyncDate.Value.Date == DateTime.Now.Date
                         ? GlobalConstants.FormatTime(globalState.LastSyncDate.Value)
                         : GlobalConstants.FormatDateTime(globalState.LastSyncDate.Value));

@@ -13,17 +13,15 @@ using Alvono.Forms.Models;
 using Alvono.Forms.Services;
 using Lantetec.SelfCheckout.Resources;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Lantetec.Domain.Interfaces;
 using SimpleInjector;
 using Lantetec.Domain.Attributes;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Data.Sqlite;
-using Lantetec.Domain.Data.Ebs;
 using Lantetec.Domain.Enums;
 using Lantetec.Domain.Models;
 using Lantetec.Domain.Repositories;
-using Lantetec.Domain.Services.Eft;
-using Lantetec.Domain.Services.Fiscalization;
 using Lantetec.Ticketstorage;
 using Lantetec.Domain.Configuration;
 
@@ -49,7 +47,7 @@ namespace Lantetec.SelfCheckout
                             IRepository<Location> locationRepository,
                             ISecureStorage secureStorage,
                             IDeviceInfo deviceInfo,
-                            ILocalPreferences preferences)
+                            ILocalPreferences preferences) : base(settingItemRepository)
         {
             _settingItemRepository = settingItemRepository;
             _settingItemStorage = settingItemStorage;
@@ -1592,9 +1590,9 @@ namespace Lantetec.SelfCheckout
             }
         }
 
-        public Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum ReceiptBarcodeMode
+        public Alvono.Base.Base.Enums.ReceiptBarcodeEnum ReceiptBarcodeMode
         {
-            get => (Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum)GetDbValue(nameof(ReceiptBarcodeMode), (int)Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum.Qrcode);
+            get => (Alvono.Base.Base.Enums.ReceiptBarcodeEnum)GetDbValue(nameof(ReceiptBarcodeMode), (int)Alvono.Base.Base.Enums.ReceiptBarcodeEnum.QRCode);
             set
             {
                 if (ReceiptBarcodeMode == value)

@@ -12,7 +12,6 @@ using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Services;
 using Lantetec.Domain.Services.SaleServices;
 using Lantetec.Domain.Services.SaleServices.BarcodeProcessor;
-using Lantetec.SelfCheckout.ViewModels.PopUpDialogs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
