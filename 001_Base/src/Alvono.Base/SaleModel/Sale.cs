@@ -21,7 +21,7 @@ namespace Alvono.SaleModel
         private static readonly string[] TotalNames =
         {
             nameof(TotalAmount), nameof(TotalQty), nameof(TotalDiscount), nameof(TotalSaleAmount), nameof(TotalRefundAmount),
-            nameof(ReturnAmount), nameof(ReturnCount), nameof(DiscountCount), nameof(TotalPaid)
+            nameof(ReturnAmount), nameof(ReturnCount), nameof(DiscountCount), nameof(TotalPaid), nameof(TotalAmountText), nameof(TotalQtyText)
         };
 
         private ObservableCollection<SaleLine> saleLines;
@@ -165,6 +165,8 @@ namespace Alvono.SaleModel
 
         public decimal TotalAmount => SaleLines.Sum(l => l.Amount);
         public decimal TotalQty => SaleLines.Sum(l => l.Qty);
+        public string TotalAmountText => TotalAmount.FormatCurrencyString(2);
+        public string TotalQtyText => TotalQty.ToString("0.##");
         public decimal TotalDiscount => SaleLines.Sum(l => l.Discount);
         public decimal TotalSaleAmount => SaleLines.Where(l => !l.Returned && !l.Refunded).Sum(l => l.Amount);
         public decimal TotalRefundAmount => SaleLines.Where(l => l.Refunded).Sum(l => l.Amount);

@@ -126,6 +126,7 @@ namespace Lantetec.SelfCheckout
             _builder.Register<CustomerService>(Lifestyle.Singleton);
             _builder.Register<RemarkService>(Lifestyle.Singleton);
             _builder.Register<ParkingService>(Lifestyle.Singleton);
+            _builder.Register<Lantetec.Domain.Parking.IParkingProvider, Lantetec.Domain.Parking.LocalParkingProvider>(Lifestyle.Singleton);
             _builder.Register<CartService>(Lifestyle.Singleton);
             _builder.Register<AddItemService>(Lifestyle.Singleton);
             _builder.Register<OrderService>(Lifestyle.Singleton);

@@ -1,0 +1,79 @@
+using BackOffice;
+using Lantetec.SelfCheckout;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SelfCheckout.Tests
+{
+    /// <summary>The kiosk as its host starts it, on the text host, against the back-office stand-in on the address that a
+    /// local activation code maps to (localhost:62051, the local environment of Lantetec.Domain's embedded configuration).</summary>
+    public class SelfCheckoutTests
+    {
+        /// <summary>Input lines for the text host (as KitchenScreen.Tests' script): "wait &lt;text&gt;" waits until the last
+        /// screen shows the text, "gone &lt;text&gt;" until it no longer does; an action runs in between.</summary>
+        class Script : TextReader
+        {
+            readonly Queue<object> _steps;
+            readonly StringWriter _screen;
+            public Script(StringWriter screen, params object[] steps) { _screen = screen; _steps = new Queue<object>(steps); }
+
+            public override string ReadLine()
+            {
+                while (_steps.Count > 0)
+                {
+                    var step = _steps.Dequeue();
+                    if (step is Action action) { try { action(); } catch (Exception e) { _steps.Clear(); Failed = e.ToString(); } continue; }
+                    var line = (string)step;
+                    if (!line.StartsWith("wait ") && !line.StartsWith("gone ")) return line;
+                    var (text, shown) = (line.Substring(5), line.StartsWith("wait "));
+                    for (var waited = 0; waited < 30000 && Screen.Contains(text) != shown; waited += 100) Thread.Sleep(100);
+                    if (Screen.Contains(text) != shown) { _steps.Clear(); Failed = $"{line}: not so"; return "quit"; }
+                }
+                return "quit";
+            }
+
+            string Screen { get { var all = _screen.ToString(); return all.Substring(Math.Max(0, all.LastIndexOf("=== "))); } }
+            public string Failed;
+        }
+
+        // The container and the view models live in statics (DependencyBuilder.Current): one kiosk per process, so the jobs
+        // run in turn through one start.
+        [Fact]
+        public async Task Activate_sync_scan_remove_language_settings_session_timeout_cancel()
+        {
+            var data = Directory.CreateTempSubdirectory("sco").FullName;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            await using var backOffice = await BackOfficeServer.Start(62051);
+            var sessions = (Action)(() => { var s = DependencyBuilder.Current.Resolve<SessionManager>(); s.TimeoutSeconds = 1; s.CountdownSeconds = 3; });
+            var screen = new StringWriter();
+            var script = new Script(screen,
+                "wait Activation code", "type CodeEntry 09999999", "tap ActivateButton", "wait Invalid activation code.",
+                "type CodeEntry 01000099", "tap ActivateButton", "wait is not known",
+                "type CodeEntry 01000007", "tap ActivateButton", "wait === SalePage", "wait Scan your products",
+                "scan 8710000000010", "wait Cola", "scan 8710000000011", "wait Coffee", "wait 5.70",
+                "scan 8799999999999", "wait [€ 5.70]", // an unknown barcode adds nothing (SaleViewModel ignores ProcessItemBarcode's false: no message)
+                "tap netherlands.png", "wait Annuleren", "tap unitedKingdom.png", "wait Cancel",
+                "scan 26837847", "wait === SettingsPage", "wait Demo Shop", "wait Synchronized at", "back", "wait === SalePage",
+                // no input for the session's time: the sale is cancelled and the kiosk is home again, with a new sale
+                sessions, "scan 8710000000010", "wait [€ 8.20]", "wait Scan your products", "gone Cola",
+                "scan 8710000000011", "wait [€ 3.20]", (Action)(() => DependencyBuilder.Current.Resolve<SessionManager>().TimeoutSeconds = 60),
+                "tap Cancel", "wait Scan your products", "gone Coffee");
+            var (stdin, stdout) = (Console.In, Console.Out);
+            var context = SynchronizationContext.Current;
+            Console.SetIn(script);
+            Console.SetOut(TextWriter.Synchronized(screen));
+            try
+            {
+                Lantetec.SelfCheckout.Host.Program.RegisterPlatformServices();
+                TextHost.Run(() => Lantetec.SelfCheckout.Host.Program.StartScanner(new App()));
+            }
+            finally
+            {
+                Console.SetIn(stdin);
+                Console.SetOut(stdout);
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+            Assert.True(script.Failed == null, script.Failed + "\n" + screen);
+        }
+    }
+}
