@@ -37,7 +37,8 @@ namespace SelfCheckout.Tests
         }
 
         // The container and the view models live in statics (DependencyBuilder.Current): one kiosk per process, so the jobs
-        // run in turn through one start.
+        // run in turn through one start. The App's first Resolve verifies the whole container (SimpleInjector's verification on
+        // first resolve), so a registration of DependencyBuilder that cannot be built fails this test at its start.
         [Fact]
         public async Task Activate_sync_scan_remove_language_settings_session_timeout_cancel()
         {
