@@ -98,14 +98,17 @@ public sealed class Pos : IDependencyBuilder
 
     /// <summary>What the receipt printer got, a list of lines per print.</summary>
     public readonly List<List<PrintLineBase>> Printed = new();
+    /// <summary>Instances a test hands in (a service on a stand-in, a platform service), found before the container's.</summary>
+    public readonly Dictionary<Type, object> Instances = new();
 
     public T Get<T>() where T : class => (T)Resolve(typeof(T));
-    public void Use<T>(T instance) => _instances[typeof(T)] = instance;
+    public void Use<T>(T instance) => Instances[typeof(T)] = instance;
     public object Resolve(Type type)
     {
+        if (Instances.TryGetValue(type, out var instance)) return instance;
         var registration = _container.GetRegistration(type);
         if (registration != null) return registration.GetInstance();
-        if (_instances.TryGetValue(type, out var instance)) return instance;
+        if (_instances.TryGetValue(type, out var cached)) return cached;
         if (_services.TryGetValue(type, out var implementation)) return _instances[type] = Construct(implementation);
         if (type.IsInterface) return _instances[type] = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(Till.Nothing)).Invoke(null, null);
         return Construct(type);
@@ -133,13 +136,24 @@ public sealed class Pos : IDependencyBuilder
         var app = new TestApp(scenario);
         var (stdin, stdout, context) = (Console.In, Console.Out, SynchronizationContext.Current);
         var output = new StringWriter();
-        Console.SetIn(new StringReader(string.Join("\n", input) + "\n"));
+        Console.SetIn(new InputUntilDone(string.Join("\n", input) + "\n", app));
         Console.SetOut(output);
         try { TextHost.Run(app); }
         finally { Console.SetIn(stdin); Console.SetOut(stdout); SynchronizationContext.SetSynchronizationContext(context); }
         if (app.Error != null) throw new Exception(output.ToString(), app.Error);
         Assert.True(app.Done, output.ToString());
         return output.ToString();
+    }
+
+    /// <summary>The input lines, then the end of input once the scenario is over (a card payment waits on its terminal meanwhile).</summary>
+    class InputUntilDone(string text, TestApp app) : StringReader(text)
+    {
+        public override string ReadLine()
+        {
+            var line = base.ReadLine();
+            if (line == null) SpinWait.SpinUntil(() => app.Done || app.Error != null, 60000);
+            return line;
+        }
     }
 
     class TestApp : Application

@@ -50,7 +50,7 @@ namespace SelfCheckout.Tests
             var script = new Script(screen,
                 "wait Activation code", "type CodeEntry 09999999", "tap ActivateButton", "wait Invalid activation code.",
                 "type CodeEntry 01000099", "tap ActivateButton", "wait is not known",
-                "type CodeEntry 01000007", "tap ActivateButton", "wait === SalePage", "wait Scan your products",
+                "type CodeEntry 01000010", "tap ActivateButton", "wait === SalePage", "wait Scan your products",
                 "scan 8710000000010", "wait Cola", "scan 8710000000011", "wait Coffee", "wait 5.70",
                 "scan 8799999999999", "wait [€ 5.70]", // an unknown barcode adds nothing (SaleViewModel ignores ProcessItemBarcode's false: no message)
                 "tap netherlands.png", "wait Annuleren", "tap unitedKingdom.png", "wait Cancel",

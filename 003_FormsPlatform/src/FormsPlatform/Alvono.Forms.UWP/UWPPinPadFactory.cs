@@ -29,6 +29,9 @@ namespace Alvono.Forms.UWP
                         case EftProviderType.Generic:
                         case EftProviderType.IngenicoIpp320:
                         case EftProviderType.Worldline:
+                        case EftProviderType.CCV:
+                        case EftProviderType.Sepay:
+                        case EftProviderType.Adyen:
                             pinPadService = new ExternalPinPadService(logService, globalState, dialogService, localizer, eftProvider.ProviderType);
                             pinPadService.PinPadServiceName = eftProvider.Name;
                             _providers.Add(eftProvider.Name, pinPadService);
