@@ -34,7 +34,7 @@ namespace Lantetec.SelfCheckout.Host
             DependencyService.Register<ICashDrawerService, CashDrawerService>();
             DependencyService.Register<IStorageService, UwpStorageService>();
             DependencyService.Register<IConnectivity, ConnectivityService>();
-            // IPinPadFactory: 003's UWPPinPadFactory, left out of 003's build until issue 14 brings the pin-pad services it creates
+            DependencyService.Register<IPinPadFactory, UWPPinPadFactory>();
         }
 
         /// <summary>The kiosk reads barcodes from the scanner attached to the machine: each read goes to the page on screen.</summary>

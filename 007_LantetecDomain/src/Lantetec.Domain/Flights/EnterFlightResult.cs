@@ -13,6 +13,8 @@ namespace Lantetec.Domain.Flights
         /// <summary>
         /// Unknown error, make a retry and see if it works
         /// </summary>
-        Unknown = 2
+        Unknown = 2,
+        Success = Ok, // as the self-checkout's idle page names them
+        FlightNumberIncorrectFormat = Invalid
     }
 }
