@@ -39,6 +39,12 @@ namespace Alvono.Forms.ActionHandlers
             Register(new BasicActionHandler(action, handler, undo));
         }
 
+        /// <summary>The handlers that take part in a panel's action before its own work: none are registered on the till, so the panel keeps its own result.</summary>
+        public Task<ActionContextResult> ExecuteBeforeActionAsync(ActionContext context) => Task.FromResult(new ActionContextResult());
+
+        /// <summary>The handlers that take part in a panel's action after its own work: none are registered on the till.</summary>
+        public Task<ActionContextResult> ExecuteAfterActionAsync(ActionContext context) => Task.FromResult(new ActionContextResult());
+
         public async Task<ActionHandleAggregatedResult> Handle(ActionHandlerEnum action, object data = null)
         {
             var result = new ActionHandleAggregatedResult();

@@ -9,5 +9,7 @@ namespace Alvono.Forms.ActionHandlers
         Task<ActionHandleAggregatedResult> Handle(ActionHandlerEnum action, object data = null);
         void Register(ActionHandlerEnum action, Func<object, Task<ActionHandleResult>> handler, Func<object, Task<ActionHandleResult>> undo = null);
         void Register(IActionHandler handler);
+        Task<ActionContextResult> ExecuteBeforeActionAsync(ActionContext context);
+        Task<ActionContextResult> ExecuteAfterActionAsync(ActionContext context);
     }
 }

@@ -21,7 +21,7 @@ namespace Alvono.SaleModel
         private static readonly string[] TotalNames =
         {
             nameof(TotalAmount), nameof(TotalQty), nameof(TotalDiscount), nameof(TotalSaleAmount), nameof(TotalRefundAmount),
-            nameof(ReturnAmount), nameof(ReturnCount), nameof(DiscountCount), nameof(TotalPaid)
+            nameof(ReturnAmount), nameof(ReturnCount), nameof(DiscountCount), nameof(TotalPaid), nameof(TotalAmountText), nameof(TotalQtyText)
         };
 
         private ObservableCollection<SaleLine> saleLines;
@@ -95,6 +95,8 @@ namespace Alvono.SaleModel
         public OfflineTransactionData OfflineTransactionData { get; set; }
         public PosTicketOrderInfo PosTicketOrderInfo { get; set; }
         public PosTicketFlightInfo PosTicketFlightInfo { get; set; }
+
+        public bool HasFlightInfo => PosTicketFlightInfo != null;
         public Customer Customer { get; set; }
         public SaleDiscountEngineCard Card { get; set; }
         public PosTicketLoyaltyCard PosLoyaltyCard { get; set; }
@@ -131,6 +133,9 @@ namespace Alvono.SaleModel
             }
         }
 
+        /// <summary>Tells the views that the selected line changed (when it was set on the line instance itself).</summary>
+        public void OnSelectedSaleLineChanged() => RaisePropertyChanged(nameof(SelectedSaleLine));
+
         /// <summary>The refunded transaction, when this sale refunds another one.</summary>
         public Refund Refund
         {
@@ -160,6 +165,8 @@ namespace Alvono.SaleModel
 
         public decimal TotalAmount => SaleLines.Sum(l => l.Amount);
         public decimal TotalQty => SaleLines.Sum(l => l.Qty);
+        public string TotalAmountText => TotalAmount.FormatCurrencyString(2);
+        public string TotalQtyText => TotalQty.ToString("0.##");
         public decimal TotalDiscount => SaleLines.Sum(l => l.Discount);
         public decimal TotalSaleAmount => SaleLines.Where(l => !l.Returned && !l.Refunded).Sum(l => l.Amount);
         public decimal TotalRefundAmount => SaleLines.Where(l => l.Refunded).Sum(l => l.Amount);

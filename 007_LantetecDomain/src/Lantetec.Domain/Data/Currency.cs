@@ -17,6 +17,8 @@ namespace Lantetec.Domain.Data
 
         public bool IsDefault { get; set; }
 
+        public bool IsActive { get; set; } = true;
+
         public decimal RoundUnit { get; set; }
 
         /// <summary>

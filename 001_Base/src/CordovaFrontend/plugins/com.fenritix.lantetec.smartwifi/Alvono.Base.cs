@@ -1035,6 +1035,7 @@ namespace Alvono.Base.Base.Enums
     Orders = 35,
     LoyaltyCardPayment = 36,
     PackageDepositReturns = 37,
+    UseClubCardInSales = LoyaltyCardPayment,
   }
 } // end namespace
 
@@ -1156,6 +1157,7 @@ namespace Alvono.Base.Common.Enums
     ZalraRio,
     Altazo,
     Lanmerio,
+    None = NotSet
   }
 } // end namespace
 
@@ -1175,7 +1177,8 @@ namespace Alvono.Base.Common.Enums
   {
     Simple,
     Detailed,
-    NOTES = Detailed
+    NOTES = Detailed,
+    NumericFields = Simple
   }
 } // end namespace
 
@@ -1196,7 +1199,8 @@ namespace Alvono.Base.Common.Enums
     No,
     PerUser,
     PerShift,
-    BalanceTotal = PerShift
+    BalanceTotal = PerShift,
+    OnlyCashierAccess = PerUser
   }
 } // end namespace
 
@@ -1264,6 +1268,7 @@ namespace Alvono.Base.Common.Enums
     Phone,
     Tablet,
     Responsive,
+    Pos
   }
 } // end namespace
 
@@ -1339,7 +1344,8 @@ namespace Alvono.Base.Common.Enums
     Always,
     Ask,
     OnSignature,
-    Info
+    Info,
+    NoPrint
   }
 } // end namespace
 
@@ -1363,7 +1369,8 @@ namespace Alvono.Base.Common.Enums
     CheckDifferencePerc,
     None = No,
     AbsoluteDifference = CheckDifference,
-    PercentageDifference = CheckDifferencePerc
+    PercentageDifference = CheckDifferencePerc,
+    NeedsToBeFilled = Yes
   }
 } // end namespace
 
@@ -1434,6 +1441,7 @@ namespace Alvono.Base.Common.Enums
     Balance,
     PrintPolicyBoth = All,
     Balanced = Balance,
+    PrintToAll = All
   }
 } // end namespace
 
@@ -1456,7 +1464,8 @@ namespace Alvono.Base.Common.Enums
     Pin,
     None = No,
     Double = Pin,
-    Full = Select
+    Full = Select,
+    OnlyPrimaryUser = No
   }
 } // end namespace
 
@@ -1497,6 +1506,7 @@ namespace Alvono.Base.Common.Enums
     No,
     Simple,
     Full,
+    OnlyForKitchenReceipt
   }
 } // end namespace
 

@@ -68,6 +68,7 @@ namespace Lantetec.Domain.Interfaces
         List<EnumItem<Handedness>> Handednesses { get; }
         SaleModeEnum SaleMode { get; set; }
         Domain.Configuration.SolutionConfig SolutionConfig { get; }
+        BackofficeSettings Backoffice { get; }
         string ScaleDeviceName { get; set; }
         string DrawerDeviceName { get; set; }
         string KitchenPrinterDevice { get; set; }

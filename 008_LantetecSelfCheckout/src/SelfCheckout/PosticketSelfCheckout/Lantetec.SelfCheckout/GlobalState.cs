@@ -13,17 +13,15 @@ using Alvono.Forms.Models;
 using Alvono.Forms.Services;
 using Lantetec.SelfCheckout.Resources;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Lantetec.Domain.Interfaces;
 using SimpleInjector;
 using Lantetec.Domain.Attributes;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Data.Sqlite;
-using Lantetec.Domain.Data.Ebs;
 using Lantetec.Domain.Enums;
 using Lantetec.Domain.Models;
 using Lantetec.Domain.Repositories;
-using Lantetec.Domain.Services.Eft;
-using Lantetec.Domain.Services.Fiscalization;
 using Lantetec.Ticketstorage;
 using Lantetec.Domain.Configuration;
 
@@ -37,6 +35,7 @@ namespace Lantetec.SelfCheckout
         private readonly IRepository<KeyValueItem> _settingItemStorage;
         private readonly ILocalizer _localizer;
         private readonly IRepository<Location> _locationRepository;
+        private readonly IRepository<DbPaymentType> _paymentTypeRepository;
         private readonly ISecureStorage _secureStorage;
         private readonly ILocalPreferences _preferences;
 
@@ -49,8 +48,10 @@ namespace Lantetec.SelfCheckout
                             IRepository<Location> locationRepository,
                             ISecureStorage secureStorage,
                             IDeviceInfo deviceInfo,
-                            ILocalPreferences preferences)
+                            ILocalPreferences preferences,
+                            IRepository<DbPaymentType> paymentTypeRepository) : base(settingItemRepository)
         {
+            _paymentTypeRepository = paymentTypeRepository;
             _settingItemRepository = settingItemRepository;
             _settingItemStorage = settingItemStorage;
             _localizer = localizer;
@@ -1181,6 +1182,14 @@ namespace Lantetec.SelfCheckout
 
         public SolutionConfig SolutionConfig => Config.SolutionConfig;
 
+        /// <summary>The company's payment types as the sync imported them, in their menu order.</summary>
+        public BackofficeSettings Backoffice => new BackofficeSettings
+        {
+            PaymentTypes = _paymentTypeRepository.GetAll(p => p.IsActive).OrderBy(p => p.MenuOrder)
+                .Select(p => new Alvono.SaleModel.PaymentType(p.Id, p.Name, p.Category, _localizer.Translate, canCombine: p.CanCombine, canRefund: p.CanRefund))
+                .ToList()
+        };
+
         public int? ExternalPrinterId
         {
             get => GetDbValue<int?>(nameof(ExternalPrinterId), null);
@@ -1616,9 +1625,9 @@ namespace Lantetec.SelfCheckout
             }
         }
 
-        public Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum ReceiptBarcodeMode
+        public Alvono.Base.Base.Enums.ReceiptBarcodeEnum ReceiptBarcodeMode
         {
-            get => (Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum)GetDbValue(nameof(ReceiptBarcodeMode), (int)Alvono.Base.Base.Common.Enums.ReceiptBarcodeEnum.Qrcode);
+            get => (Alvono.Base.Base.Enums.ReceiptBarcodeEnum)GetDbValue(nameof(ReceiptBarcodeMode), (int)Alvono.Base.Base.Enums.ReceiptBarcodeEnum.QRCode);
             set
             {
                 if (ReceiptBarcodeMode == value)

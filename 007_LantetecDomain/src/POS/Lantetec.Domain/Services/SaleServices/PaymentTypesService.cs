@@ -5,6 +5,7 @@ using Alvono.Forms.ActionHandlers;
 using Alvono.Forms.Interfaces;
 using Alvono.Forms.Localization;
 using Alvono.SaleModel;
+using Alvono.Base.Extensions;
 using BGE= Alvono.Base.Extensions.GenericExtensions;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
