@@ -46,6 +46,7 @@ public sealed class Pos : IDependencyBuilder
     public Pos(Till till = null)
     {
         Directory.CreateDirectory(_folder);
+        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance); // the code pages (1250 for the network printer) that the Windows till has
         if (till == null)
         {
             _container.Register<IDatabaseService>(() => { var db = new MainDatabaseService(_folder); db.InitializeSqlite(); return db; }, Lifestyle.Singleton);
@@ -88,12 +89,13 @@ public sealed class Pos : IDependencyBuilder
                      (typeof(IBusyService), typeof(BusyService)), (typeof(IBusyViewModel), typeof(BusyViewModel)),
                      (typeof(IInvoicePrinterService), typeof(InvoicePrinterService)), (typeof(IUsbDrawerService), typeof(SimpleDrawerService)),
                      (typeof(SaleViewModel), typeof(SaleViewModel)), (typeof(IPosTicketProcessService), typeof(PosTicketProcessService)),
+                     (typeof(IExternalPrinterManagerService), typeof(ExternalPrinterManagerService)),
                  })
         {
             _services[service] = implementation;
         }
         _instances[typeof(IStorageService)] = DispatchProxy.Create<IStorageService, Folders>().With(f => ((Folders)(object)f).Folder = _folder);
-        _instances[typeof(IEnumerable<IPrintService>)] = new List<IPrintService> { DispatchProxy.Create<IPrintService, Printer>().With(p => ((Printer)(object)p).Printed = Printed) };
+        _instances[typeof(IEnumerable<IPrintService>)] = new List<IPrintService> { DispatchProxy.Create<IPrintService, Printer>().With(p => ((Printer)(object)p).Printed = Printed), Get<ExternalPrinterService>() };
         Get<IPosTicketRecordsDatabaseService>().InitializeSqlite("mobile-db-password");
     }
 

@@ -16,6 +16,7 @@ using Lantetec.Domain.Services;
 using Lantetec.Domain.Services.SaleServices;
 using Lantetec.Domain.Services.SaleServices.BarcodeProcessor;
 using Lantetec.Domain.ViewModels;
+using Printer;
 using Xamarin.Forms;
 
 namespace Lantetec.Domain.Tests;
@@ -78,7 +79,7 @@ public class SellingTests
     }
 
     [Fact]
-    public async Task QuantityPriceDiscountsDeleteAndRemarkChangeTheSale()
+    public async Task QuantityPriceDiscountsDeleteRemarkAndReturnChangeTheSale()
     {
         var (till, pos) = await SyncedTill();
         await using var _ = till;
@@ -102,9 +103,11 @@ public class SellingTests
             await pos.Get<CartService>().DeleteSelectedLine(sale);
             totals.Add(sale.TotalAmount);
             await pos.Get<RemarkService>().SetRemark(sale, "Table 4", new List<string>());
+            await pos.Get<ReturnService>().ReturnSaleLine(sale);
+            totals.Add(sale.TotalAmount);
         }, "ok");
 
-        Assert.Equal(new[] { 10.00m, 8.00m, 9.00m, 9.00m + 3.00m, 9.00m }, totals); // a line keeps one manual discount: the percentage replaces the price
+        Assert.Equal(new[] { 10.00m, 8.00m, 9.00m, 9.00m + 3.00m, 9.00m, -10.00m }, totals); // a line keeps one manual discount: the percentage replaces the price; a returned line counts back, at its price (the engine discounts positive quantities only)
         Assert.Equal("Table 4", sale.Remark);
         Assert.Equal("Cola", Assert.Single(sale.SaleLines).ProductTitle);
     }
@@ -252,6 +255,30 @@ public class SellingTests
         var line = Assert.Single(preview.GetObjectsOfType<PosTicketItemSale>());
         Assert.Equal(("Museum", "7012345678"), (line.Description, Assert.Single(line.TicketDetails.Barcodes)));
         Assert.Contains(pos.Printed, lines => lines.Texts().Any(t => t.Contains("Museum")));
+    }
+
+    [Fact]
+    public async Task AReceiptPrintsOnTheNetworkPrinterThatTheDeviceNames()
+    {
+        var (till, pos) = await SyncedTill();
+        await using var _ = till;
+        using var __ = pos;
+        await using var printer = await PrinterServer.Start(Path.Combine(Path.GetTempPath(), "printer-" + Guid.NewGuid().ToString("N")));
+        pos.Get<IRepository<Data.Device>>().Add(new Data.Device { Id = 50, Name = "Receipt printer", IpAddress = $"127.0.0.1:{printer.RawPort}" });
+        till.GlobalState.ExternalPrinterId = 50;
+        var sale = NewSale(till);
+
+        pos.Run(async () =>
+        {
+            await Login(pos);
+            await Scan(pos, sale, Cola);
+            await pos.Get<PaymentService>().PayAndValidate(sale, PaymentType.Cash(), PaymentType.GetPaymentTypes(), 2.50m, 2.50m);
+            await pos.Get<PayService>().StoreAndPrintAsync(sale, false);
+        });
+
+        for (var i = 0; i < 50 && !printer.Received.Contains("\u001dVB"); i++) await Task.Delay(100);
+        Assert.Contains("Cola", printer.Received);
+        Assert.EndsWith("\u001dVB\u0003", printer.Received); // partial cut after feeding 3 lines
     }
 
     /// <summary>The item search and the barcode entry as the till shows them (the main POS app's pages are not in this repository).</summary>
