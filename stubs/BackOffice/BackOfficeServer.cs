@@ -19,7 +19,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
         ("users", 1, "Id"), ("itemGroups", 3, "ItemGroupId"), ("itemSubGroups", 4, "ItemSubGroupId"), ("itemBrands", 5, "ItemBrandId"),
         ("itemTags", 6, "ItemTagId"), ("locations", 10, "Id"), ("vatGroups", 21, "VatGroupId"), ("currencies", 24, "CurrencyId"),
         ("priceLines", 28, "Id"), ("loyaltyCardSchemas", 35, "SchemaId"), ("ageGroups", 36, "Id"), ("items", 2, "ItemId"),
-        ("paymentTypes", 37, "Id"),
+        ("paymentTypes", 37, "Id"), ("airports", 29, "Id"), ("flights", 30, "Id"),
     ];
 
     readonly WebApplication _app;
@@ -255,8 +255,16 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
             ["ProxyDeviceId"] = device["proxyDeviceId"]?.DeepClone(),
             ["ProxyDeviceIp"] = (_seed["devices"] as JsonArray).OfType<JsonObject>().FirstOrDefault(d => d["id"]?.ToString() == device["proxyDeviceId"]?.ToString())?["ipAddress"]?.DeepClone(),
             ["LocationId"] = location["Id"]?.DeepClone(), ["LocationName"] = location["Name"]?.DeepClone(),
-            ["CompanySettings"] = company["settings"]?.DeepClone() ?? new JsonObject(),
+            ["CompanySettings"] = Settings(company, device),
         });
+    }
+
+    // The company's settings as one device gets them: the device's own "settings" (an airport code, ...) over the company's.
+    static JsonObject Settings(JsonObject company, JsonObject device)
+    {
+        var settings = company["settings"]?.DeepClone().AsObject() ?? new JsonObject();
+        foreach (var (name, value) in device["settings"] as JsonObject ?? []) settings[name] = value?.DeepClone();
+        return settings;
     }
 
     // The customers a till searches (SearchCustomerViewModel) by a part of their name, number or e-mail; and a till's database

@@ -66,15 +66,17 @@ namespace Xamarin.Forms
             }
         }
 
-        /// <summary>Alerts wait in turn; the one shown is answered by the next input line.</summary>
+        /// <summary>Alerts wait in turn; the one shown is answered by the next input line. On the UI thread an alert shows at
+        /// once (its caller may go on without waiting for the answer).</summary>
         static Task<bool> ShowAlert(string title, string message, string accept, string cancel)
         {
             var answer = new TaskCompletionSource<bool>();
-            Device.BeginInvokeOnMainThread(() =>
+            void Show()
             {
                 Alerts.Enqueue((Page.AlertText(title, message, accept, cancel), accept, answer));
                 if (Alerts.Count == 1) Console.WriteLine(Alerts.Peek().Text);
-            });
+            }
+            if (Device.IsInvokeRequired) Device.BeginInvokeOnMainThread(Show); else Show();
             return answer.Task;
         }
 

@@ -34,10 +34,10 @@ namespace Lantetec.Domain.Extensions
             globalState.Environment = environment;
         }
 
-        /// <summary>Forgets the activation: no token, and the registration's values and the sync position back to their defaults.</summary>
+        /// <summary>Forgets the activation: an empty token (secure storage takes no null), and the registration's values and the sync position back to their defaults.</summary>
         public static async Task ClearGlobalState(this IGlobalState globalState, bool deactivated = false)
         {
-            await globalState.SetApiToken(null);
+            await globalState.SetApiToken(string.Empty);
             foreach (var (_, to) in SharedProperties())
             {
                 to.SetValue(globalState, to.PropertyType.IsValueType ? System.Activator.CreateInstance(to.PropertyType) : null);
