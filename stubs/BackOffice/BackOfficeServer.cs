@@ -255,6 +255,8 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
             ["ProxyDeviceId"] = device["proxyDeviceId"]?.DeepClone(),
             ["ProxyDeviceIp"] = (_seed["devices"] as JsonArray).OfType<JsonObject>().FirstOrDefault(d => d["id"]?.ToString() == device["proxyDeviceId"]?.ToString())?["ipAddress"]?.DeepClone(),
             ["LocationId"] = location["Id"]?.DeepClone(), ["LocationName"] = location["Name"]?.DeepClone(),
+            // the device's card terminal: its EFT providers, and the parameters its pin pad opens the terminal with (TID)
+            ["EftProviders"] = device["eftProviders"]?.DeepClone(), ["TID"] = device["tid"]?.DeepClone(),
             ["CompanySettings"] = company["settings"]?.DeepClone() ?? new JsonObject(),
         });
     }

@@ -227,7 +227,7 @@ namespace Xamarin.Forms
                     var caption = !string.IsNullOrEmpty(button.Text) ? button.Text : button.XName ?? "button";
                     bool enabled = button.IsEnabled && button.Command?.CanExecute(button.CommandParameter) != false;
                     lines.Add($"[{OneLine(caption)}]" + (enabled ? "" : " (disabled)"));
-                    Target(button.Text);
+                    Target(button.Text, button.AutomationId);
                     break;
                 case ImageButton ib:
                     var name = ImageName(ib.Source);

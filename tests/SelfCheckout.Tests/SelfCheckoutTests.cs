@@ -1,4 +1,6 @@
 using BackOffice;
+using Lantetec.Domain.Interfaces;
+using Lantetec.Domain.Repositories;
 using Lantetec.SelfCheckout;
 using Xamarin.Forms;
 using Xunit;
@@ -45,6 +47,9 @@ namespace SelfCheckout.Tests
             var data = Directory.CreateTempSubdirectory("sco").FullName;
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             await using var backOffice = await BackOfficeServer.Start(62051);
+            await using var payPlaza = await PayPlaza.PayPlazaServer.Start(62052); // the seed's self-checkout pays on this terminal
+            string[] Receipts() => Directory.GetFiles(data, "Print_*", SearchOption.AllDirectories); // 003's PrintServiceToFile
+            Action Until(string what, Func<bool> done) => () => { if (!SpinWait.SpinUntil(done, 30000)) throw new TimeoutException(what); };
             var sessions = (Action)(() => { var s = DependencyBuilder.Current.Resolve<SessionManager>(); s.TimeoutSeconds = 1; s.CountdownSeconds = 3; });
             var screen = new StringWriter();
             var script = new Script(screen,
@@ -58,7 +63,15 @@ namespace SelfCheckout.Tests
                 // no input for the session's time: the sale is cancelled and the kiosk is home again, with a new sale
                 sessions, "scan 8710000000010", "wait [€ 8.20]", "wait Scan your products", "gone Cola",
                 "scan 8710000000011", "wait [€ 3.20]", (Action)(() => DependencyBuilder.Current.Resolve<SessionManager>().TimeoutSeconds = 60),
-                "tap Cancel", "wait Scan your products", "gone Coffee");
+                "tap Cancel", "wait Scan your products", "gone Coffee",
+                // by card on the seed's terminal (PayPlaza): 0.99 is declined (back to the sale, with the message), 3.49 approved
+                // (stored, printed, uploaded; "Paid", then home)
+                "scan 8710000000012", "wait [€ 0.99]", "tap PayButton", "wait The payment failed.", "OK", "wait === SalePage", "wait [€ 0.99]",
+                "scan 8710000000010", "wait [€ 3.49]", "tap PayButton", "wait Print the merchant copy?", "No", "wait Thank you for your purchase",
+                "wait === SalePage", "wait Scan your products", Until("receipt", () => Receipts().Length == 1),
+                // settings: the last sale printed again, a full synchronization again (from the first record)
+                "scan 26837847", "wait === SettingsPage", "tap Reprint last sale", Until("copy", () => Receipts().Length == 2),
+                "tap Synchronize again", Until("synchronized", () => DependencyBuilder.Current.Resolve<IGlobalState>().LastSyncId > 0), "back", "wait === SalePage");
             var (stdin, stdout) = (Console.In, Console.Out);
             var context = SynchronizationContext.Current;
             Console.SetIn(script);
@@ -75,6 +88,11 @@ namespace SelfCheckout.Tests
                 SynchronizationContext.SetSynchronizationContext(context);
             }
             Assert.True(script.Failed == null, script.Failed + "\n" + screen);
+            // the paid sale is in the records database and the back office has it (uploaded in the background)
+            var paid = DependencyBuilder.Current.Resolve<IPosTicketRecordRepository>().GetLastSale();
+            using var http = new HttpClient { BaseAddress = new Uri(backOffice.Url) };
+            http.DefaultRequestHeaders.Add("ApiToken", await DependencyBuilder.Current.Resolve<IGlobalState>().GetApiToken());
+            Assert.Contains(paid.Guid.ToString(), await http.GetStringAsync($"PosTicket/GetPosTicketsForRefund?transactionIdentifier=1_1_9_{paid.TicketNumber}"));
         }
     }
 }

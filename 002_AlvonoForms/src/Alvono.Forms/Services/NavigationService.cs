@@ -69,7 +69,6 @@ namespace Alvono.Forms.Services
             var viewModel = _dependencyBuilder.Resolve<TViewModel>();
             init?.Invoke(viewModel);
             var page = CreatePage(viewModel, out var viewType);
-            await viewModel.InitializeAsync();
             switch (viewType)
             {
                 case RoutingViewTypeEnum.PushModalAsync:
@@ -86,6 +85,9 @@ namespace Alvono.Forms.Services
                     Application.Current.MainPage = new NavigationPage(page);
                     break;
             }
+            // as Xamarin's view-model-first navigation does: the page is on screen while its view model starts (the kiosk's
+            // payment screen shows the total while the terminal works, then "Paid")
+            await viewModel.InitializeAsync();
         }
 
         public Task ResetNavigationStack()

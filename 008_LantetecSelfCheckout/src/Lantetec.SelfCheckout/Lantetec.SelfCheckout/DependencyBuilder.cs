@@ -63,7 +63,7 @@ namespace Lantetec.SelfCheckout
                 _builder.Register<IUsbService>(() => Xamarin.Forms.DependencyService.Get<IUsbService>(), Lifestyle.Singleton);
                 _builder.Register<IPrintConverter>(() => Xamarin.Forms.DependencyService.Get<IPrintConverter>(), Lifestyle.Singleton);
                 _builder.Register<IFileStorage>(() => Xamarin.Forms.DependencyService.Get<IFileStorage>(), Lifestyle.Singleton);
-                _builder.Register<ISalePageSettings>(() => new SalePageSettings(), Lifestyle.Singleton);
+                _builder.Register<ISalePageSettings>(() => _builder.GetInstance<IGlobalStateConfig>().GetDefaultValue(nameof(ConfigurationJSON.SalePageSettings), new SalePageSettings()), Lifestyle.Singleton);
                 _builder.Register<ICashDrawerService>(() => Xamarin.Forms.DependencyService.Get<ICashDrawerService>(), Lifestyle.Singleton);
                 _builder.Register<IStorageService>(() => Xamarin.Forms.DependencyService.Get<IStorageService>(), Lifestyle.Singleton);
 

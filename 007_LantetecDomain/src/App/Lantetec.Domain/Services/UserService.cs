@@ -42,7 +42,8 @@ namespace Lantetec.Domain.Services
         {
             if (_globalState.MultiSignOn == MultiSignOnEnum.None)
             {
-                return _globalState.LoggedUsers.FirstOrDefault();
+                // a self-checkout has no sign-on: its default user is the logged user
+                return _globalState.LoggedUsers.FirstOrDefault() ?? _globalState.LoggedUser;
             }
 
             if (_globalState.MultiSignOn == MultiSignOnEnum.Double)
