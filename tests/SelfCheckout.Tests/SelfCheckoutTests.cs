@@ -1,4 +1,5 @@
 using BackOffice;
+using Alvono.Forms.Interfaces;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Repositories;
 using Lantetec.SelfCheckout;
@@ -64,10 +65,10 @@ namespace SelfCheckout.Tests
                 sessions, "scan 8710000000010", "wait [€ 8.20]", "wait Scan your products", "gone Cola",
                 "scan 8710000000011", "wait [€ 3.20]", (Action)(() => DependencyBuilder.Current.Resolve<SessionManager>().TimeoutSeconds = 60),
                 "tap Cancel", "wait Scan your products", "gone Coffee",
-                // by card on the seed's terminal (PayPlaza): 0.99 is declined (back to the sale, with the message), 3.49 approved
-                // (stored, printed, uploaded; "Paid", then home)
+                // by card on the seed's terminal (PayPlaza): 0.99 is declined (back to the sale, with the message); a loyalty card
+                // scanned, then 3.49 approved (stored, printed, uploaded; "Paid", then home)
                 "scan 8710000000012", "wait [€ 0.99]", "tap PayButton", "wait The payment failed.", "OK", "wait === SalePage", "wait [€ 0.99]",
-                "scan 8710000000010", "wait [€ 3.49]", "tap PayButton", "wait Print the merchant copy?", "No", "wait Thank you for your purchase",
+                "scan LOY0001", "scan 8710000000010", "wait [€ 3.49]", "tap PayButton", "wait Print the merchant copy?", "No", "wait Thank you for your purchase",
                 "wait === SalePage", "wait Scan your products", Until("receipt", () => Receipts().Length == 1),
                 // settings: the last sale printed again, a full synchronization again (from the first record)
                 "scan 26837847", "wait === SettingsPage", "tap Reprint last sale", Until("copy", () => Receipts().Length == 2),
@@ -92,7 +93,11 @@ namespace SelfCheckout.Tests
             var paid = DependencyBuilder.Current.Resolve<IPosTicketRecordRepository>().GetLastSale();
             using var http = new HttpClient { BaseAddress = new Uri(backOffice.Url) };
             http.DefaultRequestHeaders.Add("ApiToken", await DependencyBuilder.Current.Resolve<IGlobalState>().GetApiToken());
-            Assert.Contains(paid.Guid.ToString(), await http.GetStringAsync($"PosTicket/GetPosTicketsForRefund?transactionIdentifier=1_1_9_{paid.TicketNumber}"));
+            var uploaded = await http.GetStringAsync($"PosTicket/GetPosTicketsForRefund?transactionIdentifier=1_1_9_{paid.TicketNumber}");
+            Assert.Contains(paid.Guid.ToString(), uploaded);
+            Assert.Contains("LOY0001", uploaded); // the loyalty card scanned into the sale
+            // the resync updated what the first sync had inserted: no record failed
+            Assert.Empty(DependencyBuilder.Current.Resolve<IRepository<Lantetec.Domain.Data.FailedImportRecord>>().GetAll());
         }
     }
 }

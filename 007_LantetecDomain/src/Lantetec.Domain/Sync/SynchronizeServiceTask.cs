@@ -199,6 +199,7 @@ namespace Lantetec.Domain.Sync
                             var importId = await ImportFor(_globalState.LastSyncId, firstRun).ConfigureAwait(false);
                             _totalCount += importId.Item1;
                             _globalState.LastSyncId = importId.Item2;
+                            _globalState.FirstRun &= !firstRun; // imported: a later sync from record 0 (a resync) updates the records, as after a restart
                         }
                         catch (Exception ex)
                         {
