@@ -3,6 +3,7 @@ using Alvono.Forms.Interfaces;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Repositories;
 using Lantetec.SelfCheckout;
+using System.Text.Json.Nodes;
 using Xamarin.Forms;
 using Xunit;
 
@@ -47,7 +48,11 @@ namespace SelfCheckout.Tests
         {
             var data = Directory.CreateTempSubdirectory("sco").FullName;
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
-            await using var backOffice = await BackOfficeServer.Start(62051);
+            // the seed, with an item whose price the terminal declines (an amount ending in 99 cents)
+            var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            seed["items"].AsArray().Add(JsonNode.Parse("""{ "ItemId": 12, "Name": "Gum", "VatGroupId": 1, "Status": 4, "CompanyId": 1, "ItemPrices": [ { "ItemPriceId": 120, "ItemId": 12, "Barcode": "8710000000012", "Price": 0.99 } ] }"""));
+            File.WriteAllText(Path.Combine(data, "seed.json"), seed.ToJsonString());
+            await using var backOffice = await BackOfficeServer.Start(62051, Path.Combine(data, "seed.json"));
             await using var payPlaza = await PayPlaza.PayPlazaServer.Start(62052); // the seed's self-checkout pays on this terminal
             string[] Receipts() => Directory.GetFiles(data, "Print_*", SearchOption.AllDirectories); // 003's PrintServiceToFile
             Action Until(string what, Func<bool> done) => () => { if (!SpinWait.SpinUntil(done, 30000)) throw new TimeoutException(what); };
