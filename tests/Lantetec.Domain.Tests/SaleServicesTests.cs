@@ -42,11 +42,13 @@ public sealed class Pos : IDependencyBuilder
     readonly Dictionary<Type, Type> _services = new();
     readonly Dictionary<Type, object> _instances = new();
 
+    // the code pages (1250 for the network printer) that the Windows till has
+    static Pos() => System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
     /// <summary>With a till: on its database synced from the back office, with its global state and back-office client.</summary>
     public Pos(Till till = null)
     {
         Directory.CreateDirectory(_folder);
-        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance); // the code pages (1250 for the network printer) that the Windows till has
         if (till == null)
         {
             _container.Register<IDatabaseService>(() => { var db = new MainDatabaseService(_folder); db.InitializeSqlite(); return db; }, Lifestyle.Singleton);

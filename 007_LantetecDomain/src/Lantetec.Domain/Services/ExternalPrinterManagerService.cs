@@ -1,11 +1,12 @@
 using System.Linq;
 using Alvono.Forms.Interfaces;
+using Alvono.SaleEngine.Services;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
 
 namespace Lantetec.Domain.Services
 {
-    /// <summary>The network receipt printer of the device: the device row that the device's ExternalPrinterId names, at "ip[:port]" (port 9100 when none is given).</summary>
+    /// <summary>The network receipt printer of the device: the device row that the device's ExternalPrinterId names, at "ip:port" (read as the kitchen printers' addresses are).</summary>
     public class ExternalPrinterManagerService : IExternalPrinterManagerService
     {
         private readonly IGlobalState _globalState;
@@ -24,8 +25,7 @@ namespace Lantetec.Domain.Services
             {
                 return (null, 0);
             }
-            var parts = address.Split(':');
-            return (parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 9100);
+            return IpFormatService.ParseIpPort(address).ToValueTuple();
         }
     }
 }
