@@ -10,33 +10,6 @@ namespace KitchenScreen.Tests
     /// that a local activation code maps to (localhost:62050); a till's order is posted to the app's server on 127.0.0.1:8088.</summary>
     public class KitchenScreenTests
     {
-        /// <summary>Input lines for the text host; "wait &lt;text&gt;" waits until the last screen shows the text, "gone &lt;text&gt;"
-        /// until it no longer does; an action runs in between.</summary>
-        class Script : TextReader
-        {
-            readonly Queue<object> _steps;
-            readonly StringWriter _screen;
-            public Script(StringWriter screen, params object[] steps) { _screen = screen; _steps = new Queue<object>(steps); }
-
-            public override string ReadLine()
-            {
-                while (_steps.Count > 0)
-                {
-                    var step = _steps.Dequeue();
-                    if (step is Action action) { try { action(); } catch (Exception e) { _steps.Clear(); Failed = e.ToString(); } continue; }
-                    var line = (string)step;
-                    if (!line.StartsWith("wait ") && !line.StartsWith("gone ")) return line;
-                    var (text, shown) = (line.Substring(5), line.StartsWith("wait "));
-                    for (var waited = 0; waited < 20000 && Screen.Contains(text) != shown; waited += 100) Thread.Sleep(100);
-                    if (Screen.Contains(text) != shown) { _steps.Clear(); Failed = $"{line}: not so"; return "quit"; }
-                }
-                return "quit";
-            }
-
-            string Screen { get { var all = _screen.ToString(); return all.Substring(Math.Max(0, all.LastIndexOf("=== "))); } }
-            public string Failed;
-        }
-
         static void Post(string json)
         {
             using var client = new HttpClient();
@@ -66,7 +39,7 @@ namespace KitchenScreen.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             await using var backOffice = await BackOfficeServer.Start(62050);
             var screen = new StringWriter();
-            var script = new Script(screen,
+            var script = new Script(screen, 20000,
                 "wait Activation code", "type CodeEntry 01000009", "tap ActivateButton", "wait is not known",
                 "type CodeEntry 01000006", "tap ActivateButton",
                 "wait === LoginPage", "type PinEntry 9999", "tap LoginButton", "wait PIN code not found", "ok",

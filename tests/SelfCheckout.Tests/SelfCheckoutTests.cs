@@ -1,4 +1,5 @@
 using BackOffice;
+using KitchenScreen.Tests;
 using Alvono.Forms.Interfaces;
 using Lantetec.Domain.Interfaces;
 using Lantetec.Domain.Repositories;
@@ -13,33 +14,6 @@ namespace SelfCheckout.Tests
     /// local activation code maps to (localhost:62051, the local environment of Lantetec.Domain's embedded configuration).</summary>
     public class SelfCheckoutTests
     {
-        /// <summary>Input lines for the text host (as KitchenScreen.Tests' script): "wait &lt;text&gt;" waits until the last
-        /// screen shows the text, "gone &lt;text&gt;" until it no longer does; an action runs in between.</summary>
-        class Script : TextReader
-        {
-            readonly Queue<object> _steps;
-            readonly StringWriter _screen;
-            public Script(StringWriter screen, params object[] steps) { _screen = screen; _steps = new Queue<object>(steps); }
-
-            public override string ReadLine()
-            {
-                while (_steps.Count > 0)
-                {
-                    var step = _steps.Dequeue();
-                    if (step is Action action) { try { action(); } catch (Exception e) { _steps.Clear(); Failed = e.ToString(); } continue; }
-                    var line = (string)step;
-                    if (!line.StartsWith("wait ") && !line.StartsWith("gone ")) return line;
-                    var (text, shown) = (line.Substring(5), line.StartsWith("wait "));
-                    for (var waited = 0; waited < 30000 && Screen.Contains(text) != shown; waited += 100) Thread.Sleep(100);
-                    if (Screen.Contains(text) != shown) { _steps.Clear(); Failed = $"{line}: not so"; return "quit"; }
-                }
-                return "quit";
-            }
-
-            string Screen { get { var all = _screen.ToString(); return all.Substring(Math.Max(0, all.LastIndexOf("=== "))); } }
-            public string Failed;
-        }
-
         // The container and the view models live in statics (DependencyBuilder.Current): one kiosk per process, so the jobs
         // run in turn through one start. The App's first Resolve verifies the whole container (SimpleInjector's verification on
         // first resolve), so a registration of DependencyBuilder that cannot be built fails this test at its start.
@@ -58,7 +32,7 @@ namespace SelfCheckout.Tests
             Action Until(string what, Func<bool> done) => () => { if (!SpinWait.SpinUntil(done, 30000)) throw new TimeoutException(what); };
             var sessions = (Action)(() => { var s = DependencyBuilder.Current.Resolve<SessionManager>(); s.TimeoutSeconds = 1; s.CountdownSeconds = 3; });
             var screen = new StringWriter();
-            var script = new Script(screen,
+            var script = new Script(screen, 30000,
                 "wait Activation code", "type CodeEntry 09999999", "tap ActivateButton", "wait Invalid activation code.",
                 "type CodeEntry 01000099", "tap ActivateButton", "wait is not known",
                 "type CodeEntry 01000010", "tap ActivateButton", "wait === SalePage", "wait Scan your products",
