@@ -112,7 +112,7 @@ public sealed class MasterTill : IDisposable
     {
         protected override object Invoke(MethodInfo method, object[] args) => Default(method.ReturnType);
 
-        internal static object Default(Type type) =>
+        public static object Default(Type type) =>
             type == typeof(Task) ? Task.CompletedTask
             : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>)
                 ? typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(type.GetGenericArguments()[0]).Invoke(null, [Default(type.GetGenericArguments()[0])])

@@ -128,17 +128,8 @@ public sealed class Till : IAsyncDisposable
         Directory.Delete(Folder, true);
     }
 
-    /// <summary>A service that sync does not reach: every call does nothing and answers the type's default.</summary>
-    public class Nothing : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo method, object[] args) => Default(method.ReturnType);
-
-        internal static object Default(Type type) =>
-            type == typeof(Task) ? Task.CompletedTask
-            : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>)
-                ? typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(type.GetGenericArguments()[0]).Invoke(null, [Default(type.GetGenericArguments()[0])])
-            : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-    }
+    /// <summary>A service that sync does not reach: every call does nothing and answers the type's default (as the master till's).</summary>
+    public class Nothing : global::Till.MasterTill.Nothing { }
 
     /// <summary>The device's global state: properties keep what is set (read-only ones through <see cref="Set"/>); the token as the device keeps it
     /// (GetApiToken/SetApiToken); ticket and order numbers count up.</summary>
