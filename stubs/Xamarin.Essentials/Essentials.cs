@@ -32,12 +32,14 @@ namespace Xamarin.Essentials
     /// <summary>Values by key in a JSON file under the app-data folder of the running program.</summary>
     sealed class ValueFile
     {
-        readonly string _path;
-        public ValueFile(string name) { _path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-            Assembly.GetEntryAssembly()?.GetName().Name ?? "app", name + ".json"); }
+        readonly string _name;
+        public ValueFile(string name) { _name = name; }
+        /// <summary>Under the app-data folder of the moment (a test points it elsewhere for each device it starts).</summary>
+        string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            Assembly.GetEntryAssembly()?.GetName().Name ?? "app", _name + ".json");
 
         Dictionary<string, string> Load()
-            => File.Exists(_path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(_path)) : new Dictionary<string, string>();
+            => File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
 
         public string Get(string key) { lock (this) return Load().TryGetValue(key, out var v) ? v : null; }
 
@@ -48,8 +50,8 @@ namespace Xamarin.Essentials
                 var values = Load();
                 var changed = value != null || values.Remove(key);
                 if (value != null) values[key] = value;
-                Directory.CreateDirectory(Path.GetDirectoryName(_path));
-                File.WriteAllText(_path, JsonSerializer.Serialize(values));
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
                 return changed;
             }
         }

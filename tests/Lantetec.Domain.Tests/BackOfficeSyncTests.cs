@@ -42,7 +42,8 @@ public class BackOfficeSyncTests
     public async Task ActivationWithASeededCodeRegistersTheDeviceAndKeepsItsToken()
     {
         await using var till = await Till.Start();
-        Assert.False((await till.Get<ISyncWebApi>().ImportPaged(new ImportRequest())).Success); // no token yet: refused
+        Assert.False((await till.Get<ISyncWebApi>().ImportPaged(new ImportRequest())).Success); // no token yet: refused, and the device's database wiped
+        till.GlobalState.WebUrl = till.BackOffice.Url;
 
         var result = await Activate(till);
 

@@ -122,9 +122,9 @@ public class MasterTillTests
         var devices = till.Get<IRepository<Device>>();
         devices.Add(new Device { Id = 10, Name = "Grill", Type = DeviceTypeEnum.KitchenPrinter, IpAddress = $"127.0.0.1:{printer.Port}", LocationId = 1, KitchenGroupId = 1, IsEnabled = true });
         devices.Add(new Device { Id = 11, Name = "Kitchen 1", IsKitchenScreen = true, IpAddress = "127.0.0.13", LocationId = 1, KitchenGroupId = 1, IsEnabled = true });
+        till.Get<IRepository<Location>>().Add(new Location { Id = 1, Number = 1 });
         var state = till.GlobalState;
         (state.LocationId, state.CompanyId, state.KitchenPolicy, state.KitchenReceiptCount) = (1, 1, KitchenPolicyEnum.PrintPolicyBoth, 1);
-        ((Till.GlobalStateValues)(object)state).Set(nameof(IGlobalState.Location), new Location { Id = 1, Number = 1 });
         var sale = Sale(12, ("Burger", true), ("Cola", false));
         Alvono.SaleEngine.Services.PaymentService.Pay(sale, 5m, 5m, PaymentType.Cash());
 
@@ -153,6 +153,7 @@ public class MasterTillTests
 
         await process.Process(); // not activated: the back office refuses the first ticket and the upload stops there
         Assert.Equal(3, process.GetNotUploadedCount());
+        till.GlobalState.WebUrl = till.BackOffice.Url; // the refusal wiped the device's database
         await Activate(till);
         await process.Process();
 

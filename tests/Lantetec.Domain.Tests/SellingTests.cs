@@ -10,7 +10,6 @@ using Alvono.SaleModel;
 using Lantetec.Domain.ActionHandlers;
 using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
-using Lantetec.Domain.Models;
 using Lantetec.Domain.Repositories;
 using Lantetec.Domain.Services;
 using Lantetec.Domain.Services.SaleServices;
@@ -34,10 +33,6 @@ public class SellingTests
         till.ScheduleSync();
         await BackOfficeSyncTests.Sync(till, s => s.Sync());
         var pos = new Pos(till);
-        var state = (Till.GlobalStateValues)(object)till.GlobalState;
-        state.Set("Location", pos.Get<IRepository<Location>>().GetAll().First(l => l.Id == till.GlobalState.LocationId));
-        state.Set("EftProviders", new List<DeviceEftProvider> { new() { Name = "Simulator" } });
-        state.Set("SolutionConfig", new Configuration.SolutionConfig()); // a retail till (no ticketing)
         var handlers = pos.Get<IActionHandlerManager>();
         handlers.Register(pos.Get<StoreAndPrintActionHandler>());
         handlers.Register(pos.Get<DeviceInfoActionHandler>());

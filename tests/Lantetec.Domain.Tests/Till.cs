@@ -1,34 +1,28 @@
 using System.Reflection;
-using Alvono.Forms;
-using Alvono.Forms.Interfaces;
-using Alvono.Forms.Localization;
-using Alvono.Forms.Services;
 using BackOffice;
 using GallaVel.Data;
-using GallaVel.Data.Sqlite;
-using Lantetec.Domain.FenritixExportHandlers;
+using Alvono.Forms.Interfaces;
 using Lantetec.Domain.Interfaces;
-using Lantetec.Domain.Parking;
-using Lantetec.Domain.Repositories;
-using Lantetec.Domain.Services;
-using Lantetec.Domain.Services.SaleServices;
-using Lantetec.Ticketstorage.Interfaces;
 using Lantetec.Domain.Sync;
 using SimpleInjector;
-using Lantetec.Domain.Interfaces.FenritixExportHandlers;
+using Lantetec.SelfCheckout;
 
 namespace Lantetec.Domain.Tests;
 
 /// <summary>
-/// A till wired as 008's DependencyBuilder wires the back-office part of 007, on a fresh database in a temporary folder,
-/// pointed at the back-office stand-in on 127.0.0.1. Platform and UI services that sync never reaches are empty proxies.
+/// A till as 008's program joins it: the kiosk's DependencyBuilder, with its GlobalState and 003's platform services as the
+/// kiosk's head registers them, on its own app-data folder (a temporary one), pointed at the back-office stand-in on 127.0.0.1.
+/// The program builds its container once per process; a test builds a fresh one for each till (tests run one at a time).
 /// </summary>
 public sealed class Till : IAsyncDisposable
 {
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "till-" + Guid.NewGuid().ToString("N"));
     public BackOfficeServer BackOffice { get; private set; }
-    public IGlobalState GlobalState { get; } = DispatchProxy.Create<IGlobalState, GlobalStateValues>();
+    public IGlobalState GlobalState => Get<IGlobalState>();
     readonly Container _container = new();
+    readonly string _appData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+
+    static Till() => Lantetec.SelfCheckout.Host.Program.RegisterPlatformServices();
 
     public static async Task<Till> Start(string seedFile = null, Action<Container, string> register = null)
     {
@@ -41,77 +35,12 @@ public sealed class Till : IAsyncDisposable
     Till(Action<Container, string> register)
     {
         Directory.CreateDirectory(Folder);
-        var c = _container;
-        c.Options.AllowOverridingRegistrations = true; // a test may register real services over the empty ones
-        foreach (var type in new[] { typeof(IAppInfo), typeof(INavigationService), typeof(IDialogService), typeof(ILogService), typeof(ILocalizer),
-                     typeof(ISaleStorage), typeof(ISalePageSettings), typeof(IParkingProvider),
-                     typeof(IPosTicketProcessService), typeof(IFenritixExportHubService), typeof(ITicketBarcodeRangeService), typeof(ITransactionProcessService),
-                     typeof(IKitchenScreenService), typeof(ITransactionCleanupService) })
-        {
-            c.RegisterInstance(type, typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!
-                .MakeGenericMethod(type, typeof(Nothing)).Invoke(null, null)!);
-        }
-        c.RegisterInstance(GlobalState);
-        c.RegisterInstance<IGlobalStateConfig>(DispatchProxy.Create<IGlobalStateConfig, Config>());
-        c.RegisterInstance<IMainThreadService>(new InlineMainThread());
-        c.Register<IDatabaseService>(() =>
-        {
-            var service = new MainDatabaseService(Folder);
-            service.InitializeSqlite();
-            return service;
-        }, Lifestyle.Singleton);
-        c.RegisterSingleton(typeof(IRepository<>), typeof(CachedSqliteRepository<>));
-        c.Register<IUserRepository, UserRepository>(Lifestyle.Singleton);
-        c.Register<IItemRepository, ItemRepository>(Lifestyle.Singleton);
-        c.Register<IVatGroupRepository, VatGroupRepository>(Lifestyle.Singleton);
-        c.Register<IItemGroupRepository, ItemGroupRepository>(Lifestyle.Singleton);
-        c.Register<IItemSubGroupRepository, ItemSubGroupRepository>(Lifestyle.Singleton);
-        c.Register<IPromotionRepository, PromotionRepository>(Lifestyle.Singleton);
-        c.Register<ILocationGroupRepository, LocationGroupRepository>(Lifestyle.Singleton);
-        c.Register<IImportedSettingItemRepository, ImportedSettingItemRepository>(Lifestyle.Singleton);
-        c.Register<IItemFormSchemaRepository, ItemFormSchemaRepository>(Lifestyle.Singleton);
-        c.Register<IItemTagRepository, ItemTagRepository>(Lifestyle.Singleton);
-        c.Register<IReceiptConfigurationRepository, ReceiptConfigurationRepository>(Lifestyle.Singleton);
-        c.Register<NetworkService>(Lifestyle.Singleton);
-        c.Register<CommandFactory>(Lifestyle.Singleton);
-        c.Register<HttpManagerInterceptor>(Lifestyle.Singleton);
-        c.Register<BosApiService>(Lifestyle.Singleton);
-        c.Register<ISyncWebApi, SyncWebApi>(Lifestyle.Singleton);
-        c.Register<IFenritixExportService, FenritixExportService>(Lifestyle.Singleton);
-        c.Register<SynchronizeServiceTask>(Lifestyle.Singleton);
-        c.Register<IBackgroundJobManager, BackgroundJobManager>(Lifestyle.Singleton);
-        c.Register<BaseBackgroundTask<LocationChangedEventArgs>, NoLocation>(Lifestyle.Singleton);
-        c.Register<SyncService>(Lifestyle.Singleton);
-        c.Register<IFloorImportHandler, FloorImportHandler>(Lifestyle.Singleton);
-        c.Register<IDeviceImportHandler, DeviceImportHandler>(Lifestyle.Singleton);
-        c.Register<IUserImportHandler, UserImportHandler>(Lifestyle.Singleton);
-        c.Register<IItemGroupImportHandler, ItemGroupImportHandler>(Lifestyle.Singleton);
-        c.Register<IItemSubGroupImportHandler, ItemSubGroupImportHandler>(Lifestyle.Singleton);
-        c.Register<IItemBrandImportHandler, ItemBrandImportHandler>(Lifestyle.Singleton);
-        c.Register<IItemTagImportHandler, ItemTagImportHandler>(Lifestyle.Singleton);
-        c.Register<IVatGroupImportHandler, VatGroupImportHandler>(Lifestyle.Singleton);
-        c.Register<IItemImportHandler, ItemImportHandler>(Lifestyle.Singleton);
-        c.Register<ILocationImportHandler, LocationImportHandler>(Lifestyle.Singleton);
-        c.Register<IImportedSettingItemImportHandler, ImportedSettingItemImportHandler>(Lifestyle.Singleton);
-        c.Register<IDeviceMenuConfigurationImportHandler, DeviceMenuConfigurationImportHandler>(Lifestyle.Singleton);
-        c.Register<IPromotionSettingImportHandler, PromotionSettingImportHandler>(Lifestyle.Singleton);
-        c.Register<IPromotionImportHandler, PromotionImportHandler>(Lifestyle.Singleton);
-        c.Register<IReceiptConfigurationImportHandler, ReceiptConfigurationImportHandler>(Lifestyle.Singleton);
-        c.Register<IItemFormSchemaImportHandler, ItemFormSchemaImportHandler>(Lifestyle.Singleton);
-        c.Register<ICurrencyImportHandler, CurrencyImportHandler>(Lifestyle.Singleton);
-        c.Register<IVmrGroupImportHandler, VmrGroupImportHandler>(Lifestyle.Singleton);
-        c.Register<IVmrRateImportHandler, VmrRateImportHandler>(Lifestyle.Singleton);
-        c.Register<IPriceLineImportHandler, PriceLineImportHandler>(Lifestyle.Singleton);
-        c.Register<IAirportImportHandler, AirportImportHandler>(Lifestyle.Singleton);
-        c.Register<IFlightImportHandler, FlightImportHandler>(Lifestyle.Singleton);
-        c.Register<ILocationGroupImportHandler, LocationGroupImportHandler>(Lifestyle.Singleton);
-        c.Register<IPackageDepositImportHandler, PackageDepositImportHandler>(Lifestyle.Singleton);
-        c.Register<ICardSchemaImportHandler, CardSchemaImportHandler>(Lifestyle.Singleton);
-        c.Register<IAgeGroupImportHandler, AgeGroupImportHandler>(Lifestyle.Singleton);
-        c.Register<IPaymentTypeImportHandler, PaymentTypeImportHandler>(Lifestyle.Singleton);
-        c.Register<ParkingService>(Lifestyle.Singleton);
-        c.Register<IOrderImportHandler, OrderImportHandler>(Lifestyle.Singleton);
-        register?.Invoke(c, Folder);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder); // the app-data folder of 003's storage
+        _container.Options.AllowOverridingRegistrations = true; // a test may register services of its own over the kiosk's
+        typeof(DependencyBuilder).GetField("_builder", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, _container);
+        typeof(DependencyBuilder).GetField("_dp", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, new DependencyBuilder());
+        register?.Invoke(_container, Folder);
+        _ = new App(); // the kiosk's App: its resources, and the container verified on its first Resolve
     }
 
     public T Get<T>() where T : class => _container.GetInstance<T>();
@@ -125,69 +54,33 @@ public sealed class Till : IAsyncDisposable
         Get<IBackgroundJobManager>().Dispose();
         Get<IDatabaseService>().DeInitializeSqlite();
         await BackOffice.DisposeAsync();
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _appData);
         Directory.Delete(Folder, true);
     }
 
-    /// <summary>A service that sync does not reach: every call does nothing and answers the type's default (as the master till's).</summary>
+    /// <summary>A service that a test does not reach: every call does nothing and answers the type's default (as the master till's).</summary>
     public class Nothing : global::Till.MasterTill.Nothing { }
 
-    /// <summary>The device's global state: properties keep what is set (read-only ones through <see cref="Set"/>); the token as the device keeps it
-    /// (GetApiToken/SetApiToken); ticket and order numbers count up.</summary>
+    /// <summary>A device's global state for a test without a till: properties keep what is set.</summary>
     public class GlobalStateValues : DispatchProxy
     {
         readonly Dictionary<string, object> _values = new();
-        EventHandler<Lantetec.Domain.Models.SyncProgress> _synchronizationStateChanged;
-
-        public void Set(string name, object value) => _values[name] = value;
 
         protected override object Invoke(MethodInfo method, object[] args)
         {
-            var name = method.Name.StartsWith("get_") || method.Name.StartsWith("set_") ? method.Name[4..] : method.Name;
-            switch (method.Name) // the sync's progress, to those who follow it
+            if (method.Name.StartsWith("set_"))
             {
-                case "add_SynchronizationStateChanged": _synchronizationStateChanged += (EventHandler<Lantetec.Domain.Models.SyncProgress>)args[0]; return null;
-                case "remove_SynchronizationStateChanged": _synchronizationStateChanged -= (EventHandler<Lantetec.Domain.Models.SyncProgress>)args[0]; return null;
-                case nameof(IGlobalState.RaiseSynchronizationStateChanged): _synchronizationStateChanged?.Invoke(this, (Lantetec.Domain.Models.SyncProgress)args[0]); return null;
+                _values[method.Name[4..]] = args[0];
+                return null;
             }
-            if (method.Name.StartsWith("set_") || method.Name == nameof(IGlobalState.SetApiToken))
-            {
-                _values[name.Replace("Set", "")] = args[0];
-                return method.Name.StartsWith("set_") ? null : Task.CompletedTask;
-            }
-            if (method.Name == nameof(IGlobalState.GetApiToken))
-            {
-                return Task.FromResult((string)_values.GetValueOrDefault("ApiToken"));
-            }
-            if (method.Name is nameof(IGlobalState.GetNextTicketNumber) or nameof(IGlobalState.GetNextOrderNumber))
-            {
-                return _values[name] = (int)_values.GetValueOrDefault(name, 0) + 1;
-            }
-            if (method.Name == "get_LoggedUsers" && !_values.ContainsKey(name))
-            {
-                _values[name] = new List<Data.User>();
-            }
-            return method.Name.StartsWith("get_") && _values.TryGetValue(name, out var value) ? value : Nothing.Default(method.ReturnType);
+            return method.Name.StartsWith("get_") && _values.TryGetValue(method.Name[4..], out var value) ? value : Nothing.Default(method.ReturnType);
         }
     }
 
-    /// <summary>The embedded configuration's defaults: the feed is read in pages of two records.</summary>
+    /// <summary>The embedded configuration, with the feed read in pages of two records.</summary>
     public class Config : DispatchProxy
     {
-        protected override object Invoke(MethodInfo method, object[] args) => (string)args[0] == "BatchSize" ? 2 : args[1];
-    }
-
-    class NoLocation(ILogService log, IMainThreadService mainThread) : BaseBackgroundTask<LocationChangedEventArgs>(log, mainThread)
-    {
-        public override Task DoWork() => Task.CompletedTask;
-        public override Task DoFinish() => Task.CompletedTask;
-    }
-
-    class InlineMainThread : IMainThreadService
-    {
-        public void BeginInvokeOnMainThread(Action action) => action();
-        public Task BeginInvokeOnMainThreadAsync(Func<Task> function) => function();
-        public Task InvokeOnMainThreadActionAsync(Action action) { action(); return Task.CompletedTask; }
-        public Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> function) => function();
-        public Task InvokeOnMainThreadAsync(Func<Task> function) => function();
+        readonly IGlobalStateConfig _embedded = new Configuration.GlobalStateConfig<ConfigurationJSON>("Lantetec.Domain", typeof(Configuration.GlobalStateConfig<>).Assembly);
+        protected override object Invoke(MethodInfo method, object[] args) => args is ["BatchSize", _] ? 2 : method.Invoke(_embedded, args);
     }
 }

@@ -173,9 +173,9 @@ public class ViewModelTests
     [Fact]
     public async Task TheSynchronizationScreenSyncsAndShowsItsProgress()
     {
-        await using var till = await Till.Start();
+        await using var till = await Till.Start(register: (c, _) => c.RegisterInstance<IGlobalStateConfig>(DispatchProxy.Create<IGlobalStateConfig, Till.Config>()));
         Assert.True((await BackOfficeSyncTests.Activate(till)).Success);
-        var sync = new SynchronizationViewModel(till.GlobalState, till.Get<IGlobalStateConfig>(), till.Get<INavigationService>(), till.Get<SyncService>());
+        var sync = new SynchronizationViewModel(till.GlobalState, till.Get<IGlobalStateConfig>(), DispatchProxy.Create<INavigationService, Till.Nothing>(), till.Get<SyncService>()); // no screen to go back from
         var progress = new List<int>();
         sync.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(SynchronizationViewModel.ProgressPercentage)) progress.Add(sync.ProgressPercentage); };
 
