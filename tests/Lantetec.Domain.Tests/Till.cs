@@ -1,9 +1,7 @@
 using System.Reflection;
 using BackOffice;
-using GallaVel.Data;
 using Alvono.Forms.Interfaces;
 using Lantetec.Domain.Interfaces;
-using Lantetec.Domain.Sync;
 using SimpleInjector;
 using Lantetec.SelfCheckout;
 
@@ -45,9 +43,8 @@ public sealed class Till : IAsyncDisposable
 
     public T Get<T>() where T : class => _container.GetInstance<T>();
 
-    /// <summary>The app's start schedules the sync task as the job that SyncService starts and triggers.</summary>
-    public void ScheduleSync() =>
-        Get<IBackgroundJobManager>().ScheduleAsyncJob(nameof(SynchronizeServiceTask), () => Get<SynchronizeServiceTask>().Start(), start: false);
+    /// <summary>The app's start schedules its background jobs: the sync task (the job that SyncService starts and triggers) and the ticket upload.</summary>
+    public void ScheduleSync() => Get<BackgroundJobs>().Initialize();
 
     public async ValueTask DisposeAsync()
     {
