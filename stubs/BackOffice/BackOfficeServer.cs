@@ -17,7 +17,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
     static readonly (string Section, int RecordType, string Key)[] Feed =
     [
         ("users", 1, "Id"), ("itemGroups", 3, "ItemGroupId"), ("itemSubGroups", 4, "ItemSubGroupId"), ("itemBrands", 5, "ItemBrandId"),
-        ("itemTags", 6, "ItemTagId"), ("locations", 10, "Id"), ("vatGroups", 21, "VatGroupId"), ("currencies", 24, "CurrencyId"),
+        ("itemTags", 6, "ItemTagId"), ("locations", 10, "Id"), ("devices", 22, "id"), ("vatGroups", 21, "VatGroupId"), ("currencies", 24, "CurrencyId"),
         ("priceLines", 28, "Id"), ("loyaltyCardSchemas", 35, "SchemaId"), ("ageGroups", 36, "Id"), ("items", 2, "ItemId"),
         ("paymentTypes", 37, "Id"), ("airports", 29, "Id"), ("flights", 30, "Id"),
     ];
@@ -47,7 +47,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
                 _exports.Add(new JsonObject
                 {
                     ["Id"] = (long)_exports.Count + 1, ["RecordType"] = recordType,
-                    ["RecordKey"] = record[key]?.GetValue<long>() ?? 0, ["RecordData"] = record.ToJsonString(),
+                    ["RecordKey"] = record[key]?.GetValue<long>() ?? 0, ["RecordData"] = (section == "devices" ? DeviceRecord(record) : record).ToJsonString(),
                 });
             }
         }
@@ -186,10 +186,10 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
             ParkedSales().FirstOrDefault(sale => sale["Guid"]?.GetValue<Guid>() == guid) is { } sale ? Results.Json(sale.ToJsonString()) : Results.NotFound()));
     }
 
-    // A stored sale with item lines (ticket objects of type 1, SaleItem) becomes an order for the kitchen screens.
+    // A stored sale with item lines (its PosTicketItemSale objects) becomes an order for the kitchen screens.
     void AddKitchenOrder(JsonObject ticket)
     {
-        var items = (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>().Where(o => o["ObjectType"]?.ToString() is "1" or "SaleItem").ToList();
+        var items = (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>().Where(o => Kind(o, "PosTicketItemSale")).ToList();
         if (items.Count == 0) return;
         lock (_kitchenOrders)
         {
@@ -259,6 +259,20 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
             ["EftProviders"] = device["eftProviders"]?.DeepClone(), ["TID"] = device["tid"]?.DeepClone(),
             ["CompanySettings"] = Settings(company, device),
         });
+    }
+
+    // A device as the feed serves it, in the fields of the POS's Device: the seed's device without its activation code, enabled,
+    // with its location and the settings it gets at activation (those a device holds itself, such as PrintMerchantCopyMode, on it too).
+    JsonObject DeviceRecord(JsonObject device)
+    {
+        var settings = Settings(_seed["company"].AsObject(), device);
+        var record = settings.DeepClone().AsObject();
+        foreach (var (name, value) in device.Where(p => p.Key is not ("activationCode" or "settings")))
+            record[name] = value?.DeepClone();
+        record["IsEnabled"] = true;
+        record["CompanySettings"] = settings;
+        record["Location"] = (_seed["locations"] as JsonArray).OfType<JsonObject>().First(l => (int)l["Id"] == (int)device["locationId"]).DeepClone();
+        return record;
     }
 
     // The company's settings as one device gets them: the device's own "settings" (an airport code, ...) over the company's.

@@ -15,7 +15,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Till;
 
-public class PosTicketController(IGlobalState globalState, ITransactionStorageService transactions, ILocalOrderService orders, IUserRepository users, ITransactionProcessService exports) : WebApiController
+public class PosTicketController(IGlobalState globalState, ITransactionStorageService transactions, ILocalOrderService orders, IUserRepository users, ITransactionProcessService exports, IDatabaseService database) : WebApiController
 {
     [Route(HttpVerbs.Post, "/posticket/store")]
     public async Task<bool> Store()
@@ -52,9 +52,10 @@ public class PosTicketController(IGlobalState globalState, ITransactionStorageSe
     [Route(HttpVerbs.Get, "/posticket/ReserveOrderForRestore")]
     public QuabeZo.Shared.Models.Orders.OrderReservationResult ReserveOrderForRestore(int deviceId, Guid transactionGuid) => orders.ReserveOrderForRestore(transactionGuid, deviceId);
 
-    // The order's number is its id at this till (the stand-in's rule; an order not stored yet gets the next one).
+    // The order's number is its id at this till (the stand-in's rule; an order not stored yet gets the id that the order table gives next).
     [Route(HttpVerbs.Get, "/posticket/GetOrderNumber")]
-    public long GetOrderNumber(Guid guid) => orders.GetByGuid(guid)?.OrderId ?? orders.GetNotFinishedOnKitchenScreen().Count + 1;
+    public long GetOrderNumber(Guid guid) => orders.GetByGuid(guid)?.OrderId
+        ?? database.Connection.ExecuteScalar<long>("select ifnull((select seq from sqlite_sequence where name = 'Order'), 0) + 1");
 
     [Route(HttpVerbs.Get, "/posticket/GetPosTicketOrders")]
     public List<QuabeZo.Shared.Models.Orders.KitchenOrderDto> GetPosTicketOrders(int kitchenScreenId) =>

@@ -1,5 +1,8 @@
 using System.Text;
 using System.Text.Json.Nodes;
+using Alvono.Base.Extensions;
+using Alvono.SaleEngine.Services;
+using Alvono.SaleModel;
 using BackOffice;
 using Xamarin.Forms;
 using Xunit;
@@ -17,14 +20,16 @@ namespace KitchenScreen.Tests
             Assert.Equal("true", answer.Content.ReadAsStringAsync().Result);
         }
 
-        // A till (activated with its own code) stores a sale with one item line in the back office.
+        // A till (activated with its own code) stores a sale with one item line in the back office, serialized as the till does.
         static void StoreSale(string backOffice)
         {
             using var client = new HttpClient { BaseAddress = new Uri(backOffice) };
             var token = JsonNode.Parse(client.GetStringAsync("DeviceActivations/activate/01000003").Result)["ApiToken"].ToString();
             client.DefaultRequestHeaders.Add("ApiToken", token);
-            var sale = @"{""Guid"":""" + Guid.NewGuid() + @""",""TicketNumber"":21,""Created"":""" + DateTime.UtcNow.ToString("o") + @""",""Objects"":[{""ObjectType"":1,""Description"":""Soup"",""Qty"":1}]}";
-            Assert.True(client.PostAsync("PosTicket/store2", new StringContent(sale, Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
+            var sale = new Sale(21, 4, "Anna", 1, 1, 3, 1, 4);
+            sale.AddSaleLine(new SaleLine(1, 1, 1, null, 1, 4.50m, 0, true, null, 9m, 2, false) { ProductTitle = "Soup", VatGroupNumber = "L" });
+            var ticket = SaleConverter.ConvertSaleToPosTicket(sale, 1).Serialize();
+            Assert.True(client.PostAsync("PosTicket/store2", new StringContent(ticket, Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
         }
 
         static readonly string Order = @"{""Created"":""" + DateTime.UtcNow.ToString("o") + @""",""OrderId"":17,""OrderNumber"":""17"",""OrderState"":1,""SaleGuid"":""5b0c2f9e-2d1a-4c43-9a39-6f1f0c1d2e17"",""TableName"":""Table 4"",

@@ -9,7 +9,6 @@ using Alvono.SaleModel;
 using BackOffice;
 using KitchenScreen.Interfaces;
 using KitchenScreen.Models;
-using Lantetec.Domain.Data;
 using Lantetec.Domain.Interfaces;
 using Till;
 using Xunit;
@@ -17,12 +16,13 @@ using Xunit;
 namespace KitchenScreen.Tests
 {
     /// <summary>A kitchen screen whose company does not send kitchen tickets through the cloud works with its proxy till: the
-    /// master-till stand-in (stubs/Till) on 127.0.0.3, synced from the back-office stand-in, and a till that stores its sale there.</summary>
+    /// master-till stand-in (stubs/Till) on 127.0.0.3, synced from the back-office stand-in (the kitchen screen, seed device 8, comes
+    /// with the sync), and a till that stores its sale there.</summary>
     public class LocalServerModeTests
     {
         public class Settings : DispatchProxy
         {
-            public static readonly KitchenScreenConfig Config = new() { DeviceId = 6, ProxyDeviceId = 7, ProxyDeviceIp = "127.0.0.3" };
+            public static readonly KitchenScreenConfig Config = new() { DeviceId = 8, ProxyDeviceId = 7, ProxyDeviceIp = "127.0.0.3" };
             protected override object Invoke(MethodInfo method, object[] args) => method.Name == "get_Config" ? Config : Task.CompletedTask;
         }
 
@@ -36,9 +36,8 @@ namespace KitchenScreen.Tests
         {
             await using var backOffice = await BackOfficeServer.Start(0);
             using var master = await MasterTill.Start("127.0.0.3", backOffice.Url, "01000007", Directory.CreateTempSubdirectory("master-till").FullName);
-            master.Get<IRepository<Device>>().Add(new Device { Id = 6, Name = "Kitchen 1", IsKitchenScreen = true, LocationId = 1, KitchenGroupId = 1, IsEnabled = true });
             var sale = new Sale(40, 4, "Anna", 1, 1, 3, 1, 4);
-            sale.AddSaleLine(new SaleLine(1, 1, 1, null, 2, 4.50m, 0, true, null, 9m, 2, false) { ItemDescription = "Soup", ProductTitle = "Soup", SendToKitchenScreen = true, KitchenDeviceIds = [6], VatGroupNumber = "L" });
+            sale.AddSaleLine(new SaleLine(1, 1, 1, null, 2, 4.50m, 0, true, null, 9m, 2, false) { ItemDescription = "Soup", ProductTitle = "Soup", SendToKitchenScreen = true, KitchenDeviceIds = [8], VatGroupNumber = "L" });
             var ticket = SaleConverter.ConvertSaleToPosTicket(sale, 1);
             ticket.Objects.Add(new PosTicketDeviceInfo { DeviceId = 3, DeviceNumber = 3 });
             using (var till = new HttpClient())

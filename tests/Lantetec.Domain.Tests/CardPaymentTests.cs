@@ -26,29 +26,6 @@ public class CardPaymentTests
 {
     static CardPaymentTests() => PosDevice.LogFilename = Path.Combine(Path.GetTempPath(), "Devices.log");
 
-    /// <summary>Hands out the pin pads as 003's UWPPinPadFactory does (Generic/IngenicoIpp320/Worldline ExternalPinPadService,
-    /// IZettleMobile the standalone one, SixMobile SIX's), and ExternalPinPadService also for the other device types that it
-    /// drives (CCV, Sepay, Adyen), which UWPPinPadFactory has no case for yet.</summary>
-    class PinPadFactory : IPinPadFactory
-    {
-        readonly Dictionary<string, IPinPadService> _providers = new();
-
-        public bool Init(ILogService logService, IGlobalState globalState, IDialogService dialogService, ILocalizer localizer)
-        {
-            foreach (var provider in globalState.EftProviders)
-                _providers[provider.Name] = provider.ProviderType switch
-                {
-                    EftProviderType.IZettleMobile => new StandalonePinPadService(globalState),
-                    EftProviderType.SixMobile => new SixPinPadService(localizer, dialogService, logService, globalState),
-                    _ => new ExternalPinPadService(logService, globalState, dialogService, localizer, provider.ProviderType)
-                };
-            return true;
-        }
-
-        public IPinPadService GetPinPadService(string name) => _providers[name];
-        public IPinPadService GetPinPadService(int requestCode) => throw new NotSupportedException();
-    }
-
     record Paid(bool Success, Sale Sale, string Output)
     {
         public Payment Payment => Sale.Payments.Single();
@@ -74,7 +51,7 @@ public class CardPaymentTests
         state.LoggedUser = new User { Id = 7 };
         state.DeviceId = 3;
         state.CountryISOCode = "nl-NL";
-        var factory = new PinPadFactory();
+        var factory = new Alvono.Forms.UWP.UWPPinPadFactory(); // 003's, which the kiosk's head registers
         dialogs ??= pos.Get<IDialogService>();
         factory.Init(pos.Get<ILogService>(), state, dialogs, pos.Get<ILocalizer>());
         DependencyService.RegisterSingleton<IPinPadFactory>(factory);
@@ -208,11 +185,11 @@ public class CardPaymentTests
     {
         await using var payPlaza = await PayPlaza.PayPlazaServer.Start(0);
         var config = "ECR7||||" + payPlaza.RelayUrl;
-        var paid = Pay(EftProviderType.Worldline, config, 12.34m);
+        var paid = Pay(EftProviderType.Worldline, config, 4.35m); // 4.35 * 100 is 434.99999... as a double: the terminal is asked for 435 cents
         Assert.True(paid.Success, paid.Output);
         Assert.Equal("V PAY", paid.Payment.CardName);
         Assert.Equal("PP000042", paid.Payment.TerminalId);
-        Assert.Contains("PURCHASE\nV PAY 4871 XXXX XXXX 0019\nEUR 12.34", paid.Receipt);
+        Assert.Contains("PURCHASE\nV PAY 4871 XXXX XXXX 0019\nEUR 4.35", paid.Receipt);
         Assert.Equal(1, payPlaza.WakeUps);
 
         var declined = Pay(EftProviderType.Worldline, config, 5.99m);

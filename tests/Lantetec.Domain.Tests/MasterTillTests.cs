@@ -1,14 +1,13 @@
 using System.Net;
 using System.Net.Http.Json;
-using System.Reflection;
 using Alvono.Base.Base.Enums;
 using Alvono.Base.Base.Utils.ReceiptObjects;
+using Alvono.Base.Base.Utils.ReceiptObjects.Kitchen;
 using Alvono.Base.Common.Enums;
 using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
-using Alvono.Base.PrintObjects;
 using Alvono.Base.WebSocketCommunication;
 using Alvono.Forms.ActionHandlers;
 using Alvono.Forms.Interfaces;
@@ -31,10 +30,10 @@ using Lantetec.Domain.Services.SaleServices;
 using Lantetec.Domain.Sync;
 using Lantetec.Domain.WebServers;
 using Lantetec.Ticketstorage.Interfaces;
-using Lantetec.Ticketstorage.PrintEngine;
 using Newtonsoft.Json;
 using QuabeZo.Shared.Models.Orders;
 using SimpleInjector;
+using SkiaSharp;
 using Till;
 
 namespace Lantetec.Domain.Tests;
@@ -62,19 +61,11 @@ public class MasterTillTests
         c.Register<IKitchenPrinterService, KitchenPrinterService>(Lifestyle.Singleton);
         c.Register<IKitchenScreenService, KitchenScreenService>(Lifestyle.Singleton);
         c.Register<IWebSocketService, WebsocketService>(Lifestyle.Singleton);
-        c.RegisterInstance<IPrintServiceFactory>(DispatchProxy.Create<IPrintServiceFactory, PngPrinting>());
         c.Register<ILocalServerApiService, LocalServerApiService>(Lifestyle.Singleton);
         c.Register<IPosTicketProcessService, PosTicketProcessService>(Lifestyle.Singleton);
         c.Register<ITransactionCleanupService, TransactionCleanupService>(Lifestyle.Singleton);
         c.Register<PosTicketUploader>(Lifestyle.Singleton);
         c.Register<KitchenService>(Lifestyle.Singleton);
-    }
-
-    /// <summary>The platform renders print lines to an image (IPrintConverter); here 009's PNG renderer does.</summary>
-    public class PngPrinting : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo method, object[] args) =>
-            new PrintObjectsToImageConverter().ToImage((List<PrintLineBase>)args[0], 80, ReceiptInfo.DEFAULT_FONT_SIZE, _ => throw new NotSupportedException()).Result;
     }
 
     static async Task Activate(Till till, string code = "01000003")
@@ -139,6 +130,13 @@ public class MasterTillTests
         Assert.Equal(new byte[] { 0x1B, 0x40, 0x1D, 0x76, 0x30, 0, 64, 0 }, printed[..8]); // initialize, raster image 64 bytes (512 dots, 80 mm) wide
         Assert.Equal(new byte[] { 0x1D, 0x56, 66, 3 }, printed[^4..]);                       // feed and cut
         Assert.Equal(10 + 64 * (printed[8] + printed[9] * 256) + 4, printed.Length);
+        // the raster is the kitchen ticket of the order's kitchen line, as the till's PrintServiceFactory renders it
+        var kitchenSale = sale.Copy();
+        kitchenSale.SaleLines.Remove(kitchenSale.SaleLines.Single(l => !l.SendToKitchenScreen));
+        var lines = new KitchenPrint().GetPrintLines(ReceiptInfo.ForKitchenPrint(SaleConverter.ConvertSaleToPosTicket(kitchenSale, 1), 1, state.PrintKitchenRemarkArea, state.OrderNumberPrinting));
+        using var image = SKBitmap.Decode(till.Get<IPrintServiceFactory>().ConvertToBytes(lines));
+        var dots = Enumerable.Range(0, image.Height).Sum(y => Enumerable.Range(0, image.Width).Count(x => image.GetPixel(x, y) is var p && p.Alpha > 127 && p.Red * 3 + p.Green * 6 + p.Blue < 1280));
+        Assert.Equal((image.Height, dots), (printed[8] + printed[9] * 256, printed[10..^4].Sum(b => System.Numerics.BitOperations.PopCount(b))));
     }
 
     [Fact]
@@ -225,9 +223,17 @@ public class MasterTillTests
         Alvono.SaleEngine.Services.PaymentService.Pay(paid, 5m, 5m, PaymentType.Cash());
         paid.IsFinished = true;
         var ticket = Ticket(paid);
-        var kitchenTicket = Ticket(Sale(22, ("Soup", true)));
-        await new KitchenOrderActionHandler(api, till.GlobalState).Handle(kitchenTicket); // the master till numbers the kitchen order
-        Assert.True(kitchenTicket.GetFirstOfType<PosTicketKitchenOrder>().OrderNumber > 0);
+        var numbers = new List<(long Given, long Shown)>();
+        foreach (var kitchenTicket in new[] { Ticket(Sale(22, ("Soup", true))), Ticket(Sale(23, ("Salad", true))) })
+        {
+            await new KitchenOrderActionHandler(api, till.GlobalState).Handle(kitchenTicket); // the master till numbers the kitchen order
+            Assert.True((await api.Store(kitchenTicket)).Success);
+            var order = master.Get<ILocalOrderService>().GetByGuid(kitchenTicket.Guid);
+            numbers.Add((kitchenTicket.GetFirstOfType<PosTicketKitchenOrder>().OrderNumber, order.OrderId));
+            order.OrderLines.ForEach(l => master.Get<ILocalOrderService>().UpdateKitchenState(l.Guid, PosTicketOrderKitchenState.Ready)); // the kitchen finished it
+        }
+        Assert.Equal(numbers.Select(n => n.Shown), numbers.Select(n => n.Given)); // each order has the number it was given, and the two differ
+        Assert.NotEqual(numbers[0].Given, numbers[1].Given);
         Assert.True((await till.Get<PosTicketUploader>().UploadPosTicket(ticket).ContinueWith(t => t.IsCompletedSuccessfully)));
         var found = await api.GetPosTicketsForRefund("1_1_3_21");
         Assert.Equal(ticket.Guid, Assert.Single(found.PosTickets).Guid);

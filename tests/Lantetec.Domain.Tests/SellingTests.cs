@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Text.Json.Nodes;
 using Alvono.Base.Base.Enums;
 using Alvono.Base.Common.Enums;
 using Alvono.Base.PosTicket;
@@ -42,7 +43,7 @@ public class SellingTests
     static Sale NewSale(Till till) => new(0, 4, "Anna", till.GlobalState.ShiftId, till.GlobalState.LocationId, till.GlobalState.DeviceId, 1, 4);
 
     /// <summary>A scan as the sale screen hands it on: through the barcode processor's chain (promotion trigger, receipt, boarding pass, order, loyalty card, item).</summary>
-    static async Task<bool> Scan(Pos pos, Sale sale, string barcode)
+    internal static async Task<bool> Scan(Pos pos, Sale sale, string barcode)
     {
         var processor = pos.Get<BarcodeProcessorService>();
         processor.PrepareChain(pos.Get<AirportSaleViewModel>(), pos.Get<SaleViewModel>());
@@ -138,7 +139,7 @@ public class SellingTests
         }, "tap OK");
 
         Assert.Equal(new[] { true, true, false }, results);
-        Assert.Contains("Paid*: € 10.00", output); // the change to hand back is told
+        Assert.Contains("Change: € 7.50", output); // the change to hand back is told
         Assert.Equal((2.50m, -7.50m), (cash[0].TotalPaid, cash[0].Payments.Last().Amount));
         var approved = Assert.Single(cards[0].Payments);
         Assert.Equal((true, "Simulator"), (approved.IsSuccess, approved.CardName));
@@ -188,6 +189,11 @@ public class SellingTests
         Assert.True(refund.IsRefund);
         Assert.Equal(sale.Guid, refund.Refund.Guid);
         Assert.Equal(-1m, Assert.Single(refund.SaleLines).Qty);
+        // cloud mode: the back office hands the uploaded sale to its kitchen screens as an order with the sale's item line
+        using var kitchenScreen = new HttpClient { BaseAddress = new Uri(till.BackOffice.Url) };
+        kitchenScreen.DefaultRequestHeaders.Add("ApiToken", (string)JsonNode.Parse(await kitchenScreen.GetStringAsync("DeviceActivations/activate/01000006"))["ApiToken"]);
+        var order = Assert.Single(JsonNode.Parse(await kitchenScreen.GetStringAsync("api/kitchenscreens/orders")).AsArray(), o => (Guid)o["SaleGuid"] == sale.Guid);
+        Assert.Equal(("Cola", 1m), ((string)order["OrderLines"][0]["ItemDescription"], (decimal)order["OrderLines"][0]["Qty"]));
     }
 
     [Fact]

@@ -180,9 +180,9 @@ public class ViewModelTests
         sync.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(SynchronizationViewModel.ProgressPercentage)) progress.Add(sync.ProgressPercentage); };
 
         await sync.InitializeAsync();
-        await Until(() => till.GlobalState.LastSyncId == 21 && !sync.IsSynchronizing);
+        await Until(() => till.GlobalState.LastSyncId == 29 && !sync.IsSynchronizing);
 
-        Assert.Equal(21, sync.TotalRecords);
+        Assert.Equal(29, sync.TotalRecords);
         Assert.Equal(100, progress.Last());
         Assert.True(progress.Count > 2); // the feed comes in pages of two records
         Assert.Equal("Cola", till.Get<IItemRepository>().GetItemByBarcode("8710000000010", 1, null, false).Item1.Name);
@@ -245,13 +245,15 @@ public class ViewModelTests
         pos.Get<IRepository<Location>>().Add(new Location { Id = 2, Number = 2, Name = "Station square", CompanyId = 1 });
         var locations = pos.Get<LocationService>();
         var moved = new List<bool>();
+        var sale = new Sale(1, 4, "Anna", 1, till.GlobalState.LocationId, till.GlobalState.DeviceId, 1, 4);
 
         var output = pos.Run(async () =>
         {
-            moved.Add(await locations.ChangeLocation()); // a sale has lines
-            till.GlobalState.IsEnabledChangeLocation = true;
-            moved.Add(await locations.ChangeLocation());
-        }, "ok", "tap 2 Station square");
+            await SellingTests.Scan(pos, sale, "8710000000010");
+            moved.Add(await locations.ChangeLocation()); // the sale has a line
+            await pos.Get<CartService>().DeleteSelectedLine(sale);
+            moved.Add(await locations.ChangeLocation()); // the line is gone
+        }, "ok", "ok", "tap 2 Station square");
 
         Assert.Equal(new[] { false, true }, moved);
         Assert.Contains("ChangeLocationNotAllowed", output);

@@ -49,9 +49,10 @@ namespace SelfCheckout.Tests
                 "scan 8710000000012", "wait [€ 0.99]", "tap PayButton", "wait The payment failed.", "OK", "wait === SalePage", "wait [€ 0.99]",
                 "scan LOY0001", "scan 8710000000010", "wait [€ 3.49]", "tap PayButton", "wait Print the merchant copy?", "No", "wait Thank you for your purchase",
                 "wait === SalePage", "wait Scan your products", Until("receipt", () => Receipts().Length == 1),
-                // settings: the last sale printed again, a full synchronization again (from the first record)
+                // settings: the last sale printed again, a full synchronization again (from the first record), Close asked and not confirmed
                 "scan 26837847", "wait === SettingsPage", "tap Reprint last sale", Until("copy", () => Receipts().Length == 2),
-                "tap Synchronize again", Until("synchronized", () => DependencyBuilder.Current.Resolve<IGlobalState>().LastSyncId > 0), "back", "wait === SalePage");
+                "tap Synchronize again", Until("synchronized", () => DependencyBuilder.Current.Resolve<IGlobalState>().LastSyncId > 0),
+                "tap Close", "wait Do you really want to exit? [OK] / [Back]", "Back", "back", "wait === SalePage");
             var (stdin, stdout) = (Console.In, Console.Out);
             var context = SynchronizationContext.Current;
             Console.SetIn(script);
@@ -68,6 +69,7 @@ namespace SelfCheckout.Tests
                 SynchronizationContext.SetSynchronizationContext(context);
             }
             Assert.True(script.Failed == null, script.Failed + "\n" + screen);
+            Assert.DoesNotMatch(@"\w\*", screen.ToString()); // every text the screens and dialogs showed was found (a missing one is its key and *)
             // the paid sale is in the records database and the back office has it (uploaded in the background)
             var paid = DependencyBuilder.Current.Resolve<IPosTicketRecordRepository>().GetLastSale();
             using var http = new HttpClient { BaseAddress = new Uri(backOffice.Url) };

@@ -50,7 +50,7 @@ namespace Alvono.Forms.Localization
             CultureInfo = new CultureInfo(language);
             Thread.CurrentThread.CurrentCulture = CultureInfo;
 
-            ResourceManager = new ResourceManager(resourceId, assembly);
+            ResourceManager = new ResourceManager(resourceId, assembly) { IgnoreCase = true };
         }
 
         public string Translate(string toTranslate)

@@ -127,7 +127,7 @@ namespace Lantetec.Domain.EftDevices
             }
 
             TicketNumber = TicketId;
-            TransactionAmount = (int)(Amount * 100);
+            TransactionAmount = (int)Math.Round(Amount * 100);
             StartTransactionEvent.Set();
             return EftResults.Success;
         }
