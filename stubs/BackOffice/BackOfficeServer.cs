@@ -243,7 +243,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
         var token = (string)device["apiToken"];
         _devicesByToken[token] = device;
         var company = _seed["company"].AsObject();
-        var location = (_seed["locations"] as JsonArray).OfType<JsonObject>().First(l => (int)l["Id"] == (int)device["locationId"]);
+        var location = LocationOf(device);
         return Results.Json(new JsonObject
         {
             ["ApiToken"] = token, ["IsEnabled"] = true,
@@ -271,9 +271,11 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
             record[name] = value?.DeepClone();
         record["IsEnabled"] = true;
         record["CompanySettings"] = settings;
-        record["Location"] = (_seed["locations"] as JsonArray).OfType<JsonObject>().First(l => (int)l["Id"] == (int)device["locationId"]).DeepClone();
+        record["Location"] = LocationOf(device).DeepClone();
         return record;
     }
+
+    JsonObject LocationOf(JsonObject device) => (_seed["locations"] as JsonArray).OfType<JsonObject>().First(l => (int)l["Id"] == (int)device["locationId"]);
 
     // The company's settings as one device gets them: the device's own "settings" (an airport code, ...) over the company's.
     static JsonObject Settings(JsonObject company, JsonObject device)

@@ -33,7 +33,6 @@ using Lantetec.Ticketstorage.Interfaces;
 using Newtonsoft.Json;
 using QuabeZo.Shared.Models.Orders;
 using SimpleInjector;
-using SkiaSharp;
 using Till;
 
 namespace Lantetec.Domain.Tests;
@@ -130,13 +129,16 @@ public class MasterTillTests
         Assert.Equal(new byte[] { 0x1B, 0x40, 0x1D, 0x76, 0x30, 0, 64, 0 }, printed[..8]); // initialize, raster image 64 bytes (512 dots, 80 mm) wide
         Assert.Equal(new byte[] { 0x1D, 0x56, 66, 3 }, printed[^4..]);                       // feed and cut
         Assert.Equal(10 + 64 * (printed[8] + printed[9] * 256) + 4, printed.Length);
-        // the raster is the kitchen ticket of the order's kitchen line, as the till's PrintServiceFactory renders it
+        // the raster is the kitchen ticket of the order's kitchen line, as the till's PrintServiceFactory renders it: the same
+        // ticket sent again through the kitchen printer service comes out byte for byte the same
         var kitchenSale = sale.Copy();
         kitchenSale.SaleLines.Remove(kitchenSale.SaleLines.Single(l => !l.SendToKitchenScreen));
         var lines = new KitchenPrint().GetPrintLines(ReceiptInfo.ForKitchenPrint(SaleConverter.ConvertSaleToPosTicket(kitchenSale, 1), 1, state.PrintKitchenRemarkArea, state.OrderNumberPrinting));
-        using var image = SKBitmap.Decode(till.Get<IPrintServiceFactory>().ConvertToBytes(lines));
-        var dots = Enumerable.Range(0, image.Height).Sum(y => Enumerable.Range(0, image.Width).Count(x => image.GetPixel(x, y) is var p && p.Alpha > 127 && p.Red * 3 + p.Green * 6 + p.Blue < 1280));
-        Assert.Equal((image.Height, dots), (printed[8] + printed[9] * 256, printed[10..^4].Sum(b => System.Numerics.BitOperations.PopCount(b))));
+        till.Get<IKitchenPrinterService>().Print("Grill", till.Get<IPrintServiceFactory>().ConvertToBytes(lines));
+        var both = printed;
+        for (var i = 0; i < 100 && both.Length < 2 * printed.Length; i++, await Task.Delay(50))
+            both = await File.ReadAllBytesAsync(file);
+        Assert.Equal(printed, both[printed.Length..]);
     }
 
     [Fact]
