@@ -28,7 +28,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
     readonly ConcurrentDictionary<string, JsonObject> _devicesByToken = new();
     readonly ConcurrentDictionary<string, string> _tickets = new();
     readonly ConcurrentDictionary<Guid, bool> _reservedForRefund = new();
-    // Kitchen orders the back office hands to kitchen screens (KitchenOrderDto as JSON: the item lines of the sales tills
+    // Kitchen orders the back office hands to kitchen screens (KitchenOrderDto as JSON: the kitchen lines of the sales tills
     // stored), and the states kitchen screens set on their lines.
     readonly List<JsonObject> _kitchenOrders = new();
     readonly ConcurrentDictionary<long, int> _kitchenLineStates = new(); // PosTicketOrderKitchenState numbers: 5 Preparing, 10 Done
@@ -186,10 +186,12 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
             ParkedSales().FirstOrDefault(sale => sale["Guid"]?.GetValue<Guid>() == guid) is { } sale ? Results.Json(sale.ToJsonString()) : Results.NotFound()));
     }
 
-    // A stored sale with item lines (its PosTicketItemSale objects) becomes an order for the kitchen screens.
+    // A stored sale's lines for the kitchen (its PosTicketItemSale objects sent to the kitchen screen and not returned, as the till
+    // sends them) become an order for the kitchen screens; a sale without any makes none.
     void AddKitchenOrder(JsonObject ticket)
     {
-        var items = (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>().Where(o => Kind(o, "PosTicketItemSale")).ToList();
+        var items = (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>()
+            .Where(o => Kind(o, "PosTicketItemSale") && (bool?)o["SendToKitchenScreen"] == true && (bool?)o["Returned"] != true).ToList();
         if (items.Count == 0) return;
         lock (_kitchenOrders)
         {

@@ -20,14 +20,14 @@ namespace KitchenScreen.Tests
             Assert.Equal("true", answer.Content.ReadAsStringAsync().Result);
         }
 
-        // A till (activated with its own code) stores a sale with one item line in the back office, serialized as the till does.
+        // A till (activated with its own code) stores a sale with one kitchen line in the back office, serialized as the till does.
         static void StoreSale(string backOffice)
         {
             using var client = new HttpClient { BaseAddress = new Uri(backOffice) };
             var token = JsonNode.Parse(client.GetStringAsync("DeviceActivations/activate/01000003").Result)["ApiToken"].ToString();
             client.DefaultRequestHeaders.Add("ApiToken", token);
             var sale = new Sale(21, 4, "Anna", 1, 1, 3, 1, 4);
-            sale.AddSaleLine(new SaleLine(1, 1, 1, null, 1, 4.50m, 0, true, null, 9m, 2, false) { ProductTitle = "Soup", VatGroupNumber = "L" });
+            sale.AddSaleLine(new SaleLine(1, 1, 1, null, 1, 4.50m, 0, true, null, 9m, 2, false) { ProductTitle = "Soup", SendToKitchenScreen = true, VatGroupNumber = "L" });
             var ticket = SaleConverter.ConvertSaleToPosTicket(sale, 1).Serialize();
             Assert.True(client.PostAsync("PosTicket/store2", new StringContent(ticket, Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
         }

@@ -86,7 +86,7 @@ public class BackOfficeSyncTests
         var events = await Sync(till, s => s.Sync());
 
         Assert.DoesNotContain(events, e => e.Status == Enums.SynchronizeStatusEnum.Error);
-        Assert.Equal(29, till.GlobalState.LastSyncId);
+        Assert.Equal(30, till.GlobalState.LastSyncId);
         var (cola, colaPrice) = till.Get<IItemRepository>().GetItemByBarcode("8710000000010", 1, null, false);
         Assert.Equal(("Cola", 2.50m), (cola.Name, colaPrice.Price));
         Assert.Equal(2.90m, till.Get<IItemRepository>().GetItemByBarcode("8710000000011", 1, 1, false).Item2.Price);
@@ -104,11 +104,11 @@ public class BackOfficeSyncTests
 
         var again = await Sync(till, s => s.Resync());
 
-        Assert.Equal(29, till.GlobalState.LastSyncId);
+        Assert.Equal(30, till.GlobalState.LastSyncId);
         Assert.Equal(nameof(SynchronizeServiceTask), Assert.Single(again).Source);
-        Assert.Equal(29, again[0].LastImportedId);
-        Assert.Equal(2, till.Get<IItemRepository>().GetAll().Count);
-        Assert.Equal(3, till.Get<IRepository<ItemPrice>>().GetAll().Count);
+        Assert.Equal(30, again[0].LastImportedId);
+        Assert.Equal(3, till.Get<IItemRepository>().GetAll().Count);
+        Assert.Equal(4, till.Get<IRepository<ItemPrice>>().GetAll().Count);
     }
 
     [Fact]
@@ -128,8 +128,8 @@ public class BackOfficeSyncTests
             Assert.Equal(("Item", 11L), (failed.ItemType, failed.BosRecordKey));
             Assert.Contains("three", failed.BosRecordData);
             Assert.Contains(events, e => e.Status == Enums.SynchronizeStatusEnum.Error && e.Type == typeof(Item));
-            Assert.Equal("Cola", till.Get<IItemRepository>().GetAll().Single().Name);
-            Assert.Equal(29, till.GlobalState.LastSyncId);
+            Assert.Equal(["Cola", "Tomato soup"], till.Get<IItemRepository>().GetAll().Select(i => i.Name).Order());
+            Assert.Equal(30, till.GlobalState.LastSyncId);
         }
         finally
         {

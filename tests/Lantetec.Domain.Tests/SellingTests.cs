@@ -25,7 +25,7 @@ namespace Lantetec.Domain.Tests;
 /// StoreAndPrintActionHandler and DeviceInfoActionHandler registered on the ActionHandlerManager as 008's App does.</summary>
 public class SellingTests
 {
-    const string Cola = "8710000000010", Coffee = "8710000000011";
+    const string Cola = "8710000000010", Coffee = "8710000000011", Soup = "8710000000012"; // the soup goes to the kitchen
 
     internal static async Task<(Till Till, Pos Pos)> SyncedTill()
     {
@@ -168,7 +168,8 @@ public class SellingTests
         {
             await Login(pos);
             await Scan(pos, sale, Cola);
-            await pos.Get<PaymentService>().PayAndValidate(sale, types[0], types, 2.50m, 2.50m);
+            await Scan(pos, sale, Soup);
+            await pos.Get<PaymentService>().PayAndValidate(sale, types[0], types, 7m, 7m);
             stored = await pos.Get<PayService>().StoreAndPrintAsync(sale, false);
 
             await pos.Get<IPosTicketProcessService>().Process(); // the background job uploads the stored tickets to the back office
@@ -188,12 +189,13 @@ public class SellingTests
         var refund = pos.Get<SaleViewModel>().Sale;
         Assert.True(refund.IsRefund);
         Assert.Equal(sale.Guid, refund.Refund.Guid);
-        Assert.Equal(-1m, Assert.Single(refund.SaleLines).Qty);
-        // cloud mode: the back office hands the uploaded sale to its kitchen screens as an order with the sale's item line
+        Assert.Equal([-1m, -1m], refund.SaleLines.Select(l => l.Qty));
+        // cloud mode: the back office hands the uploaded sale to its kitchen screens as an order with the sale's kitchen line only
         using var kitchenScreen = new HttpClient { BaseAddress = new Uri(till.BackOffice.Url) };
         kitchenScreen.DefaultRequestHeaders.Add("ApiToken", (string)JsonNode.Parse(await kitchenScreen.GetStringAsync("DeviceActivations/activate/01000006"))["ApiToken"]);
         var order = Assert.Single(JsonNode.Parse(await kitchenScreen.GetStringAsync("api/kitchenscreens/orders")).AsArray(), o => (Guid)o["SaleGuid"] == sale.Guid);
-        Assert.Equal(("Cola", 1m), ((string)order["OrderLines"][0]["ItemDescription"], (decimal)order["OrderLines"][0]["Qty"]));
+        var line = Assert.Single(order["OrderLines"].AsArray());
+        Assert.Equal(("Tomato soup", 1m), ((string)line["ItemDescription"], (decimal)line["Qty"]));
     }
 
     [Fact]

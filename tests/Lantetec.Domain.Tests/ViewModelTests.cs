@@ -180,9 +180,9 @@ public class ViewModelTests
         sync.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(SynchronizationViewModel.ProgressPercentage)) progress.Add(sync.ProgressPercentage); };
 
         await sync.InitializeAsync();
-        await Until(() => till.GlobalState.LastSyncId == 29 && !sync.IsSynchronizing);
+        await Until(() => till.GlobalState.LastSyncId == 30 && !sync.IsSynchronizing);
 
-        Assert.Equal(29, sync.TotalRecords);
+        Assert.Equal(30, sync.TotalRecords);
         Assert.Equal(100, progress.Last());
         Assert.True(progress.Count > 2); // the feed comes in pages of two records
         Assert.Equal("Cola", till.Get<IItemRepository>().GetItemByBarcode("8710000000010", 1, null, false).Item1.Name);

@@ -24,7 +24,7 @@ namespace SelfCheckout.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             // the seed, with an item whose price the terminal declines (an amount ending in 99 cents)
             var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
-            seed["items"].AsArray().Add(JsonNode.Parse("""{ "ItemId": 12, "Name": "Gum", "VatGroupId": 1, "Status": 4, "CompanyId": 1, "ItemPrices": [ { "ItemPriceId": 120, "ItemId": 12, "Barcode": "8710000000012", "Price": 0.99 } ] }"""));
+            seed["items"].AsArray().Add(JsonNode.Parse("""{ "ItemId": 13, "Name": "Gum", "VatGroupId": 1, "Status": 4, "CompanyId": 1, "ItemPrices": [ { "ItemPriceId": 130, "ItemId": 13, "Barcode": "8710000000013", "Price": 0.99 } ] }"""));
             File.WriteAllText(Path.Combine(data, "seed.json"), seed.ToJsonString());
             await using var backOffice = await BackOfficeServer.Start(62051, Path.Combine(data, "seed.json"));
             await using var payPlaza = await PayPlaza.PayPlazaServer.Start(62052); // the seed's self-checkout pays on this terminal
@@ -46,7 +46,7 @@ namespace SelfCheckout.Tests
                 "tap Cancel", "wait Scan your products", "gone Coffee",
                 // by card on the seed's terminal (PayPlaza): 0.99 is declined (back to the sale, with the message); a loyalty card
                 // scanned, then 3.49 approved (stored, printed, uploaded; "Paid", then home)
-                "scan 8710000000012", "wait [€ 0.99]", "tap PayButton", "wait The payment failed.", "OK", "wait === SalePage", "wait [€ 0.99]",
+                "scan 8710000000013", "wait [€ 0.99]", "tap PayButton", "wait The payment failed.", "OK", "wait === SalePage", "wait [€ 0.99]",
                 "scan LOY0001", "scan 8710000000010", "wait [€ 3.49]", "tap PayButton", "wait Print the merchant copy?", "No", "wait Thank you for your purchase",
                 "wait === SalePage", "wait Scan your products", Until("receipt", () => Receipts().Length == 1),
                 // settings: the last sale printed again, a full synchronization again (from the first record), Close asked and not confirmed
