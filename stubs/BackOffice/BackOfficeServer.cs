@@ -108,7 +108,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
         // The sales a refund can take back: the sale that an uploaded ticket carries, serialized, by the ticket's transaction identifier.
         _app.MapGet("/PosOrders/{transactionIdentifier}/refund", (HttpRequest request, string transactionIdentifier) => Authorized(request, () =>
             Results.Json(_tickets.TryGetValue(transactionIdentifier, out var json)
-                ? (JsonNode.Parse(json)["Objects"] as JsonArray ?? []).OfType<JsonObject>().Where(o => Kind(o, "PosTicketSale")).Select(o => o["Sale"]?.ToJsonString()).ToList()
+                ? Objects(JsonNode.Parse(json)).Where(o => Kind(o, "PosTicketSale")).Select(o => o["Sale"]?.ToJsonString()).ToList()
                 : [])));
         // A stored sale is reserved once for its refund (0 Success); a second reservation is refused (5 AlreadyReserved), an unknown sale is 2 NotFound.
         _app.MapPost("/PosOrders/{guid}/reserve", (HttpRequest request, Guid guid) => Authorized(request, () =>
@@ -117,7 +117,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
         _app.MapGet("/cashcount", (HttpRequest request, int userId, int deviceId, int deviceShiftId) => Authorized(request, () =>
         {
             var tickets = Tickets().Where(t => ((int?)t["DeviceId"] ?? 0) == deviceId && ((int?)t["ShiftId"] ?? 0) == deviceShiftId && (Is(t["TicketTypeEnum"], 5, "Sale") || Is(t["TicketTypeEnum"], 8, "Refund"))).ToList();
-            var payments = tickets.SelectMany(t => (t["Objects"] as JsonArray ?? []).OfType<JsonObject>()).ToList();
+            var payments = tickets.SelectMany(Objects).ToList();
             decimal Sum(string kind) => payments.Where(o => Kind(o, kind) && (bool?)o["Successful"] != false).Sum(o => (decimal?)o["Amount"] ?? 0);
             return Results.Json(new
             {
@@ -172,9 +172,9 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
     // Parked sales (issue 13): an uploaded ticket of type ParkedSale (154) holds a sale that another till of the location can restore.
     void MapParkedOrderRoutes()
     {
-        IEnumerable<JsonObject> ParkedSales() => _tickets.Values.Select(json => JsonNode.Parse(json).AsObject())
+        IEnumerable<JsonObject> ParkedSales() => Tickets()
             .Where(ticket => ticket["TicketTypeEnum"]?.ToString() is "154" or "ParkedSale")
-            .Select(ticket => (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>().Select(o => o["Sale"] as JsonObject).First(sale => sale != null));
+            .Select(ticket => Objects(ticket).Select(o => o["Sale"] as JsonObject).First(sale => sale != null));
         _app.MapGet("/PosOrders/parked2", (HttpRequest request, int locationId) => Authorized(request, () => Results.Json(ParkedSales()
             .Where(sale => sale["LocationId"]?.GetValue<int>() == locationId)
             .Select(sale => new JsonObject
@@ -190,8 +190,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
     // sends them) become an order for the kitchen screens; a sale without any makes none.
     void AddKitchenOrder(JsonObject ticket)
     {
-        var items = (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>()
-            .Where(o => Kind(o, "PosTicketItemSale") && (bool?)o["SendToKitchenScreen"] == true && (bool?)o["Returned"] != true).ToList();
+        var items = Objects(ticket).Where(o => Kind(o, "PosTicketItemSale") && (bool?)o["SendToKitchenScreen"] == true && (bool?)o["Returned"] != true).ToList();
         if (items.Count == 0) return;
         lock (_kitchenOrders)
         {
@@ -211,6 +210,9 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
 
     // an enum value as the till serializes it: its number or its name
     static bool Is(JsonNode value, int number, string name) => value?.ToString() is { } text && (text == number.ToString() || text == name);
+
+    // the objects a ticket carries (its lines, payments, the sale, ...)
+    static IEnumerable<JsonObject> Objects(JsonNode ticket) => (ticket["Objects"] as JsonArray ?? []).OfType<JsonObject>();
 
     // a ticket object of the given class, as its type name says
     static bool Kind(JsonObject o, string className) => o["$type"]?.ToString().Split(',')[0].EndsWith("." + className) == true;
