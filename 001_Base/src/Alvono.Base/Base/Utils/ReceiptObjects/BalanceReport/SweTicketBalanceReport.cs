@@ -40,8 +40,8 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.BalanceReport
             {
                 foreach (var vatAmount in swedishBalanceReport.VatAmounts)
                 {
-                    printLines.Add(PrintLineBase.FormatTwoColumns($"Vat {vatAmount.VatRate:###.00}% Net", $"{vatAmount.VatAmount:0.00} SEK", FontType.Normal));
-                    printLines.Add(PrintLineBase.FormatTwoColumns($"Vat {vatAmount.VatRate:###.00}%", $"{vatAmount.VatBase:0.00} SEK", FontType.Normal));
+                    printLines.Add(PrintLineBase.FormatTwoColumns($"Vat {vatAmount.VatRate:###.00}% Net", $"{vatAmount.VatBase:0.00} SEK", FontType.Normal));
+                    printLines.Add(PrintLineBase.FormatTwoColumns($"Vat {vatAmount.VatRate:###.00}%", $"{vatAmount.VatAmount:0.00} SEK", FontType.Normal));
                 }
             }
             printLines.Add(PrintLineDashed.Create());
