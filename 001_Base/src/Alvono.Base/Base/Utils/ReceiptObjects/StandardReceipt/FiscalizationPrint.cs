@@ -24,13 +24,13 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.StandardReceipt
         var keys = new List<PrintColumn>();
         var vals = new List<PrintColumn>();
         int keyWidth = receiptInfo.PrintWidthInChars > 0
-          ? (_posTicketFiscalization.FiscalProperties.Max(p => p.Value.Length) + 1) * 100 / receiptInfo.PrintWidthInChars
+          ? (_posTicketFiscalization.FiscalProperties.Max(p => p.Key.Length) + 1) * 100 / receiptInfo.PrintWidthInChars
           : 0;
         int valueWidth = 100 - keyWidth;
         _posTicketFiscalization.FiscalProperties.ForEach(x =>
         {
           keys.Add(new PrintColumn()
-              {Text = x.Value, Width = keyWidth, FontType = FontType.Bold, TextAlign = TextAlign.Left});
+              {Text = x.Key, Width = keyWidth, FontType = FontType.Bold, TextAlign = TextAlign.Left});
           vals.Add(new PrintColumn()
           {
             Text = _posTicketFiscalization.FiscalProperties[x.Key], Width = valueWidth,
@@ -56,7 +56,9 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.StandardReceipt
         var keys = new List<PrintColumn>();
         var vals = new List<PrintColumn>();
         int w = (int) _posTicketFiscalization.PrintProperties.Max(p => p.Value.Length);;
-        decimal keyWidth = ((decimal) w /receiptInfo.PrintWidthInChars) * 100;
+        decimal keyWidth = receiptInfo.PrintWidthInChars > 0
+          ? ((decimal) w /receiptInfo.PrintWidthInChars) * 100
+          : 0;
 
         decimal valueWidth = 100 - keyWidth;
 
