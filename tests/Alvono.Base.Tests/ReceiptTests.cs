@@ -119,6 +119,7 @@ namespace Alvono.Base.Tests
         {
             var lines = PosTicketFormatterService.FormatPosTicket(Info(SaleConverter.ConvertSaleToPosTicket(PaidSale(), 1), "en"));
             lines.Add(PrintLineDashed.Create());
+            lines.Add(PrintLineText.CreateLeft(new string('W', 80) + " tea"));     // a first word wider than the paper goes on a line of its own
             const int paperWidth = 512;     // 80 mm at 64 units a centimetre
             using var bitmap = new SKBitmap(paperWidth, 3000);
             using var canvas = new SKCanvas(bitmap);

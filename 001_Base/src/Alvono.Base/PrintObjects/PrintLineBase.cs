@@ -112,7 +112,7 @@ namespace Alvono.Base.PrintObjects
                         }
                         else
                         {
-                            lines.Add(stringBuilder.ToString(0, stringBuilder.Length-1));
+                            if (stringBuilder.Length > 0) lines.Add(stringBuilder.ToString(0, stringBuilder.Length-1));
                             lines.Add(word);
                             stringBuilder.Clear();
                         }
