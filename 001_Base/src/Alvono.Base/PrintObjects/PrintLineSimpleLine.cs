@@ -18,6 +18,8 @@ namespace Alvono.Base.PrintObjects
         {
             var yPosition = y;
             
+            var previousStrokeWidth = paint.StrokeWidth;
+            var previousPathEffect = paint.PathEffect;
             paint.StrokeWidth = Tickness;
 
             if (Dashed)
@@ -48,12 +50,14 @@ namespace Alvono.Base.PrintObjects
                 for (var i = 1; i < Count; i++)
                 {
                     yPosition -= Tickness * 2;
-                    paint.Color = SKColors.Red;
                     canvas.DrawLine(x1, yPosition, x2, yPosition, paint);
                 }
             }
             
-            return Task.FromResult(MeasureHeight(paint));
+            var height = MeasureHeight(paint);
+            paint.StrokeWidth = previousStrokeWidth;
+            paint.PathEffect = previousPathEffect;
+            return Task.FromResult(height);
         }
     }
 }
