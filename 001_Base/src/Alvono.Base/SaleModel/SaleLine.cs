@@ -413,14 +413,14 @@ namespace Alvono.SaleModel
                             SaleLineDetails = SaleLineDetails.Take(nevQty).ToList();
                         }
                         _qty = value;
-
-                        this.RaisePropertyChanged(nameof(Description));
-                        this.RaisePropertyChanged(nameof(DescriptionMaxQty));
-                        this.RaisePropertyChanged(nameof(LineMargin));
-                        this.RaisePropertyChanged(nameof(TotalContent));
-                        this.RaisePropertyChanged(nameof(Amount));
-                        this.RaisePropertyChanged(nameof(AmountText));
                     }
+
+                    this.RaisePropertyChanged(nameof(Description));
+                    this.RaisePropertyChanged(nameof(DescriptionMaxQty));
+                    this.RaisePropertyChanged(nameof(LineMargin));
+                    this.RaisePropertyChanged(nameof(TotalContent));
+                    this.RaisePropertyChanged(nameof(Amount));
+                    this.RaisePropertyChanged(nameof(AmountText));
                     
                     this.RaisePropertyChanged(nameof(Qty));
                 }
@@ -758,7 +758,7 @@ namespace Alvono.SaleModel
 
         public void SetSaleLineDetails(List<SaleLineDetail> saleLineDetails)
         {
-            if (saleLineDetails.Count != Qty && !AskWeight) throw new InvalidOperationException("qty should match");
+            if (saleLineDetails.Count != Math.Abs(Qty) && !AskWeight) throw new InvalidOperationException("qty should match");
             if (saleLineDetails.Count > 0 && AskWeight) throw new InvalidOperationException("Weight item should have zero line details");
             SaleLineDetails = saleLineDetails;
             FillDiscountValues();

@@ -406,14 +406,14 @@ namespace Alvono.SaleModel
 							}
 
 							_qty = value;
-
-							RaisePropertyChanged(() => Description);
-							RaisePropertyChanged(() => DescriptionMaxQty);
-							RaisePropertyChanged(() => LineMargin);
-							RaisePropertyChanged(() => TotalContent);
-							RaisePropertyChanged(() => Amount);
-							RaisePropertyChanged(() => AmountText);
 						}
+
+						RaisePropertyChanged(() => Description);
+						RaisePropertyChanged(() => DescriptionMaxQty);
+						RaisePropertyChanged(() => LineMargin);
+						RaisePropertyChanged(() => TotalContent);
+						RaisePropertyChanged(() => Amount);
+						RaisePropertyChanged(() => AmountText);
 
 						RaisePropertyChanged(() => Qty);
 					}
