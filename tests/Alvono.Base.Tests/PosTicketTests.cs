@@ -65,6 +65,19 @@ namespace Alvono.Base.Tests
         }
 
         [Fact]
+        public void SaleRebuiltFromItsTicket_KeepsAVoucherPayment()
+        {
+            var sale = SaleEngineTests.NewSale(12);
+            sale.AddSaleLine(SaleEngineTests.Line(1, 1, 10m));
+            PaymentService.Pay(sale, 4m, 4m, PaymentType.Cash());
+            PaymentService.Pay(sale, 6m, 6m, PaymentType.Voucher());
+            var stored = JsonConvert.DeserializeObject<Alvono.Base.PosTicket.Base.PosTicket>(JsonConvert.SerializeObject(SaleConverter.ConvertSaleToPosTicket(sale, 3)));
+            stored.RemoveObjectsOfType<PosTicketSale>();
+
+            Assert.Equal(10m, PosTicketConverter.ConvertPosTicketToSale(stored).TotalPaid);
+        }
+
+        [Fact]
         public void RefundTicket_CombinedWithItsParent_LeavesWhatIsNotRefunded()
         {
             var sale = PaidSale();

@@ -107,11 +107,18 @@ namespace Alvono.SaleEngine.Services
                             var totalSalesLine = p as PosTicketTotal;
                             sale.UseVat = totalSalesLine.UseVat;
                             break;
+                        default:
+                            var otherPayment = p as PosTicketPayment;
+                            var convertedPayment = otherPayment != null ? ConvertPosTicketPayment(otherPayment) : null;
+                            if (convertedPayment != null)
+                                sale.Payments.Add(convertedPayment);
+                            break;
                     }
                 }
                 catch (Exception)
                 {
                     //Nothing we can do at this stage
+                    throw;
                 }
 
             });
