@@ -271,7 +271,7 @@ namespace Alvono.SaleEngine.Services
                 Description2 = saleLine.Description2,
                 SendToKitchenScreen = saleLine.SendToKitchenScreen,
                 ItemGroupNumber = saleLine.ItemGroupNumber,
-                ItemSubgroupNumber = saleLine.ItemGroupNumber,
+                ItemSubgroupNumber = saleLine.ItemSubgroupNumber,
                 ItemBrandNumber = saleLine.ItemBrandNumber,
                 AllowRefund = saleLine.AllowRefund,
                 TicketDetails = saleLine.TicketDetails
