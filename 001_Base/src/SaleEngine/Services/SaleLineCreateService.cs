@@ -102,9 +102,9 @@ namespace Alvono.SaleEngine.Services
                 TimeslotId = timeslot?.TimeslotId,
                 IsOpenTicket = timeslot?.IsForWholeDay ?? false,
                 GenerateBarcode = variant?.GenerateBarcode ?? false,
-                AttractionCode = itemTicketInfo.AttractionCode,
-                VmrGroupId = itemTicketInfo.VmrGroupId,
-                BarcodeSymbologyId = itemTicketInfo.BarcodeSymbologyId
+                AttractionCode = itemTicketInfo?.AttractionCode,
+                VmrGroupId = itemTicketInfo?.VmrGroupId,
+                BarcodeSymbologyId = itemTicketInfo?.BarcodeSymbologyId
             };
         }
 
@@ -154,6 +154,8 @@ namespace Alvono.SaleEngine.Services
             string title = item.Name;
             if (item.UnitType != UnitTypes.Unit)
                 title += " (" + item.UnitType.ToString() + ")";
+            if (!string.IsNullOrWhiteSpace(ticketDescription))
+                title += " - " + ticketDescription;
             return title;
         }
     }
