@@ -386,6 +386,7 @@ namespace Alvono.SaleModel
 					{
 						if (AskWeight)
 						{
+							_qty = value;
 							SaleLineDetails = new List<SaleLineDetail>();
 						}
 						else
@@ -969,7 +970,7 @@ namespace Alvono.SaleModel
 
 		public void SetSaleLineDetails(List<SaleLineDetail> saleLineDetails)
 		{
-			if (saleLineDetails.Count != Qty && !AskWeight)
+			if (saleLineDetails.Count != Math.Abs(Qty) && !AskWeight)
 				throw new InvalidOperationException("qty should match");
 
 			if (saleLineDetails.Count > 0 && AskWeight)
