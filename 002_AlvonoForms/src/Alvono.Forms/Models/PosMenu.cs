@@ -202,6 +202,9 @@ namespace Alvono.Forms.Models
         {
             return new PosMenuItem(IconForeColor)
             {
+                Id = Id,
+                Category = Category,
+                BackgroundColor = BackgroundColor,
                 Title = Title,
                 SubTitle = SubTitle,
                 Tag = Tag,
