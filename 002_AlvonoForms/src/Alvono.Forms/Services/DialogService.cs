@@ -151,9 +151,17 @@ namespace Alvono.Forms.Services
             {
                 defaultVm.OkText = _localizer.Translate("OK");
             }
+            else
+            {
+                defaultVm.OkText = _localizer.Translate(okText);
+            }
             if (cancelText == "")
             {
                 defaultVm.CancelText = _localizer.Translate("Cancel");
+            }
+            else
+            {
+                defaultVm.CancelText = _localizer.Translate(cancelText);
             }
             var viewModelResult = await ShowModalPage(defaultVm);
             return new DialogResult<string>
@@ -190,9 +198,17 @@ namespace Alvono.Forms.Services
             {
                 defaultVm.OkText = _localizer.Translate("OK");
             }
+            else
+            {
+                defaultVm.OkText = _localizer.Translate(okText);
+            }
             if (cancelText == "")
             {
                 defaultVm.CancelText = _localizer.Translate("Cancel");
+            }
+            else
+            {
+                defaultVm.CancelText = _localizer.Translate(cancelText);
             }
             var viewModelResult = await ShowModalPage(defaultVm);
             return new DialogResult<Int32>
@@ -232,9 +248,17 @@ namespace Alvono.Forms.Services
             {
                 defaultVm.OkText = _localizer.Translate("OK");
             }
+            else
+            {
+                defaultVm.OkText = _localizer.Translate(okText);
+            }
             if (cancelText == "")
             {
                 defaultVm.CancelText = _localizer.Translate("Cancel");
+            }
+            else
+            {
+                defaultVm.CancelText = _localizer.Translate(cancelText);
             }
             var viewModelResult = await ShowModalPage(defaultVm);
             return new DialogResult<decimal>
@@ -398,11 +422,31 @@ namespace Alvono.Forms.Services
             viewModel.ItemSelectedCommand = new Command(() => viewModel.Close(true));
             if (searchFunc != null)
             {
-                viewModel.SearchCommand = new Command(async () => viewModel.SetItems(await searchFunc(viewModel.SearchText)));
+                viewModel.SearchCommand = new Command(async () =>
+                {
+                    try
+                    {
+                        viewModel.SetItems(await searchFunc(viewModel.SearchText));
+                    }
+                    catch (Exception ex)
+                    {
+                        _logService.Exception(this, ex, false, nameof(SelectByObjectType));
+                    }
+                });
             }
             if (refreshFunc != null)
             {
-                viewModel.RefreshCommand = new Command(async () => viewModel.SetItems(await refreshFunc()));
+                viewModel.RefreshCommand = new Command(async () =>
+                {
+                    try
+                    {
+                        viewModel.SetItems(await refreshFunc());
+                    }
+                    catch (Exception ex)
+                    {
+                        _logService.Exception(this, ex, false, nameof(SelectByObjectType));
+                    }
+                });
             }
             var viewModelResult = await ShowModalPage(viewModel);
             return new DialogResult<TResult>
