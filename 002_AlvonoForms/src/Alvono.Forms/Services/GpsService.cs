@@ -16,8 +16,10 @@ namespace Alvono.Forms.Services
                 var tcs = new TaskCompletionSource<GeoLocation>();
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                    try
+                    {
                     var status = await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.LocationWhenInUse>();
-                    if (status == PermissionStatus.Denied)
+                    if (status != PermissionStatus.Granted)
                     {
                         status = await Xamarin.Essentials.Permissions.RequestAsync<Xamarin.Essentials.Permissions.LocationWhenInUse>();
                     }
@@ -40,6 +42,11 @@ namespace Alvono.Forms.Services
 
                     }
                     else
+                    {
+                        tcs.TrySetResult(null);
+                    }
+                    }
+                    catch (Exception)
                     {
                         tcs.TrySetResult(null);
                     }
