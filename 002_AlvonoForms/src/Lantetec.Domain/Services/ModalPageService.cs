@@ -207,8 +207,8 @@ namespace Lantetec.Domain.Services
                 _logService,
                 _mainThreadService,
                 _busyService,
-                (object o) => displayTextMapping((T)o),
-                (object o) => displayNumberMapping((T)o),
+                (object o) => displayTextMapping != null ? displayTextMapping((T)o) : o?.ToString(),
+                (object o) => displayNumberMapping != null ? displayNumberMapping((T)o) : null,
                 callSearchOnStart: callSearchOnStart)
             {
                 DialogTitle = title ?? _localizer.Translate("Search")
@@ -269,7 +269,7 @@ namespace Lantetec.Domain.Services
 
                 defaultValues.CashTotals.ForEach(ct=>
                 {
-                    var cItem = currencyList.FirstOrDefault(cl => cl.Name == ct.IsoCode);
+                    var cItem = currencyList.FirstOrDefault(cl => cl.Currency?.IsoCode == ct.IsoCode);
                     if (cItem != null)
                     {
                         cItem.Quantity = ct.CurrencyAmount;
