@@ -49,7 +49,7 @@ namespace Alvono.Forms.UWP
                         var result = await dialogService.Select(list, title: localizer.Translate("SelectPrinter"));
                         if (result.Success)
                         {
-                            if (result.Value.Equals(noPrinter))
+                            if (result.Value.Equals(localizer.Translate(noPrinter)))
                             {
                                 localPreferencesService.Set("Printer", noPrinter);
                                 logger.Information<UWPPrinterResolver>("No printer is selected.", nameof(ChoosePrinterAsync));
