@@ -75,7 +75,8 @@ namespace Alvono.Forms.UWP
             watcher.EnumerationCompleted += async (sender, args) =>
             {
                 logService.Information<CashDrawerService>($"CashDrawer enumeration complete");
-                await Task.WhenAll(pendingTasks);
+                try { await Task.WhenAll(pendingTasks); }
+                catch (Exception ex) { logService.Information<CashDrawerService>($"CashDrawer lookup failed: {ex.Message}"); }
                 completionSource.TrySetResult(null);
             };
             watcher.Removed += (sender, args) =>
