@@ -18,6 +18,8 @@ namespace Alvono.Forms.UWP
             Alvono.Forms.Localization.ILocalizer localizer)
         {
             _providers = new Dictionary<string, IPinPadService>();
+            _isAllInitialized = false;
+            bool allKnown = true;
             if (globalState.EftProviders != null)
             {
                 foreach (DeviceEftProvider eftProvider in globalState.EftProviders)
@@ -54,13 +56,13 @@ namespace Alvono.Forms.UWP
 
                         default:
                             logService.Warning(this, $"Unknown type {eftProvider.ProviderType}", nameof(Init));
-                            _isAllInitialized = false;
+                            allKnown = false;
                             break;
                     }
                 }
             }
 
-            return _isAllInitialized;
+            return _isAllInitialized && allKnown;
         }
 
         public IPinPadService GetPinPadService(string name)
