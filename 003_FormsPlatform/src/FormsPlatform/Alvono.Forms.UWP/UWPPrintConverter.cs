@@ -26,8 +26,15 @@ namespace Alvono.Forms.UWP
                     }
                 };
 
-                var skBitmap = writer.Write(input).ToSKImage();
-                result.TrySetResult(skBitmap);
+                try
+                {
+                    var skBitmap = writer.Write(input).ToSKImage();
+                    result.TrySetResult(skBitmap);
+                }
+                catch (System.Exception ex)
+                {
+                    result.TrySetException(ex);
+                }
             });
             return result.Task;
         }
