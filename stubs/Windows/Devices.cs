@@ -170,9 +170,11 @@ namespace Windows.Devices.SerialCommunication
 {
     using Windows.Devices.Enumeration;
 
-    public sealed class SerialDevice
+    public sealed class SerialDevice : IDisposable
     {
         public string PortName { get; private set; }
+
+        public void Dispose() { }
 
         public static string GetDeviceSelector() => "Serial";
 

@@ -47,6 +47,7 @@ namespace Alvono.Forms.UWP
                 {
                     var portName = serialDevice.PortName;
                     usbDevices.Add(portName);
+                    serialDevice.Dispose();
                 }
             }
             return usbDevices.OrderBy(p => p).ToList();
@@ -78,6 +79,7 @@ namespace Alvono.Forms.UWP
             }
             catch
             {
+                throw;
             }
         }
 
