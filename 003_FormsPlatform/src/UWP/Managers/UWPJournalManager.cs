@@ -14,6 +14,7 @@ namespace Alvono.Forms.UWP
     public class UWPJournalManager : IJournalManager
     {
         static AppServiceConnection _posWebServiceConnection;
+        static bool _posWebServiceConnectionOpened;
 
         public async Task<PosAuthInfo> GetAuthInfoAsync()
         {
@@ -77,7 +78,13 @@ namespace Alvono.Forms.UWP
             }
             else
             {
-                journalTran = await GetCurrentPosTransactionAsync2(dateTime);
+                _posWebServiceConnectionOpened = false;
+                _posWebServiceConnection = await GetConnection();
+                response = await _posWebServiceConnection.SendMessageAsync(message);
+                if (response.Status == AppServiceResponseStatus.Success && object.Equals("OK", response.Message["Status"]))
+                {
+                    journalTran = JsonConvert.DeserializeObject<IEnumerable<MobileTransactionJournalDto>>(response.Message["Result"].ToString());
+                }
             }
 
             return journalTran;
@@ -85,8 +92,9 @@ namespace Alvono.Forms.UWP
 
         private async Task<AppServiceConnection> GetConnection()
         {
-            if (_posWebServiceConnection == null)
+            if (_posWebServiceConnection == null || !_posWebServiceConnectionOpened)
             {
+                _posWebServiceConnection?.Dispose();
                 _posWebServiceConnection = new AppServiceConnection();
                 _posWebServiceConnection.AppServiceName = "com.alvono.journalservice";
                 _posWebServiceConnection.ServiceClosed += HandleServiceClosed;
@@ -112,6 +120,7 @@ namespace Alvono.Forms.UWP
                         }
                     }
                 }
+                _posWebServiceConnectionOpened = status == AppServiceConnectionStatus.Success;
             }
 
             return _posWebServiceConnection;
