@@ -43,6 +43,10 @@ namespace DiscountEngine.Core.Tests
             // scaling: every whole pair of the five units, in one application
             var scaling = Promotion(2, BenefitTypes.Perc, 10, 2, 1).With(p => p.Scaling = true);
             Assert.Equal(4m, Process(NewSale(Line(1, 1, 5, 10)), null, scaling).TotalDiscount);
+
+            // of two lines of the same item and price, the one that allows no discount gets none
+            var noDiscount = new SaleLine(1, 1, 1, null, 1, 10, 1, false, null, 21m, 1, false);
+            Assert.Equal(new[] { 0m, 2m }, Discounts(Process(NewSale(noDiscount, Line(2, 1, 1, 10)), null, Promotion(1, BenefitTypes.Perc, 20, 1, 1))));
         }
 
         [Fact]

@@ -527,7 +527,7 @@ namespace DiscountEngine.Core
                 }
                 else
                 {
-                    foreach (var line in sale.SaleLines.Where(l => l.ItemId == saleLine.ItemId && l.Price == saleLine.Price))
+                    foreach (var line in sale.SaleLines.Where(l => l.ItemId == saleLine.ItemId && l.Price == saleLine.Price && l.AllowDiscount && !l.AskWeight && !applied.Any(a => a.SaleLineIndex == l.SaleLineIndex)))
                     {
                         line.SaleLineDetails.Clear();
                         for (int i = count; i < count + line.Qty; i++)
