@@ -57,13 +57,13 @@ namespace DiscountEngine.Core
             IEnumerable<SaleLine> saleLines)
         {
 
-            if (promotion.ItemCount == 0)
+            if (promotion.BenefitItemCount == 0)
             {
                 foreach (var lineMatch in match._lines)
                 {
                     var i = 0;
 
-                    while (i < match._lines[i].UsedQty)
+                    while (i < lineMatch.UsedQty)
                     {
                         yield return new BenefitDescription(i, (BenefitTypes)promotion.BenefitType, promotion.BenefitAmount, match.Index);
                         i++;
@@ -82,7 +82,7 @@ namespace DiscountEngine.Core
 
                     for (int i = 0; i < qty; i++)
                     {
-                        yield return new BenefitDescription(i, (BenefitTypes)promotion.BenefitType, promotion.BenefitAmount, match.Index);
+                        yield return new BenefitDescription(grp.SaleLineIndex, (BenefitTypes)promotion.BenefitType, promotion.BenefitAmount, match.Index);
                     }
 
                     left -= (int)qty;
