@@ -84,6 +84,9 @@ namespace DiscountEngine.Core
                 result.triggers = triggers.ToList();
             }
 
+            result.EarnedPoints = EarnedPoints;
+            result.BurnedPoints = BurnedPoints;
+
             return result;
         }
 
