@@ -67,6 +67,7 @@ namespace KitchenScreen.ImportHandlers
 
                         await _configService.SaveAsync();
 
+                        items.Add(device);
                         continue;
                     }
 
