@@ -32,11 +32,14 @@ namespace KitchenScreen.Controllers
                 var rawData = await HttpContext.GetRequestBodyAsStringAsync();
                 json = rawData;
 
+                var dto = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<KitchenOrderDto>(json);
+                if (!string.IsNullOrEmpty(json) && dto == null)
+                    return false;
+
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (!string.IsNullOrEmpty(json))
+                    if (dto != null)
                     {
-                        var dto = JsonConvert.DeserializeObject<KitchenOrderDto>(json);
                         MainViewModel.Default.AddItem(dto);
                         _logService.Information<KitchenScreenWebApiController>($"New order received, Guid:{dto.SaleGuid}", nameof(Post));
                     }
@@ -57,7 +60,7 @@ namespace KitchenScreen.Controllers
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    MainViewModel.Default.Remove(orderId);
+                    MainViewModel.Default?.Remove(orderId);
                 });
             }
             catch (Exception ex)
