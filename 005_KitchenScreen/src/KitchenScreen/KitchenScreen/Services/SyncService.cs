@@ -36,7 +36,7 @@ namespace KitchenScreen.Services
                     
                     using var db = new KitchenScreenDbContext();
                     var posticketRepository = new GenericRepository<KitchenOrderDb>(db);
-                    foreach (var order in posticketRepository.GetAll())
+                    foreach (var order in posticketRepository.GetAll().ToList())
                     {
                         if (order.Dto.OrderState == Alvono.Base.Base.Enums.OrderState.Finished)
                             if (order.Dto.Created.ToLocalTime() < DateTime.Now.AddHours(-1))
@@ -73,6 +73,7 @@ namespace KitchenScreen.Services
                 return;
             }
 
+            kitchenOrder.OrderDto = JsonConvert.SerializeObject(kitchenOrderDto);
             posticketRepository.Update(kitchenOrder);
         }
 
