@@ -53,6 +53,7 @@ namespace KitchenScreen.Tests
                 "tap #17 Table 4", "wait Preparing", "tap #17 Table 4", "wait Closed", "gone #17",
                 (Action)(() => Post(Order.Replace("17", "18"))), "wait #18 Table 4", "tap Remove", "gone #18",
                 (Action)(() => StoreSale(backOffice.Url)), "tap Refresh", "wait 1 x Soup",
+                "tap Refresh", (Action)(() => Thread.Sleep(1000)), "wait 1 x Soup", // an order already known comes back on the screen
                 "tap #21", "wait Preparing", "tap #21", "wait Closed", "gone #21", (Action)(() => Thread.Sleep(6000)), "gone #21", // the back office has it done
                 "tap settings.png", "wait Show history", "tap Show history", "wait === HistoryPage", "wait #17 Table 4", "tap Cancel",
                 "wait === MainPageEx", "tap settings.png", "wait Tiles", "tap Tiles", "wait === SettingsPage", "type RowsEntry 3", "tap SaveButton",

@@ -77,9 +77,9 @@ namespace KitchenScreen.ViewModel
             {
                 var state = (ItemProcessingState?)param;
                 _filteredItems = _allItems.ToList();
+                _filter = state;
                 if (state != null)
                 {
-                    _filter = state;
                     _filteredItems = _allItems.Where(x => x.State == _filter).ToList();
 
                 }
@@ -125,6 +125,7 @@ namespace KitchenScreen.ViewModel
             {
                 Items.Clear();
                 await LoadOrders();
+                Device.BeginInvokeOnMainThread(() => FilterCommand.Execute(_filter));
             });
             PageCommand = new Command((page) =>
             {
@@ -257,11 +258,11 @@ namespace KitchenScreen.ViewModel
                 _selectedState = value;
                 RaisePropertyChanged(nameof(SelectedState));
                 ItemProcessingState? state = null;
-                if (_selectedState.Equals("New"))
+                if (_selectedState.Equals(_localizer.Translate("New")))
                     state = ItemProcessingState.New;
-                else if (_selectedState.Equals("Preparing"))
+                else if (_selectedState.Equals(_localizer.Translate("Preparing")))
                     state = ItemProcessingState.Preparing;
-                else if(_selectedState.Equals("Closed"))
+                else if(_selectedState.Equals(_localizer.Translate("Closed")))
                     state = ItemProcessingState.Closed;
 
                 FilterCommand.Execute(state);
