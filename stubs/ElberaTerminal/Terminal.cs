@@ -153,7 +153,7 @@ namespace ElberaTerminal
                 new XElement("amountAuth", amount),
                 new XElement("amountAuthCurr", code),
                 CardData(),
-                new XElement(Pos + "trxSyncNumber", _seqCnt)));
+                new XElement("trxSyncNumber", _seqCnt)));
             return result;
         }
 

@@ -230,7 +230,14 @@ namespace CaltaVo.PosMessages
             }
         }
 
-        [System.Xml.Serialization.XmlElement("transactionRefNumber")]
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool transactionRefNumberStringSpecified
+        {
+            get => transactionRefNumberSpecified;
+            set => transactionRefNumberSpecified = value;
+        }
+
+        [System.Xml.Serialization.XmlElement("transactionRefNumber", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string transactionRefNumberString
         {
             get => transactionRefNumber.ToString();
@@ -368,7 +375,14 @@ namespace CaltaVo.PosMessages
             }
         }
 
-        [System.Xml.Serialization.XmlElement("dccTrxAmount")]
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool dccTrxAmountStringSpecified
+        {
+            get => dccTrxAmountSpecified;
+            set => dccTrxAmountSpecified = value;
+        }
+
+        [System.Xml.Serialization.XmlElement("dccTrxAmount", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string dccTrxAmountString
         {
             get => dccTrxAmount.ToString();
@@ -402,7 +416,14 @@ namespace CaltaVo.PosMessages
             }
         }
 
-        [System.Xml.Serialization.XmlElement("dccTrxAmountCurr")]
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool dccTrxAmountCurrStringSpecified
+        {
+            get => dccTrxAmountCurrSpecified;
+            set => dccTrxAmountCurrSpecified = value;
+        }
+
+        [System.Xml.Serialization.XmlElement("dccTrxAmountCurr", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string dccTrxAmountCurrString
         {
             get => dccTrxAmountCurr.ToString();
@@ -462,7 +483,14 @@ namespace CaltaVo.PosMessages
             }
         }
 
-        [System.Xml.Serialization.XmlElement("amountRemaining")]
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool amountRemainingStringSpecified
+        {
+            get => amountRemainingSpecified;
+            set => amountRemainingSpecified = value;
+        }
+
+        [System.Xml.Serialization.XmlElement("amountRemaining", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string amountRemainingString
         {
             get => amountRemaining.ToString();
@@ -587,7 +615,14 @@ namespace CaltaVo.PosMessages
             }
         }
 
-        [System.Xml.Serialization.XmlElement("trxSyncNumber")]
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool trxSyncNumberStringSpecified
+        {
+            get => trxSyncNumberSpecified;
+            set => trxSyncNumberSpecified = value;
+        }
+
+        [System.Xml.Serialization.XmlElement("trxSyncNumber", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string trxSyncNumberString
         {
             get => trxSyncNumber.ToString();
