@@ -12,6 +12,7 @@ namespace CaltaVo
 
             if (receivedData.Length <= 4)
             {
+                messageData.RemainingBytes = receivedData.ToArray();
                 return messageData;
             }
 
