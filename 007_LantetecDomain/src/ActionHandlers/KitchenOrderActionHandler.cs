@@ -52,7 +52,10 @@ namespace Lantetec.Domain.ActionHandlers
 
                 posTicketKitchenOrder.OrderNumber = orderNumber;
 
-                posTicket.Objects.Add(posTicketKitchenOrder);
+                if (!posTicket.Objects.Contains(posTicketKitchenOrder))
+                {
+                    posTicket.Objects.Add(posTicketKitchenOrder);
+                }
 
                 return ActionHandleResult.Success();
 
