@@ -195,7 +195,12 @@ public class AddItemService : BaseSaleService
         var parts = input.Split('*');
         if (int.TryParse(parts[0], out int itemNumber))
         {
-            var qty = parts.Length > 1 ? Convert.ToDecimal(parts[1]) : 1;
+            decimal qty = 1;
+            if (parts.Length > 1 && !decimal.TryParse(parts[1], out qty))
+            {
+                _dialogService.ToastShort(_localizer.Translate("InvalidFormat"));
+                return;
+            }
             var added = await AddItemNumber(sale, itemNumber);
 
             if (sale.SelectedSaleLine is null)
