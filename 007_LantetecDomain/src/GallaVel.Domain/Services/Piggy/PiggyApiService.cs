@@ -224,6 +224,15 @@ namespace Lantetec.Domain.Services.Piggy
                     errorMessage = JsonToValue<PiggyError>(responseText);
                     _logService.Warning<PiggyApiService>($"Request does not indicate success, status code: {errorMessage.StatusCode}, code: {errorMessage.Code}, message: {errorMessage.Message}");
                 }
+                else
+                {
+                    errorMessage = new PiggyError
+                    {
+                        Code = -1,
+                        Message = $"Request does not indicate success, status code: {(int)response.StatusCode}"
+                    };
+                    _logService.Warning<PiggyApiService>(errorMessage.Message);
+                }
             }
             return errorMessage;
         }
