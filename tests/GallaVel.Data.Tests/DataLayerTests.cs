@@ -123,6 +123,13 @@ public class DataLayerTests
         Assert.Equal("Kitchen", Assert.Single(order.OrderLines[0].KitchenDevices).Name);
         Assert.Empty(order.OrderLines[1].KitchenDevices);
         Assert.Equal(order.OrderId, Assert.Single(orders.GetAllOnHold()).OrderId);
+
+        // a line for two kitchen screens keeps both, also when its order is updated
+        var bar = pos.Get<IRepository<Device>>().Add(new Device { Id = 8, Name = "Bar" });
+        var sharedGuid = Guid.NewGuid();
+        orders.Add(new Order { PosTicketGuid = sharedGuid, State = OrderState.Paid, OrderLines = [new OrderLine { Guid = Guid.NewGuid(), Name = "Fries", KitchenDevices = [kitchen, bar] }] });
+        orders.Update(Assert.Single(orders.GetByPosTicketGuid(sharedGuid)));
+        Assert.Equal(["Kitchen", "Bar"], Assert.Single(orders.GetByPosTicketGuid(sharedGuid)).OrderLines.Single().KitchenDevices.Select(d => d.Name));
     }
 
     [Fact]

@@ -78,7 +78,7 @@ namespace Lantetec.Domain.Data
 
     public class OrderLineDevice
     {
-        [PrimaryKey]
+        [Indexed]
         public long OrderLineId { get; set; }
 
         [Indexed]
