@@ -12,7 +12,7 @@ namespace Lantetec.Domain.Data
 
     public class PickupLocationsListPickupLocation
     {
-        [PrimaryKey]
+        [Indexed]
         public int PickupLocationsListId { get; set; }
 
         [Indexed]
