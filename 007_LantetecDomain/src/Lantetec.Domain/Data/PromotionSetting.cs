@@ -27,11 +27,11 @@ namespace Lantetec.Domain.Data
 
             settings = new SaleDiscountSettings
             {
-                AllowParallel = false,
+                AllowParallel = this.AllowParallel,
                 DiscountOnDiscountMode = this.DiscountOnDiscountMode
             };
 
-            this.Combinations = JsonConvert.DeserializeObject<List<DiscountOnDiscountRow>>(this.SerializedCombinations);
+            this.Combinations = (this.SerializedCombinations == null ? null : JsonConvert.DeserializeObject<List<DiscountOnDiscountRow>>(this.SerializedCombinations)) ?? new List<DiscountOnDiscountRow>();
             
             //Configure allowed combinations   
             foreach (var row in this.Combinations)
