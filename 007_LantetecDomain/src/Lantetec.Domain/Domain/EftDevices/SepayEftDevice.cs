@@ -142,6 +142,7 @@ namespace Lantetec.Domain.EftDevices
                 catch (Exception e)
                 {
                     DeviceLogger("Exception in Sepay Transaction Thread " + e.Message);
+                    MessageEvent(EftMessagesEnum.TransactionFailed, string.Empty, string.Empty);
                 }
             }
         }
