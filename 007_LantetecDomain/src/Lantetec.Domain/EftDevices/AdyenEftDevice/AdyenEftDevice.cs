@@ -360,6 +360,7 @@ namespace Lantetec.Domain.EftDevices.AdyenEftDevice
                                     else //fail, or anything that we can't handle.
                                     {
                                         MessageEvent(EftMessagesEnum.TransactionFailed, "Failed", $"{status.Response.ErrorCondition}");
+                                        break;
                                     }
                                 }
                             }
@@ -479,8 +480,8 @@ namespace Lantetec.Domain.EftDevices.AdyenEftDevice
                 {
                     _receiptPrintManager.HandleReceiptPrinting(_currentTransaction, pr.PaymentReceipt);
 
-                    approvalCode = pr.PaymentResult.PaymentAcquirerData.ApprovalCode;
-                    cardHash = pr.PaymentResult.PaymentInstrumentData.CardData.MaskedPAN;
+                    approvalCode = pr.PaymentResult.PaymentAcquirerData?.ApprovalCode ?? "";
+                    cardHash = pr.PaymentResult.PaymentInstrumentData?.CardData?.MaskedPAN ?? "";
                     lastCardName = pr.PaymentResult.PaymentInstrumentData?.CardData?.PaymentBrand ?? "";
                     lastCardnumber = pr.PaymentResult.PaymentInstrumentData?.CardData?.MaskedPAN ?? "";
 
