@@ -109,8 +109,9 @@ public class CardPaymentTests
         Assert.Equal("Transaction failed!Failure", declined.Payment.Remark);
         Assert.Equal(0m, declined.Sale.TotalPaid);
 
-        terminal.CardWait = TimeSpan.FromSeconds(30);
-        var cancelled = Pay(EftProviderType.CCV, CcvConfig(terminal, posPort), 8.00m, "tap Cancel");
+        var cancelPosPort = FreePort();
+        using var cancelTerminal = new CcvTerminal.CcvTerminal(cancelPosPort) { CardWait = TimeSpan.FromSeconds(30) };
+        var cancelled = Pay(EftProviderType.CCV, CcvConfig(cancelTerminal, cancelPosPort), 8.00m, "tap Cancel");
         Assert.False(cancelled.Success, cancelled.Output);
         Assert.Equal("Transaction failed!Aborted", cancelled.Payment.Remark);
     }

@@ -264,7 +264,10 @@ namespace Lantetec.Domain.EftDevices
 				return EftResults.Failed;
 			}
 
-			this.ClearState();
+			if (command != EftCommands.CasherInput)
+			{
+				this.ClearState();
+			}
 			CCVXMLCTAP CCVXmlRequest;
 			this.CurrentExecutingCommand = command;
 			string paymentInstrument = "Available";
@@ -462,6 +465,7 @@ namespace Lantetec.Domain.EftDevices
 				this.InputRequestRequestID = RequestID;
 				this.InputRequestDeviceTarget = InDeviceTarget;
 				this.InputRequestType = RequestType;
+				this.InInputMessage = true;
 				OnEftMessageEvent(EftMessagesEnum.InputMessage, string.Format("{0}|{1}|{2}|{3}|{4}", MinLength, MaxLength, TimeOut, InCommandType, InDeviceTarget), "");
 			}
 			catch (Exception ex)
@@ -873,6 +877,7 @@ namespace Lantetec.Domain.EftDevices
 					if (!base.Listen())
 					{
 						PosDevice.DeviceLoggerStatic(string.Format(" CCVPosIncoming:StartListening on {0}.", this.ipadress));
+						return false;
 					}
 				}
 				catch (Exception ex)
