@@ -14,6 +14,7 @@ namespace Lantetec.Domain.EftDevices
 	public class SocketConnector
     {
 		private System.Timers.Timer TimerConnectionTimeout;
+		private Socket listenerSocket;
 		public enum socketconnectormode {
 				sync,
 				async
@@ -214,7 +215,7 @@ namespace Lantetec.Domain.EftDevices
                             return;
                         }
                     }
-                    else
+                    else if (bytesRead > 0)
                     {
                         PosDevice.DeviceLoggerStatic($"  SocketConnector:OnRecievedData, nr of bytes recieved:{so.MessageLengthReceived}, length not yet available.");
                         so.SetupRecieveCallback(this);
@@ -247,6 +248,7 @@ namespace Lantetec.Domain.EftDevices
                     OnStringDataReady(tmpStr, so);
                     so.MessageLengthReceived = 0;
                     so.MessageLengthToReceive = 0;
+                    so.LengthReceived = false;
                     so.SetupRecieveCallback(this);
                 }
                 else
@@ -293,6 +295,7 @@ namespace Lantetec.Domain.EftDevices
                 PosDevice.DeviceLoggerStatic("  SocketConnector:ConnectAsync, starting connect.");
                 s.Blocking = false;
                 AsyncCallback callback = this.OnBeginConnect;
+                TimerConnectionTimeout.Start();
                 s.BeginConnect(hostEndPoint, callback, s);
                 state = socketconnectorstates.connecting;
             }
@@ -414,6 +417,7 @@ namespace Lantetec.Domain.EftDevices
                 IPEndPoint hostEndPoint = new IPEndPoint(IPAddress.Parse(ipadress), ipport);
                 s.Bind(hostEndPoint);
                 s.Listen(10);
+                listenerSocket = s;
                 s.BeginAccept(new AsyncCallback(OnConnectRequest), s);
                 return true;
             }
@@ -494,6 +498,11 @@ namespace Lantetec.Domain.EftDevices
                     sock.Disconnect();
                 }
                 socketcontainers.Clear();
+            }
+            if (listenerSocket != null)
+            {
+                listenerSocket.Close();
+                listenerSocket = null;
             }
             state = socketconnectorstates.disconnected;
             return true;
