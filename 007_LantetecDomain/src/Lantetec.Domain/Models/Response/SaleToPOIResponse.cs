@@ -107,7 +107,7 @@ namespace Lantetec.Domain.Models.Response
             {
                 if (prop.StartsWith(AlignRight))
                 {
-                    var right = prop.Replace(AlignRight, String.Empty);
+                    var right = prop.Substring(AlignRight.Length);
                     if (String.IsNullOrEmpty(right))
                     {
                         return new Alvono.Base.PrintObjects.PrintLineEmpty(1);
@@ -120,7 +120,7 @@ namespace Lantetec.Domain.Models.Response
                 }
                 else if (prop.StartsWith(AlignMiddle))
                 {
-                    var middle = prop.Replace(AlignMiddle, String.Empty);
+                    var middle = prop.Substring(AlignMiddle.Length);
                     if (String.IsNullOrEmpty(middle))
                     {
                         return new Alvono.Base.PrintObjects.PrintLineEmpty(1);
