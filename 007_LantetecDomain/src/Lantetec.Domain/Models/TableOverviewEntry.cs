@@ -44,7 +44,7 @@ namespace Lantetec.Domain.Models
 
         public bool IsActiveStatus => TableStatus == TableStatusEnum.Active;
 
-        public Guid Guid => Order.SaleGuid;
+        public Guid Guid => Order?.SaleGuid ?? System.Guid.Empty;
 
         public FloorObject FloorObject {
             get => _floorObject;
