@@ -165,7 +165,7 @@ namespace Lantetec.Domain.Services
                     x.ItemId == item.ItemId &&
                     (((string.IsNullOrEmpty(x.VariantCode) && variant == null) ||
                       (variant != null && x.VariantCode == variant.Code))) &&
-                    ((price == null || x.Price == price.Price)) &&
+                    x.Price == saleLine.Price &&
                     string.IsNullOrEmpty(x.Remark));
             }
 
@@ -179,6 +179,7 @@ namespace Lantetec.Domain.Services
             {
                 // Existing sale line with same qty and price, change qty
                 existingSaleLine.Qty += saleLine.Qty;
+                saleLine = existingSaleLine;
             }
 
             Refresh(sale);
@@ -223,6 +224,11 @@ namespace Lantetec.Domain.Services
 
             var relatedSaleLine =
                 await AddItemToSale(relatedItem.ToDomain(), sale, null, price: price is null ? null : new SaleItemPrice {Price = price.Value});
+
+            if (relatedSaleLine == null)
+            {
+                return false;
+            }
 
             saleLine.RelatedSaleLine = relatedSaleLine;
             relatedSaleLine.IsRelatedSaleLine = true;
@@ -565,7 +571,8 @@ namespace Lantetec.Domain.Services
 
                         selectedTimeslots.Add(component.ComponentItemId, selectedTimeslot);
 
-                        if (!capacity.HasValue || capacity.Value > selectedTimeslot.AvailableCapacity)
+                        if (selectedTimeslot != null &&
+                            (!capacity.HasValue || capacity.Value > selectedTimeslot.AvailableCapacity))
                         {
                             capacity = selectedTimeslot.AvailableCapacity;
                         }
@@ -901,7 +908,7 @@ namespace Lantetec.Domain.Services
                             quantityItems.AddRange(svm.Items);
                         }
 
-                        if (!svm.DialogResultSuccess)
+                        if (svm != null && !svm.DialogResultSuccess)
                         {
                             return null;
                         }
