@@ -105,7 +105,10 @@ namespace Lantetec.Domain.Services
                 _httpClient = null;
                 var fenritixClient = await GetHttpClient();
                 fenritixClient.Timeout = TimeSpan.FromMinutes(20);
-                using (await fenritixClient.SendAsync(request)) { }
+                using (var response = await fenritixClient.SendAsync(request))
+                {
+                    response.EnsureSuccessStatusCode();
+                }
                 _httpClient = null;
             }
         }
@@ -152,7 +155,7 @@ namespace Lantetec.Domain.Services
 
             if (dateTime != null)
             {
-                url += $"&fromUtc={dateTime.Value.Date.ToUniversalTime()}&toUtc={dateTime.Value.Date.AddHours(24).ToUniversalTime()}";
+                url += $"&fromUtc={Uri.EscapeDataString(dateTime.Value.Date.ToUniversalTime().ToString("o"))}&toUtc={Uri.EscapeDataString(dateTime.Value.Date.AddHours(24).ToUniversalTime().ToString("o"))}";
             }
 
             if (!string.IsNullOrEmpty(orderNumber))
@@ -215,7 +218,7 @@ namespace Lantetec.Domain.Services
                     KitchenState = state
                 };
 
-                await _httpClient.PutAsync($"/api/PosOrders/{guid}/orderlines/{lineGuid}/editKitchenState", updateKitchenState, true);
+                await (await GetHttpClient()).PutAsync($"/api/PosOrders/{guid}/orderlines/{lineGuid}/editKitchenState", updateKitchenState, true);
                 return true;
             }
             catch (Exception ex)
