@@ -36,6 +36,7 @@ namespace Lantetec.Domain.Services
             }
             catch
             {
+                _globalState.IsOffline = true;
                 return false;
             }
             _globalState.IsOffline = !alive;
@@ -49,6 +50,10 @@ namespace Lantetec.Domain.Services
                 if (connected)
                 {
                     await CheckConnectivity();
+                }
+                else
+                {
+                    _globalState.IsOffline = true;
                 }
             }
             catch (Exception ex)
