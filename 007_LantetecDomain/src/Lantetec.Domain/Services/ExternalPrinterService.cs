@@ -219,6 +219,7 @@ namespace Lantetec.Domain.Services
                                     }
 
                                     printLinesList.Add(StrToBytes(lineContent));
+                                    printLinesList.Add(new byte[] { Cmd.ESC, Chars.Alignment, 0 });
                                 }
                                 break;
                             case Alvono.Base.PrintObjects.PrintLineColumns lineColumns:
@@ -411,6 +412,7 @@ namespace Lantetec.Domain.Services
             printList.Add(store);
             printList.Add(content);
             printList.Add(footer);
+            printList.Add(new byte[] { Cmd.ESC, Chars.Alignment, 0 });
             return printList;
         }
         #endregion
@@ -422,27 +424,10 @@ namespace Lantetec.Domain.Services
         {
             List<byte[]> printList = new List<byte[]>();
             var data = bytesToPrint;
-            var len = data.Length + 3;
-            var units = (byte)(len / 256);
-            var tenths = (byte)(len - (256 * units));
-            byte[] margin = new byte[] { 0x1b, 0x61, 1 };
-            byte[] size = new byte[] { 0x1b, 0x3d, 1 };
-            byte[] unable = new byte[] { 0x1d, 0x28, 0x6B, 0x04, 0x00, 0x31, 0x41, 0x32, 0x00 };
-            byte[] model = new byte[] { 0x1d, 0x28, 0x6b, 0x04, 0x00, 0x31, 0x41, 0x32, 0x00 };
-            byte[] size1 = new byte[] { 0x1d, 0x28, 0x6b, 0x03, 0x00, 0x31, 0x43, 0x05 };
-            byte[] size2 = new byte[] { 0x1d, 0x28, 0x6b, 0x03, 0x00, 0x31, 0x45, 0x30 };
-            byte[] store = new byte[] { 0x1d, 0x28, 0x6b, tenths, units, (byte)0x31, (byte)0x50, (byte)0x30 };
-            byte[] content = data;
-            byte[] footer = new byte[] { 0x1d, 0x28, 0x6B, 0x03, 0x00, 0x31, 0x51, 0x30 };
-            printList.Add(margin);
-            printList.Add(size);
-            printList.Add(model);
-            printList.Add(unable);
-            printList.Add(size1);
-            printList.Add(size2);
-            printList.Add(store);
-            printList.Add(content);
-            printList.Add(footer);
+            var emitter = new ESCPOS_NET.Emitters.EPSON();
+            printList.Add(emitter.CenterAlign());
+            printList.Add(emitter.PrintImage(data, false, false, maxWidthDots: -1, imageType: 1));
+            printList.Add(new byte[] { Cmd.ESC, Chars.Alignment, 0 });
             return printList;
         }
 
