@@ -90,9 +90,12 @@ namespace Lantetec.Domain.FenritixExportHandlers
                 GlobalState.PrintCashcountReport = device.CompanySettings?.PrintCashcountReport ?? true;
                 GlobalState.CashcountEntry = device.CompanySettings?.CashcountEntry ?? CashcountEntryEnum.Simple;
                 GlobalState.AirportCode = device.CompanySettings?.AirportCode;
-                GlobalState.SecondScreenImageStoreItemId = device.CompanySettings.SecondScreenImageStoreItemId;
-                GlobalState.SecondScreenImageFileName = device.CompanySettings.SecondScreenImageFileName;
-                GlobalState.UseVat = device.CompanySettings.UseVat;
+                if (device.CompanySettings != null)
+                {
+                    GlobalState.SecondScreenImageStoreItemId = device.CompanySettings.SecondScreenImageStoreItemId;
+                    GlobalState.SecondScreenImageFileName = device.CompanySettings.SecondScreenImageFileName;
+                    GlobalState.UseVat = device.CompanySettings.UseVat;
+                }
                 GlobalState.EftProviderType = device.EftProvider;
                 GlobalState.SaleChannelId = device.SaleChannelId;
                 GlobalState.CashcountSignOnReport = device.CompanySettings?.CashcountSignOnReport ?? false;
@@ -112,10 +115,13 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
                 GlobalState.EftProviders = device.EftProviders;
                 GlobalState.ReceiptBarcodeMode = device.CompanySettings?.ReceiptBarcodeMode ?? Alvono.Base.Base.Enums.ReceiptBarcodeEnum.Code128;
-                GlobalState.BocaTemplateFileName = device.CompanySettings.BocaTemplateFileName;
-                GlobalState.BocaTemplateFileStoreItemId = device.CompanySettings.BocaTemplateFileStoreItemId;
-                GlobalState.OrderNumberPrinting = device.CompanySettings.OrderNumberPrintingPolicy;
-                GlobalState.UseLocalParking = device.CompanySettings.UseLocalParking;
+                if (device.CompanySettings != null)
+                {
+                    GlobalState.BocaTemplateFileName = device.CompanySettings.BocaTemplateFileName;
+                    GlobalState.BocaTemplateFileStoreItemId = device.CompanySettings.BocaTemplateFileStoreItemId;
+                    GlobalState.OrderNumberPrinting = device.CompanySettings.OrderNumberPrintingPolicy;
+                    GlobalState.UseLocalParking = device.CompanySettings.UseLocalParking;
+                }
                 GlobalState.PrinterPaperWidth = device.PrinterPaperWidth;
             }
         }
