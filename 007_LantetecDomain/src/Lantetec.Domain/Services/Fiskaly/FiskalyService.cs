@@ -146,6 +146,7 @@ namespace Lantetec.Domain.Services.Fiskaly
                     {
                         return false;
                     }
+                    tss.State = "UNINITIALIZED";
                 }
 
                 if (tss.State == "UNINITIALIZED")
@@ -179,6 +180,10 @@ namespace Lantetec.Domain.Services.Fiskaly
                         {
                             return false;
                         }
+                    }
+                    else if (patchResult != null)
+                    {
+                        return false;
                     }
                 }
 
