@@ -87,7 +87,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
         {
             foreach (var receiptConfiguration in receiptConfigurations)
             {
-                foreach (var row in receiptConfiguration.ReceiptConfigurationRows)
+                foreach (var row in receiptConfiguration.ReceiptConfigurationRows ?? Enumerable.Empty<ReceiptConfigurationRow>())
                 {
                     if (row.ReceiptConfigurationElements != null)
                     {
@@ -106,7 +106,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override int SingleInsert(ReceiptConfiguration receiptConfiguration)
         {
-            foreach (var row in receiptConfiguration.ReceiptConfigurationRows)
+            foreach (var row in receiptConfiguration.ReceiptConfigurationRows ?? Enumerable.Empty<ReceiptConfigurationRow>())
             {
                 if (row.ReceiptConfigurationElements != null)
                 {
@@ -137,7 +137,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
         {
             foreach (var rc in receiptConfigurations)
             {
-                foreach (var row in rc.ReceiptConfigurationRows)
+                foreach (var row in rc.ReceiptConfigurationRows ?? Enumerable.Empty<ReceiptConfigurationRow>())
                 {
                     _elementRepository.DeleteList(_elementRepository.GetAll(x => x.ReceiptConfigurationRowId == row.Id));
                     if (row.ReceiptConfigurationElements != null)
@@ -159,7 +159,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
 
         protected override int SingleUpdate(ReceiptConfiguration receiptConfiguration)
         {
-            foreach (var row in receiptConfiguration.ReceiptConfigurationRows)
+            foreach (var row in receiptConfiguration.ReceiptConfigurationRows ?? Enumerable.Empty<ReceiptConfigurationRow>())
             {
                 _elementRepository.DeleteList(_elementRepository.GetAll(x => x.ReceiptConfigurationRowId == row.Id));
                 if (row.ReceiptConfigurationElements != null)
