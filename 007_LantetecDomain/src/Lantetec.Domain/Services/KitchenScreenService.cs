@@ -58,14 +58,14 @@ namespace Lantetec.Domain.Services
             var changedOrders = _localOrderService.GetChangedOnKitchenScreen();
             foreach (var order in changedOrders)
             {
-                order.OrderLines.ForEach(async ol =>
+                foreach (var ol in order.OrderLines)
                 {
                     var isUpdated = await _bosApiService.UpdateKitchenState((Guid)order.PosTicketGuid, ol.Guid, ol.KitchenState);
                     if (isUpdated)
                     {
                         _localOrderService.ClearKitchenStateChangedFlag(ol.Guid);
                     }
-                });
+                }
             }
             _webSocketService.Send(WebSocketCommunication.WebSocketMessageAction.KitchenStateChanged);
         }
@@ -230,7 +230,7 @@ namespace Lantetec.Domain.Services
 
                 var oldKitchenScreen = _deviceRepository.GetAll().SingleOrDefault(d => d.Id == oldKitchenScreenId);
                 var sale = JsonConvert.DeserializeObject<Sale>(order.OrderData);
-                var subSaleLines = sale.SaleLines.Where(sl => saleLineGuids.Contains(sl.Guid));
+                var subSaleLines = sale.SaleLines.Where(sl => saleLineGuids.Contains(sl.Guid)).ToList();
                 sale.SaleLines.Clear();
                 subSaleLines.ForEach(sl =>
                 {
