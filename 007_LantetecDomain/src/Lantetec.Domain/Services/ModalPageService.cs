@@ -176,8 +176,8 @@ namespace Lantetec.Domain.Services
                 _localizer,
                 _logService,
                 _mainThreadService,
-                o => displayTextMapping((T)o),
-                o => displayNumberMapping((T)o),
+                o => displayTextMapping != null ? displayTextMapping((T)o) : o?.ToString(),
+                o => displayNumberMapping?.Invoke((T)o),
                 callSearchOnStart: callSearchOnStart)
             {
                 DialogTitle = title ?? _localizer.Translate("Search")
@@ -233,7 +233,7 @@ namespace Lantetec.Domain.Services
                 });
                 defaultValues.CashTotals.ForEach(ct =>
                 {
-                    var ql = currencyList.FirstOrDefault(cl => cl.Name == ct.IsoCode);
+                    var ql = currencyList.FirstOrDefault(cl => ((Currency)cl.Object).IsoCode == ct.IsoCode);
                     if (ql != null)
                         ql.Quantity = ct.CurrencyAmount;
                 });
