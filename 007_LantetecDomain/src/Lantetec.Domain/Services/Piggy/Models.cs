@@ -99,7 +99,7 @@ namespace Lantetec.Domain.Services.Piggy
         [JsonProperty("unit_value")]
         public decimal UnitValue { get; set; }
         [JsonProperty("unit_name")]
-        public decimal UnitName { get; set; }
+        public string UnitName { get; set; }
         [JsonProperty("pos_transaction_id")]
         public decimal PosTransactionId { get; set; }
         public decimal Credits { get; set; }
