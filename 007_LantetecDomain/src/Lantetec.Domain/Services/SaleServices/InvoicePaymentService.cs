@@ -37,6 +37,7 @@ namespace Lantetec.Domain.Services.SaleServices
             var result = await _bosApiService.DownloadInvoice(sale);
             if (!result.Success)
             {
+                _busyService.Stop();
                 await _dialogService.MessageTranslated("InvoiceDownloadFailed");
                 return false;
             }
