@@ -96,7 +96,7 @@ public class LoyaltyService :BaseSaleService
                     Phone = customer.Phone,
                     PriceLineId = customer.PriceLineId,
                     Remark = customer.Remark,
-                    Streetname = customer.Remark,
+                    Streetname = customer.Streetname,
                     TaxId = customer.TaxId,
                     VatRegistrationNumber = customer.VatRegistrationNumber,
                     Website = customer.Website,
