@@ -91,11 +91,20 @@ public class TicketingTests
         var (hub, state, web) = await StartHub();
         await using var _ = hub;
         var online = new TickethubOnlineOrderService(Log, web, state);
+        var converter = Converter(pos);
+
+        // scanned on the sale screen: the order's detail is shown, and OK puts its lines on the sale
+        pos.Use<IOnlineOrderService>(online);
+        pos.Use(DispatchProxy.Create<IConnectionService, Online>());
+        ((Alvono.Forms.Services.NavigationService)pos.Get<INavigationService>()).RegisterView<SellingTests.BarcodePage, ViewModels.OnlineOrderDetailViewModel>(Alvono.Forms.Enums.RoutingViewTypeEnum.PushModalAsync);
+        var scanned = new Sale(0, 5, "Anna", 1, 1, 3, 20, 55);
+        pos.Run(() => pos.Get<OrderService>().ProcessOrderBarcode("9001000009001", scanned), "tap OK");
+        Assert.Equal(("Amsterdam Icebar", 41m), (scanned.SaleLines.Single().ProductTitle, scanned.TotalAmount));
 
         var order = (await online.Search("9001000009001")).Single(); // what OrderService.ProcessOrderBarcode looks up
         Assert.True(order.CanConfirm && order.CanRebook && !order.IsPrepayment);
         var sale = new Sale(0, 5, "Anna", 1, 1, 3, 20, 55);
-        await Converter(pos).MapToSale(order, sale);
+        await converter.MapToSale(order, sale);
         Assert.Equal(("Amsterdam Icebar", 2m, 41m, 2), (sale.SaleLines[0].ProductTitle, sale.SaleLines[0].Qty, sale.TotalAmount, sale.SaleLines[0].VatId));
         Assert.Equal(new[] { "7000000000011", "7000000000012" }, sale.PosTicketOrderInfo.Barcodes.Select(b => b.Barcode));
 
@@ -144,6 +153,12 @@ public class TicketingTests
         var changed = barcode[..10] + (char)('0' + (barcode[10] - '0' + 1) % 10) + barcode[11..];
         Assert.Throws<Exception>(() => GeneratedTicketBarcodeParser.Parse(changed));
         Assert.Equal(barcode, Encryption.Decode(Encryption.Encode(barcode)));
+    }
+
+    /// <summary>The till's connection to the back office: online.</summary>
+    public class Online : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo method, object[] args) => Task.FromResult(true);
     }
 
     /// <summary>A service built with the given parts; any other interface it takes does nothing.</summary>

@@ -190,11 +190,15 @@ namespace Lantetec.Domain.Services.SaleServices
                 return false;
             if (orders.Count == 1)
             {
-                await OnlineOrder(viewModel, orders.First());
+                OnlineOrder singleOrder = await OnlineOrder(viewModel, orders.First());
+                if (singleOrder != null)
+                    await _onlineOrderConverter.MapToSale(singleOrder, viewModel);
                 return true;
             }
 
-            await OnlineOrder(viewModel, Tuple.Create<string, List<OnlineOrder>>(barcode, orders.ToList()));
+            OnlineOrder selectedOrder = await OnlineOrder(viewModel, Tuple.Create<string, List<OnlineOrder>>(barcode, orders.ToList()));
+            if (selectedOrder != null)
+                await _onlineOrderConverter.MapToSale(selectedOrder, viewModel);
             return true;
         }
 
