@@ -121,7 +121,7 @@ namespace Lantetec.Domain.Services.SaleServices
                     bool success = await _loyaltyService.RedeemPointsAsync(sale.Card.Barcode, toBurn.Value);
                     if (!success)
                     {
-                        sale.Payments.Add(new Payment { IsSuccess = false, Amount = amountToPay.Value, PaymentType = paymentType, LoyaltyCardBarcode = sale.Card.Barcode, SchemaId = sale.Card.SchemaId, BurnedPoints = toBurn.Value, CustomerId = sale.Customer.Id ?? 0 });
+                        sale.Payments.Add(new Payment { IsSuccess = false, Amount = amountToPay.Value, PaymentType = paymentType, LoyaltyCardBarcode = sale.Card.Barcode, SchemaId = sale.Card.SchemaId, BurnedPoints = toBurn.Value, CustomerId = sale.Customer?.Id ?? 0 });
                         return new PayResult { Success = false };
                     }
                 }
@@ -154,7 +154,7 @@ namespace Lantetec.Domain.Services.SaleServices
             {
                 await _dialogService.ShowOk(pinPadInfo.ErrorMessage, FontIconEnum.InfoSmall, _localizer.Translate("ReprintFailed"));
             }
-            else if (pinPadInfo.EftPrintLines.Any())
+            else if (pinPadInfo.EftPrintLines != null && pinPadInfo.EftPrintLines.Any())
             {
                 var printLines = new List<PrintLineBase>();
                 printLines.Add(new PrintLineText { Center = new PrintObject { Text = _localizer.Translate("COPY") } });
