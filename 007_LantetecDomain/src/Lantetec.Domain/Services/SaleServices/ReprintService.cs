@@ -213,11 +213,13 @@ namespace Lantetec.Domain.Services.SaleServices
                         {
                             foreach (var group in orderInfo.Barcodes.GroupBy(x => x.ItemNumber))
                             {
+                                var taken = new List<string>();
                                 posTicketLines.Where(x => x.ItemNumber == group.Key)
                                    .ToList()
                                    .ForEach(x =>
                                    {
-                                       x.TicketDetails.Barcodes = orderInfo.Barcodes.Where(b => b.ItemNumber == group.Key).Take((int)x.Qty).Select(y => y.Barcode).ToList();
+                                       x.TicketDetails.Barcodes = orderInfo.Barcodes.Where(b => b.ItemNumber == group.Key && b.Price == x.Price && b.Timeslot == x.TicketDetails.Timeslot && !taken.Contains(b.Barcode)).Take((int)x.Qty).Select(y => y.Barcode).ToList();
+                                       taken.AddRange(x.TicketDetails.Barcodes);
                                    });
                             }
                         }
