@@ -92,7 +92,9 @@ namespace Lantetec.Domain.FenritixExportHandlers
         protected override int BulkDelete(List<long> itemIds)
         {
             var itemsToDelete = _repository.GetAll(s => itemIds.Contains(s.ItemId));
-            return _repository.DeleteList(itemsToDelete);
+            var result = _repository.DeleteList(itemsToDelete);
+            _itemIds.ExceptWith(itemIds);
+            return result;
         }
 
         protected override int SingleDelete(long itemId)
@@ -101,6 +103,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
             if (itemToDelete != null)
             {
                 _repository.Delete(itemToDelete);
+                _itemIds.Remove(itemId);
             }
 
             return 1;
