@@ -111,6 +111,7 @@ namespace Lantetec.Domain.Sync
                     catch (Exception ex)
                     {
                         _logService?.Exception(this, ex);
+                        throw;
                     }
                     finally
                     {
@@ -118,6 +119,7 @@ namespace Lantetec.Domain.Sync
                     }
 
                     lastImportedId = importResult.Items.Max(x => x.Id);
+                    _globalState.LastSyncId = lastImportedId;
                     processed += importResult.Items.Count;
 
                     LastSyncDate = DateTime.Now;
@@ -137,6 +139,7 @@ namespace Lantetec.Domain.Sync
                 {
                     OnProgress(new SynchronizeProgressEventArgs(lastImportedId, nameof(SynchronizeServiceTask),
                         SynchronizeStatusEnum.Error, ImportActionEnum.None, importResult.ErrorMessage));
+                    throw new InvalidOperationException(importResult.ErrorMessage);
                 }
                 OnProgress(new SynchronizeProgressEventArgs(lastImportedId, nameof(SynchronizeServiceTask),
                     SynchronizeStatusEnum.Success, ImportActionEnum.None, ""));
