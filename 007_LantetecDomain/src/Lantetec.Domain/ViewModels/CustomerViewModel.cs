@@ -125,8 +125,9 @@ namespace Lantetec.Domain.ViewModels
             IsBusy = true;
             try
             {
-                var items = (await _bosApiService.GetCustomerSales(_customer.Id.Value, ++_page, 20))
+                var items = (await _bosApiService.GetCustomerSales(_customer.Id.Value, _page + 1, 20))
                     .OrderByDescending(x => x.DateTimeUtc);
+                _page++;
                 foreach (var item in items)
                 {
                     Sales.Add(item);
