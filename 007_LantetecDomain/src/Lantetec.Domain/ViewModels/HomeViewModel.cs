@@ -567,11 +567,21 @@ namespace Lantetec.Domain.ViewModels
 			if (!this.IsPaymentRequested)
 			{
 				this.IsPaymentRequested = true;
-				if (await this.SaleViewModel.BeforePay())
+				try
 				{
-					await this.SaleViewModel.Pay(this.PaymentViewModel);
+					if (await this.SaleViewModel.BeforePay())
+					{
+						await this.SaleViewModel.Pay(this.PaymentViewModel);
+					}
 				}
-				this.IsPaymentRequested = false;
+				catch (Exception value)
+				{
+					this._logService.Exception<HomeViewModel>(value, false, "HandleOnPaymentRequested", "", default(ValueTuple<string, string>));
+				}
+				finally
+				{
+					this.IsPaymentRequested = false;
+				}
 			}
 		}
 
