@@ -63,7 +63,7 @@ namespace Lantetec.Domain.ViewModels
 
         public void Select(ItemFormFieldOption option)
         {
-            SelectedOptions = Multiselect ? SelectedOptions.Append(option).ToList() : new List<ItemFormFieldOption> { option };
+            SelectedOptions = Multiselect ? SelectedOptions.Append(option).Distinct().ToList() : new List<ItemFormFieldOption> { option };
             RaisePropertyChanged(nameof(Value));
             RaisePropertyChanged(nameof(SelectedPrice));
             _refreshPrice?.Invoke();
