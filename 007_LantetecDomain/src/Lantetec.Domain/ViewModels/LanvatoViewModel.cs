@@ -80,6 +80,12 @@ namespace Lantetec.Domain.ViewModels {
 
                 await ActivateAsync();
 
+                if (!_lanvatoApiService.HasCoockieSet())
+                {
+                    Close(false);
+                    return;
+                }
+
                 await ShowOrder();
             }
             else
