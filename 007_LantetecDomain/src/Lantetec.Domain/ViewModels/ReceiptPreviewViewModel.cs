@@ -225,11 +225,11 @@ namespace Lantetec.Domain.ViewModels
             }
             if (value.Length >= 2)
             {
-                obj.FontType = value[1] != string.Empty ? (FontType)Enum.Parse(typeof(FontType), value[1]) : FontType.Normal;
+                obj.FontType = value[1] != string.Empty && Enum.TryParse(value[1], out FontType fontType) ? fontType : FontType.Normal;
             }
             if (value.Length >= 3)
             {
-                obj.FontSize = value[2] != string.Empty ? int.Parse(value[2]) : (int?)null;
+                obj.FontSize = value[2] != string.Empty && int.TryParse(value[2], out var fontSize) ? fontSize : (int?)null;
             }
             return obj;
         }
