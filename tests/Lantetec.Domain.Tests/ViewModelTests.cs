@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reflection;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Enums;
@@ -116,6 +117,14 @@ public class ViewModelTests
 
         Assert.Equal(40m, spec.Result.EurList.Sum(i => i.Quantity * i.UnitValue));
         Assert.Equal(12.5m, spec.Result.CurrencyList.Single().Quantity);
+
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("nl-NL");    // a Dutch till types a decimal comma
+        spec.SelectedItem = spec.Items[0];
+        spec.NumericKeyPadText = "7,5";
+        spec.AddQuantityActionCommand.Execute(null);
+        CultureInfo.CurrentCulture = culture;
+        Assert.Equal(7.5m, spec.Result.CurrencyList.Single().Quantity);
     }
 
     [Fact]

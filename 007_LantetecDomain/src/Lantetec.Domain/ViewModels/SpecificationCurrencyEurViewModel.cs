@@ -106,7 +106,7 @@ namespace Lantetec.Domain.ViewModels
         {
             if (!string.IsNullOrEmpty(NumericKeyPadText) && SelectedItem != null && decimal.TryParse(NumericKeyPadText, out _))
             {
-                SelectedItem.Quantity = System.Convert.ToDecimal(NumericKeyPadText, CultureInfo.InvariantCulture);
+                SelectedItem.Quantity = System.Convert.ToDecimal(NumericKeyPadText, CultureInfo.CurrentCulture);
                 NumericKeyPadText = "";
                 RefreshSumOfTotal();
                 SelectNext();
