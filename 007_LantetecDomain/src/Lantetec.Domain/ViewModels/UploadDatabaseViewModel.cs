@@ -220,7 +220,7 @@ namespace Lantetec.Domain.ViewModels
 
                 await Task.Delay(1000);
 
-                Result = true;
+                Result = !_cancellationToken.IsCancellationRequested;
                 _logService.Information<UploadDatabaseViewModel>($"Deleting backup file.");
                 System.IO.File.Delete(_backup);
             }
