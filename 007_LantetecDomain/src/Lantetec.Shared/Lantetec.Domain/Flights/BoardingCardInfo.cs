@@ -145,7 +145,7 @@ namespace Lantetec.Domain.Flights
             if (Data[0] == 'M' && Data.Length < 58)
                 return false;
 
-            if (Data[0] == 'S' && Data.Length < 58)
+            if (Data[0] == 'S' && Data.Length < 105)
                 return false;
 
             bool retval = false;
