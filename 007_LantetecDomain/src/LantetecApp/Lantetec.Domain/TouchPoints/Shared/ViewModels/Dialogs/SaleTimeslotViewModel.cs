@@ -218,6 +218,10 @@ namespace Lantetec.Domain.ViewModels.Dialogs
                 DateTime timeslotDate = TimeSlotDate;
                 var data = await _capacityService.GetTimeslots(timeslotDate, timeslotDate, ItemNumber);
 
+                SaleTimeslots.Clear();
+                SelectedSaleTimeslot = null;
+                RaisePropertyChanged(nameof(Result));
+
                 if (data == null)
                 {
                     await _dialogService.MessageTranslated("GetTimeslotsFail", "Message");
