@@ -87,7 +87,7 @@ namespace Lantetec.Domain.Utils
         }
         public virtual void DisplayTextAt(string data, int row, int column)
         {
-            colPosition += data.Length;
+            colPosition = column + data.Length;
             rowPosition = row;
         }
         public virtual void DisplayLine(string data, int row)
