@@ -288,6 +288,15 @@ namespace Lantetec.Domain.Services
                 else if (itemSale.ItemGroupId == 1 && itemSale.ItemSubGroupId == 1)
                 {
                     itemType = ItemTypeType.PACKING_REFUND;
+
+                    items.Add(new DocumentReceiptItem
+                    {
+                        itemType = itemType.ToString(),
+                        name = itemSale.Description,
+                        price = itemSale.Price,
+                        quantity = itemSale.Qty,
+                        vatRate = GetVatRateString(itemSale.VatPerc)
+                    });
                 }
                 else
                 {
