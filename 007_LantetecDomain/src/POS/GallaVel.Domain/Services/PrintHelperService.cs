@@ -74,7 +74,7 @@ namespace Lantetec.Domain.Services
 
                         if (printFailed)
                         {
-                            await PrintWithRetry(printObjects, saleGuid, true);
+                            await PrintWithRetry(printObjects, saleGuid, throwExOnCancel);
                         }
                         else if (throwExOnCancel)
                         {
@@ -86,7 +86,7 @@ namespace Lantetec.Domain.Services
                         var msg = await _dialogService.ShowOkWithMainThread(_localizer.Translate("PrintRetry"), Alvono.Base.Base.Enums.FontIconEnum.Print, _localizer.Translate("PrintFailed"));
                         if (msg)
                         {
-                            await PrintWithRetry(printObjects, saleGuid, false);
+                            await PrintWithRetry(printObjects, saleGuid, throwExOnCancel);
                         }
                         else if (throwExOnCancel)
                         {
