@@ -101,6 +101,7 @@ namespace Lantetec.Domain.Services.SaleServices
             catch (Exception ex)
             {
                 _logService.Exception<BaseSaleService>(ex, false);
+                return false;
             }
             finally
             {
