@@ -58,7 +58,7 @@ namespace Lantetec.Domain.Services.SaleServices
                 paymentTypes = paymentTypes.Where(pt => !pt.IsForCustomer || sale.Customer == null || sale.Customer.AllowPaymentOnAccount).ToList();
             }
 
-            var currencies = _currencyRepository.GetAll(c => c.IsActive).Where(c => c.IsDefault).ToList();
+            var currencies = _currencyRepository.GetAll(c => c.IsActive).Where(c => !c.IsDefault).ToList();
 
             if (currencies != null && currencies.Any())
             {
