@@ -15,13 +15,15 @@ namespace Lantetec.Domain.Ticketing.BarcodeGenerating
         public static DateTime DecodeDateTime(string barcode)
         {
             int year = int.Parse(barcode.Substring(0, 1));
-            if (year >= 5)
+            int currentYear = DateTime.Now.Year;
+            year = currentYear - currentYear % 10 + year;
+            if (year > currentYear + 4)
             {
-                year = 2010 + year;
+                year -= 10;
             }
-            else
+            else if (year < currentYear - 5)
             {
-                year = 2020 + year;
+                year += 10;
             }
 
             int minutes = int.Parse(barcode.Substring(1, 5)) * 10;
