@@ -839,6 +839,7 @@ namespace Lantetec.Domain.ViewModels
 
             VolumeUpDownScanner = _globalState.VolumeUpDownScanner;
             AskCustomerInfo = _globalState.AskCustomerInfo;
+            AllowReturningFromSubgroup = _globalState.AllowReturningFromSubgroup;
             ReceiptRatio = _globalState.ReceiptRatio;
             TilesFontSize = _globalState.TilesFontSize;
 
@@ -1035,9 +1036,12 @@ namespace Lantetec.Domain.ViewModels
         {
             try
             {
-                return _scaleService == null || _scaleDevice == null
+                var scaleDevice = _scaleDevice ?? (await _usbService.GetUsbDevices())
+                    .FirstOrDefault(d => d?.Name == _globalState.ScaleDeviceName);
+
+                return _scaleService == null || scaleDevice == null
                     ? (decimal?)null
-                    : await _scaleService.GetWeight(_scaleDevice);
+                    : await _scaleService.GetWeight(scaleDevice);
             }
             catch (Exception ex)
             {
