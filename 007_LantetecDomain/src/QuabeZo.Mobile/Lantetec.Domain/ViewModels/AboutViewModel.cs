@@ -34,7 +34,7 @@ namespace Lantetec.Domain.ViewModels
             CallPhoneCommand = commandFactory.CreateCommand<AboutViewModel>(nameof(CallPhoneCommand),
                 async () => await OpenUri($"tel:{phoneNumber}"));
 
-            var address = " info@vendor.example";
+            var address = "info@vendor.example";
             SendEmailCommand = commandFactory.CreateCommand<AboutViewModel>(nameof(SendEmailCommand),
                 async () => await OpenUri($"mailto:{address}"));
 
