@@ -88,10 +88,17 @@ namespace Lantetec.Domain.ActionHandlers
                     (posTicket.TicketTypeEnum  != TicketTypeEnum.CASHCOUNT && posTicket.TicketTypeEnum  != TicketTypeEnum.CASHCOUNT_UPFRONT))
                 )
             {
-                await Task.Run(async () =>
+                try
                 {
-                    await PrintPosTicket(posTicket, printLines);
-                });
+                    await Task.Run(async () =>
+                    {
+                        await PrintPosTicket(posTicket, printLines);
+                    });
+                }
+                catch (Exception)
+                {
+                    // logged in PrintPosTicket: the ticket is stored below all the same
+                }
             }
 
             var record = _posTicketRecordRepository.AddPosTicket(posTicket, originalGuid);
