@@ -61,7 +61,7 @@ namespace Lantetec.Domain.Ticketing
             var companyId = _globalState.CompanyBusinessId;
             try
             {
-                var response = await _tickethubWebservice.GetWithAuthentification<IList<ResellerSO>>($"/reseller/GetResellersBy?administrationId={companyId}&name={searchText}");
+                var response = await _tickethubWebservice.GetWithAuthentification<IList<ResellerSO>>($"/reseller/GetResellersBy?administrationId={companyId}&name={Uri.EscapeDataString(searchText)}");
                 _logService.Information(this, "API returned " + (response?.Count.ToString() ?? "NULL") + " resellers", nameof(GetResellers));
                 if (response == null)
                     return null;
