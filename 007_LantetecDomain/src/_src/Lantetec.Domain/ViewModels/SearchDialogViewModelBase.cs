@@ -25,6 +25,7 @@ namespace Lantetec.Domain.ViewModels
         private Func<TResult, string> _displayNumberMapping = (n) => null;
         private string _searchText = "";
         private int _searchCharCount = 1;
+        private bool _searchPending;
 
         public SearchDialogViewModelBase(
             Func<string, System.Threading.Tasks.Task<IList<TResult>>> searchFunctionAsync, 
@@ -106,7 +107,11 @@ namespace Lantetec.Domain.ViewModels
                     return System.Threading.Tasks.Task.CompletedTask;
                 }
 
-                if (IsBusy) return System.Threading.Tasks.Task.CompletedTask;
+                if (IsBusy)
+                {
+                    _searchPending = true;
+                    return System.Threading.Tasks.Task.CompletedTask;
+                }
 
                 IsBusy = true;
                 RaisePropertyChanged(nameof(IsEnabledSearch));
@@ -140,6 +145,11 @@ namespace Lantetec.Domain.ViewModels
                     {
                         IsBusy = false;
                         RaisePropertyChanged(nameof(IsEnabledSearch));
+                        if (_searchPending)
+                        {
+                            _searchPending = false;
+                            Search();
+                        }
                     }
                     return System.Threading.Tasks.Task.CompletedTask;
                 });
