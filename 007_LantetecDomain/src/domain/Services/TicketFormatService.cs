@@ -50,7 +50,7 @@ namespace Lantetec.Domain.Services
             }
 
             var ticketHeader = receiptConfig?.ReceiptConfigurationRows.Where(c => c.Type == ReceiptConfigurationRowTypeEnum.Header).OrderBy(x => x.Order).Select(c => MapConfigRowToPrintLine(c)).ToList() ?? new List<PrintLineBase>();
-            var ticketFooter = receiptConfig?.ReceiptConfigurationRows.Where(c => c.Type == ReceiptConfigurationRowTypeEnum.Body && !c.RawText.StartsWith("Location")).OrderBy(x => x.Order).Select(c => MapConfigRowToPrintLine(c)).ToList() ?? new List<PrintLineBase>();
+            var ticketFooter = receiptConfig?.ReceiptConfigurationRows.Where(c => c.Type == ReceiptConfigurationRowTypeEnum.Body && (c.RawText == null || !c.RawText.StartsWith("Location"))).OrderBy(x => x.Order).Select(c => MapConfigRowToPrintLine(c)).ToList() ?? new List<PrintLineBase>();
 
             var identifier = CreateIdentifier(isCopy ? copyTicketInfo.OriginalPosTicket : posTicket, deviceNumber);
 
