@@ -120,10 +120,26 @@ namespace Lantetec.SelfCheckout.ViewModels
 
                     await _navigationService.NavigateHome(_globalState);
                 }
+                else
+                {
+                    await _dialogService.MessageTranslated("PaymentFailed", "Message");
+
+                    await _navigationService.NavigateAsync<SaleViewModel>(x =>
+                    {
+                        x.Sale = Sale;
+                    });
+                }
             }
             catch (Exception e)
             {
                 _logService.Error<PaymentViewModel>(e.Message, nameof(InitializeAsync));
+
+                await _dialogService.MessageTranslated("PaymentFailed", "Message");
+
+                await _navigationService.NavigateAsync<SaleViewModel>(x =>
+                {
+                    x.Sale = Sale;
+                });
             }
         }
 
