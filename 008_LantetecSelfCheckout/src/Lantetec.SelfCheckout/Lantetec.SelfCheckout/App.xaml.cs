@@ -130,7 +130,8 @@ namespace Lantetec.SelfCheckout
 
             if (await Permissions.RequestAsync<Permissions.StorageRead>() != PermissionStatus.Granted || storageWriteStatus != PermissionStatus.Granted)
             {
-                await RequestPermissionsAsync();     
+                await Permissions.RequestAsync<Permissions.StorageWrite>();
+                await Permissions.RequestAsync<Permissions.StorageRead>();
             }            
         }
 
