@@ -110,6 +110,22 @@ namespace Lantetec.SelfCheckout.ViewModels
                                                 {
                                                     await _navigationService.NavigateHome(_globalState);
                                                 }
+                                                else
+                                                {
+                                                    if (this.Sale.HasLoyaltyCard)
+                                                    {
+                                                        this._cardSchema = this._cardSchema ?? this._cardSchemaRepository.Find(this.Sale.Card.SchemaId);
+                                                        this.ToBurn = this._cardSchema.BurnRatio * this.Sale.TotalAmount;
+                                                        this.Sale.CalculateEarnedLoyaltyPoints(this._cardSchema.EarnRatio);
+                                                    }
+
+                                                    this.RaisePropertyChanged(nameof(this.HasAnyProducts));
+                                                    this.RaisePropertyChanged(nameof(this.BurnPointsAvailable));
+                                                    this.RaisePropertyChanged(nameof(this.CreditCardAvailable));
+                                                    this.RaisePropertyChanged(nameof(this.ToBurn));
+                                                    this.RaisePropertyChanged(nameof(this.Balance));
+                                                    this.RaisePropertyChanged(nameof(this.CanBurnPoints));
+                                                }
                                             });
 
             appMessageService.Subscribe(this, new List<AppEvent>() { AppEvent.Barcode });
