@@ -431,9 +431,9 @@ namespace Lantetec.SelfCheckout
             get => GetDbValue<int>(nameof(LocationId), 0);
             set
             {
-                if (LocationId != value && SetDbValue(nameof(LocationId), value) && value > 0)
+                if (LocationId != value && SetDbValue(nameof(LocationId), value))
                 {
-                    Location = _locationRepository.Find(LocationId);
+                    Location = value > 0 ? _locationRepository.Find(LocationId) : null;
                 }
                 RaisePropertyChanged(nameof(Location));
                 RaisePropertyChanged(nameof(RestaurantMode));
