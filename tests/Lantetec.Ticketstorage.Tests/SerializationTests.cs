@@ -2,6 +2,7 @@ using Alvono.Base.Extensions;
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
 using Alvono.Base.PosTicket.Enums;
+using Alvono.Base.PrintObjects;
 using Lantetec.Ticketstorage;
 using Newtonsoft.Json;
 using Xunit;
@@ -18,6 +19,7 @@ namespace Lantetec.Ticketstorage.Tests
                 .OrderBy(t => t.FullName).ToList();
             var ticket = new PosTicket(TicketTypeEnum.Refund, 12, 1, 2, "Anna", 3, 4, 5, 6, 7) { IsFinished = true };
             ticket.Objects.AddRange(types.Select(t => (PosTicketObject)Fill(Activator.CreateInstance(t))));
+            ticket.Objects.OfType<PosTicketEftPayment>().Single().TicketPrintLines = [PrintLineText.CreateLeft("APPROVED")];
 
             var stored = new TransactionStorageItem(ticket.Serialize(), false, false);
             var back = stored.PosTicket;

@@ -1,6 +1,7 @@
 using Alvono.Base.PosTicket;
 using Alvono.Base.PosTicket.Base;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -131,10 +132,24 @@ namespace Lantetec.Ticketstorage
                 TypeNameHandling = TypeNameHandling.None,
                 PreserveReferencesHandling = preserveReferencesHandling,
                 DateTimeZoneHandling = datetimeZoneHandling,
-                DefaultValueHandling = DefaultValueHandling.Ignore
+                DefaultValueHandling = DefaultValueHandling.Ignore,
+                SerializationBinder = new PosTicketObjectBinder()
             };
 
             return JsonConvert.DeserializeObject<PosTicketObjects>(serializedTicket, jsonSettings);
+        }
+
+        private sealed class PosTicketObjectBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (type == null || type.Assembly != typeof(PosTicketObject).Assembly)
+                {
+                    throw new JsonSerializationException($"Type '{typeName}' is not allowed in ticket objects.");
+                }
+                return type;
+            }
         }
     }
 
