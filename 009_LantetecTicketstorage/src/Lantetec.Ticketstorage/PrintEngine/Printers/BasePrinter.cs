@@ -64,6 +64,10 @@ namespace Lantetec.Ticketstorage.PrintEngine.Printers
                                 lines.Add(word);
                                 nextLine.Clear();
                             }
+                            else
+                            {
+                                lines.Add(word);
+                            }
                         }
                     }
                     if (nextLine.Length > 0)
