@@ -10,6 +10,8 @@ namespace Lantetec.Ticketstorage.PrintEngine.Printers
             int defaultFontSize)
         {
             var currentY = y;
+            var oldStrokeWidth = paint.StrokeWidth;
+            var oldPathEffect = paint.PathEffect;
             paint.StrokeWidth = printObject.Tickness;
             if (printObject.Dashed)
                 paint.PathEffect = SKPathEffect.CreateDash(new float[] { 5, 5 }, 5);
@@ -34,12 +36,14 @@ namespace Lantetec.Ticketstorage.PrintEngine.Printers
                 for (var i = 1; i < printObject.Count; i++)
                 {
                     currentY -= printObject.Tickness * 2;
-                    paint.Color = SKColors.Red;
                     canvas.DrawLine(linestart, currentY, lineend, currentY, paint);
                 }
             }
 
-            return Task.FromResult(MeasureHeight(paint));
+            var height = MeasureHeight(paint);
+            paint.StrokeWidth = oldStrokeWidth;
+            paint.PathEffect = oldPathEffect;
+            return Task.FromResult(height);
         }
     }
 }
