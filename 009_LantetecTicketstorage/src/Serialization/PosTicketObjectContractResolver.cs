@@ -12,7 +12,11 @@ namespace Lantetec.Ticketstorage.Serialization
         protected override JsonProperty CreateProperty(MemberInfo member, Newtonsoft.Json.MemberSerialization memberSerialization)
         {
             var prop = base.CreateProperty(member, memberSerialization);
-            prop.Converter = new PosTicketObjectsConverter();
+            var converter = new PosTicketObjectsConverter();
+            if (prop.PropertyType != null && converter.CanConvert(prop.PropertyType))
+            {
+                prop.Converter = converter;
+            }
             return prop;
         }
     }
