@@ -14,7 +14,8 @@ namespace Lantetec.Ticketstorage.Serialization
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            return serializer.Deserialize<List<object>>(reader);
+            var items = serializer.Deserialize<List<object>>(reader);
+            return items?.ConvertAll(item => (PosTicketObject)item);
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
