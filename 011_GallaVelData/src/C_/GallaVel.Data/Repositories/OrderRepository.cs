@@ -24,7 +24,7 @@ namespace GallaVel.Data
 
         public Order Get(Guid guid)
         {
-            var order = Query(x => x.PosTicketGuid == guid).SingleOrDefault();
+            var order = Query(x => x.PosTicketGuid == guid).FirstOrDefault();
             return LoadRelatedData(order);
         }
 
