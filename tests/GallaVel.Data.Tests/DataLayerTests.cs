@@ -91,6 +91,8 @@ public class DataLayerTests
         Assert.Equal(3.00m, items.GetItemByBarcode("871", 2, null, false).Item2.Price);
         Assert.Null(items.GetItemByBarcode("872", 1, null, false).Item1);
         Assert.Null(items.GetItemByBarcode("873", 1, null, false).Item1);
+        pos.Get<IRepository<ItemPrice>>().Add(new ItemPrice { ItemId = 99, Barcode = "874", Price = 1.00m });    // its item not imported (yet)
+        Assert.Null(items.GetItemByBarcode("874", 1, null, false).Item1);
     }
 
     [Fact]

@@ -304,6 +304,7 @@ namespace GallaVel.Data
             _connection.RemoveRange("ItemComponent", "MasterItemId", itemIds);
             _connection.RemoveRange("ItemImage", "ItemId", itemIds);
             _connection.RemoveRange("ItemFormSchemaItem", "ItemId", itemIds);
+            _connection.RemoveRange("ItemFormField", "Id", items.Where(x => x.ItemFormFields != null).SelectMany(x => x.ItemFormFields).Select(x => x.Id).ToList());
             _connection.RemoveRange("ItemTicketInfo", "ItemId", itemIds);
         }
 
@@ -317,6 +318,10 @@ namespace GallaVel.Data
             var sw = Stopwatch.StartNew();
 
             var item = _connection.Table<Item>().FirstOrDefault(i => i.ItemId == itemId);
+            if (item is null)
+            {
+                return null;
+            }
 
             item.ItemPrices = _connection.Table<ItemPrice>().Where(x => x.ItemId == itemId).ToList();
 
