@@ -148,7 +148,7 @@ namespace Lantetec.Domain.Services.SaleServices
         {
             foreach (var paymentItem in payments)
             {
-                if (paymentItem.EftPrintLines.Any())
+                if (paymentItem.EftPrintLines != null && paymentItem.EftPrintLines.Any())
                 {
                     List<PrintLineBase> lines = new List<PrintLineBase>();
                     lines.Add(new PrintLineText { Center = new PrintObject { Text = "Proof of payment"} });
