@@ -422,6 +422,8 @@ public class BosApiService : IDisposable
 
             _logService.Information<BosApiService>($"Uploading stream finished with status code: {response.StatusCode}, response content: {jsonContent}");
 
+            response.EnsureSuccessStatusCode();
+
             _httpClient = null;
         }
     }
@@ -448,7 +450,7 @@ public class BosApiService : IDisposable
 
         if (dateTime.HasValue)
         {
-            url += $"&fromUtc={dateTime.Value.Date.ToUniversalTime()}&toUtc={dateTime.Value.Date.AddHours(24).ToUniversalTime()}";
+            url += $"&fromUtc={Uri.EscapeDataString(dateTime.Value.Date.ToUniversalTime().ToString("o"))}&toUtc={Uri.EscapeDataString(dateTime.Value.Date.AddHours(24).ToUniversalTime().ToString("o"))}";
         }
 
         if (!string.IsNullOrEmpty(orderNumber))
@@ -517,7 +519,7 @@ public class BosApiService : IDisposable
                 SaleLineGuid = lineGuid,
                 KitchenState = state
             };
-            await _httpClient.PutAsync($"/PosOrders/{guid}/orderlines/{lineGuid}/editKitchenState", dto, true);
+            await (await GetHttpClient()).PutAsync($"/PosOrders/{guid}/orderlines/{lineGuid}/editKitchenState", dto, true);
             return true;
         }
         catch (Exception e)
