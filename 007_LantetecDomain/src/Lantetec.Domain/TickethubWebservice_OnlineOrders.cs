@@ -43,7 +43,7 @@ namespace Lantetec.Domain
 		{
 			try
 			{
-				IList<SalesOrderSO> ordersSo = await _tickethubWebservice.GetWithAuthentification<IList<SalesOrderSO>>($"/SalesOrder/GetSalesOrders?searchString={term}");
+				IList<SalesOrderSO> ordersSo = await _tickethubWebservice.GetWithAuthentification<IList<SalesOrderSO>>($"/SalesOrder/GetSalesOrders?searchString={Uri.EscapeDataString(term)}");
 
 				_logService.Information(this, $"API returned {ordersSo?.Count.ToString() ?? "NULL"} orders for term '{term}'");
 
