@@ -169,7 +169,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
         }));
     }
 
-    // Parked sales (issue 13): an uploaded ticket of type ParkedSale (154) holds a sale that another till of the location can restore.
+    // Parked sales: an uploaded ticket of type ParkedSale (154) holds a sale that another till of the location can restore.
     void MapParkedOrderRoutes()
     {
         IEnumerable<JsonObject> ParkedSales() => Tickets()
@@ -255,7 +255,7 @@ public sealed partial class BackOfficeServer : IAsyncDisposable
             ["CountryISOCode"] = company["countryISOCode"]?.DeepClone(), ["MobileDbPassword"] = company["mobileDbPassword"]?.DeepClone(),
             ["DeviceId"] = device["id"]?.DeepClone(), ["DeviceName"] = device["name"]?.DeepClone(), ["DeviceNumber"] = device["number"]?.DeepClone(),
             ["DefaultUserId"] = device["defaultUserId"]?.DeepClone(), ["Guid"] = Guid.NewGuid(),
-            // a kitchen screen in local-server mode works with its proxy (master) till (issue 13)
+            // a kitchen screen in local-server mode works with its proxy (master) till
             ["ProxyDeviceId"] = device["proxyDeviceId"]?.DeepClone(),
             ["ProxyDeviceIp"] = (_seed["devices"] as JsonArray).OfType<JsonObject>().FirstOrDefault(d => d["id"]?.ToString() == device["proxyDeviceId"]?.ToString())?["ipAddress"]?.DeepClone(),
             ["LocationId"] = location["Id"]?.DeepClone(), ["LocationName"] = location["Name"]?.DeepClone(),
