@@ -23,8 +23,7 @@ namespace Lantetec.Domain.Data
             {
                 string enviromentCode = Code.Substring(0, 2);
                 enviromentCode = enviromentCode.StartsWith("0") ? enviromentCode[1].ToString() : enviromentCode;
-                int environmentId;
-                if (int.TryParse(enviromentCode, out environmentId) && _environments.Contains(environmentId))
+                if (int.TryParse(enviromentCode, out var environmentId) && _environments.Contains(environmentId))
                 {
                     // we set the environment we need.
                     switch ((LantetecEnvironments)environmentId)

@@ -423,10 +423,9 @@ namespace Lantetec.Domain.Services
         private List<byte[]> PrintBytes(byte[] bytesToPrint)
         {
             List<byte[]> printList = new List<byte[]>();
-            var data = bytesToPrint;
             var emitter = new ESCPOS_NET.Emitters.EPSON();
             printList.Add(emitter.CenterAlign());
-            printList.Add(emitter.PrintImage(data, false, false, maxWidthDots: -1, imageType: 1));
+            printList.Add(emitter.PrintImage(bytesToPrint, false, false, maxWidthDots: -1, imageType: 1));
             printList.Add(new byte[] { Cmd.ESC, Chars.Alignment, 0 });
             return printList;
         }

@@ -108,9 +108,7 @@ namespace Alvono.SaleEngine.Services
                             sale.UseVat = totalSalesLine.UseVat;
                             break;
                         default:
-                            var otherPayment = p as PosTicketPayment;
-                            var convertedPayment = otherPayment != null ? ConvertPosTicketPayment(otherPayment) : null;
-                            if (convertedPayment != null)
+                            if (p is PosTicketPayment otherPayment && ConvertPosTicketPayment(otherPayment) is Payment convertedPayment)
                                 sale.Payments.Add(convertedPayment);
                             break;
                     }
