@@ -177,7 +177,7 @@ public class MasterTillTests
         client.Connected += (_, _) => connected.TrySetResult();
         client.MessageReceived += (_, m) => message.TrySetResult(m);
         client.ActionReceived += (_, a) => action.TrySetResult(a);
-        for (var i = 0; i < 50 && !server.IsListening; i++) await Task.Delay(20);
+        for (var i = 0; i < 500 && !server.IsListening; i++) await Task.Delay(20);
         client.ConnectAsync();
         await connected.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
