@@ -285,22 +285,13 @@ namespace Lantetec.Domain.Services
                             : string.Empty
                     });
                 }
-                else if (itemSale.ItemGroupId == 1 && itemSale.ItemSubGroupId == 1)
-                {
-                    itemType = ItemTypeType.PACKING_REFUND;
-
-                    items.Add(new DocumentReceiptItem
-                    {
-                        itemType = itemType.ToString(),
-                        name = itemSale.Description,
-                        price = itemSale.Price,
-                        quantity = itemSale.Qty,
-                        vatRate = GetVatRateString(itemSale.VatPerc)
-                    });
-                }
                 else
                 {
-                    if (itemSale.HasDiscount)
+                    if (itemSale.ItemGroupId == 1 && itemSale.ItemSubGroupId == 1)
+                    {
+                        itemType = ItemTypeType.PACKING_REFUND;
+                    }
+                    else if (itemSale.HasDiscount)
                     {
                         items.Add(new DocumentReceiptItem
                         {
