@@ -113,18 +113,8 @@ namespace Lantetec.SelfCheckout.ViewModels
                                                 else
                                                 {
                                                     if (this.Sale.HasLoyaltyCard)
-                                                    {
                                                         this._cardSchema = this._cardSchema ?? this._cardSchemaRepository.Find(this.Sale.Card.SchemaId);
-                                                        this.ToBurn = this._cardSchema.BurnRatio * this.Sale.TotalAmount;
-                                                        this.Sale.CalculateEarnedLoyaltyPoints(this._cardSchema.EarnRatio);
-                                                    }
-
-                                                    this.RaisePropertyChanged(nameof(this.HasAnyProducts));
-                                                    this.RaisePropertyChanged(nameof(this.BurnPointsAvailable));
-                                                    this.RaisePropertyChanged(nameof(this.CreditCardAvailable));
-                                                    this.RaisePropertyChanged(nameof(this.ToBurn));
-                                                    this.RaisePropertyChanged(nameof(this.Balance));
-                                                    this.RaisePropertyChanged(nameof(this.CanBurnPoints));
+                                                    this.UpdateLoyaltyAndTotals();
                                                 }
                                             });
 
@@ -308,19 +298,7 @@ namespace Lantetec.SelfCheckout.ViewModels
                     this.Sale.CalculateEarnedLoyaltyPoints(this._cardSchema.EarnRatio);
                 }
 
-                this.RaisePropertyChanged(nameof(this.HasAnyProducts));
-
-                if (this.Sale.HasLoyaltyCard)
-                {
-                    this.ToBurn = this._cardSchema.BurnRatio * this.Sale.TotalAmount;
-                    this.Sale.CalculateEarnedLoyaltyPoints(this._cardSchema.EarnRatio);
-                }
-
-                this.RaisePropertyChanged(nameof(this.BurnPointsAvailable));
-                this.RaisePropertyChanged(nameof(this.CreditCardAvailable));
-                this.RaisePropertyChanged(nameof(this.ToBurn));
-                this.RaisePropertyChanged(nameof(this.Balance));
-                this.RaisePropertyChanged(nameof(this.CanBurnPoints));
+                this.UpdateLoyaltyAndTotals();
             }
             catch (Exception ex)
             {
@@ -328,6 +306,24 @@ namespace Lantetec.SelfCheckout.ViewModels
             }
 
             this.IsBusy = false;
+        }
+
+        /// <summary>The points to burn and earn with the sale's card, and what the pay buttons show, after the sale changed.</summary>
+        private void UpdateLoyaltyAndTotals()
+        {
+            this.RaisePropertyChanged(nameof(this.HasAnyProducts));
+
+            if (this.Sale.HasLoyaltyCard)
+            {
+                this.ToBurn = this._cardSchema.BurnRatio * this.Sale.TotalAmount;
+                this.Sale.CalculateEarnedLoyaltyPoints(this._cardSchema.EarnRatio);
+            }
+
+            this.RaisePropertyChanged(nameof(this.BurnPointsAvailable));
+            this.RaisePropertyChanged(nameof(this.CreditCardAvailable));
+            this.RaisePropertyChanged(nameof(this.ToBurn));
+            this.RaisePropertyChanged(nameof(this.Balance));
+            this.RaisePropertyChanged(nameof(this.CanBurnPoints));
         }
     }
 }
