@@ -69,19 +69,16 @@ namespace Alvono.Forms.UWP
             message.Add("Command", "LocalTransactions");
             message.Add("Body", JsonConvert.SerializeObject(dateTime));
             var response = await _posWebServiceConnection.SendMessageAsync(message);
-            if (response.Status == AppServiceResponseStatus.Success)
+            if (response.Status != AppServiceResponseStatus.Success)
             {
-                if (object.Equals("OK", response.Message["Status"]))
-                {
-                    journalTran = JsonConvert.DeserializeObject<IEnumerable<MobileTransactionJournalDto>>(response.Message["Result"].ToString());
-                }
-            }
-            else
-            {
+                // once more on a connection opened again
                 _posWebServiceConnectionOpened = false;
                 _posWebServiceConnection = await GetConnection();
                 response = await _posWebServiceConnection.SendMessageAsync(message);
-                if (response.Status == AppServiceResponseStatus.Success && object.Equals("OK", response.Message["Status"]))
+            }
+            if (response.Status == AppServiceResponseStatus.Success)
+            {
+                if (object.Equals("OK", response.Message["Status"]))
                 {
                     journalTran = JsonConvert.DeserializeObject<IEnumerable<MobileTransactionJournalDto>>(response.Message["Result"].ToString());
                 }
