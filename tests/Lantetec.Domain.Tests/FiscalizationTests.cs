@@ -139,10 +139,12 @@ public class FiscalizationTests
         var srv4Pos = new Srv4PosFiscalService(Nothing<ILogService>());
         var globalState = DispatchProxy.Create<IGlobalState, Till.GlobalStateValues>();
         globalState.CountryISOCode = "SE";
-        // what Srv4PosRegisterActionHandler does at activation with the fiscal properties of a ServerCall device
-        Assert.True(srv4Pos.Init(unit.Url, "key", "KASSA-1", "Storgatan 1, Stockholm"));
         var manager = new ActionHandlerManager(Nothing<ILogService>());
-        manager.Register(new Srv4PosFiscalizationActionHandler(srv4Pos, globalState, Nothing<ILocalizer>(), Nothing<ILogService>()));
+        manager.Register(new Srv4PosRegisterActionHandler(manager, new Srv4PosFiscalizationActionHandler(srv4Pos, globalState, Nothing<ILocalizer>(), Nothing<ILogService>()),
+            new LimitReprintTo1ActionHandler(Nothing<Repositories.IPosTicketRecordRepository>()), srv4Pos));
+        var configuration = JsonConvert.SerializeObject(new { url = unit.Url, apiKey = "key", cashRegisterId = "KASSA-1", fiscalAddress = "Storgatan 1, Stockholm" });
+        Assert.Equal(ResultType.Success, (await manager.Handle(ActionHandlerEnum.FiscalInitialization,
+            new RegisterDeviceResult { FiscalizationType = Alvono.Base.Common.Enums.FiscalizationType.ServerCall, FiscalizationConfiguration = configuration })).Result);
 
         var sale = Ticket();
         var copy = Ticket(ticketNumber: 0);
@@ -150,22 +152,22 @@ public class FiscalizationTests
         var refund = Ticket(refund: true, ticketNumber: 8);
         foreach (var ticket in new[] { sale, copy, refund })
         {
-            Assert.Equal(ResultType.Success, (await manager.Handle(ActionHandlerEnum.ArticleVoid, ticket)).Result);
+            Assert.Equal(ResultType.Success, (await manager.Handle(ActionHandlerEnum.Fiscalization, ticket)).Result);
         }
 
         var journal = unit.Journal("KASSA-1");
         Assert.Equal(new[] { (1, 7), (2, 7), (3, 8) }, journal.Select(r => ((int)r["type"], (int)r["ticketNumber"])));
-        Assert.Contains(";normal;5.00;20.0:4.16;", (string)journal[0]["signed"]);
-        Assert.Contains(";retur;2.50;20.0:2.08;", (string)journal[2]["signed"]);
+        Assert.Contains(";normal;5.00;20.0:0.84;", (string)journal[0]["signed"]);
+        Assert.Contains(";retur;2.50;20.0:0.42;", (string)journal[2]["signed"]);
         var fiscalized = new[] { sale, copy, refund }.Select(t => t.GetFirstOfType<PosTicketFiscalization>()).ToList();
         Assert.Equal(journal.Select(r => (string)r["controlCode"]), fiscalized.Select(f => f.FiscalizationId.Replace("-", "")));
         Assert.Equal(("3", "KASSA-1", unit.SerialNumber, "5560001234"), (fiscalized[2].FiscalProperties["FiscalJournalId"],
             fiscalized[2].FiscalProperties["CashRegisterId"], fiscalized[2].FiscalProperties["ControlUnit"], fiscalized[2].FiscalProperties["OrganizationNumber"]));
 
         await unit.DisposeAsync(); // the control unit does not answer: the handler fails and what ran before is undone
-        var undone = RegisterEarlierHandler(manager, ActionHandlerEnum.ArticleVoid);
+        var undone = RegisterEarlierHandler(manager, ActionHandlerEnum.Fiscalization);
         var unregistered = Ticket(ticketNumber: 9);
-        Assert.Equal(ResultType.Failed, (await manager.Handle(ActionHandlerEnum.ArticleVoid, unregistered)).Result);
+        Assert.Equal(ResultType.Failed, (await manager.Handle(ActionHandlerEnum.Fiscalization, unregistered)).Result);
         Assert.Null(unregistered.GetFirstOfType<PosTicketFiscalization>());
         Assert.Equal(["undone"], undone);
     }

@@ -27,7 +27,7 @@ namespace Lantetec.Domain.ActionHandlers
             _srv4PosFiscalService = srv4PosFiscalService;
         }
 
-        public Alvono.Base.Base.Enums.ActionHandlerEnum Action => Alvono.Base.Base.Enums.ActionHandlerEnum.LinkMultipleRefund;
+        public Alvono.Base.Base.Enums.ActionHandlerEnum Action => Alvono.Base.Base.Enums.ActionHandlerEnum.FiscalInitialization;
 
         public Alvono.Base.Base.Enums.ActionHandlerPriority Priority => Alvono.Base.Base.Enums.ActionHandlerPriority.High;
 

@@ -29,7 +29,7 @@ namespace Lantetec.Domain.ActionHandlers
             _logService = logService;
         }
 
-        public ActionHandlerEnum Action => ActionHandlerEnum.ArticleVoid;
+        public ActionHandlerEnum Action => ActionHandlerEnum.Fiscalization;
 
         public ActionHandlerPriority Priority => ActionHandlerPriority.Medium;
 
@@ -93,19 +93,19 @@ namespace Lantetec.Domain.ActionHandlers
                 {
                     case 1:
                         fiscalData.vatRate1 = Math.Abs(tax.TaxRate);
-                        fiscalData.vatAmount1 = Math.Abs(tax.ExclusiveAmount);
+                        fiscalData.vatAmount1 = Math.Abs(tax.TaxAmount);
                         break;
                     case 2:
                         fiscalData.vatRate2 = Math.Abs(tax.TaxRate);
-                        fiscalData.vatAmount2 = Math.Abs(tax.ExclusiveAmount);
+                        fiscalData.vatAmount2 = Math.Abs(tax.TaxAmount);
                         break;
                     case 3:
                         fiscalData.vatRate3 = Math.Abs(tax.TaxRate);
-                        fiscalData.vatAmount3 = Math.Abs(tax.ExclusiveAmount);
+                        fiscalData.vatAmount3 = Math.Abs(tax.TaxAmount);
                         break;
                     case 4:
                         fiscalData.vatRate4 = Math.Abs(tax.TaxRate);
-                        fiscalData.vatAmount4 = Math.Abs(tax.ExclusiveAmount);
+                        fiscalData.vatAmount4 = Math.Abs(tax.TaxAmount);
                         break;
                 }
 
