@@ -112,6 +112,22 @@ public class BackOfficeSyncTests
     }
 
     [Fact]
+    public void AnUpdatedTagIsRenamedAndAnUpdatedTagMapPointsAtItsNewTag()
+    {
+        using var pos = new Pos();
+        static List<IImportResultItem> Record(Alvono.Base.Enum.FenritixExportRecordType type, object data) => [new ImportResultItem { BosRecordType = type, BosRecordData = Newtonsoft.Json.JsonConvert.SerializeObject(data) }];
+        var (tags, maps) = (pos.Get<FenritixExportHandlers.ItemTagImportHandler>(), pos.Get<FenritixExportHandlers.ItemTagMapImportHandler>());
+        tags.HandleInsertOrUpdate(Record(Alvono.Base.Enum.FenritixExportRecordType.ItemTag, new ItemTag { ItemTagId = 1, Name = "Favourites" }), 1, false);
+        maps.HandleInsertOrUpdate(Record(Alvono.Base.Enum.FenritixExportRecordType.ItemTagMap, new ItemTagMap { ItemTagMapId = 7, ItemId = 10, ItemTagId = 1 }), 2, false);
+
+        tags.HandleInsertOrUpdate(Record(Alvono.Base.Enum.FenritixExportRecordType.ItemTag, new ItemTag { ItemTagId = 1, Name = "Top picks" }), 3, false);
+        maps.HandleInsertOrUpdate(Record(Alvono.Base.Enum.FenritixExportRecordType.ItemTagMap, new ItemTagMap { ItemTagMapId = 7, ItemId = 10, ItemTagId = 2 }), 4, false);
+
+        Assert.Equal("Top picks", Assert.Single(pos.Get<IRepository<ItemTag>>().GetAll()).Name);
+        Assert.Equal(2, Assert.Single(pos.Get<IRepository<ItemTagMap>>().GetAll()).ItemTagId);
+    }
+
+    [Fact]
     public async Task ARecordThatFailsGoesToFailedImportRecordAndTheOthersAreImported()
     {
         var seed = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");

@@ -34,6 +34,10 @@ namespace Lantetec.Domain.FenritixExportHandlers
             {
                 addedTags += _repository.Add(new ItemTagMap() { ItemTagMapId = tagMap.ItemTagMapId, ItemId = tagMap.ItemId, ItemTagId = tagMap.ItemTagId }) == null ? 0 : 1;
             }
+            else
+            {
+                addedTags += _repository.Update(new ItemTagMap() { ItemTagMapId = tagMap.ItemTagMapId, ItemId = tagMap.ItemId, ItemTagId = tagMap.ItemTagId }) == null ? 0 : 1;
+            }
             return addedTags;
         }
 

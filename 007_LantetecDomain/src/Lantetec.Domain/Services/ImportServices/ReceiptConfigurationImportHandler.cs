@@ -125,7 +125,7 @@ namespace Lantetec.Domain.FenritixExportHandlers
                 }    
             }
             
-            if (_repository.Update(receiptConfiguration) != null)
+            if (_repository.Add(receiptConfiguration) != null)
             {
                 return 1;
             }

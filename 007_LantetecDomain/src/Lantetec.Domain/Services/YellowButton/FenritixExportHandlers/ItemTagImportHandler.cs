@@ -30,9 +30,13 @@ namespace Lantetec.Domain.FenritixExportHandlers
         private int InsertOrUpdateItemTagInDb(ItemTag tag)
         {
             int addedTags = 0;
-            if (!_repository.Any(s => s.ItemTagId == tag.ItemTagId && s.Name == tag.Name))
+            if (!_repository.Any(s => s.ItemTagId == tag.ItemTagId))
             {
                 addedTags += _repository.Add(new ItemTag() { ItemTagId = tag.ItemTagId, Name = tag.Name }) == null ? 0 : 1;
+            }
+            else if (!_repository.Any(s => s.ItemTagId == tag.ItemTagId && s.Name == tag.Name))
+            {
+                addedTags += _repository.Update(new ItemTag() { ItemTagId = tag.ItemTagId, Name = tag.Name }) == null ? 0 : 1;
             }
             return addedTags;
         }
