@@ -96,6 +96,22 @@ public class DataLayerTests
     }
 
     [Fact]
+    public void AnItemKeepsEachOfItsAddonsThroughAnUpdateAndAResellerEachOfItsBarcodeRanges()
+    {
+        using var pos = new Pos();
+        var cola = new Item { ItemId = 10, Number = "10", Name = "Cola", ItemAddons = [new ItemAddon { MasterItemId = 10, AddonItemId = 11 }, new ItemAddon { MasterItemId = 10, AddonItemId = 12 }] };
+        pos.Get<IItemRepository>().Add(cola);
+        cola.Name = "Cola zero";
+        pos.Get<IItemRepository>().Update(cola);
+
+        var connection = pos.Get<IDatabaseService>().Connection;
+        Assert.Equal([11L, 12L], connection.Table<ItemAddon>().ToList().Select(a => a.AddonItemId).Order());
+        pos.Get<IRepository<ResellerBarcodeRange>>().Add(new ResellerBarcodeRange { ResellerId = 1, BarcodeStart = 1000, BarcodeEnd = 1999 });
+        pos.Get<IRepository<ResellerBarcodeRange>>().Add(new ResellerBarcodeRange { ResellerId = 1, BarcodeStart = 5000, BarcodeEnd = 5999 });
+        Assert.Equal([1000L, 5000L], connection.Table<ResellerBarcodeRange>().ToList().Select(r => r.BarcodeStart).Order());
+    }
+
+    [Fact]
     public void UserLogsInByPinAndAWrongPinIsRefused()
     {
         using var pos = new Pos();

@@ -298,7 +298,7 @@ namespace GallaVel.Data
 
             var itemIds = items.Select(x => x.ItemId).ToList();
             _connection.RemoveRange("ItemTagMap", "ItemId", itemIds);
-            _connection.RemoveRange("ItemAddon", "AddonItemId", itemIds);
+            _connection.RemoveRange("ItemAddon", "MasterItemId", itemIds);
             _connection.RemoveRange("ItemPrice", "ItemId", itemIds);
             _connection.RemoveRange("ItemVariant", "ItemId", itemIds);
             _connection.RemoveRange("ItemComponent", "MasterItemId", itemIds);

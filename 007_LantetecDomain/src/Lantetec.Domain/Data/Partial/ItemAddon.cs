@@ -5,10 +5,10 @@ namespace Lantetec.Domain.Data.Partial
 {
     public class ItemAddon : BaseEntity
     {
-        [PrimaryKey]
+        [Indexed(Name = "ItemAddon_Key", Order = 1, Unique = true)]
         public long MasterItemId { get; set; }
 
-        [Indexed]
+        [Indexed(Name = "ItemAddon_Key", Order = 2, Unique = true)]
         public long AddonItemId { get; set; }
 
         [Ignore]

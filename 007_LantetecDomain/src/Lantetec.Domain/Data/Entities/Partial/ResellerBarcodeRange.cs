@@ -11,9 +11,10 @@ namespace Lantetec.Domain.Data.Partial
             return$"{this.ResellerId}_{this.BarcodeStart}";
         }
 
-        [PrimaryKey]
+        [Indexed(Name = "ResellerBarcodeRange_Key", Order = 1, Unique = true)]
         public int ResellerId { get; set; }
 
+        [Indexed(Name = "ResellerBarcodeRange_Key", Order = 2, Unique = true)]
         public long BarcodeStart { get; set; }
 
         public long? BarcodeEnd { get; set; }
