@@ -68,6 +68,7 @@ namespace SelfCheckout.Tests
             kiosk.Run("wait === IdlePage", "quit");
             Assert.True(kiosk.Exited());
             Assert.DoesNotContain("ActivationPage", kiosk.Output);
+            Assert.Empty(Directory.GetFiles(data, "preferences.Token_Space.json", SearchOption.AllDirectories)); // the token and database password only in secure storage
 
             // seed device 11 has no default user: the message, and the kiosk ends itself
             kiosk = new Kiosk(Directory.CreateTempSubdirectory("sco").FullName);

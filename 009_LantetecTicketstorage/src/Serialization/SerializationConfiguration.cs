@@ -12,7 +12,8 @@ namespace Lantetec.Ticketstorage.Serialization
             PreserveReferencesHandling = PreserveReferencesHandling.Objects,
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-            TypeNameHandling = TypeNameHandling.Auto
+            TypeNameHandling = TypeNameHandling.Auto,
+            SerializationBinder = new PosTicketRoot.PosTicketObjectBinder()
         };
     }
 }

@@ -139,7 +139,7 @@ namespace Lantetec.Ticketstorage
             return JsonConvert.DeserializeObject<PosTicketObjects>(serializedTicket, jsonSettings);
         }
 
-        private sealed class PosTicketObjectBinder : DefaultSerializationBinder
+        internal sealed class PosTicketObjectBinder : DefaultSerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {

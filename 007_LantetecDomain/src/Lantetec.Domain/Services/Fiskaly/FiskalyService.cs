@@ -26,7 +26,7 @@ namespace Lantetec.Domain.Services.Fiskaly
         private ILogService _logService;
         private readonly IFiskalyV1Client _fiskalyV1Client;
         private readonly IPlatformFeatures _platformFeatures;
-        private string _pin = "YOUR_ADMIN_PIN";
+        private string _pin = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(8)); // set from the PUK before each admin login
         private Guid _tssId;
         private string _clientId;
         private bool _isInitialized = false;

@@ -593,7 +593,6 @@ namespace Lantetec.SelfCheckout
 
         private Task SetSecure(string key, string value)
         {
-            _preferences.Set(key, value, "Token_Space");
             return _secureStorage.SetAsync(key, value);
         }
 
