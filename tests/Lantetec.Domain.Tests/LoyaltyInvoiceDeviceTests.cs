@@ -281,6 +281,49 @@ public class LoyaltyInvoiceDeviceTests
     }
 
     [Fact]
+    public void AnEventTicketOnTheReceiptPrinterWrapsItsMemoAtTheWidthOfALine()
+    {
+        using var pos = new Pos();
+        NewState(pos);
+        pos.Instances[typeof(IStorageService)] = Keeping<IStorageService>();
+        var sale = ItemSale(pos, 30, "Museum entrance", 12.50m);
+        sale.SaleLines[0].TicketDetails = new PosTicketTicketDetails { Barcodes = ["TIX0001"], KioskMemo = "Hall 2, first floor, take the lift" };
+
+        var texts = pos.Get<TicketFormatService>().FormatTicket(SaleConverter.ConvertSaleToPosTicket(sale, 1)).OfType<Alvono.Base.PrintObjects.PrintLineText>().Select(l => l.Center?.Text);
+
+        Assert.Equal(["Hall 2, first floor, take the", "lift"], texts.SkipWhile(t => t?.StartsWith("Hall") != true).Take(2));
+    }
+
+    /// <summary>A cash drawer on a serial port: keeps what is written to it.</summary>
+    sealed class SerialDrawer : IUsbService, IUsbDevice
+    {
+        public readonly List<string> Written = new();
+        public string Name { get; set; } = "COM3";
+        public IUsbDevice GetUsbDevice(string name) => name == Name ? this : null;
+        public Task<IList<IUsbDevice>> GetUsbDevices() => Task.FromResult<IList<IUsbDevice>>([this]);
+        public void Open(int baudRate, int bits) { }
+        public void PermissionGranted() { }
+        public void Write(string data) => Written.Add(data);
+        public void Write(IUsbDevice device, string data) => device.Write(data);
+        public string Read() => null;
+        public string Read(IUsbDevice device) => device.Read();
+        public void Dispose() { }
+    }
+
+    [Fact]
+    public async Task WithTheCashDrawerFeatureOffTheDrawerOnTheSerialPortOpens()
+    {
+        using var pos = new Pos();
+        NewState(pos, ("IsCashDrawerEnabled", false), ("DrawerDeviceName", "COM3"));
+        var drawer = new SerialDrawer();
+        pos.Instances[typeof(IUsbService)] = drawer;
+        pos.Instances[typeof(IUsbDrawerService)] = new SimpleDrawerService();
+
+        Assert.True(await pos.Get<DrawerService>().OpenDrawer(false));
+        Assert.Equal(["\u001Bp\u0000\u0019\u00FA"], drawer.Written);
+    }
+
+    [Fact]
     public async Task TheCountriesComeFromTheListTheDomainShips()
     {
         var countries = (await new CountryService().GetCountriesAsync()).ToList();

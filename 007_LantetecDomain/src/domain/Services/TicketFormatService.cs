@@ -331,7 +331,8 @@ namespace Lantetec.Domain.Services
 
         private IEnumerable<PrintLineBase> FormatLongTextCenter(string text)
         {
-            var descriptionParts = text.Split(' ', _charsInLine);
+            // lines of at most _charsInLine characters, broken between words (a longer word is cut)
+            var descriptionParts = System.Text.RegularExpressions.Regex.Matches(text, $@"(?=\S)(.{{1,{_charsInLine}}}(?=\s|$)|\S{{{_charsInLine}}})").Select(m => m.Value).ToArray();
 
             for (int i = 0; i < descriptionParts.Length; i++)
             {

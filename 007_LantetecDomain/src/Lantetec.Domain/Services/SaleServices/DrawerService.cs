@@ -54,8 +54,8 @@ namespace Lantetec.Domain.Services.SaleServices
                 {
                     result = await _cashDrawerService.OpenDrawer();
                     _messageService.Publish(AppEvent.Notification, new CashDrawerNotification(result) { Message = _localizer.Translate("CashDrawerNotOpened") });
+                    return result;
                 }
-                return result;
             }
             catch (Exception e)
             {
