@@ -125,7 +125,11 @@ namespace DiscountEngine.Core
             var result = Replicate();
 
             for (var i = 0; i < _lines.Count; i++)
+            {
+                foreach (var match in combination._matches)
+                    result.AddAppliedQty(i, match.GetAppliedQty(i), match.PromotionType);
                 result.Applied = Applied || combination.Applied;
+            }
 
             return result;
         }

@@ -14,7 +14,7 @@ namespace KitchenScreen.Database
         protected override void OnModelCreating(ModelBuilder mb)
         {
             var kitchenOrder = mb.Entity<KitchenOrderDb>();
-            kitchenOrder.HasKey(x => x.Dto.Id);
+            kitchenOrder.HasKey(x => x.Id);
         }
     }
 }

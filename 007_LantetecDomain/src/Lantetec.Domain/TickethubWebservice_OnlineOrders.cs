@@ -84,7 +84,7 @@ namespace Lantetec.Domain
 			
 				_logService.Information(this, $"API returned {rebookingResult?.RebookingResultStatus}, msg: {rebookingResult?.Message} for booking {order.ReservationBookingId}, old TS {rebookInfo.OldTimeslotId}, new TS {rebookInfo.NewTimeslotId}");
 
-				return rebookingResult != null;
+				return rebookingResult?.RebookingResultStatus == RebookingResultStatus.Success;
 			}
 			catch (Exception exception)
 			{

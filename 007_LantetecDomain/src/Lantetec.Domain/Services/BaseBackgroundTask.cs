@@ -153,9 +153,9 @@ namespace Lantetec.Domain.Services
                 }
                 else
                 {
+                    InProgress = true;
                     await Task.Run(async () =>
                     {
-                        InProgress = true;
                         try
                         {
                             await DoWork();

@@ -21,8 +21,8 @@ namespace Alvono.Base.Base.Utils.ReceiptObjects.Kitchen
             if (ticket.TicketTypeEnum == TicketTypeEnum.KitchenPrintRevoke)
             {
                 ticket = receiptInfo.PosTicket.GetFirstOfType<PosTicketPrintCopy>().OriginalPosTicket;
-                sale = ticket.GetFirstOfType<PosTicketSale>()?.Sale;
             }
+            sale = ticket.GetFirstOfType<PosTicketSale>()?.Sale;
 
             var tableInfo = ticket.GetFirstOfType<PosTicketTableInfo>();
             var deviceNumber = ticket.GetFirstOfType<PosTicketDeviceInfo>()?.DeviceNumber;
