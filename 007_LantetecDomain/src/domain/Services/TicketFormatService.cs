@@ -331,8 +331,7 @@ namespace Lantetec.Domain.Services
 
         private IEnumerable<PrintLineBase> FormatLongTextCenter(string text)
         {
-            // lines of at most _charsInLine characters, broken between words (a longer word is cut)
-            var descriptionParts = System.Text.RegularExpressions.Regex.Matches(text, $@"(?=\S)(.{{1,{_charsInLine}}}(?=\s|$)|\S{{{_charsInLine}}})").Select(m => m.Value).ToArray();
+            var descriptionParts = PosDevices.TextWrapper.WrapText(text, _charsInLine, _charsInLine).ToArray();
 
             for (int i = 0; i < descriptionParts.Length; i++)
             {

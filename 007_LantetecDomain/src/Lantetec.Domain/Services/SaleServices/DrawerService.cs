@@ -49,10 +49,9 @@ namespace Lantetec.Domain.Services.SaleServices
             }
             try
             {
-                bool result = true;
                 if (_globalState.IsCashDrawerEnabled)
                 {
-                    result = await _cashDrawerService.OpenDrawer();
+                    var result = await _cashDrawerService.OpenDrawer();
                     _messageService.Publish(AppEvent.Notification, new CashDrawerNotification(result) { Message = _localizer.Translate("CashDrawerNotOpened") });
                     return result;
                 }

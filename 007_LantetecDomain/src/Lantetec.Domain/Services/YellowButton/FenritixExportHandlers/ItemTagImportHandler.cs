@@ -30,11 +30,12 @@ namespace Lantetec.Domain.FenritixExportHandlers
         private int InsertOrUpdateItemTagInDb(ItemTag tag)
         {
             int addedTags = 0;
-            if (!_repository.Any(s => s.ItemTagId == tag.ItemTagId))
+            var existing = _repository.Find(tag.ItemTagId);
+            if (existing == null)
             {
                 addedTags += _repository.Add(new ItemTag() { ItemTagId = tag.ItemTagId, Name = tag.Name }) == null ? 0 : 1;
             }
-            else if (!_repository.Any(s => s.ItemTagId == tag.ItemTagId && s.Name == tag.Name))
+            else if (existing.Name != tag.Name)
             {
                 addedTags += _repository.Update(new ItemTag() { ItemTagId = tag.ItemTagId, Name = tag.Name }) == null ? 0 : 1;
             }
